@@ -1,0 +1,22 @@
+using Avalonia.Controls;
+using Avalonia.Media;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using DesignLibrary;
+using DesignViewer.ViewModels;
+using EVRALIXBridgeClient;
+using EVRALIXProject;
+using EvralixSoftwareProyects.ClassLibrary.ExtInformation;
+
+namespace DesignViewer.Views.Tabs;
+
+public partial class DesignCommentsView : UserControl
+{
+    /// <summary>
+    /// Layout and bindings come from the markup; this class adds no behaviour.
+    /// </summary>
+    public DesignCommentsView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,17 @@
+namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
+{
+    /// <summary>
+    /// Contains mask values used to set the PitchAndFamily member of the LOGFONT structure.
+    /// </summary>
+    public static class PitchAndFamily
+    {
+        public static FamilyFont GetFamilyFont(byte PitchAndFamily)
+        {
+            return (FamilyFont)(byte)(PitchAndFamily & 0x0F);
+        }
+        public static PitchFont GetPitchFont(byte PitchAndFamily)
+        {
+            return (PitchFont)(byte)((PitchAndFamily & 0xC0) >> 4);
+        }
+    }
+}

@@ -1,0 +1,234 @@
+using EVRALIX.Project.Views;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace EVRALIX.Collections.SelectedObjects
+{
+	/// <summary>
+	/// Keeps view categories sorted by ascending ID so lookups can use binary search. The order
+	/// holds only while items go in through Add or AddRange.
+	/// </summary>
+	public class SelectedViewCategoryCollection : IEnumerable<ViewCategory>
+	{
+		private readonly List<ViewCategory> _list = new List<ViewCategory>();
+
+		public SelectedViewCategoryCollection()
+		{
+		}
+
+		public ViewCategory this[int index]
+		{
+			get
+			{
+				return _list[index];
+			}
+		}
+
+		public bool Contains(int ID)
+		{
+			int index = 0;
+			int resultIndex, max = _list.Count;
+			int n = max;
+			while (index < n)
+			{
+				// Lower-bound search: it ends on the first index whose ID is not less than the
+				// target. For IDs [2,5,5,9], target 5 gives 1 and target 6 gives 3.
+				resultIndex = index + (n - index) / 2;
+				if (_list[resultIndex].ID < ID)
+				{
+					index = resultIndex + 1;
+				}
+				else
+				{
+					n = resultIndex;
+				}
+			}
+			// Index equals Count when every ID is smaller, so the bound check must come before
+			// indexing.
+			if (index < max && _list[index].ID == ID)
+			{
+				return true;
+			}
+			return false;
+		}
+
+		public bool Contains(ViewCategory item)
+		{
+			return Contains(item.ID);
+		}
+
+		public ViewCategory Find(int ID)
+		{
+			int index = 0;
+			int resultIndex, max = _list.Count;
+			int n = max;
+			while (index < n)
+			{
+				resultIndex = index + (n - index) / 2;
+				if (_list[resultIndex].ID < ID)
+				{
+					index = resultIndex + 1;
+				}
+				else
+				{
+					n = resultIndex;
+				}
+			}
+			if (index < max && _list[index].ID == ID)
+			{
+				return _list[index];
+			}
+			return null;
+		}
+
+		public ViewCategory Find(string name)
+		{
+			// Linear scan, because the list is ordered by ID, not by name. The first match by
+			// exact, case-sensitive name wins.
+			for (int i = _list.Count, index = 0; index < i; index++)
+			{
+				if (_list[index].Name.Equals(name))
+				{
+					return _list[index];
+				}
+			}
+
+			return null;
+		}
+
+		public int Count
+		{
+			get
+			{
+				return _list.Count;
+			}
+		}
+
+		public int Capacity
+		{
+			get
+			{
+				return _list.Capacity;
+			}
+			set
+			{
+				_list.Capacity = value;
+			}
+		}
+
+		/// <summary>
+		/// Add item in sorted way.
+		/// </summary>
+		public virtual bool Add(ViewCategory item)
+		{
+			int itemID = item.ID;
+			int index = 0;
+			int resultIndex, max = _list.Count;
+			int n = max;
+			while (index < n)
+			{
+				resultIndex = index + (n - index) / 2;
+				if (_list[resultIndex].ID < itemID)
+				{
+					index = resultIndex + 1;
+				}
+				else
+				{
+					n = resultIndex;
+				}
+			}
+			// Only the first entry with this ID is compared, and by reference. A different object
+			// with the same ID is still inserted, ahead of the existing ones.
+			if (index < max && _list[index] == item)
+			{
+				return false;
+			}
+
+			if (index >= max)
+			{
+				_list.Add(item);
+			}
+			else
+			{
+				_list.Insert(index, item);
+			}
+			return true;
+		}
+
+		public virtual void AddRange(IEnumerable<ViewCategory> collection)
+		{
+			_list.AddRange(collection);
+			// AddRange appends in any order, so a full re-sort restores the ID order that lookups
+			// depend on.
+			Sort();
+		}
+
+		/// <summary>
+		/// Skips ordering. Call Sort before any Contains, Find, Add or Remove, or those may miss
+		/// items.
+		/// </summary>
+		public virtual void NonSortedAdd(ViewCategory item)
+		{
+			_list.Add(item);
+		}
+
+		public void Sort()
+		{
+			_list.Sort((o1, o2) =>
+				o1.ID.CompareTo(o2.ID)
+			);
+		}
+
+		public virtual bool Remove(ViewCategory item)
+		{
+			int itemID = item.ID;
+			int index = 0;
+			int resultIndex, max = _list.Count;
+			int n = max;
+			while (index < n)
+			{
+				resultIndex = index + (n - index) / 2;
+				if (_list[resultIndex].ID < itemID)
+				{
+					index = resultIndex + 1;
+				}
+				else
+				{
+					n = resultIndex;
+				}
+			}
+			// Removes only the identical object that sits first among equal IDs.
+			if (index < max && _list[index] == item)
+			{
+				_list.RemoveAt(index);
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Clears the _List.
+		/// </summary>
+		public virtual void Clear()
+		{
+			_list.Clear();
+		}
+
+		public IEnumerator<ViewCategory> GetEnumerator()
+		{
+			return _list.GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return _list.GetEnumerator();
+		}
+
+		internal static int CompareIIDByID(ViewCategory obj1, ViewCategory obj2)
+		{
+			return obj1.ID.CompareTo(obj2.ID);
+		}
+
+	}
+}

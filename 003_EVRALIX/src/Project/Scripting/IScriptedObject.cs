@@ -1,0 +1,19 @@
+using System;
+using System.ComponentModel; 
+using CommunityToolkit.Mvvm.ComponentModel;
+using EVRALIX.Analysis.DFA;
+
+namespace EVRALIX.Project.Scripting
+{
+    /// <summary>
+    /// Objects that carry their own scripts expose an identity, a name, a description and their
+    /// script collection.
+    /// </summary>
+    public interface IScriptedObject
+    { 
+        int ID { get; }
+        String Name { get; }
+        String Description { get; }
+        ScriptedObjectObjectScriptCollection Scripts { get; }
+    }
+}

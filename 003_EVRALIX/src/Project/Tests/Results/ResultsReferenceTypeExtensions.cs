@@ -1,0 +1,60 @@
+using System.Reflection;
+using EVRALIX.Enums;
+
+namespace EVRALIX.Project.Tests.Results
+{
+    /// <summary>
+    /// Contains extensions methods for ResultsReferenceType class
+    /// </summary>
+    public static class ResultsReferenceTypeExtensions
+    {
+        /// <summary>
+        /// Converts the ResultsReferenceType to a string.
+        /// </summary>
+        /// <param name="val"></param>
+        /// <returns></returns>
+        public static string ToXmlString(this ResultsReferenceType val)
+        {
+            // A value that is not a named constant, or one without a StringValueAttribute, gives
+            // an empty string.
+            FieldInfo fi = val.GetType().GetField(val.ToString());
+
+            if (fi == null)
+            {
+                return string.Empty;
+            }
+
+            StringValueAttribute[] attributes = (StringValueAttribute[])fi.GetCustomAttributes(typeof(StringValueAttribute), false);
+
+            if (attributes.Length == 0)
+            {
+                return "";
+            }
+
+            return attributes[0].StringValue;
+        }
+
+        /// <summary>
+        /// Returns the "value" associated with the specific enumerated constant. 
+        /// </summary>
+        /// <param name="val"></param>
+        /// <returns></returns>
+        public static string ToDisplayValue(this ResultsReferenceType val)
+        {
+            FieldInfo fi = val.GetType().GetField(val.ToString());
+            if (fi == null)
+            {
+                return string.Empty;
+            }
+
+            DisplayValueAttribute[] dValues = (DisplayValueAttribute[])fi.GetCustomAttributes(typeof(DisplayValueAttribute), false);
+            if (dValues.Length == 0)
+            {
+                return "";
+            }
+
+            return dValues[0].DisplayValue;
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace EVRALIX.Project.Viewers
+{
+	internal class AssociationsSelectedEvent
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace EVRALIX.Project.Views {
+	/// <summary>
+	/// Has no members, so it holds no associations yet.
+	/// </summary>
+	public class ViewAssociationCache {
+	}
+}
