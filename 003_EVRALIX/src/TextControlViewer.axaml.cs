@@ -2,17 +2,12 @@ using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
 using System;
 using Microsoft.Win32;
-using EVRALIX.Services;
 using Avalonia.Media;
-using EVRALIX.Services.EVRALIXUtils;
-using static EVRALIX.Services.EVRALIXUtils.EVRALIXParser;
-using EVRALIX.ViewModels;
 using Avalonia.Layout;
 using Avalonia.Controls.Documents;
 using DocumentFormat.OpenXml.Wordprocessing;
 using Avalonia;
 using Avalonia.Controls.Shapes;
-using EVRALIXCommon;
 using Avalonia.Media.Imaging;
 
 namespace EVRALIX

@@ -25,7 +25,12 @@ public class SKPaintSurfaceEventArgs : EventArgs
 
 public class SKCanvasView : Control
 {
+    private WriteableBitmap? _frame;
+
     public event EventHandler<SKPaintSurfaceEventArgs>? PaintSurface;
+
+    /// <summary>Asks for a new frame, which raises PaintSurface again.</summary>
+    public void InvalidateSurface() => InvalidateVisual();
 
     public override void Render(DrawingContext context)
     {
@@ -45,5 +50,8 @@ public class SKCanvasView : Control
             surface.Canvas.Flush();
         }
         context.DrawImage(bitmap, new Rect(0, 0, Bounds.Width, Bounds.Height));
+        // The previous frame's bitmap is no longer drawn once this frame is recorded.
+        _frame?.Dispose();
+        _frame = bitmap;
     }
 }

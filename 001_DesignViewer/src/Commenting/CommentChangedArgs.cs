@@ -8,5 +8,9 @@ namespace DesignViewer.Commenting
 		/// This is non-nullable but unassigned, so whoever raises the event must set it.
 		/// </summary>
 		public ProposedValue ProposedValue { get; set; } = null!;
+
+		public CommentChangedArgs() { }
+
+		public CommentChangedArgs(ProposedValue proposedValue) => ProposedValue = proposedValue;
 	}
 }

@@ -31,7 +31,11 @@ namespace DesignViewer.Commenting
         //
         // Summary:
         //     Status is Unknown. not supported
-        Unknown = 1
+        Unknown = 1,
+        // No status set: the status of a new comment, left out when written.
+        Default = 0,
+        [StringValue("unread")]
+        Unread = 5
     }
 
     /// <summary>

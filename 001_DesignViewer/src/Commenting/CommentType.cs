@@ -26,7 +26,25 @@ namespace DesignViewer.Commenting
         //
         // Summary:
         //     Type is Type Unknown.
-        Unknown = 1
+        Unknown = 1,
+        //
+        // Summary:
+        //     No type set; never written and not offered for selection.
+        CommentNone = 0,
+        //
+        // Summary:
+        //     The type of a new comment, left out when written.
+        Default = CommentNone,
+        //
+        // Summary:
+        //     Type is Comment.
+        [StringValue("comment")]
+        Comment = 4,
+        //
+        // Summary:
+        //     Type is Request Value Change.
+        [StringValue("request_value_change")]
+        RequestValueChange = 5
     }
 
     /// <summary>

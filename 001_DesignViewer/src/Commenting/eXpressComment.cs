@@ -1,7 +1,6 @@
 using System.Text;
 using EVRALIX.Project;
 using EVRALIX.Project.Design;
-using EVRALIX.Project.KE.DataMining;
 using EVRALIX.Project.Tests;
 using EVRALIX.Xml;
 

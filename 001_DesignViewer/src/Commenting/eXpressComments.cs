@@ -11,7 +11,6 @@ using MsBox.Avalonia.Enums;
 
 using EVRALIX.Project;
 using EVRALIX.Project.Design;
-using EVRALIX.Project.Presentation;
 using EVRALIX.Xml;
 using EVRALIX.Utility;
 using DesignViewer.ViewModels;

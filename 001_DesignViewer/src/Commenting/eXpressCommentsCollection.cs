@@ -1,5 +1,4 @@
 using EVRALIX.Project;
-using EVRALIX.Project.Model;
 using EVRALIX.Utility;
 using EVRALIX.Xml;
 using System;

@@ -12,10 +12,7 @@ namespace DesignViewer.Panels
         public string? Name { get; set; }
     }
 
-    public class AvailableFunctionItem
-    {
-        public string Name { get; init; } = string.Empty;
-    }
+    // AvailableFunctionItem, repeated here with only a Name, is the one in AvailableFunctionItem.cs.
 
     /// <summary>
     /// Gives each function name a bullet brush whose hue comes from the name, so one name always

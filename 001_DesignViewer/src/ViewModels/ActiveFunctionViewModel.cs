@@ -1,5 +1,4 @@
 using EVRALIX.Project.Design;
-using EVRALIX.Project.Design.attr;
 
 namespace DesignViewer.ViewModels
 {

@@ -28,8 +28,6 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using EVRALIX.Project.Events;
-using EVRALIX.Project.Signals;
-using EVRALIX.Project.Viewers.AvaloniaViewers;
 using DesignViewer.Commenting;
 using SkiaSharp;
 using TestOutcome = EVRALIX.Project.Types.TestOutcome;
@@ -945,11 +943,11 @@ public class DesignDocumentViewModel : Document, IDisposable
             RedLines.AddNewProposedValue(
                 HierData,
                 eXpressCommentEntityType.Design,
-                pv: null!,
-                comment: string.Empty,
-                entityId: dcId,
-                entityLockoutScreenIndex: 0,
-                keep: eXpressCommentEntityType.Component);
+                proposedValue: null!,
+                currentValue: string.Empty,
+                entityID: dcId,
+                secondaryID: 0,
+                secondaryType: eXpressCommentEntityType.Component);
             HasFeedback = false;
         }
         else
@@ -957,11 +955,11 @@ public class DesignDocumentViewModel : Document, IDisposable
             eXpressComment? ec = RedLines.AddNewProposedValue(
                 HierData,
                 eXpressCommentEntityType.Design,
-                pv: null!,
-                comment: text,
-                entityId: dcId,
-                entityLockoutScreenIndex: 0,
-                keep: eXpressCommentEntityType.Component);
+                proposedValue: null!,
+                currentValue: text,
+                entityID: dcId,
+                secondaryID: 0,
+                secondaryType: eXpressCommentEntityType.Component);
             if (ec is not null)
             {
                 ec.Type = CommentType.Comment;
@@ -986,11 +984,11 @@ public class DesignDocumentViewModel : Document, IDisposable
             RedLines.AddNewProposedValue(
                 HierData,
                 eXpressCommentEntityType.Design,
-                pv: null!,
-                comment: string.Empty,
-                entityId: dc.ID,
-                entityLockoutScreenIndex: 0,
-                keep: eXpressCommentEntityType.Component);
+                proposedValue: null!,
+                currentValue: string.Empty,
+                entityID: dc.ID,
+                secondaryID: 0,
+                secondaryType: eXpressCommentEntityType.Component);
         }
     }
     #endregion
@@ -1211,11 +1209,11 @@ public class DesignDocumentViewModel : Document, IDisposable
         eXpressComment? ec = RedLines.AddNewProposedValue(HierData,
                 info.Value.EntityType,
                 new ProposedValue(
-                    previousValue: previousValue,
-                    nextValue: newValue,
-                    valueType: FieldType.Attribute,
-                    extraLabel: string.Empty,
-                    attributeName: attr.Template?.Name ?? string.Empty),
+                    currentValue: previousValue,
+                    newValue: newValue,
+                    fieldType: FieldType.Attribute,
+                    fieldTag: string.Empty,
+                    fieldName: attr.Template?.Name ?? string.Empty),
                 previousValue,
                 info.Value.EntityID,
                 0,
@@ -1272,8 +1270,8 @@ public class DesignDocumentViewModel : Document, IDisposable
                 // same field stay, and an emptied entity comment list is removed too.
                 if (ec?.ProposedValue is not null)
                 {
-                    eXpressCommentsList? modelComments = RedLines.FindByModelID(modelExtId);
-                    modelComments?.Remove(ec, removeEmptyEntityComments: true);
+                    eXpressComments? modelComments = RedLines.FindByModelID(modelExtId);
+                    modelComments?.Remove(ec, notify: true);
                 }
             }
         }
@@ -1357,8 +1355,8 @@ public class DesignDocumentViewModel : Document, IDisposable
             eXpressComment? ec = eec?.FindByFieldName(attr.Template?.Name ?? string.Empty);
             if (ec?.ProposedValue is not null)
             {
-                eXpressCommentsList? modelComments = RedLines.FindByModelID(modelExtId);
-                modelComments?.Remove(ec, removeEmptyEntityComments: true);
+                eXpressComments? modelComments = RedLines.FindByModelID(modelExtId);
+                modelComments?.Remove(ec, notify: true);
             }
         }
     }

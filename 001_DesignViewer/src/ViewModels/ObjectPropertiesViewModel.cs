@@ -5,9 +5,7 @@ using EVRALIX.Project;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Design.ports;
 using EVRALIX.Project.Types;
-using EVRALIX.Project.Paths;
 using EVRALIX.Collections.SelectedObjects;
-using EVRALIX.Commands;
 
 namespace DesignViewer.ViewModels
 {

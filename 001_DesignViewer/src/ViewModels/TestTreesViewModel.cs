@@ -12,6 +12,9 @@ namespace DesignViewer.ViewModels
         public ObservableCollection<TestTreesViewModel> Children { get; } = [];
 
         public string IconPath { get; init; } = string.Empty;
+
+        /// <summary>The test, failure mode or function the node stands for.</summary>
+        public object? Tag { get; init; }
         [ObservableProperty]
         public string name = string.Empty;
 

@@ -3,7 +3,6 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
 using CommunityToolkit.Mvvm.ComponentModel;
-using DesignViewer.Model;
 using DesignViewer.Services;
 using DesignViewer.ViewModels;
 using DesignViewer.Views;

@@ -75,6 +75,26 @@ internal partial class ApplicationActivation : FlexObject
     [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
     private static partial uint flxActCommonRespProdLicSpcGet(IntPtr applicationActivation, out IntPtr prodLicenseSpecHandle);
 
+    [LibraryImport("lmgract.dll", StringMarshalling = StringMarshalling.Utf8)]
+    [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
+    private static partial void flxActAppActivationExpDateSet(IntPtr applicationActivation, string expirationDate);
+
+    [LibraryImport("lmgract.dll", StringMarshalling = StringMarshalling.Utf8)]
+    [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
+    private static partial void flxActAppActivationProductIdSet(IntPtr applicationActivation, string productId);
+
+    [LibraryImport("lmgract.dll", StringMarshalling = StringMarshalling.Utf8)]
+    [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
+    private static partial void flxActAppActivationVendorDataSet(IntPtr applicationActivation, string key, string value);
+
+    [LibraryImport("lmgract.dll", StringMarshalling = StringMarshalling.Utf8)]
+    [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
+    private static partial IntPtr flxActAppActivationVendorDataGet(IntPtr applicationActivation, string key);
+
+    [LibraryImport("lmgract.dll", StringMarshalling = StringMarshalling.Utf8)]
+    [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
+    private static partial uint flxActAppActivationRespProcess(IntPtr applicationActivation, string xmlString, out uint isConfig);
+
     /// <summary>
     /// Get the duration
     /// </summary>

@@ -316,6 +316,22 @@ internal partial class CommonLibrary : IDisposable
     [LibraryImport("lmgract.dll")]
     [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
     private static partial uint flxActCommonHandleSetStatusCallback(IntPtr handle, StatusCallback callback, nint callerData);
+
+    [LibraryImport("lmgract.dll", StringMarshalling = StringMarshalling.Utf8)]
+    [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
+    private static partial InitReturnValues flxActCommonLibraryInit(string? libraryPath);
+
+    [LibraryImport("lmgract.dll", StringMarshalling = StringMarshalling.Utf8)]
+    [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
+    private static partial uint flxActCommonGetFRCountFromServerTS(IntPtr handle, string entitlementId, string productId, string licenseServer, out uint trustedFRCount, out uint totalFRCount);
+
+    [LibraryImport("lmgract.dll", StringMarshalling = StringMarshalling.Utf8)]
+    [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
+    private static partial uint flxActCommonHandleSetRemoteServer(IntPtr handle, string serverAddress);
+
+    [LibraryImport("lmgract.dll", StringMarshalling = StringMarshalling.Utf8)]
+    [UnmanagedCallConv(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvCdecl) })]
+    private static partial uint flxActCommonHandleSetProxyDetails(IntPtr handle, ulong port, string host, string userName, string password);
 #nullable enable
 
     #region IDisposable Support

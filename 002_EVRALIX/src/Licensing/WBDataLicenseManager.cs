@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using AccUsageMgrEngine;
 
 namespace EVRALIX.Licensing;
 
@@ -36,7 +35,7 @@ public class WBDataLicenseManager : AbstractLicenseManager
 	{
 		int returnCode = 0;
 		if (_license is null)
-			_license = new AccUsageMgrEngine.License();
+			_license = new License();
 
 		FLEX_ERROR _status = FLEX_ERROR.NotCheckedOut;
 		try

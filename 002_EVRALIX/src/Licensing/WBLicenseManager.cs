@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using AccUsageMgrEngine;
 
 namespace EVRALIX.Licensing;
 
@@ -206,7 +205,7 @@ public sealed class WBLicenseManager : AbstractLicenseManager, IWBLicenseManager
 	{
 		int returnCode = 0;
 		if (_license is null)
-			_license = new AccUsageMgrEngine.License();
+			_license = new License();
 
         FLEX_ERROR _status = FLEX_ERROR.NotCheckedOut;
         try
@@ -285,7 +284,7 @@ public sealed class WBLicenseManager : AbstractLicenseManager, IWBLicenseManager
 	{
 		int returnCode = 0;
 		if (_license is null)
-			_license = new AccUsageMgrEngine.License();
+			_license = new License();
 
         FLEX_ERROR _status = FLEX_ERROR.NotCheckedOut;
         try
@@ -362,7 +361,7 @@ public sealed class WBLicenseManager : AbstractLicenseManager, IWBLicenseManager
 	{
 		int returnCode = 0;
 		if (_license is null)
-			_license = new AccUsageMgrEngine.License();
+			_license = new License();
 
         FLEX_ERROR _status = FLEX_ERROR.NotCheckedOut;
         try
@@ -399,7 +398,7 @@ public sealed class WBLicenseManager : AbstractLicenseManager, IWBLicenseManager
 	{
 		int returnCode = 0;
 		if (_license is null)
-			_license = new AccUsageMgrEngine.License();
+			_license = new License();
 
         FLEX_ERROR _status = FLEX_ERROR.NotCheckedOut;
         try
@@ -451,7 +450,7 @@ public sealed class WBLicenseManager : AbstractLicenseManager, IWBLicenseManager
 	{
 		int returnCode = 0;
 		if (_license is null)
-			_license = new AccUsageMgrEngine.License();
+			_license = new License();
 
         FLEX_ERROR _status = FLEX_ERROR.NotCheckedOut;
         try
@@ -484,7 +483,7 @@ public sealed class WBLicenseManager : AbstractLicenseManager, IWBLicenseManager
 	{
 		int returnCode = 0;
 		if (_license is null)
-			_license = new AccUsageMgrEngine.License();
+			_license = new License();
 
         FLEX_ERROR _status = FLEX_ERROR.NotCheckedOut;
         try

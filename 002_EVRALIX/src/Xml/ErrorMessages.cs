@@ -14,6 +14,7 @@ namespace EVRALIX.Xml
         /// </summary>
         private static void ShowError(string message, string title)
         {
+            if (ErrorHandler != null) { ErrorHandler(message, title); return; }
             var box = MessageBoxManager.GetMessageBoxStandard(title, message, ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Error);
             // ShowAsync is not awaited, so this returns before the user closes the dialog, and
             // callers are not blocked.

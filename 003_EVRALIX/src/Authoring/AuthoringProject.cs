@@ -1,7 +1,6 @@
 using Avalonia.Platform.Storage;
 using EVRALIX.Project;
 using EVRALIX.Project.Publishing;
-using EVRALIX.SelectionLogic;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using MsBox.Avalonia;

@@ -1,15 +1,12 @@
 using Avalonia.Controls;
 using CommunityToolkit.Mvvm.ComponentModel;
 using DocumentFormat.OpenXml;
-using EVRALIX.Common;
 using EVRALIX.Controls;
 using EVRALIX.Controls.GridView;
 using EVRALIX.Draw;
 using System;
 using System.Collections.ObjectModel;
 using Avalonia;
-using EVRALIX.SvgBase;
-using EVRALIX.Icons;
 using SkiaSharp;
 
 namespace EVRALIX.AvaloniaTreeNodes

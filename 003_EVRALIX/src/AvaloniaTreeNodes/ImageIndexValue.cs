@@ -1,4 +1,3 @@
-using EVRALIX.Entities;
 
 namespace EVRALIX.AvaloniaTreeNodes
 { 

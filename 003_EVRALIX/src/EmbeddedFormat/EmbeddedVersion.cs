@@ -1,4 +1,3 @@
-using EVRALIX.DiagnosticsSystems.Constants;
 using EVRALIX.Project.Types;
 using EVRALIX.Serialization;
 using EVRALIX.Utility;
@@ -268,7 +267,7 @@ namespace EVRALIX.EmbeddedFormat
             if (olderRevision._revision == "N/C")
                 _revision = "A";
             else
-                _revision = StringUtil.Increment(olderRevision.Revision, IncrementMode.TimesTwo);
+                _revision = StringUtil.Increment(olderRevision.Revision, IncrementMode.Alpha);
             _publisher = olderRevision._publisher;
             _publishTool = new Tool(publishingTool, publishingRevision);
             _publisher = olderRevision._publisher;

@@ -3,7 +3,6 @@ using System.Linq;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using EVRALIX.Project.Types;
-using EVRALIX.Utilities;
 
 namespace EVRALIX.Project
 {

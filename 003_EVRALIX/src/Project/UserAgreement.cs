@@ -1,13 +1,10 @@
 using System;
 using System.Xml;
 using SkiaSharp;
-using static EVRALIX.Core.Strings;
-using static EVRALIX.Utility.Conversions;
 using EVRALIX.Events;
 using EVRALIX.Utility;
 using EVRALIX.Xml;
 using EVRALIX.Serialization;
-using EVRALIX.Core;
 
 
 namespace EVRALIX.Project

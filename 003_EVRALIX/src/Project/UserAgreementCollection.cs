@@ -5,8 +5,6 @@ using System.Linq;
 using System.Xml;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
-using static EVRALIX.Core.Strings;
-using EVRALIX.Core;
 
 namespace EVRALIX.Project
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Avalonia.Collections;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
-using EVRALIX.Project.Helpers;
 using EVRALIX.Project.Maintenance;
 
 namespace EVRALIX.Views;

@@ -101,7 +101,7 @@ namespace EVRALIX.Views
                     continue;
                 }
 
-                if (description.Source.SourceType == SourceTypes.Attribute)
+                if (description.Source.SourceType == SourceType.Attribute)
                 {
                     var contextObj = _infoPanel.GetAttrObject(description.Context);
                     // Fault group contexts are left out here. Their values come from the selected
@@ -233,7 +233,7 @@ namespace EVRALIX.Views
                 }
 
                 object attrValue = null;
-                if (description.Source.SourceType == SourceTypes.Attribute)
+                if (description.Source.SourceType == SourceType.Attribute)
                 {
                     if (_infoPanel.InfoObject is FaultGroup || _infoPanel.InfoObject is FaultGroupRepairItemHashList)
                     {

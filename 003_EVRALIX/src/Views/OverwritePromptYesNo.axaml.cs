@@ -2,7 +2,6 @@ namespace EVRALIX.Views
 {
     using Avalonia.Controls;
     using Avalonia.Interactivity;
-    using EVRALIXCommon.WindowUtilities;
 
     /// <summary>
     /// Overwrite confirm file dialog window handler.

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using EVRALIX.Xml;
 using System.Xml;
 using EVRALIX.Project.Maintenance;
-using EVRALIX.Project.Debugger;
-using EVRALIX.Project.ApplicationDatabases;
 using EVRALIX.Project.Scripting;
 using EVRALIX.Project.IDs;
-using EVRALIX.BitEnumeration;
 using EVRALIX.Workbench.Defaults;
 
 namespace EVRALIX.Workbench

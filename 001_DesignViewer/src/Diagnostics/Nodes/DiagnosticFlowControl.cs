@@ -7,9 +7,7 @@ using Avalonia.Rendering.SceneGraph;
 using Avalonia.Skia;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Maintenance;
-using EVRALIX.Project.Precautions;
 using EVRALIX.Project.Tests;
-using EVRALIX.Project.UIData.Data;
 using SkiaSharp;
 
 namespace DesignViewer.Diagnostics.Nodes

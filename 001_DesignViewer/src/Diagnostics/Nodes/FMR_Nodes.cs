@@ -1,12 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Media;
-using EVRALIX.Common;
-using EVRALIX.DataModels.EVRALIXProject;
-using EVRALIX.Diagnostics;
-using EVRALIX.Diagnostics.Nodes;
 using EVRALIX.Enums;
-using EVRALIX.Util;
-using DesignViewer.Settings;
 
 namespace DesignViewer.Diagnostics.Nodes
 {

@@ -4,9 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DesignLibrary;
 using DesignViewer.ViewModels;
-using EVRALIXBridgeClient;
-using EVRALIXProject;
-using EvralixSoftwareProyects.ClassLibrary.ExtInformation;
 
 namespace DesignViewer.Views.Tabs;
 

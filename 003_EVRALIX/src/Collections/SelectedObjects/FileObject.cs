@@ -1,8 +1,4 @@
-using EVRALIX.Entities;
 using EVRALIX.Enums;
-using EVRALIX.Common;
-using EVRALIX.Entities.MultiObject;
-using EVRALIX.Entities.Utility;
 using System.Xml.Serialization;
 using EVRALIX.Collections;
 

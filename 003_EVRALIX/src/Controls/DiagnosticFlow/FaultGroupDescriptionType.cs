@@ -1,16 +1,6 @@
-using EVRALIX.AvaloniaControls;
 using EVRALIX.Collections;
-using EVRALIX.Common;
-using EVRALIX.Entities;
-using EVRALIX.Entities.HierData;
-using EVRALIX.Entities.StrategyDiagram;
-using EVRALIX.Entities.Utility;
-using EVRALIX.LogEvents;
-using EVRALIX.MessageBoxControl;
-using EVRALIX.ViewEntitiesModel;
 using Avalonia.Controls;
 using System.Runtime;
-using EVRALIX.Common.Authoring;
 
 namespace EVRALIX.Controls.DiagnosticFlow
 {

@@ -82,6 +82,16 @@ public abstract class NodeLayoutItem
         return null;
     }
 
+    /// <summary>
+    /// Icons named in another assembly that is not part of the program (avares://RalneVel/...)
+    /// open as an empty stream, so the node is drawn without its icon.
+    /// </summary>
+    private static Stream OpenIcon(Uri uri)
+    {
+        try { return AssetLoader.Open(uri); }
+        catch (FileNotFoundException) { return Stream.Null; }
+    }
+
     public virtual Uri LineIconUri(NodeLayout node)
     {
         return null;
@@ -178,7 +188,7 @@ public abstract class NodeLayoutItem
 
                     // An item without an icon URI opens Stream.Null, which leaves the SVG empty.
                     // The checks on svg.Picture then skip drawing the icon.
-                    using(var stream = LineIconUri(node) is { } uri ? AssetLoader.Open(uri) : Stream.Null) {
+                    using(var stream = LineIconUri(node) is { } uri ? OpenIcon(uri) : Stream.Null) {
                         using var svg = new SKSvg();
                         if(stream != null && stream != Stream.Null) {
                             svg.Load(stream);

@@ -1,6 +1,4 @@
 namespace EVRALIX.Controls.DiagnosticFlow;
-using EVRALIX.Project.BIT;
-using EVRALIX.Project.DataLogging;
 using EVRALIX.Project.Diagnostics;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using EVRALIX.GlobalizationResources;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Types;

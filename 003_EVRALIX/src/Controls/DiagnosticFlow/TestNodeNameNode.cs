@@ -1,5 +1,4 @@
 using SkiaSharp;
-using EVRALIX.GlobalizationResources;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Types;
@@ -45,7 +44,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
         {
             // Execution is not null-checked here, so a step without an execution must not reach
             // this method.
-            if (node.CurrentStep == null || node.CurrentStep.Execution.ExecutionType != DiagSeqExecType.Test)
+            if (node.CurrentStep == null || node.CurrentStep.Execution.ExecutionType != ExecutionType.Test)
             {
                 return null;
             }

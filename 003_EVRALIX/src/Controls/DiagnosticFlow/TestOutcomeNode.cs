@@ -53,7 +53,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
 
         public override string GetText(NodeLayout node, NodeLayoutPaintSettings settings)
         {
-            if (node == null || node.CurrentStep == null || node.CurrentStep.Execution == null || node.CurrentStep.Execution.ExecutionType != DiagSeqExecType.Test)
+            if (node == null || node.CurrentStep == null || node.CurrentStep.Execution == null || node.CurrentStep.Execution.ExecutionType != ExecutionType.Test)
             {
                 return null;
             }

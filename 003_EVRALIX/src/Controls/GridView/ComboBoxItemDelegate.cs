@@ -1,6 +1,5 @@
 using EVRALIX.AvaloniaTreeNodes;
 using EVRALIX.Collections.SelectedObjects;
-using EVRALIX.Entities.MultiObject;
 using Avalonia.Controls;
 using System.Collections.Generic;
 

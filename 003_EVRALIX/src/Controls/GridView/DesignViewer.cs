@@ -1,7 +1,6 @@
 using System.Reflection;
 
 using EVRALIX.Enums;
-using EVRALIX.Controls.DataGridView;
 
 namespace EVRALIX.Controls.GridView
 {

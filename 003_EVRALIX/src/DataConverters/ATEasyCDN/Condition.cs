@@ -9,7 +9,6 @@ using EVRALIX.Project.Design;
 
 using EVRALIX.Project;
 using EVRALIX.Project.Types;
-using EVRALIX.Project.Units;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Tests;

@@ -1,6 +1,4 @@
-using EVRALIX.Common.Attributes;
 using EVRALIX.DataConverters.DASH.eXpressML;
-using EVRALIX.DataConverters.eXpressDynamicsLCT;
 using EVRALIX.Project;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Workbench;

@@ -1,4 +1,3 @@
-using EVRALIX.Constants;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using System;

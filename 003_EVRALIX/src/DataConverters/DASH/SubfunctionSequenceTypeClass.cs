@@ -1,4 +1,3 @@
-using EVRALIX.Constants;
 using EVRALIX.Enums;
 using System;
 using System.Reflection;

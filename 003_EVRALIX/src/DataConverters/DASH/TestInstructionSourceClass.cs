@@ -1,6 +1,4 @@
-using EVRALIX.Constants;
 using EVRALIX.Enums;
-using EVRALIX.Extensions;
 using System;
 using System.Reflection;
 

@@ -727,7 +727,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
         {
           foreach (int function_ID in coverage.TestFunction_IDs)
           {
-            if (coverage.CoverageType == TestCoverageType.Proven)
+            if (coverage.CoverageType == CoverageType.Pass)
             {
               // The parents walk already marks the function itself, so the children walk starts at
               // its children to avoid visiting it twice.
@@ -757,7 +757,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
           foreach (int failureModeID in coverage.TestFailureMode_IDs)
           {
             FailureMode fm = design.FailureModes.Find(failureModeID);
-            if (coverage.CoverageType == TestCoverageType.Proven)
+            if (coverage.CoverageType == CoverageType.Pass)
             {
               // The failure mode is recorded even if it is not found in the design.
               FailureItemTests.AddProvenByTest(failureModeID, test);

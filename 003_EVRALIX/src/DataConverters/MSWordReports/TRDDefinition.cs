@@ -1,5 +1,4 @@
 using EVRALIX.DataConverters.MSWordReports.DataFields;
-using EVRALIX.Diagnostics;
 using EVRALIX.Xml;
 using System;
 using System.Threading.Tasks;

@@ -4,32 +4,7 @@ using EVRALIX.Enums;
 
 namespace EVRALIX.DataConverters.RALNERELDiagSheet;
 
-/// <summary>
-/// ProcedureTaskSource
-/// </summary>
-public enum ProcedureTaskSource
-{
-    /// <summary>
-    /// Design name
-    /// </summary>
-    [StringValue("DesignName"), DisplayValue("DesignName")]
-    DesignName,
-    /// <summary>
-    /// Design attribute
-    /// </summary>
-    [StringValue("DesignAttribute"), DisplayValue("DesignAttribute")]
-    DesignAttribute,
-    /// <summary>
-    /// Procedure test attribute
-    /// </summary>
-    [StringValue("ProcedureTestAttribute"), DisplayValue("ProcedureTestAttribute")]
-    ProcedureTestAttribute,
-    /// <summary>
-    /// Explicitly defined
-    /// </summary>
-    [StringValue("ExplicitlyDefined"), DisplayValue("ExplicitlyDefined")]
-    ExplicitlyDefined
-}
+// ProcedureTaskSource is declared once, in IsolationProcedures.cs.
 
 /// <summary>
 /// Parses stored or typed text into a ProcedureTaskSource and turns a value back into its stored
@@ -119,37 +94,7 @@ public static class ProcedureTaskSourceClass
 }
 
 
-/// <summary>
-/// ProcedureConditionSource
-/// </summary>
-public enum ProcedureConditionSource
-{
-    /// <summary>
-    /// Design attribute
-    /// </summary>
-    [StringValue("DesignAttribute"), DisplayValue("DesignAttribute")]
-    DesignAttribute,
-    /// <summary>
-    /// Combined test pre-conditions
-    /// </summary>
-    [StringValue("CombinedTestPreConditions"), DisplayValue("CombinedTestPreConditions")]
-    CombinedTestPreConditions,
-    /// <summary>
-    /// Procedure test pre-conditions
-    /// </summary>
-    [StringValue("ProcedureTestPreConditions"), DisplayValue("ProcedureTestPreConditions")]
-    ProcedureTestPreConditions,
-    /// <summary>
-    /// Procedure test attribute
-    /// </summary>
-    [StringValue("ProcedureTestAttribute"), DisplayValue("ProcedureTestAttribute")]
-    ProcedureTestAttribute,
-    /// <summary>
-    /// Explicitly defined
-    /// </summary>
-    [StringValue("ExplicitlyDefined"), DisplayValue("ExplicitlyDefined")]
-    ExplicitlyDefined
-}
+// ProcedureConditionSource is declared once, in IsolationProcedures.cs.
 
 /// <summary>
 /// Same pattern for ProcedureConditionSource.
@@ -231,27 +176,7 @@ public static class ProcedureConditionSourceClass
     }
 }
 
-/// <summary>
-/// RequiredResourcesSource
-/// </summary>
-public enum RequiredResourcesSource
-{
-    /// <summary>
-    /// Design attribute
-    /// </summary>
-    [StringValue("DesignAttribute"), DisplayValue("DesignAttribute")]
-    DesignAttribute,
-    /// <summary>
-    /// All test resources
-    /// </summary>
-    [StringValue("AllTestResources"), DisplayValue("AllTestResources")]
-    AllTestResources,
-    /// <summary>
-    /// Explicitly defined
-    /// </summary>
-    [StringValue("ExplicitlyDefined"), DisplayValue("ExplicitlyDefined")]
-    ExplicitlyDefined
-}
+// RequiredResourcesSource is declared once, in IsolationProcedures.cs.
 
 /// <summary>
 /// Same pattern for RequiredResourcesSource.
@@ -320,27 +245,7 @@ public static class RequiredResourcesSourceClass
     }
 }
 
-/// <summary>
-/// IsolationTestPromptSource
-/// </summary>
-public enum IsolationTestPromptSource
-{
-    /// <summary>
-    /// Test prompt
-    /// </summary>
-    [StringValue("TestPrompt"), DisplayValue("TestPrompt")]
-    TestPrompt,
-    /// <summary>
-    /// Test name
-    /// </summary>
-    [StringValue("TestName"), DisplayValue("TestName")]
-    TestName,
-    /// <summary>
-    /// Test attribute
-    /// </summary>
-    [StringValue("TestAttribute"), DisplayValue("TestAttribute")]
-    TestAttribute,
-}
+// IsolationTestPromptSource is declared once, in IsolationProcedures.cs.
 
 /// <summary>
 /// Same pattern for IsolationTestPromptSource.
@@ -409,22 +314,7 @@ public static class IsolationTestPromptSourceClass
     }
 }
 
-/// <summary>
-/// OutcomePromptType
-/// </summary>
-public enum OutcomePromptType
-{
-    /// <summary>
-    /// Outcome name field
-    /// </summary>
-    [StringValue("OutcomeNameField"), DisplayValue("OutcomeNameField")]
-    OutcomeNameField,
-    /// <summary>
-    /// Outcome description field
-    /// </summary>
-    [StringValue("OutcomeDescField"), DisplayValue("OutcomeDescField")]
-    OutcomeDescField,
-}
+// OutcomePromptType is declared once, in IsolationProcedures.cs.
 
 /// <summary>
 /// Same pattern for OutcomePromptType.
@@ -489,32 +379,7 @@ public static class OutcomePromptTypeClass
     }
 }
 
-/// <summary>
-/// TestStepFormat
-/// </summary>
-public enum TestStepFormat
-{
-    /// <summary>
-    /// Numbered step labels
-    /// </summary>
-    [StringValue("NumberedStepLabels"), DisplayValue("NumberedStepLabels")]
-    NumberedStepLabels,
-    /// <summary>
-    /// Numbered step prompts
-    /// </summary>
-    [StringValue("NumberedStepPrompts"), DisplayValue("NumberedStepPrompts")]
-    NumberedStepPrompts,
-    /// <summary>
-    /// Step label step prompts
-    /// </summary>
-    [StringValue("StepLabelStepPrompts"), DisplayValue("StepLabelStepPrompts")]
-    StepLabelStepPrompts,
-    /// <summary>
-    /// Numbered step label step prompts
-    /// </summary>
-    [StringValue("NumberedStepLabelStepPrompts"), DisplayValue("NumberedStepLabelStepPrompts")]
-    NumberedStepLabelStepPrompts,
-}
+// TestStepFormat is declared once, in TestOperations.cs.
 
 /// <summary>
 /// Same pattern for TestStepFormat.
@@ -547,6 +412,16 @@ public static class TestStepFormatClass
         else if (s.Equals("numberedsteplabelstepprompts"))
         {
             value = TestStepFormat.NumberedStepLabelStepPrompts;
+            return true;
+        }
+        else if (s.Equals("testdescription"))
+        {
+            value = TestStepFormat.TestDescription;
+            return true;
+        }
+        else if (s.Equals("numberedstepdescriptions"))
+        {
+            value = TestStepFormat.NumberedStepDescriptions;
             return true;
         }
         else
@@ -590,37 +465,7 @@ public static class TestStepFormatClass
     }
 }
 
-/// <summary>
-/// TestLimitDescription
-/// </summary>
-public enum TestLimitDescription
-{
-    /// <summary>
-    /// None
-    /// </summary>
-    [StringValue("None"), DisplayValue("None")]
-    None,
-    /// <summary>
-    /// Derived from limits
-    /// </summary>
-    [StringValue("DerivedFromLimits"), DisplayValue("DerivedFromLimits")]
-    DerivedFromLimits,
-    /// <summary>
-    /// Test name
-    /// </summary>
-    [StringValue("TestName"), DisplayValue("TestName")]
-    TestName,
-    /// <summary>
-    /// Test prompt
-    /// </summary>
-    [StringValue("TestPrompt"), DisplayValue("TestPrompt")]
-    TestPrompt,
-    /// <summary>
-    /// Test attribute
-    /// </summary>
-    [StringValue("TestAttribute"), DisplayValue("TestAttribute")]
-    TestAttribute,
-}
+// TestLimitDescription is declared once, in TestOperations.cs.
 
 /// <summary>
 /// Same pattern for TestLimitDescription.
@@ -657,6 +502,11 @@ public static class TestLimitDescriptionClass
         else if (s.Equals("testattribute"))
         {
             value = TestLimitDescription.TestAttribute;
+            return true;
+        }
+        else if (s.Equals("testdescription"))
+        {
+            value = TestLimitDescription.TestDescription;
             return true;
         }
         else
@@ -701,27 +551,7 @@ public static class TestLimitDescriptionClass
     }
 }
 
-/// <summary>
-/// TestOperationsNumbering
-/// </summary>
-public enum TestOperationsNumbering
-{
-    /// <summary>
-    /// None
-    /// </summary>
-    [StringValue("None"), DisplayValue("None")]
-    None,
-    /// <summary>
-    /// From test operation
-    /// </summary>
-    [StringValue("FromTestOperation"), DisplayValue("FromTestOperation")]
-    FromTestOperation,
-    /// <summary>
-    /// From step operation
-    /// </summary>
-    [StringValue("FromStepOperation"), DisplayValue("FromStepOperation")]
-    FromStepOperation,
-}
+// TestOperationsNumbering is declared once, in TestOperations.cs.
 
 /// <summary>
 /// Same pattern for TestOperationsNumbering.

@@ -1,6 +1,4 @@
-using EVRALIX.Design.ExtensionMethods;
 using EVRALIX.Events;
-using EVRALIX.Extlibs;
 using EVRALIX.Project.Types.Appearance;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;

@@ -1,10 +1,8 @@
 using System;
 using EVRALIX.Events;
-using EVRALIX.Project.Constants;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using System.Text;
-using static EVRALIX.Core.Strings;
 using System.Xml;
 
 namespace EVRALIX.Project.Banners

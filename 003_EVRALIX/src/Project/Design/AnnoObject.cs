@@ -3,8 +3,6 @@ using System.Xml;
 using EVRALIX.Project.IDs;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
-using EVRALIX.Project.Design.Tests;
-using EVRALIX.Dlg.msd;
 
 
 namespace EVRALIX.Project.Design

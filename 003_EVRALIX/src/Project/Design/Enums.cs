@@ -1246,31 +1246,7 @@ namespace EVRALIX.Project.Overlays
         AssociationCollection Associations { get; }
     }
 
-    public enum LeaderEndShape : byte
-    {
-
-        [StringValue("None")]
-        None = 0,
-
-        [StringValue("Arrow")]
-        Arrow = 1,
-
-        [StringValue("FilledCircle")]
-        FilledCircle = 2,
-
-        [StringValue("OutlineCircle")]
-        OutlineCircle = 3,
-
-        [StringValue("FilledSquare")]
-        FilledSquare = 4,
-
-        [StringValue("OutlineSquare")]
-        OutlineSquare = 5,
-
-        [StringValue("LineArrow")]
-        LineArrow = 6
-
-    }
+    // enum LeaderEndShape is declared once, in Overlays/LeaderLine.cs.
 
     /// <summary>
     /// Flag values must stay distinct powers of two within a byte so that usages can be OR-ed

@@ -1,5 +1,4 @@
 using EVRALIX.Collections;
-using EVRALIX.Project.Attributes;
 using EVRALIX.Project.IDs;
 using EVRALIX.Project.Overlays;
 using EVRALIX.Project.Types;

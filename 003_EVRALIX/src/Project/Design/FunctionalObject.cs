@@ -1,6 +1,4 @@
 using EVRALIX.Collections;
-using EVRALIX.Diagnostics;
-using EVRALIX.Project.Classifications;
 using EVRALIX.Project.Design.ports;
 using EVRALIX.Project.IDs;
 using EVRALIX.Project.Layout;

@@ -1,7 +1,5 @@
 using Avalonia;
-using EVRALIX.Common.Serialization;
 using EVRALIX.Draw;
-using EVRALIX.Project.Configurations.Library;
 using EVRALIX.Project.Design.Events;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Design.nets;

@@ -16,7 +16,7 @@ using EVRALIX.AvaloniaTreeNodes;
 
 namespace EVRALIX.Project.Design
 {
-    public sealed class ItemAspect : IXmlReader, IDisposable, IID, IReferenceObject, IInfoObject
+    public sealed class ItemAspect : IXmlReader, IDisposable, IID, IReferenceObject, IInfoObject, IDSISerializer, IDSIEmbeddedSerializer
     {
 	public static readonly Color AspectColor = Color.DarkSlateBlue;
 
@@ -255,6 +255,43 @@ namespace EVRALIX.Project.Design
 
             writer.WriteEndElement();
         }
+        #endregion
+
+        #region === Methods to support the IDSISerializer interface ... ========================================
+        private static readonly short FILEVER = 100;
+
+        /// <summary>
+        /// Reads what Write wrote, in the same order; like Import it sets the fields directly.
+        /// </summary>
+        public void Read(ProjectReader reader)
+        {
+            reader.ReadInt16();
+            id = reader.ReadInt32();
+            name = reader.ReadString();
+            description = reader.ReadString();
+            reader.ReadClassData(ItemReferences);
+            reader.ReadToSortedIntList(FailureModeIDs);
+            reader.ReadToSortedIntList(FunctionIDs);
+        }
+
+        public int Write(ProjectWriter writer)
+        {
+            writer.Write(FILEVER);
+            writer.Write(id);
+            int n = writer.WriteString(name);
+            n += writer.WriteString(description);
+            n += writer.WriteObject(ItemReferences);
+            n += writer.WriteSortedIntList(FailureModeIDs);
+            n += writer.WriteSortedIntList(FunctionIDs);
+            return 2 + 4 + n;
+        }
+
+        /// <summary>
+        /// The embedded form is the same as the project form.
+        /// </summary>
+        public void ReadEmbeddedFormat(ProjectReader reader) => Read(reader);
+
+        public int WriteEmbeddedFormat(ProjectWriter writer) => Write(writer);
         #endregion
 
         public bool IsAssembly { get { return false; } }

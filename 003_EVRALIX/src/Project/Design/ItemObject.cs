@@ -2,7 +2,6 @@ using EVRALIX.Collections;
 using EVRALIX.Project.IDs;
 using EVRALIX.Project.Info;
 using EVRALIX.Project.Scripting;
-using EVRALIX.Project.Summary;
 using EVRALIX.Project.Types;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;

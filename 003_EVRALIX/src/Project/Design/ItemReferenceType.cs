@@ -2,7 +2,9 @@ namespace EVRALIX.Project.Design;
 /// <summary>
 /// Values start at 1000 and 1021 is unused.
 /// </summary>
-public enum ItemReferenceType
+// Renamed from ItemReferenceType: callers (ItemReference, RelatedHierarchy, ItemReferenceTypeClass) mean the
+// ItemReferenceType in IReferenceObject.cs (Unknown, Item, ItemObject, ItemAspect); these members have no caller.
+public enum ItemPropertyReferenceType
 {
     Unknown = 1000,
     Nothing = 1001,GeoID = 1002,

@@ -6,7 +6,9 @@ namespace EVRALIX.Project.Design;
 /// <summary>
 /// Exporting these to strings
 /// </summary>
-public enum ObjectType
+// Renamed from ObjectType: the design's ObjectType (Component, Assembly, I/O Flag, Annotation) is in
+// ObjectType.2.cs and is the one every caller means; these members have no caller.
+public enum LayoutObjectType
 {
     Unknown = 0,
 

@@ -7,7 +7,6 @@ using SkiaSharp;
 
 namespace EVRALIX.Project.Design
 {
-    using ComponentAppearance;
     using IDs;
     using Types;
     using Layout;

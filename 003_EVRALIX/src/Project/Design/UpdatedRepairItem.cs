@@ -3,7 +3,6 @@ using EVRALIX.Serialization;
 using EVRALIX.Project.IDs;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Types;
-using EVRALIX.Avalonia.Types;
 
 namespace EVRALIX.Project.Design
 {

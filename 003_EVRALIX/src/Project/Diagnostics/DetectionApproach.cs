@@ -3,13 +3,6 @@ using EVRALIX.Enums;
 
 namespace EVRALIX.Project.Diagnostics
 {
-    public enum DetectionApproach
-    {
-        [StringValue("Sequence")]        
-        Sequence,
-        [StringValue("Hierarchy")]
-        Hierarchy
-    }
 
     public static class DetectionApproachExtensions
     {

@@ -4,24 +4,6 @@ using System.Linq;
 
 namespace EVRALIX.Project.Diagnostics
 {
-  /// <summary>
-  /// Provides a method of gathering information during diagnostics. Allows user input, or user provided input attached as a file or widget control values.
-  /// </summary>
-  public enum InputType
-  {
-    [StringValueAttribute("Unknown")]  Unknown,
-    [StringValueAttribute("Prompt")]   Prompt,
-    [StringValueAttribute("Request")]   Request,
-    [StringValueAttribute("Attachment")]  Attachment,
-    [StringValueAttribute("Output")]  Output,
-    [StringValueAttribute("Ticket")]   Ticket,
-    [StringValueAttribute("Data")]    Data,
-    [StringValueAttribute("Source")]   Source,
-    [StringValueAttribute("Signal")]   Signal,
-    [StringValueAttribute("Question")]   Question,
-    [StringValueAttribute("Help")]   Help,
-    [StringValueAttribute("Module")]   Module
-  }
 
   /// <summary>
   /// Provides a method of linking a "string" to a enum values. Useful when parsing an Xml file, or searching for a enum by string instead of value.

@@ -4,20 +4,6 @@ using System;
 
 namespace EVRALIX.Project.Diagnostics
 {
-    public enum ProcedureLevel
-    {
-        /// <summary>
-        /// Each StringValue is the text written to and read from XML. Changing one breaks reading
-        /// of existing files.
-        /// </summary>
-        [StringValue("DeclassifyLevels.Existing/Primary")]        Primary,
-        [StringValue("LRUs")]          LRUs,
-        [StringValue("SRUs/Subsys/LRUs")]      SRUs,
-        [StringValue("Subsystems/LRUs")]        Subsystems,
-        [StringValue("LCRUs/ORUs/Fasteners")]      LCRUs,
-        [StringValue("ORUs/Piece parts/LRUs")]       ORUs,
-        [StringValue("Piece Parts")]       PieceParts
-    }
 
     public static class ProcedureLevelExtensions
     {

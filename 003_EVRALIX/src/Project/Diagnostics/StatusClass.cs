@@ -4,18 +4,6 @@ using System;
 
 namespace EVRALIX.Project.Diagnostics
 {
-    public enum Status
-    {
-        [StringValue("Unknown")]       Unknown,
-        [StringValue("Caution")]       Caution,
-        [StringValue("Suspect (Minor)")]       SuspectMinor,
-        [StringValue("Vital")]       Vital,
-        [StringValue("Hazardous")]        Hazardous,
-        [StringValue("Catastrophic")]      Catastrophic,
-        [StringValue("Failure- Primary")]        Primary,
-        [StringValue("Failure- Secondary")]       Secondary,
-        [StringValue("Failure- Age")]        Surface
-    }
 
     public static class StatusExtensions
     {

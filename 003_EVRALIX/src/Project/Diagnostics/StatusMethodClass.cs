@@ -4,14 +4,6 @@ using System;
 
 namespace EVRALIX.Project.Diagnostics
 {
-    public enum StatusMethod
-    {
-        [StringValue("Inferred")]        Inferred,
-        [StringValue("Specific/Implicit")]       SpecifiedImplicit,
-        [StringValue("Specific/Explicit")]      SpecifiedExplicit,
-        [StringValue("Unspecified")]       Unspecified,
-        [StringValue("Observed")]        Observed,
-    }
 
     public static class StatusMethodExtensions
     {

@@ -45,6 +45,12 @@ namespace EVRALIX.Project.Diagnostics
 
     public class ItemRepairItem : RepairItem, IHRepairItem
     {
+        public ItemRepairItem(IItemObject itemObject, bool isolated, double isolatedFailProb)
+            : base(itemObject.ID, isolated, isolatedFailProb)
+        {
+            ItemObject = itemObject;
+        }
+
         #region IHRepairItem Members
 
         public IItemObject ItemObject { get; set; }

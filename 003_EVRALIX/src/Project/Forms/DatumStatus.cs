@@ -7,12 +7,7 @@ namespace EVRALIX.Project.Forms
 	/// <summary>
 	/// Members are declared in the order Pending, Loading, Calculated.
 	/// </summary>
-	public enum DatumStatus
-	{
-		Pending,
-		Loading,
-		Calculated,
-	}
+	// enum DatumStatus is declared once, in Project/Design/Enums.cs (the members the callers use).
 
 	public static class DatumStatusExtensions
 	{

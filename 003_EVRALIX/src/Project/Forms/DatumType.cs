@@ -7,20 +7,7 @@ namespace EVRALIX.Project.Forms
 	/// Values 0 to 3 are missing-data codes and 101 onward are valid data types; the numbers are
 	/// explicit and should stay fixed.
 	/// </summary>
-	public enum DatumType
-	{
-		[StringValue("Missing Values")] MissingValues = 0,
-		[StringValue("Not Applicable")] NotApplicable = 1,
-		[StringValue("No Response")] NoResponse = 2,
-		[StringValue("Inconsistent")] Inconsistent = 3,
-		[StringValue("Valid Boolean")] ValidBoolean = 101,
-		[StringValue("Valid Character")] ValidCharacter = 102,
-		[StringValue("Valid DateAndTime")] ValidDateAndTime = 103,
-		[StringValue("Valid Integer")] ValidInteger = 104,
-		[StringValue("Valid Number")] ValidNumber = 105,
-		[StringValue("Valid Text")] ValidText = 106,
-		[StringValue("Valid Time")] ValidTime = 107,
-	}
+	// enum DatumType is declared once, in Project/Design/Enums.cs (the members the callers use).
 
 	public static class DatumTypeExtensions
 	{

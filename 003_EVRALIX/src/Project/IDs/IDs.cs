@@ -1,5 +1,4 @@
 using EVRALIX.Collections;
-using EVRALIX.Interfaces;
 using EVRALIX.Project.Design;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;

@@ -1,4 +1,3 @@
-using EVRALIX.Data;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using System;

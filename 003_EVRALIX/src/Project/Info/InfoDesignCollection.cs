@@ -185,7 +185,7 @@ namespace EVRALIX.Project.Info
                 // an ObjectInfoDesign; every other tag reads a TestInfoDesign.
                 InfoType type = (InfoType)reader.ReadByte();
                 InfoDesign design;
-                if (type == InfoType.Object) {
+                if (type == InfoType.Objects) {
                     design = reader.ReadObject<ObjectInfoDesign>();
                 }
                 else {

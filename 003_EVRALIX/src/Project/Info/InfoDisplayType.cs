@@ -5,11 +5,7 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Info
 {
-    public enum InfoDisplayType
-    {
-        PropertyGrid,
-        Table
-    }
+    // enum InfoDisplayType is declared once, in Project/Design/Enums.cs (the members the callers use).
 
     public static class InfoDisplayTypeExtensions
     {

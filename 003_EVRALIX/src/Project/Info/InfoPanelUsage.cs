@@ -9,40 +9,7 @@ namespace EVRALIX.Project.Info
     /// StringValue is the code stored in files and DisplayValue is the on-screen name. Both must
     /// stay unique per member, or parsing returns the earlier member.
     /// </summary>
-    public enum InfoPanelUsage
-    {
-        /// <summary>
-        /// Standard is also the fallback for unknown codes, so an unmatched code loads as a
-        /// standard panel.
-        /// </summary>
-        [StringValue("STANDARD")]
-        [DisplayValue("Standard")]
-        Standard,
-
-        [StringValue("ID")]
-        [DisplayValue("Identification")]
-        Identification,
-
-        [StringValue("CONTEXT")]
-        [DisplayValue("Context")]
-        Context,
-
-        [StringValue("PROPERTIES")]
-        [DisplayValue("Properties")]
-        Properties,
-
-        [StringValue("MARKDOWN")]
-        [DisplayValue("Markdown")]
-        Markdown,
-        
-        [StringValue("ICONS")]
-        [DisplayValue("Icons")]
-        Icons,
-
-        [StringValue("VERSION")]
-        [DisplayValue("Version")]
-        Version
-    }
+    // enum InfoPanelUsage is declared once, in Project/Design/Enums.cs (the members the callers use).
 
     public static class InfoPanelUsageExtensions
     {

@@ -5,13 +5,7 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Info
 {
-    public enum InfoType
-    {
-        Objects,
-        Repairs,
-        TestGroup,
-        Test
-    }
+    // enum InfoType is declared once, in Project/Design/Enums.cs (the members the callers use).
 
     /// <summary>
     /// Reads the StringValue attribute of the member. A member without one gives an empty string.

@@ -1,5 +1,4 @@
 using EVRALIX.Draw;
-using EVRALIX.Extensions;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Design.ports;
 using EVRALIX.Project.Media;

@@ -5,7 +5,6 @@ using Avalonia.Threading;
 using EVRALIX.Project.Views;
 using PDFtoImage;
 using SkiaSharp;
-using ProjectData = EVRALIX.Project.Models.ProjectData;
 
 namespace EVRALIX.Project.Layout
 {

@@ -9,7 +9,6 @@ using EVRALIX.Draw;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Overlays;
 using EVRALIX.Project.Views;
-using EVRALIX.Draw.Client;
 using EVRALIX.Project.Events;
 using System.Drawing;
 using EVRALIX.Workbench;

@@ -227,7 +227,7 @@ namespace EVRALIX.Project.Maintenance
         public AttributeCollection Attributes { get; set; } = new AttributeCollection();
         public FaultGroupCollection FaultGroups { get; set; } = new FaultGroupCollection();
 
-        private RetestBehavior _retestBehavior = RetestBehavior.Normal;
+        private RetestBehavior _retestBehavior = RetestBehavior.ResetAllTests;
         public RetestBehavior RetestBehavior
         {
             get
@@ -819,7 +819,7 @@ namespace EVRALIX.Project.Maintenance
             {
                 writer.WriteElementString("FaultGroupBehavior", _faultGroupBehavior.ToXmlString());
             }
-            if (_retestBehavior != RetestBehavior.Normal)
+            if (_retestBehavior != RetestBehavior.ResetAllTests)
             {
                 writer.WriteElementString("RetestBehavior", _retestBehavior.ToXmlString());
             }

@@ -22,6 +22,12 @@ namespace EVRALIX.Project.Scripting
         public IScriptedObject ScriptedObject { get; private set; }
         public List<ObjectScript> ObjectScripts { get; private set; }
 
+        public IDScriptList(IScriptedObject scriptedObject, ObjectScript objectScript)
+        {
+            ScriptedObject = scriptedObject;
+            ObjectScripts = new List<ObjectScript> { objectScript };
+        }
+
 		#region IDisposable Members
 		public void Dispose()
 		{

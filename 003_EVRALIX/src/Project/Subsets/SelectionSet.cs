@@ -155,7 +155,7 @@ namespace EVRALIX.Project.Subsets
         #endregion Constructors
         #region Event Handlers
 
-        private void ItemIDs_ItemRemoved(object sender, IntegerItemHandlerArgs e)
+        private void ItemIDs_ItemRemoved(object sender, Events.ItemIDHandlerArgs e)
         {
         }
 

@@ -1,5 +1,4 @@
 using EVRALIX.Collections;
-using EVRALIX.Reporting;
 using EVRALIX.Serialization;
 using EVRALIX.Workbench;
 using EVRALIX.Xml;

@@ -1,7 +1,6 @@
 using System;
 
 using EVRALIX.Enums;
-using EVRALIX.Utils;
 
 namespace EVRALIX.Project.Subsets
 {

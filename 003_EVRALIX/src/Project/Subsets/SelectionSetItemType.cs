@@ -1,5 +1,4 @@
 using EVRALIX.Enums;
-using EVRALIX.Utils;
 
 namespace EVRALIX.Project.Subsets
 {

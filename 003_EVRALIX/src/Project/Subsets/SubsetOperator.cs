@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using EVRALIX.Utils;
 using EVRALIX.Enums;
 namespace EVRALIX.Project.Subsets
 {

@@ -4,18 +4,6 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Tests
 {
-    /// <summary>
-    /// The StringValue texts are what TryParseString accepts.
-    /// </summary>
-    public enum ButtonIconType
-    {
-        [StringValue("Normal")]
-		Normal, 
-        [StringValue("Violet")]
-		Violet, 
-        [StringValue("DetectionAction")]
-		DetectionAction
-    }
 
     public static class ButtonIconTypeExtensions
     {

@@ -11,28 +11,6 @@ using System.Reflection;
  ***********************************************************************/
 namespace EVRALIX.Project.Tests
 {
-    /// <summary>
-    /// This enumeration defines the Location Types.
-    /// </summary>
-    public enum LocationType
-    {
-        /// <summary>
-        /// has an ID of IoObject.ID
-        /// </summary>
-        IoObject,
-        /// <summary>
-        /// has an ID of Item.ID and Object.ID
-        /// </summary>
-        ItemObject,
-        /// <summary>
-        /// has an ID of Item.ID
-        /// </summary>
-        Item,
-        /// <summary>
-        /// has an ID of Net.ID
-        /// </summary>
-        Net
-    }
 
     /// <summary>
     /// This class defines the extension methods to convert from the enumerations 

@@ -13,52 +13,6 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Tests
 {
-    /// <summary>
-    /// This enumeration defines each of the types of outcomes, which
-    /// can be added to an ESS file.
-    /// </summary>
-    public enum OutcomeEvaluationType
-    {
-        /// <summary>
-        /// This outcome is used to evaluate a DOE against a measurement or value.
-        /// </summary>
-        EvaluatePassOutcome,
-
-        /// <summary>
-        /// This outcome is used to predetermine the outcome without actual evaluation.
-        /// </summary>
-        AssignPassFailureOutcome,
-
-        /// <summary>
-        /// This outcome is used to set a dependency to stop/halt diagnostics.
-        /// </summary>
-        SetDependenceOutcome,
-
-        /// <summary>
-        /// This outcome is used to clear a dependence or set diagnostic dependencies.
-        /// </summary>
-        ClearDependenceOutcome,
-
-        /// <summary>
-        /// This outcome is used to trigger the internal stae machine to initiate
-        /// a series of diagnostics information, which builds off the original
-        /// subsystem set.
-        /// </summary>
-        TriggerDiagnosticsOutcome,
-
-        /// <summary>
-        /// This outcome is used to set this test as invalid.  It will never be used
-        /// during a diagnostic session.  It is always used to enable future 
-        /// capabilities.
-        /// </summary>
-        SetInvalidOutcome,
-
-        /// <summary>
-        /// This outcome is used to immediately stop all diagnostics, and cease 
-        /// prediction.  
-        /// </summary>
-        TerminateDiagnosticsOutcome
-    }
 
     /// <summary>
     /// This is extension method for the ExpressionOutputType class.

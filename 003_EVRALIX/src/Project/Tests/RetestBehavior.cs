@@ -12,34 +12,6 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Tests
 {
-    /// <summary>
-    /// This enumeration defines the RetestBehaviors available within the Diag ML file.
-    /// </summary>
-    public enum RetestBehavior
-    {
-        /// <summary>
-        /// This enumeration specifies that the entire diagnostic tree is to be flushed and all of the values are to 
-        /// be reset to unknown, if a retest is performed.
-        /// </summary>
-        ResetAllTestsAsUnkown,
-
-        /// <summary>
-        /// This enumeration specifies that the last failed test is to be reset causing updated symptoms 
-        /// as the unknown symptoms are replaced with known ones.
-        /// </summary>
-        ResetLastFailedTestAsUnknown,
-
-        /// <summary>
-        /// This enumeration specifies that all previous failed tests with common associations to the last failed test,
-        /// have their symptoms reset to unknown.
-        /// </summary>
-        ResetAssociatedFailedTestAsUnknown,
-
-        /// <summary>
-        /// This enumeration specifies that the last failed test result is reset and re-performed.
-        /// </summary>
-        PerformLastFailedTestAsUnknown,
-    };
 
 
     /// <summary>

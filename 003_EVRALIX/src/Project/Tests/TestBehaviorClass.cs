@@ -6,7 +6,6 @@ namespace EVRALIX.Project.Tests
     // DO NOT CHANGE THE VALUES IN THE StringValueAttribute!!!
     // IF THEY ARE CHANGED DESIGNS THAT USE THEM WILL FAIL TO LOAD!!!
     // CHANGE IS REFLECTED IN THE TEST!!!
-    public enum TestBehavior { Normal, [StringValue("ANALOG")] Analog, [StringValue("BIDIRECTIONAL")] Bidirectional, [StringValue("COMFAIL")] ComFail, [StringValue("FAULTSECURE")] FaultSecure, [StringValue("FAULTTOLERANT")] FaultTolerant, [StringValue("PASSTHROUGH")] Passthrough, [StringValue("PERIODIC")] Periodic, [StringValue("QIT")] QIT, [StringValue("SAFETYFUNCTION")] SafetyFunction, [StringValue("SAFETYFUNCTION_ALWAYS_ON")] SafetyFunctionAlwaysOn, [StringValue("SNAPSHOT")] Snapshot };
 
     /// <summary>
     /// Both lookups read attributes by reflection. A member without the attribute yields "", and

@@ -7,21 +7,7 @@ namespace EVRALIX.Project.Text
     /// <summary>
     /// The StringValue texts are stored in project XML, so renaming one breaks reading older files.
     /// </summary>
-    public enum DescriptionSourceType
-    {
-        [StringValue("NotUsed"), DisplayValue("Not Shown")]
-        NotUsed,
-        [StringValue("Default"), DisplayValue("Standard")]
-        DefaultDescription,
-        [StringValue("Attribute"), DisplayValue("FMECA Attribute")]
-        Attribute,
-        [StringValue("DetAttribute"), DisplayValue("FMECA Detection Interpretation Attribute")]
-        DetectionAttribute,
-        [StringValue("Doc"), DisplayValue("Reference Document")]
-        ReferenceDocument,
-        [StringValue("DetDoc"), DisplayValue("Detection Reference Document")]
-        DetectionReferenceDocument
-    }
+    // enum DescriptionSourceType is declared once, in DescriptionSourceType.cs.
 
     public static class DescriptionSourceTypeExtensions
     {

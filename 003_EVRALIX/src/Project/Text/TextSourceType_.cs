@@ -8,25 +8,7 @@ namespace EVRALIX.Project.Text
     /// Shares XML and display texts with DescriptionSourceType except NotShown, whose XML text
     /// differs; Specified and File exist only here.
     /// </summary>
-    public enum TextSourceType
-    {
-        [StringValue("NotShown"), DisplayValue("Not Shown")]
-        NotShown,
-        [StringValue("Default"), DisplayValue("Standard")]
-        Default,
-        [StringValue("Attribute"), DisplayValue("FMECA Attribute")]
-        Attribute,
-        [StringValue("DetAttribute"), DisplayValue("FMECA Detection Interpretation Attribute")]
-        DetectionAttribute,
-        [StringValue("Specified"), DisplayValue("Specified")]
-        Specified,
-        [StringValue("File"), DisplayValue("File")]
-        File,
-        [StringValue("Doc"), DisplayValue("Reference Document")]
-        ReferenceDocument,
-        [StringValue("DetDoc"), DisplayValue("Detection Reference Document")]
-        DetectionReferenceDocument
-    }
+    // enum TextSourceType is declared once, in TextSourceType.cs (Default = 0, which FaultGroup relies on).
 
     public static class TextSourceTypeExtensions
     {

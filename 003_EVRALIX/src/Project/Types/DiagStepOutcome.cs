@@ -1,4 +1,3 @@
-using EVRALIX.Project.IDs.DiagProcIDs;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using System;

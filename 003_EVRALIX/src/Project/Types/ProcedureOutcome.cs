@@ -1,4 +1,3 @@
-using EVRALIX.Convert;
 using EVRALIX.Project.IDs;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EVRALIX.Project.Tests;
-using EVRALIX.Convert;
-using EVRALIX.Project.ValueItems;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using EVRALIX.Project.Diagnostics;

@@ -1,10 +1,7 @@
 using System;
-using EVRALIX.Project.Interchange;
-using EVRALIX.Convert;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
-using EVRALIX.Project.ValueItems;
 
 namespace EVRALIX.Project.Types
 {

@@ -289,6 +289,14 @@ namespace EVRALIX.Project.Viewers
          Redraw();
       }
 
+      /// <summary>
+      /// Asks for a new render pass; the surface then paints through a fresh ViewDrawOp.
+      /// </summary>
+      public void Redraw()
+      {
+         _surface.InvalidateVisual();
+      }
+
       public void HideToolTip()
       {
       }

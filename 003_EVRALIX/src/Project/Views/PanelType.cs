@@ -1,6 +1,4 @@
 using EVRALIX.Enums;
-using EVRALIX.Icons;
-using EVRALIX.ViewModel;
 
 using System;
 using System.Linq;

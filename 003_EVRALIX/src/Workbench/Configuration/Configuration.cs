@@ -1,6 +1,4 @@
-using EVRALIX.Configuration;
 using EVRALIX.Enums;
-using EVRALIX.Logic.DataLoaders;
 using System;
 using System.Reflection;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using EVRALIX.Enums;
-using EVRALIX.Workbench.Code.VIs;
 
 namespace EVRALIX.Workbench.Configuration
 {

@@ -1,5 +1,3 @@
-using EVRALIX.DSSObjects;
-using EVRALIX.Workbench.ViewModel;
 using System.Reflection;
 
 namespace EVRALIX.Workbench.Configuration

@@ -11,7 +11,6 @@ using EVRALIX.Project.Design;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Types;
 using EVRALIX.Project.Diagnostics;
-using EVRALIX.Project.Diagnostics.Suspects;
 using EVRALIX.Xml;
 
 namespace EVRALIX.Workbench.Defaults

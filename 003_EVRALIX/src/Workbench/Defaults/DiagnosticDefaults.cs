@@ -6,11 +6,7 @@ using System.Collections.Generic;
 using EVRALIX.Xml;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Types;
-using EVRALIX.Project.Signals;
 using EVRALIX.Rtf;
-using Extensions;
-using EVRALIX.Workbench.diagnostic;
-using Software.Types;
 
 namespace EVRALIX.Workbench.Defaults {
 	/// <summary>

@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using EVRALIX.Project.Types;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Text;
-using EVRALIX.Project.Signals;
 using EVRALIX.Xml;
-using EVRALIX.Workbench.diagnostic;
 using System.Xml;
-using Software.Types;
 
 namespace EVRALIX.Workbench.Defaults
 {

@@ -29,7 +29,7 @@ namespace EVRALIX.Workbench.Defaults
             return attributes[0].StringValue;
         }
 
-        public static string ToDisplayValue(this Enums.ParameterBehaviorSource value)
+        public static string ToDisplayValue(this ParameterBehaviorSource value)
         {
             System.Reflection.FieldInfo fi = value.GetType().GetField(value.ToString());
 
@@ -53,19 +53,19 @@ namespace EVRALIX.Workbench.Defaults
         /// Matching ignores case because the input is lowercased first; a null input throws at
         /// ToLower rather than returning false.
         /// </summary>
-        public static bool TryParseStringValue(string s, out Enums.ParameterBehaviorSource result)
+        public static bool TryParseStringValue(string s, out ParameterBehaviorSource result)
         {
             string text = s.ToLower();
 
             if (text.Equals("explicitly"))
             {
-                result = Enums.ParameterBehaviorSource.ExplicitlyDefined;
+                result = ParameterBehaviorSource.ExplicitlyDefined;
 
                 return true;
             }
             else if (text.Equals("attribute"))
             {
-                result = Enums.ParameterBehaviorSource.DefinedByAttribute;
+                result = ParameterBehaviorSource.DefinedByAttribute;
 
                 return true;
             }
@@ -73,7 +73,7 @@ namespace EVRALIX.Workbench.Defaults
             {
                 // On failure the out value is still set to ExplicitlyDefined, so callers must
                 // check the return value before using it.
-                result = Enums.ParameterBehaviorSource.ExplicitlyDefined;
+                result = ParameterBehaviorSource.ExplicitlyDefined;
 
                 return false;
             }
@@ -83,19 +83,19 @@ namespace EVRALIX.Workbench.Defaults
         /// Display labels are compared lowercased, so "Defined By Attribute" and "defined by
         /// attribute" both match.
         /// </summary>
-        public static bool TryParseDisplayValue(string s, out Enums.ParameterBehaviorSource result)
+        public static bool TryParseDisplayValue(string s, out ParameterBehaviorSource result)
         {
             string text = s.ToLower();
 
             if (text.Equals("explicitly defined"))
             {
-                result = Enums.ParameterBehaviorSource.ExplicitlyDefined;
+                result = ParameterBehaviorSource.ExplicitlyDefined;
 
                 return true;
             }
             else if (text.Equals("defined by attribute"))
             {
-                result = Enums.ParameterBehaviorSource.DefinedByAttribute;
+                result = ParameterBehaviorSource.DefinedByAttribute;
 
                 return true;
             }
@@ -103,7 +103,7 @@ namespace EVRALIX.Workbench.Defaults
             {
                 // The fallback matches the string parser's, so both report ExplicitlyDefined when
                 // the input is unrecognised.
-                result = Enums.ParameterBehaviorSource.ExplicitlyDefined;
+                result = ParameterBehaviorSource.ExplicitlyDefined;
 
                 return false;
             }

@@ -3,7 +3,6 @@ using System.ComponentModel.Design;
 using System.Text.Json;
 using EVRALIX.Enums;
 using EVRALIX.Utility;
-using EVRALIX.XML;
 using SkiaSharp;
 
 namespace EVRALIX.Workbench.PopupMessages

@@ -1,6 +1,5 @@
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Events;
-using EVRALIX.Project.Procedures;
 using EVRALIX.Project.Tests.Results;
 using EVRALIX.Xml;
 using System;

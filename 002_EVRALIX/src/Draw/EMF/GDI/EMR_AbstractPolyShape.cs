@@ -6,7 +6,7 @@ namespace EVRALIX.Draw.EMF.GDI
     /// Class for the MS-EMF file.  This class implements a portion of the specification for the 
     /// EMR_*POLYPOLYGON and EMR_*POLYPOLYLINE abstract records.
     /// </summary>
-    public abstract class EMR_AbstractPolyShape : EVRALIX.Draw.EMF.GDI.EMFRecord
+    public abstract class EMR_AbstractPolyShape : EVRALIX.Draw.EMF.EMFRecord
     {
         #region Properties
 

@@ -7,7 +7,7 @@ namespace EVRALIX.Draw.EMF.GDI
     /// Class for the MS-EMF file.  This class implements a portion of the specification for the EMR_*
     /// abstract records.
     /// </summary>
-    public abstract class EMR_AbstractShape : EVRALIX.Draw.EMF.GDI.EMFRecord
+    public abstract class EMR_AbstractShape : EVRALIX.Draw.EMF.EMFRecord
     {
         #region Properties
 

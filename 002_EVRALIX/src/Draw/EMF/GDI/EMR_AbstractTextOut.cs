@@ -6,7 +6,7 @@ namespace EVRALIX.Draw.EMF.GDI
     /// Class for the MS-EMF file.  This class implements a portion of the specification for the EMR_*TEXTOUT 
     /// abstract record.
     /// </summary>
-    public abstract class EMR_AbstractTextOut : EVRALIX.Draw.EMF.GDI.EMFRecord
+    public abstract class EMR_AbstractTextOut : EVRALIX.Draw.EMF.EMFRecord
     {
         #region Properties
 
@@ -14,7 +14,7 @@ namespace EVRALIX.Draw.EMF.GDI
         public EVRALIX.Draw.EMF.GDI.GraphicsMode GraphicsMode { get; set; }
         public float XScale { get; set; }
         public float YScale { get; set; }
-        public EVRALIX.Draw.EMF.GDI.EMRText EmrText { get; set; }
+        public EVRALIX.Draw.EMF.EMRText EmrText { get; set; }
 
         #endregion Properties
 

@@ -7,7 +7,7 @@ using SkiaSharp;
     /// Class for the MS-EMF file.  This class implements a portion of the specification for the 
     /// EMR_BITBLT record.
     /// </summary>
-    public class EMR_BITBLT : EVRALIX.Draw.EMF.GDI.EMFRecord
+    public class EMR_BITBLT : EVRALIX.Draw.EMF.EMFRecord
     {
         #region Properties
 

@@ -6,7 +6,7 @@ namespace EVRALIX.Draw.EMF.GDI
     /// Class for the MS-EMF file.  This class implements a portion of the specification for the EMR_BEGINPATH
     /// record.
     /// </summary>
-    public class EMR_BeginPath : EVRALIX.Draw.EMF.GDI.EMFRecord
+    public class EMR_BeginPath : EVRALIX.Draw.EMF.EMFRecord
     {
         #region EMRecord Overrides
 

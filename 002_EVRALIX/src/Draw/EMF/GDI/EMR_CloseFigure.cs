@@ -6,7 +6,7 @@ using SkiaSharp;
     /// <summary>
     /// EMF Record EMR_CLOSEFILGURE.  This record closes an open figure in a path.
     /// </summary>
-    public class EMR_CloseFigure : EVRALIX.Draw.EMF.GDI.EMFRecord
+    public class EMR_CloseFigure : EVRALIX.Draw.EMF.EMFRecord
     {
         #region EMRecord Overrides
 

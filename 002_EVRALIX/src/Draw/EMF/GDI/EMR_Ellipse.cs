@@ -8,7 +8,7 @@ namespace EVRALIX.Draw.EMF.GDI
     /// the specified bounding rectangle. The ellipse is outlined by using the current pen and is 
     /// filled by using the current brush.
     /// </summary>
-    public class EMR_Ellipse : EVRALIX.Draw.EMF.GDI.EMFRecord
+    public class EMR_Ellipse : EVRALIX.Draw.EMF.EMFRecord
     {
         #region EMRecord Overrides
 

@@ -7,7 +7,7 @@ namespace EVRALIX.Draw.EMF.GDI
     /// Class for Record EMR_EXCLUDECLIPRECT.  This class implementd the specification for
     /// this record
     /// </summary>
-    public class EMR_ExcludeClipRect : EVRALIX.Draw.EMF.GDI.EMFRecord
+    public class EMR_ExcludeClipRect : EVRALIX.Draw.EMF.EMFRecord
     {
         #region EMFRecord Overrides
 

@@ -5,7 +5,6 @@ using Avalonia.Controls;
 using Avalonia.Data;
 using SkiaSharp;
 using EVRALIX.AvaloniaTreeNodes;
-using EVRALIX.AvaloniaUILink;
 using EVRALIX.Draw;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Types;

@@ -11,7 +11,6 @@ using EVRALIX.Project.Views;
 using EVRALIX.Workbench;
 using Avalonia.Data;
 using SkiaSharp;
-using EVRALIX.Project.Controls.Grammars;
 
 namespace EVRALIX.Controls.GridView.ViewSettings
 {

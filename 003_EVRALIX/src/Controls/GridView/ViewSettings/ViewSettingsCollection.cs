@@ -16,7 +16,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             _list.Add(new FailureModeViewSettings());
             _list.Add(new FunctionViewSettings());
             _list.Add(new NetViewSettings());
-            _list.Add(new ObjectViewSettings());
+            _list.Add(new IoObjectViewSettings());
             _list.Add(new ObjectStatesViewSettings());
             _list.Add(new OverlayViewSettings());
             _list.Add(new PortViewSettings());

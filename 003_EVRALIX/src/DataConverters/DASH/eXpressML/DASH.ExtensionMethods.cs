@@ -6,8 +6,6 @@ using System.Xml;
 
 using EVRALIX.Xml;
 
-using EVRALIX.ConversionBase;
-using EVRALIX.DataConverters.Common;
 
 using EVRALIX.Serialization;
 

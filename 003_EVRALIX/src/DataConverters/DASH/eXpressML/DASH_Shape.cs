@@ -224,7 +224,13 @@ public abstract class DASH_Shape : IXmlReaderScanAttributes, IDSISerializer
 
         // Only the path count is consumed here; the paths that Write stores after it are not read
         // back, so the child fields are read from where the paths begin.
-        reader.ReadInt32();
+        int cnt = reader.ReadInt32();
+        for (int i = 0; i < cnt; i++)
+        {
+            PathType pathtype = (PathType)reader.ReadByte();
+            NextNodes.Add(pathtype == PathType.Decision ? reader.ReadObject<DecisionPath>()
+                : pathtype.HasOnError() ? reader.ReadObject<PathErrorNode>() : reader.ReadObject<PathNode>());
+        }
         ReadChildFields(reader);
     }
 

@@ -1,5 +1,4 @@
 using EVRALIX.Collections;
-using EVRALIX.Extensions;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Tests;

@@ -1,5 +1,5 @@
 using EVRALIX.Collections;
-using EVRALIX.Extensions;
+using EVRALIX.Project;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Maintenance;

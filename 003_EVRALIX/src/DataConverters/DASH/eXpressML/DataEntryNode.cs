@@ -1,5 +1,4 @@
 using EVRALIX.Serialization;
-using EVRALIX.Shapes;
 using EVRALIX.Xml;
 using System.Text;
 

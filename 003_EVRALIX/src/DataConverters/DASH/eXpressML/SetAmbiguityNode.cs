@@ -1,5 +1,4 @@
 using EVRALIX.Serialization;
-using EVRALIX.Service;
 using EVRALIX.Xml;
 using System;
 using System.Collections.Generic;

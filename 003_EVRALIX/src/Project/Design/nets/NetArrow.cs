@@ -1,6 +1,5 @@
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
-using EVRALIXCommon.Models;
 using SkiaSharp;
 using System;
 using System.Xml;

@@ -1,4 +1,3 @@
-using EVRALIX.Design.ExtensionMethods;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using SkiaSharp;

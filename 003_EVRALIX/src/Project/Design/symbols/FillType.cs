@@ -3,7 +3,6 @@ using Avalonia;
 using EVRALIX.Project;
 using EVRALIX.Enums;
 using EVRALIX.Project.Design;
-using EVRALIX.Project.Extensions;
 
 
 

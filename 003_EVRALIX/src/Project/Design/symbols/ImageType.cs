@@ -1,11 +1,8 @@
 using System;
 using Avalonia;
 using EVRALIX.Project;
-using EVRALIX.Project.Collections;
 using EVRALIX.Project.Design;
-using EVRALIX.Project.Extensions;
 using EVRALIX.Project.Types;
-using PasteType = EVRALIX.Project.Design.PasteType;
 using System.Reflection;
 using EVRALIX.Enums;
 

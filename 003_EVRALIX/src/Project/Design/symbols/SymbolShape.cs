@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
-using EVRALIX.Project.Design.shapes;
 using EVRALIX.Project.Types;
 using SkiaSharp;
 

@@ -4,24 +4,6 @@ using EVRALIX.Xml;
 
 namespace EVRALIX.Project.Tests.Implement
 {
-	/// <summary>
-	/// Enum type which identifies the possible arithmetic comparison types.
-	/// </summary>
-	public enum ArithmeticComparisonType
-	{
-		/// <summary>
-		/// These strings appear as the content_type attribute in XML, and the numeric order is
-		/// stored as a byte in binary files, so members must not be reordered.
-		/// </summary>
-		[StringValue("Unspecified")]
-		Unspecified,
-
-		[StringValue("Value")]
-		Value,
-
-		[StringValue("Measurement")]
-		Measurement
-	}
 
 	public static class ArithmeticComparisonTypeClass
 	{

@@ -4,37 +4,6 @@ using EVRALIX.Xml;
 
 namespace EVRALIX.Project.Tests.Implement
 {
-	/// <summary>
-	/// Enum type which identifies the possible comparison types.
-	/// </summary>
-	public enum ComparisonOperator
-	{
-		/// <summary>
-		/// Only Unspecified and EQ carry a StringValue attribute; the others give an empty XML
-		/// string.
-		/// </summary>
-		[StringValue("Unspecified")]
-		Unspecified,
-
-		[StringValue("EQ")]
-		EQ,
-
-		/// <summary>
-		/// LT, GT, LTE and GTE have no StringValue, so WriteXml writes an empty Operator for them
-		/// and TryParseString cannot read them back.
-		/// </summary>
-		[DisplayValue("LtGt")]
-		LT,
-
-		[DisplayValue("GtLt")]
-		GT,
-
-		[DisplayValue("LteGte")]
-		LTE,
-
-		[DisplayValue("GteLte")]
-		GTE
-	}
 
 	public static class ComparisonOperatoreClass
 	{

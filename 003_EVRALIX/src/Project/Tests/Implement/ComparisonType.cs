@@ -8,35 +8,6 @@ using MsBox.Avalonia.Enums;
 
 namespace EVRALIX.Project.Tests.Implement
 {
-    /// <summary>
-    /// StringValue texts are the XML tokens and DisplayValue texts are what the UI shows; changing
-    /// a StringValue breaks reading saved XML.
-    /// </summary>
-    public enum ComparisonType
-    {
-        Unspecified,
-        [DisplayValue("Plus Minus")]
-        [StringValue("PlusMinus")]
-        PlusMinus,
-        [DisplayValue("Range")]
-        [StringValue("Range")]
-        Range,
-        [DisplayValue("String Compare")]
-        [StringValue("StringCompare")]
-        StringCompare
-    }
-    /// <summary>
-    /// Every limit kind saves to binary and XML and evaluates a text value, setting unknown when no
-    /// verdict could be made.
-    /// </summary>
-    public abstract class LimitComparison : IDSISerializer
-    {
-        public abstract ComparisonType Type { get; }
-        public abstract void Read(ProjectReader reader);
-        public abstract Int32 Write(ProjectWriter writer);
-        public abstract void WriteXml(XmlWriter writer);
-        public abstract Boolean Evaluate(String value, out Boolean unknown);
-    }
     public static class ComparisonTypeClass
     {
         public static String ToXmlString(this ComparisonType val)

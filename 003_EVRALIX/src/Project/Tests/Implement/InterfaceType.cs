@@ -7,53 +7,6 @@ using MsBox.Avalonia.Enums;
 
 namespace EVRALIX.Project.Tests.Implement
 {
-    /// <summary>
-    /// The numbers are saved values; they group families (CAN 1x, network 2x, serial 3x), so keep
-    /// them fixed when adding members.
-    /// </summary>
-    public enum InterfaceType
-    {
-        [DisplayValue("None")]
-        [StringValue("None")]
-        None = 0,
-        [DisplayValue("CAN 2.0 A")]
-        [StringValue("CAN2A")]
-        CAN2A = 10,
-        [DisplayValue("CAN 2.0 B")]
-        [StringValue("CAN2B")]
-        CAN2B = 11,
-        /// <summary>
-        /// The XML token is CANFB even though the display says CAN FD; saved files depend on this
-        /// exact text.
-        /// </summary>
-        [DisplayValue("CAN FD")]
-        [StringValue("CANFB")]
-        CANFB = 12,
-        [DisplayValue("Ethernet")]
-        [StringValue("ETH")]
-        ETH = 20,
-        [DisplayValue("TCP")]
-        [StringValue("TCP")]
-        TCP = 21,
-        [DisplayValue("UDP")]
-        [StringValue("UDP")]
-        UDP = 22,
-        /// <summary>
-        /// Shown as Serial but stored as RS232.
-        /// </summary>
-        [DisplayValue("Serial")]
-        [StringValue("RS232")]
-        RS232 = 30,
-        [DisplayValue("RS 422")]
-        [StringValue("RS422")]
-        RS422 = 31,
-        [DisplayValue("RS 485")]
-        [StringValue("RS485")]
-        RS485 = 32,
-        [DisplayValue("Custom")]
-        [StringValue("CUSTOM")]
-        CUSTOM = 98
-    }
 
     public static class InterfaceTypeClass
     {

@@ -4,18 +4,6 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Tests.Results
 {
-    /// <summary>
-    /// Stored as the StringValue token and shown as the Description text.
-    /// </summary>
-    public enum ATMLMatchType
-    {
-        [StringValue("TestID"), Description("Test ID")]
-        TestID,
-        [StringValue("Name"), Description("Test Name")]
-        Name,
-        [StringValue("Description"), Description("Description")]
-        Description,
-    }
 
     public static class ATMLMatchTypeExtensions
     {

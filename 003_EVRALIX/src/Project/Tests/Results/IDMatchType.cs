@@ -4,16 +4,6 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Tests.Results
 {
-    /// <summary>
-    /// Stored as the StringValue token and shown as the Description text.
-    /// </summary>
-    public enum IDMatchType
-    {
-        [StringValue("NamePart"), Description("Name(partial)")]
-        TestName,
-        [StringValue("Attribute"), Description("Test Attribute")]
-        TestAttribute
-    }
 
     public static class IDMatchTypeExtensions
     {

@@ -5,20 +5,6 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Tests.Results
 {
-    /// <summary>
-    /// Ways to match imported results to tests. XML stores the StringValue token.
-    /// </summary>
-    public enum MatchType
-    {
-        [StringValue("TestName")]
-        TestName,
-        [StringValue("TestNameIndex")]
-        TestNameIndex,
-        [StringValue("TestNameRegEx")]
-        TestNameRegEx,
-        [StringValue("TestAttribute")]
-        TestAttribute
-    }
 
     public static class MatchTypeExtensions
     {

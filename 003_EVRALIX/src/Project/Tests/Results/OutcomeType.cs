@@ -3,16 +3,6 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Tests.Results
 {
-    /// <summary>
-    /// Stored as the StringValue token and shown by Description.
-    /// </summary>
-    public enum OutcomeType
-    {
-        [StringValue("Sequence"), Description("Buyoff Report")]
-        Sequence,
-        [StringValue("Log"), Description("System_ADONIS Log File")]
-        Log
-    }
 
     public static class OutcomeTypeClass
     {

@@ -3,21 +3,6 @@ using System.Reflection;
 
 namespace EVRALIX.Project.Tests.Results
 {
-	/// <summary>
-	///	Enum that identifies the Test Result Types that are available to the test code.
-	/// </summary>
-	public enum TestResultsType 
-	{
-		[Description("XML Data Storage Info")]
-		[StringValue("EVRALIX")]
-		EVRALIX,
-		[Description("XML Unit Under Test Info")]
-		[StringValue("UUT_INFO")]
-		UUT_INFO,
-		[Description("EVRALIX")]
-		[StringValue("EVRALIXInfo")]
-		EVRALIXInfo
-	}
 
 	/// <summary>
 	/// Extensions for the TestResultsType Enum

@@ -141,33 +141,6 @@ namespace EVRALIX.Project.Tests.Results
 		
 	}
 
-	/// <summary>
-	///	Enum that identifies the Test Result type that are available to the test code.
-	/// </summary>
-	public enum TestStatus 
-	{
-		/// <summary>
-		/// The string values are what XML stores, so changing them breaks reading existing files.
-		/// </summary>
-		[StringValue("NotPerformed")]
-		NotPerformed,
-
-		[StringValue("NoDecision")]
-		NoDecision,
-
-		[StringValue("Pass")]
-		Pass,
-
-		[StringValue("Fail")]
-		Fail,
-
-		[StringValue("Current")]
-		Current,
-
-		[StringValue("Informational")]
-		Informational
-	}
-
 	
 	/// <summary>
 	/// Extensions for the TestStatus Enum

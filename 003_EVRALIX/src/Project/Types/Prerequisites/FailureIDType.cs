@@ -1,5 +1,4 @@
 using EVRALIX.Enums;
-using EVRALIX.Project.Undo;
 
 namespace EVRALIX.Project.Types.Prerequisites
 {

@@ -6,6 +6,9 @@ namespace EVRALIX.Workbench.Session.Report;
 /// Options of a test result that are to be included in a session
 /// report.
 /// </summary>
+// A repeat of SessionReportTestResults in SessionReportTestResults.cs, which holds these members
+// too (with DisplayAll stored as "DisplayAll") and is the one built.
+#if SESSION_REPORT_TEST_RESULTS_REPEAT
 public enum SessionReportTestResults
 {
     /// <summary>
@@ -31,6 +34,7 @@ public enum SessionReportTestResults
     [StringValue("DisplayNone"), DisplayValue("Display All Test Results")]
     DisplayAll
 }
+#endif
 /// <summary>
 /// Enumeration defining the different possible results that will be displayed by the 
 /// report when a resolution is attempted.

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using EVRALIX.Enums;
 
 namespace EVRALIX.Workbench.Session.Report
@@ -58,7 +57,21 @@ namespace EVRALIX.Workbench.Session.Report
         [StringValue("DisplayNone")]
         [DisplayValue("Display None")]
         [DescriptionAttribute("Use this display setting for those report outputs that do not include results data.")]
-        DisplayNone = 6
+        DisplayNone = 6,
+
+        /// <summary>
+        /// Only the results of tests that show their results on the Technician's screen.
+        /// </summary>
+        [StringValue("DisplayUseful")]
+        [DisplayValue("Display Useful Test Results")]
+        DisplayUseful = 7,
+
+        /// <summary>
+        /// All test results.
+        /// </summary>
+        [StringValue("DisplayAll")]
+        [DisplayValue("Display All Test Results")]
+        DisplayAll = 8
     }
 
     /// <summary>

@@ -88,7 +88,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
         {
             // Skip the version short; the reads must stay in the same order as Write.
             reader.ReadInt16();
-            this.InterfaceType = (EVRALIX.Project.Tests.Implement.Details.InterfaceType)reader.ReadByte();
+            this.InterfaceType = (InterfaceType)reader.ReadByte();
             Width = reader.ReadInt32();
             Caption.Read(reader);
             Message.Read(reader);

@@ -3,21 +3,6 @@ using EVRALIX.Enums;
 
 namespace EVRALIX.Project.Tests.Implement.Details
 {
-    /// <summary>
-    /// The member Clock is stored in XML as "Countdown"; parsing relies on the attribute text and
-    /// not on the member name.
-    /// </summary>
-    public enum ShowTimeType
-    {
-        [StringValue("No"), DisplayValue("No")]
-        No,
-
-        [StringValue("Countdown"), DisplayValue("Countdown")]
-        Clock,
-
-        [StringValue("Bar"), DisplayValue("Bar")]
-        Bar
-    }
 
     public static class ShowTimeTypeClass
     {

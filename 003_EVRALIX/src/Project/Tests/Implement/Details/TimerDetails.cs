@@ -150,7 +150,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
             reader.ReadInt16();
             this.StopByUser = reader.ReadBoolean();
             this.Timeout = reader.ReadBoolean();
-            this.InterfaceType = (Project.Tests.Implement.Details.InterfaceType)reader.ReadByte();
+            this.InterfaceType = (InterfaceType)reader.ReadByte();
             reader.ReadClassData<Implement.Details.TimeoutSettings>(this.TimeoutSettings);
             this.PreMessageID =reader.ReadString(); 
             this.StatusMessageID=reader.ReadString(); 

@@ -3,21 +3,6 @@ using EVRALIX.Enums;
 
 namespace EVRALIX.Project.Tests.Implement.Details
 {
-    /// <summary>
-    /// Units for TimeoutTime. The binary file stores the ordinal, so existing members must not be
-    /// reordered.
-    /// </summary>
-    public enum UnitsType
-    {
-        [StringValue("Raw"), DisplayValue("Raw")]
-        Raw,
-
-        [StringValue("Seconds"), DisplayValue("Seconds")]
-        Seconds,
-
-        [StringValue("Minutes"), DisplayValue("Minutes")]
-        Minutes
-    }
 
     public static class UnitsTypeClass
     {

@@ -1,0 +1,11 @@
+using EVRALIX.Project.Tests;
+
+namespace EVRALIX.Collections.SelectedObjects
+{
+    /// <summary>
+    /// The selected tests.
+    /// </summary>
+    public class SelectedTestCollection : SelectedItemCollection<Test>
+    {
+    }
+}

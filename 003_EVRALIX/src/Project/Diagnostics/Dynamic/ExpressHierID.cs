@@ -1,0 +1,6 @@
+namespace EVRALIX.Project.Diagnostics.Dynamic
+{
+    public class ExpressHierID
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace EVRALIX.Project.Maintenance
+{
+    public class FaultGroupCollection
+    {
+    }
+}

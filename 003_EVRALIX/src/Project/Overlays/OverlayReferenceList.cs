@@ -1,0 +1,6 @@
+namespace EVRALIX.Project.Overlays
+{
+    public class OverlayReferenceList
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace EVRALIX.Project.Tests.Results
+{
+    public class TestMatches
+    {
+    }
+}

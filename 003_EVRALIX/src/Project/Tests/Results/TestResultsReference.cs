@@ -1,0 +1,6 @@
+namespace EVRALIX.Project.Tests.Results
+{
+    public abstract class TestResultsReference
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace EVRALIX.Project.Tests
+{
+    public class TestDetails
+    {
+    }
+}

@@ -1,0 +1,66 @@
+using System.Text;
+using EVRALIX.Project.Types;
+using EVRALIX.Serialization;
+using SkiaSharp;
+using Xunit;
+
+namespace DesignViewer.Tests.Serialization;
+
+public class ProjectWriterReaderTests
+{
+    [Fact]
+    public void ObjectWrittenAfterEncodingHeaderReadsBack()
+    {
+        var label = new ColorLabel(SKColors.Crimson, "Pompe à eau ✓", ColorLabelType.Standard)
+        {
+            Parent_Item_ID = 1042, Parent_Object_ID = 7, IsPipe = true, Instance_ID = "inst-9"
+        };
+        var stream = new MemoryStream();
+        var writer = new ProjectWriter(stream, Encoding.UTF8);
+        // The same header ProjectData.Save writes: the encoding name, then the body in that encoding.
+        writer.WriteString(Encoding.Unicode.WebName);
+        writer.TextEncoding = Encoding.Unicode;
+        writer.WriteObject(label);
+        writer.Flush();
+
+        stream.Position = 0;
+        var reader = new ProjectReader(stream, Encoding.UTF8);
+        reader.TextEncoding = Encoding.GetEncoding(reader.ReadString());
+        ColorLabel back = reader.ReadObject<ColorLabel>();
+
+        Assert.Equal(label.Label, back.Label);
+        Assert.Equal(label.Instance_ID, back.Instance_ID);
+        Assert.Equal(SKColors.Crimson, back.Color);
+        Assert.Equal((1042, 7, true), (back.Parent_Item_ID, back.Parent_Object_ID, back.IsPipe));
+        Assert.Equal(stream.Length, stream.Position);
+    }
+
+    [Fact]
+    public void NullObjectsAndNullListReadBackAsNull()
+    {
+        var stream = new MemoryStream();
+        var writer = new ProjectWriter(stream, Encoding.UTF8);
+        writer.WriteObject(null);
+        writer.WriteList<ColorLabel>(null);
+        writer.WriteList(new List<ColorLabel> { new ColorLabel(), null });
+        writer.Flush();
+
+        stream.Position = 0;
+        var reader = new ProjectReader(stream);
+        Assert.Null(reader.ReadObject<ColorLabel>());
+        Assert.Null(reader.ReadList<ColorLabel>());
+        Assert.Single(reader.ReadList<ColorLabel>());
+    }
+
+    [Fact]
+    public void ReadingPastTheEndThrows()
+    {
+        var stream = new MemoryStream();
+        var writer = new ProjectWriter(stream, Encoding.UTF8);
+        writer.WriteObject(new ColorLabel());
+        writer.Flush();
+
+        var truncated = new MemoryStream(stream.ToArray()[..^3]);
+        Assert.Throws<EndOfStreamException>(() => new ProjectReader(truncated).ReadObject<ColorLabel>());
+    }
+}
