@@ -2,7 +2,7 @@ using global::Avalonia.Markup.Xaml;
 
 namespace DesignViewer.Panels
 {
-    public class PortDetailsTab : global::Avalonia.Controls.UserControl
+    public partial class PortDetailsTab : global::Avalonia.Controls.UserControl
     {
         public PortDetailsTab()
         {
@@ -11,14 +11,6 @@ namespace DesignViewer.Panels
             InitializeComponent(true);
         }
 
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.3.0")]
-        [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverageAttribute]
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-            }
-        }
+        // InitializeComponent is the one the Avalonia name generator writes for this class.
     }
 }

@@ -137,21 +137,21 @@ public partial class ColorLegendViewModel : ObservableObject
         // Any view mode not listed here leaves all five visibility flags as they were.
         switch (viewMode)
         {
-            case DesignViewMode.Schematic:
+            case DesignViewMode.DesignView:
                 StatusTabVisible = false;
                 ObjectsTabVisible = true;
                 IoTabVisible = true;
                 NetsTabVisible = true;
                 TestsTabVisible = false;
                 break;
-            case DesignViewMode.Diagnostic:
+            case DesignViewMode.DiagnosticView:
                 StatusTabVisible = true;
                 ObjectsTabVisible = false;
                 IoTabVisible = false;
                 NetsTabVisible = false;
                 TestsTabVisible = false;
                 break;
-            case DesignViewMode.TestCoverage:
+            case DesignViewMode.TestView:
                 StatusTabVisible = false;
                 ObjectsTabVisible = false;
                 IoTabVisible = false;

@@ -200,7 +200,7 @@ public class DesignDocumentViewModel : Document, IDisposable
     }
 
     public event ViewModeChangedHandler? ViewModeChanged;
-    public DesignViewMode ViewMode => _session?.ViewMode ?? DesignViewMode.NormalView;
+    public DesignViewMode ViewMode => _session?.ViewMode ?? DesignViewMode.DesignView;
 
     public void SetViewMode(DesignViewMode mode)
     {

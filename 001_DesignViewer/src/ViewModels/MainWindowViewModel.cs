@@ -49,8 +49,6 @@ public partial class MainWindowViewModel : ObservableObject
     /// </summary>
     public RecentFilesManager Session { get; } = new();
 
-    public EDVLicenseManager LicenseManager => _licenseManager;
-
     public DesignDocumentViewModel? ActiveDocument => _activeDocument;
 
     public MainWindowViewModel()

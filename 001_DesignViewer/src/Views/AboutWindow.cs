@@ -61,7 +61,7 @@ public partial class AboutWindow : Window
             // newly applied source. The error is not read; the UI refresh reports the result.
             _licenseManager.ClearLicense();
             FLEX_ERROR error = default;
-            _licenseManager.CheckOutRedlineLicense(ref error);
+            _licenseManager.CheckOutRedlineLicense(out error);
             UpdateRedlineUI();
         }
     }

@@ -15,6 +15,15 @@ namespace EVRALIX.Licensing
         private readonly HashSet<string> _available;
 
         /// <summary>
+        /// A manager for the given profile; nothing is checked out until CheckOutAllLicenses.
+        /// </summary>
+        public LicenseManager(LicenseProfile profile)
+        {
+            _profile = profile ?? throw new ArgumentNullException(nameof(profile));
+            _available = new HashSet<string>();
+        }
+
+        /// <summary>
         /// Gets the licensing profile this manager is checking against.
         /// </summary>
         public LicenseProfile Profile => _profile;

@@ -166,9 +166,6 @@ public class ProjectReader : BinaryReader
         }
     }
 
-    /// <summary>Adds the IDs WriteSortedIntList wrote; a sorted list puts each in its place.</summary>
-    public void ReadToSortedIntList(ICollection<int> list) => ReadIntList(list);
-
     public void ReadIntList(ICollection<int> list)
     {
         int count = ReadInt32();

@@ -138,9 +138,6 @@ public class ProjectWriter : BinaryWriter
         return bytes;
     }
 
-    /// <summary>A sorted ID list, in the same form as WriteIntList.</summary>
-    public int WriteSortedIntList(ICollection<int> list) => WriteIntList(list);
-
     public int WriteIntList(ICollection<int> list)
     {
         Write(list.Count);

@@ -7,10 +7,10 @@ using System.Xml;
 namespace EVRALIX.Xml;
 
 /// <summary>
-/// Reads back what MlWriter, DrawMlWriter and XmlWriterExtensions write. Each element is handed
-/// by name to an Import method; the handler either consumes it (for example with
-/// ReadTextNodeValue or ReadClassData) or only reads its attributes, in which case the element is
-/// skipped for it. Handlers that do not know an element return false and it is skipped.
+/// Reads back what MlWriter, DrawMlWriter and XmlWriterExtensions write. Each child element (and
+/// each text node, under its empty name) is handed by name to an Import method; the handler either
+/// consumes it (for example with ReadTextNodeValue or ReadClassData) or leaves it where it was
+/// (unknown, or attributes only read), and then it is skipped.
 /// </summary>
 public class MlReader : IDisposable
 {
@@ -29,6 +29,10 @@ public class MlReader : IDisposable
     public MlReader(XmlReader reader)
     {
         Reader = reader;
+    }
+
+    public MlReader(string filename, XmlReaderSettings settings) : this(XmlReader.Create(filename, settings))
+    {
     }
 
     public XmlReader Reader { get; }
@@ -118,15 +122,22 @@ public class MlReader : IDisposable
     }
 
     /// <summary>
-    /// Moves past the end of NodeName: from its start element the whole element is skipped, from
-    /// inside it the rest up to its end element.
+    /// Moves past the end of NodeName: from its start element (or a text node handed in under
+    /// its empty name) that node is skipped, from inside the element the rest up to its end element.
     /// </summary>
     public void ReadToEndElement(string NodeName)
     {
         Reader.MoveToElement();
-        if (Reader.NodeType == XmlNodeType.Element && Reader.LocalName == NodeName)
+        if (Reader.LocalName == NodeName)
         {
-            Skip();
+            if (Reader.NodeType == XmlNodeType.EndElement)
+            {
+                Read();
+            }
+            else
+            {
+                Skip();
+            }
             return;
         }
         while (Read())
@@ -145,9 +156,17 @@ public class MlReader : IDisposable
         Reader.Skip();
     }
 
+    /// <summary>Where the reader stands, to tell whether a handler moved it (through this reader or through Reader itself).</summary>
+    private (long, XmlNodeType, int, string, int, int) Place()
+    {
+        var line = Reader as IXmlLineInfo;
+        return (moves, Reader.NodeType, Reader.Depth, Reader.LocalName, line?.LineNumber ?? 0, line?.LinePosition ?? 0);
+    }
+
     /// <summary>
-    /// Hands each child element of the current element to handle, then moves past the end
-    /// element. A child the handler leaves where it was (unhandled, or attributes only) is skipped.
+    /// Hands each child element, and each text or CDATA node (under its empty name), of the
+    /// current element to handle, then moves past the end element. A node the handler leaves
+    /// where it was (unhandled, or attributes only) is skipped.
     /// </summary>
     private void ReadChildren(Func<string, bool> handle)
     {
@@ -159,20 +178,24 @@ public class MlReader : IDisposable
         }
         int depth = Reader.Depth;
         Read();
-        while (!Reader.EOF)
+        while (Reader.ReadState == ReadState.Interactive)
         {
             Reader.MoveToContent();
-            if (Reader.NodeType == XmlNodeType.EndElement && Reader.Depth <= depth)
+            if (Reader.Depth <= depth)
             {
-                Read();
+                // Either the element's own end, or a handler already read past it.
+                if (Reader.NodeType == XmlNodeType.EndElement && Reader.Depth == depth)
+                {
+                    Read();
+                }
                 return;
             }
-            if (Reader.NodeType == XmlNodeType.Element)
+            if (Reader.NodeType is XmlNodeType.Element or XmlNodeType.Text or XmlNodeType.CDATA)
             {
-                long before = moves;
+                var before = Place();
                 handle(Reader.LocalName);
                 Reader.MoveToElement();
-                if (moves == before)
+                if (Place() == before)
                 {
                     Skip();
                 }
@@ -189,9 +212,8 @@ public class MlReader : IDisposable
     {
         try
         {
-            while (!Reader.EOF && Reader.Depth > depth)
+            while (Reader.Depth > depth && Read())
             {
-                Read();
             }
             if (Reader.NodeType == XmlNodeType.EndElement && Reader.Depth == depth)
             {
@@ -269,7 +291,7 @@ public class MlReader : IDisposable
         int depth = Reader.Depth;
         try
         {
-            long before = moves;
+            var before = Place();
             (obj as IXmlReaderPreProcess)?.InitializeReader(this);
             if (obj is IXmlReaderScanAttributes scan && Reader.MoveToFirstAttribute())
             {
@@ -280,7 +302,7 @@ public class MlReader : IDisposable
                 while (Reader.MoveToNextAttribute());
             }
             Reader.MoveToElement();
-            if (moves == before)
+            if (Place() == before)
             {
                 IXmlReader importer = obj as IXmlReader;
                 ReadChildren(name => importer != null && importer.Import(this, name));
@@ -360,7 +382,7 @@ public class MlReader : IDisposable
         int depth = Reader.Depth;
         StringBuilder text = new StringBuilder();
         Read();
-        while (!Reader.EOF && !(Reader.NodeType == XmlNodeType.EndElement && Reader.Depth == depth))
+        while (Reader.ReadState == ReadState.Interactive && !(Reader.NodeType == XmlNodeType.EndElement && Reader.Depth == depth))
         {
             if (Reader.NodeType is XmlNodeType.Text or XmlNodeType.CDATA or XmlNodeType.Whitespace or XmlNodeType.SignificantWhitespace)
             {

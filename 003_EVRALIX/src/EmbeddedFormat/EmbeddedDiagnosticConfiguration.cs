@@ -442,6 +442,37 @@ namespace EVRALIX.EmbeddedFormat
             writer.WriteEndElement();
         }
         /// <summary>
+        /// Reads what WriteEmbeddedFormat writes. A flag 0 gives back the fixed choice ("[Item
+        /// Name]" and so on); an attribute name comes back with the prefix the writer removed.
+        /// </summary>
+        public void ReadEmbeddedFormat(ProjectReader reader)
+        {
+            _ = reader.ReadInt16();
+            _contextAttribute = reader.ReadByte() == 0 ? ReadEmpty(reader, "[Item Name]") : "Attribute: " + reader.ReadString();
+            _contextDelimiter = reader.ReadString();
+            _testContextAttribute = reader.ReadString();
+            _testCodeAttribute = reader.ReadByte() == 0 ? ReadEmpty(reader, "[Test Name]") : "Attribute: " + reader.ReadString();
+            _faultCodeAttribute = reader.ReadByte() == 0 ? ReadEmpty(reader, "[Fault Group Name]") : "Attribute: " + reader.ReadString();
+            _testProcedureAttribute = reader.ReadByte() == 0 ? ReadEmpty(reader, "[Test Description]") : reader.ReadString();
+            _repairInstructionsAttribute = reader.ReadByte() switch
+            {
+                1 => ReadEmpty(reader, "[Design Description]"),
+                2 => "Fault Group Attribute: " + reader.ReadString(),
+                3 => "Repair Item Attribute: " + reader.ReadString(),
+                _ => ReadEmpty(reader, "[Default Description]")
+            };
+        }
+
+        /// <summary>
+        /// Skips the empty string written after a fixed choice and returns the choice.
+        /// </summary>
+        private static string ReadEmpty(ProjectReader reader, string choice)
+        {
+            _ = reader.ReadString();
+            return choice;
+        }
+
+        /// <summary>
         /// Writes the project-embedded format
         /// </summary>
         /// <param name="writer">The writer.</param>

@@ -10,7 +10,7 @@ namespace EVRALIX.Enums
         /// <summary>
         /// The member's DisplayValue, or its name when it has none.
         /// </summary>
-        public static string GetDisplayValue(Enum value)
+        public static string GetDisplayValue(this Enum value)
         {
             return Attribute<DisplayValueAttribute>(value)?.DisplayValue ?? value.ToString();
         }
@@ -18,9 +18,17 @@ namespace EVRALIX.Enums
         /// <summary>
         /// The member's DefaultBooleanValue, or false when it has none.
         /// </summary>
-        public static bool GetDefaultBooleanValue(Enum value)
+        public static bool GetDefaultBooleanValue(this Enum value)
         {
             return Attribute<DefaultBooleanValueAttribute>(value)?.DefaultBooleanValue ?? false;
+        }
+
+        /// <summary>
+        /// The member's DefaultAdminValue (a bool), or null when it has none.
+        /// </summary>
+        public static object GetDefaultAdminValue(this Enum value)
+        {
+            return Attribute<DefaultAdminValueAttribute>(value)?.DefaultAdminValue;
         }
 
         private static T Attribute<T>(Enum value) where T : Attribute

@@ -972,7 +972,7 @@ namespace EVRALIX.Project
                         var result = prompt.ShowDialog(owner);
 
                         // A dialog that returns null, or any answer but Yes, cancels the save.
-                        if (result == null || prompt.Results != YesNoCancel.Yes)
+                        if (result == null || prompt.Results != OverwritePromptYesNo.Overwrite.Yes)
                             return false;   // Operation Cancelled
 
                         // Backup file

@@ -1030,13 +1030,13 @@ namespace EVRALIX.Project
                 if (itemStatuses.PrimarySuspect.Count > 0 || itemStatuses.Isolated.Count > 0 || itemStatuses.IsolatedWithin.Count > 0)
                 {
                     ColorLabel colorLabel = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Proven Good (Partially)");
-                    if (colorLabel == null || colorLabel.StatusVisibility != StatusVisibility.None)
+                    if (colorLabel == null || colorLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
                     {
                         SetHierStatusColor(itemStatuses.PartiallyGood, ObjectStatus.PartiallyGood, DefaultColors.PartiallyGood);
                     }
 
                     ColorLabel label = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Proven Good (Fully)");
-                    if (label == null || label.StatusVisibility != StatusVisibility.None)
+                    if (label == null || label.StatusVisibility != ColorLabelStatusVisibility.Never)
                     {
                         SetHierStatusColor(itemStatuses.Good, ObjectStatus.Good, DefaultColors.Good);
                     }
@@ -1047,7 +1047,7 @@ namespace EVRALIX.Project
                     if (fullyIsolated)
                     {
                         ColorLabel isolatedLabel2 = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Isolated Failure");
-                        if (isolatedLabel2 == null || isolatedLabel2.StatusVisibility != StatusVisibility.None)
+                        if (isolatedLabel2 == null || isolatedLabel2.StatusVisibility != ColorLabelStatusVisibility.Never)
                         {
                             SetHierStatusColor(itemStatuses.PrimarySuspect, ObjectStatus.Isolated, DefaultColors.Isolated);
                         }
@@ -1058,7 +1058,7 @@ namespace EVRALIX.Project
                     if (primariesAsSecondaries)
                     {
                         ColorLabel suspectLabel = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Primary Suspect");
-                        if (suspectLabel == null || suspectLabel.StatusVisibility != StatusVisibility.None)
+                        if (suspectLabel == null || suspectLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
                         {
                             SetHierStatusColor(itemStatuses.PrimarySuspect, ObjectStatus.SecondarySuspect, DefaultColors.SecondarySuspect);
                         }
@@ -1066,20 +1066,20 @@ namespace EVRALIX.Project
                     else
                     {
                         ColorLabel suspectLabel = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Primary Suspect");
-                        if (suspectLabel == null || suspectLabel.StatusVisibility != StatusVisibility.None)
+                        if (suspectLabel == null || suspectLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
                         {
                             SetHierStatusColor(itemStatuses.PrimarySuspect, ObjectStatus.PrimarySuspect, DefaultColors.PrimarySuspect);
                         }
                     }
 
                     ColorLabel isolatedLabel = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Isolated Failure");
-                    if (isolatedLabel == null || isolatedLabel.StatusVisibility != StatusVisibility.None)
+                    if (isolatedLabel == null || isolatedLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
                     {
                         SetHierStatusColor(itemStatuses.Isolated, ObjectStatus.Isolated, DefaultColors.Isolated);
                     }
 
                     ColorLabel isolatedWithinLabel = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Failure Isolated Within");
-                    if (isolatedWithinLabel == null || isolatedWithinLabel.StatusVisibility != StatusVisibility.None)
+                    if (isolatedWithinLabel == null || isolatedWithinLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
                     {
                         SetHierStatusColor(itemStatuses.IsolatedWithin, ObjectStatus.IsolatedWithin, DefaultColors.IsolatedWithin);
                     }
@@ -1087,13 +1087,13 @@ namespace EVRALIX.Project
                 else
                 {
                     ColorLabel colorLabel = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Proven Good (Partially)");
-                    if (colorLabel == null || colorLabel.StatusVisibility != StatusVisibility.None)
+                    if (colorLabel == null || colorLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
                     {
                         SetHierStatusColor(itemStatuses.PartiallyGood, ObjectStatus.PartiallyGood, DefaultColors.PartiallyGood);
                     }
 
                     ColorLabel goodLabel = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Proven Good (Fully)");
-                    if (goodLabel == null || goodLabel.StatusVisibility != StatusVisibility.None)
+                    if (goodLabel == null || goodLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
                     {
                         SetHierStatusColor(itemStatuses.Good, ObjectStatus.Good, DefaultColors.Good);
                     }
@@ -1535,7 +1535,7 @@ namespace EVRALIX.Project
                 return;
             }
             ColorLabel netLabel = ColorLabels.TestCoverage_Labels.Find(cl => cl.Label == "Related Net");
-            if (netLabel == null || netLabel.StatusVisibility != StatusVisibility.None)
+            if (netLabel == null || netLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
             {
                 Net net;
                 SortedIntList relNetIDs = test.Appearance.RelatedNets;
@@ -1550,13 +1550,13 @@ namespace EVRALIX.Project
             }
             SetTestLocationsAndStimuli(test);
             ColorLabel label1 = ColorLabels.TestCoverage_Labels.Find(cl => cl.Label == "Test Interference");
-            if (label1 == null || label1.StatusVisibility != StatusVisibility.None)
+            if (label1 == null || label1.StatusVisibility != ColorLabelStatusVisibility.Never)
             {
                 SetCoverageItemColors(test.FailCoverage, DefaultColors.Interference);
             }
 
             ColorLabel label = ColorLabels.TestCoverage_Labels.Find(cl => cl.Label == "Test Coverage");
-            if (label == null || label.StatusVisibility != StatusVisibility.None)
+            if (label == null || label.StatusVisibility != ColorLabelStatusVisibility.Never)
             {
                 SetCoverageItemColors(test.PassCoverage, DefaultColors.Covered);
             }
@@ -1574,12 +1574,12 @@ namespace EVRALIX.Project
                 return;
             }
             ColorLabel locationLabel = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Test Location");
-            if (locationLabel == null || locationLabel.StatusVisibility != StatusVisibility.None)
+            if (locationLabel == null || locationLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
             {
-                List<Location> locations = selectedTest.Locations;
+                List<Tests.Location> locations = selectedTest.Locations;
                 if (locations != null)
                 {
-                    Location location;
+                    Tests.Location location;
                     for (int x = locations.Count - 1; x >= 0; x--)
                     {
                         location = locations[x];
@@ -1624,7 +1624,7 @@ namespace EVRALIX.Project
                 }
             }
             ColorLabel label = ColorLabels.Diagnostic_Labels.Find(cl => cl.Label == "Test Stimuli");
-            if (label == null || label.StatusVisibility != StatusVisibility.None)
+            if (label == null || label.StatusVisibility != ColorLabelStatusVisibility.Never)
             {
                 if (selectedTest.Appearance != null && selectedTest.Appearance.Stimuli != null)
                 {
@@ -4184,7 +4184,7 @@ namespace EVRALIX.Project
             BuildSameNameTestLists();
             foreach (EVRALIX.Project.Types.ColorLabel label in ColorLabels.Net_Labels)
             {
-                label.LabelType = label.IsPipe ? ColorLabelType.Pipe : ColorLabelType.Net;
+                label.LabelType = label.IsPipe ? ColorLabelType.Pipe : ColorLabelType.Wire;
             }
             // Back-fills Function_IDs on failure modes from the functions' FailureMode_IDs, the
             // reverse direction of FillFunctionFailureModes.
@@ -5262,7 +5262,7 @@ namespace EVRALIX.Project
         /// </summary>
         public object GetAttributeValue(string attributeName, IInfoObject infoObject)
         {
-            return GetAttributeValue(attributeName, infoObject, ItemContext.Lower);
+            return GetAttributeValue(attributeName, infoObject, ItemContext.Object);
         }
         /// <summary>
         /// Returns the value of an attribute for a given info object.
@@ -5281,7 +5281,7 @@ namespace EVRALIX.Project
             {
                 // If the context is Lower, the target object is the infoObject itself.
                 // Otherwise, the target object is the repair item of the IItemObject.
-                targetObject = context == ItemContext.Lower ? infoObject : this.GetRepairItem(iitemObject);
+                targetObject = context == ItemContext.Object ? infoObject : this.GetRepairItem(iitemObject);
             }
             else if (infoObject is FaultGroup || infoObject is FaultGroupRepairItemHashList)
             {

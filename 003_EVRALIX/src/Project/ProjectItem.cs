@@ -826,9 +826,9 @@ namespace EVRALIX.Project
             // The new diagnostic opens in custom mode with two panels. Guided troubleshooting is
             // docked in the left column and the suspect list in the DancingFloor location.
             var defaultView = PanelType.GuidedTroubleShooting;
-            diag.DefaultViews.Add(new PanelLayout(defaultView.ToString(), 0, 0, DefaultViewType.Custom, defaultView, 0, DockLocation.LeftColumn, true, 0.5, true, false));
+            diag.DefaultViews.Add(new PanelLayout(defaultView.ToString(), 0, 0, DefaultViewType.PanelView, defaultView, 0, DockLocation.Left, true, 0.5, true, false));
             defaultView = PanelType.SuspectList;
-            diag.DefaultViews.Add(new PanelLayout(defaultView.ToString(), 0, 0, DefaultViewType.Custom, defaultView, 0, DockLocation.DancingFloor, true, 0.5, true, false));
+            diag.DefaultViews.Add(new PanelLayout(defaultView.ToString(), 0, 0, DefaultViewType.PanelView, defaultView, 0, DockLocation.Document, true, 0.5, true, false));
 
             // Saved last so the document includes the views and references added above.
             diag.SaveXML(workbenchDocPath, false, true, owner);
@@ -992,7 +992,7 @@ namespace EVRALIX.Project
                         // remaining files of this move.
                         if (cfm.Results == EVRALIX.Views.OverwritePrompt.Overwrite.No)
                             copy = false;
-                        else if (cfm.Results == EVRALIX.Views.OverwritePrompt.Overwrite.YesToAll)
+                        else if (cfm.Results == EVRALIX.Views.OverwritePrompt.Overwrite.All)
                             overwriteAll = true;
                     }
                     if (copy)

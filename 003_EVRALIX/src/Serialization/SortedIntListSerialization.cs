@@ -17,6 +17,14 @@ namespace EVRALIX.Serialization
         /// <summary>
         /// Replaces the contents of an existing list.
         /// </summary>
+        public static void ReadSortedIntList(this ProjectReader reader, SortedIntList list)
+        {
+            list.Read(reader);
+        }
+
+        /// <summary>
+        /// Replaces the contents of an existing list.
+        /// </summary>
         public static void ReadToSortedIntList(this ProjectReader reader, SortedIntList list)
         {
             list.Read(reader);

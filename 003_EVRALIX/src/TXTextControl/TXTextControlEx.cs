@@ -32,7 +32,7 @@ namespace EVRALIX.TXTextControl
                 if (textControl.ViewMode == ViewMode.Normal)
                     textControl.ViewMode = ViewMode.PageView;
 
-                if (textControl.ViewMode == ViewMode.PageView || textControl.ViewMode == ViewMode.Formatted)
+                if (textControl.ViewMode == ViewMode.PageView || textControl.ViewMode == ViewMode.FloatingText)
                 {
                     if (textControl.Pages > 1)
                         textControl.ViewMode = ViewMode.PageView;
@@ -89,8 +89,8 @@ namespace EVRALIX.TXTextControl
                         // This only switches between page view and formatted, so any other mode is
                         // kept.
                         if (noTables && textControl.ViewMode == ViewMode.PageView)
-                            textControl.ViewMode = ViewMode.Formatted;
-                        else if (!noTables && textControl.ViewMode == ViewMode.Formatted)
+                            textControl.ViewMode = ViewMode.FloatingText;
+                        else if (!noTables && textControl.ViewMode == ViewMode.FloatingText)
                             textControl.ViewMode = ViewMode.PageView;
                     }
                 }

@@ -13,7 +13,7 @@ namespace EVRALIX.Utility
         /// the rest compares without regard to case; names equal that way fall back to an ordinal
         /// compare. Null sorts first.
         /// </summary>
-        public static int PartialCompare(string s1, string s2)
+        public static int PartialCompare(this string s1, string s2)
         {
             if (ReferenceEquals(s1, s2)) return 0;
             if (s1 == null) return -1;

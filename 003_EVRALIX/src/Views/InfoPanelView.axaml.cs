@@ -501,7 +501,7 @@ namespace EVRALIX.Views
         /// </summary>
         public IInfoObject GetAttrObject(ItemContext context)
         {
-            if (_infoObject == null || _infoObject is Test || context == ItemContext.Default)
+            if (_infoObject == null || _infoObject is Test || context == ItemContext.Object)
             {
                 return _infoObject;
             }
@@ -617,7 +617,7 @@ namespace EVRALIX.Views
             RefreshItemData();
 
             // The text-control description is filled after the item data.
-            if (_infoDesign.DisplayDescription && _infoDesign.DescriptionLocation == DisplayLocation.TextControl)
+            if (_infoDesign.DisplayDescription && _infoDesign.DescriptionLocation == DisplayLocation.Header)
             {
                 FillTextControlDescription();
             }

@@ -875,7 +875,7 @@ namespace EVRALIX.Views
         {
             base.OnSizeChanged(e);
             // In Absolute mode the zoom is kept as set when the control resizes.
-            if (_zoomMode != PDFZoomMode.Absolute)
+            if (_zoomMode != PDFZoomMode.Custom)
                 RecalculateZoom();
         }
 

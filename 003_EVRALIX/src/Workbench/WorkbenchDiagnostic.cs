@@ -975,7 +975,7 @@ namespace EVRALIX.Workbench
 						// SaveBackup, the old file is renamed to the same name with "BAK"
 						// appended, for example "Pump.xml" becomes "Pump.xmlBAK", replacing any
 						// older backup.
-						if (opyn.ShowDialog(owner) != null && opyn.Results == OverwritePromptResult.Yes)
+						if (opyn.ShowDialog(owner) != null && opyn.Results == OverwritePromptYesNo.Overwrite.Yes)
 						{
 							if (System.IO.File.Exists(Filename))
 							{
@@ -1147,7 +1147,7 @@ namespace EVRALIX.Workbench
 		public static WorkbenchDiagnostic LoadXML(string filename, bool topLevelOnly, string rootPath, LicensedProduct product, string version)
 		{
 			FLEX_ERROR error = default;
-			if (!ProductLicense.CheckFlexNetFeatureLicensed(product, version, ref error))
+			if (!ProductLicense.CheckFlexNetFeatureLicensed(product, version, out error))
 				return null;
 
 			WorkbenchDiagnostic ds = null;
@@ -1378,7 +1378,7 @@ namespace EVRALIX.Workbench
 		{
 			try
 			{
-				foreach (Message msg in PopupMessages)
+				foreach (EVRALIX.Workbench.PopupMessages.Message msg in PopupMessages)
 				{
 					msg.IsVisible = false;
 				}
@@ -1766,7 +1766,7 @@ namespace EVRALIX.Workbench
 		private void CheckMessageSets()
 		{
 			MessageSet defaultSet = MessageSets.GetDefaultMessageSet();
-			foreach (Message msg in PopupMessages)
+			foreach (EVRALIX.Workbench.PopupMessages.Message msg in PopupMessages)
 			{
 				if (!MessageSets.Contains(msg.MessageSetID))
 				{
@@ -2523,7 +2523,7 @@ namespace EVRALIX.Workbench
 			SKSize size = new SKSize(1024, 768);
 
 			using WorkbenchSession tempSession = new WorkbenchSession(this, null, false);
-			using DesignViewLayout Layout = new DesignViewLayout(design, this, tempSession, RootViewDetails, size);
+			using DesignViewLayout Layout = new DesignViewLayout(design, this, tempSession, RootViewDetails, size, DesignViewMode.DesignView);
 
 			Layout.ZoomToExtents();
 			Layout.Canvas = canvas;

@@ -2,6 +2,7 @@ using DesignViewer.ViewModels;
 using EVRALIX.Project;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Maintenance;
+using EVRALIX.Project.Overlays;
 using EVRALIX.Project.Scripting;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Views;
@@ -24,6 +25,8 @@ namespace EVRALIX.Collections.SelectedObjects
         public SelectedPortCollection Ports { get; } = new();
         public SelectedNetCollection Nets { get; } = new();
         public SelectedFunctionCollection Functions { get; } = new();
+        public SelectedFailureModeCollection FailureModes { get; } = new();
+        public SelectedOverlayReferenceCollection OverlayReferences { get; } = new();
         public SelectedTestCollection Tests { get; } = new();
         public SelectedTestDetailsCollection TestDetails { get; } = new();
         public SelectedMaintenanceProcedureCollection MaintenanceProcedures { get; } = new();
@@ -56,7 +59,7 @@ namespace EVRALIX.Collections.SelectedObjects
         /// <summary>
         /// How many objects of all kinds are selected.
         /// </summary>
-        public int Count => Objects.Count + Ports.Count + Nets.Count + Functions.Count + Tests.Count + TestDetails.Count
+        public int Count => Objects.Count + Ports.Count + Nets.Count + Functions.Count + FailureModes.Count + OverlayReferences.Count + Tests.Count + TestDetails.Count
             + MaintenanceProcedures.Count + RootFailureFaultGroups.Count + RepairItemFaultGroups.Count + Messages.Count
             + ReportConfigurations.Count + ViewDetails.Count + ViewCategories.Count + ViewPanelLayouts.Count;
 
@@ -69,6 +72,8 @@ namespace EVRALIX.Collections.SelectedObjects
             Ports.Clear();
             Nets.Clear();
             Functions.Clear();
+            FailureModes.Clear();
+            OverlayReferences.Clear();
             Tests.Clear();
             TestDetails.Clear();
             MaintenanceProcedures.Clear();
@@ -117,6 +122,14 @@ namespace EVRALIX.Collections.SelectedObjects
                 case DesignObject designObject:
                     Objects.Add(designObject);
                     GridContextTypes.HasObjects = true;
+                    break;
+                case FailureMode failureMode:
+                    FailureModes.Add(failureMode);
+                    GridContextTypes.HasFailureModes = true;
+                    break;
+                case OverlayReference overlayReference:
+                    OverlayReferences.Add(overlayReference);
+                    GridContextTypes.HasOverlayReferences = true;
                     break;
                 case Test test:
                     GridContextTypes.HasTests |= Tests.Add(test);

@@ -56,14 +56,14 @@ namespace EVRALIX.Controls.DiagnosticFlow
 
         public override SKImage LineIcon(NodeLayout node, float xratio, float yratio)
         {
-            return SvgImages.LoadSvgAsSkImage(SvgImages.Component,
+            return SvgImages.LoadSvgAsSkImage((System.Uri)SvgImages.Component,
                 System.Convert.ToInt32(16 * xratio),
                 System.Convert.ToInt32(16 * yratio));
         }
 
         public override System.Uri LineIconUri(NodeLayout node)
         {
-            return SvgImages.Component;
+            return (System.Uri)SvgImages.Component;
         }
 
         public override string GetText(NodeLayout node, NodeLayoutPaintSettings settings)

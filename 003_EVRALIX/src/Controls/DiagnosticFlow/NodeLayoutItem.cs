@@ -129,7 +129,7 @@ public abstract class NodeLayoutItem
             case TextJustification.Right:
                 textAlign = SKTextAlign.Right;
                 break;
-            case TextJustification.JustifyWrap:
+            case TextJustification.Full:
                 textAlign = SKTextAlign.Left;
                 break;
         }
@@ -248,7 +248,7 @@ public abstract class NodeLayoutItem
 
                             if (this.WrapText == false)
                             {
-                                if (TextJustification == TextJustification.JustifyWrap)
+                                if (TextJustification == TextJustification.Full)
                                 {
                                     blockHeight = DrawJustifiedText(canvas, line, textTop, lineTop, textWidth, lineHeight, font, textBrush);
                                 }
@@ -305,7 +305,7 @@ public abstract class NodeLayoutItem
                         {
                             lineTop += lineHeight;
                         }
-                        else if (TextJustification == TextJustification.JustifyWrap)
+                        else if (TextJustification == TextJustification.Full)
                         {
                             var blockHeight = DrawJustifiedText(canvas, line, textStart, lineTop, textWidth, lineHeight, font, textBrush);
                             lineTop += blockHeight;
@@ -439,7 +439,7 @@ public abstract class NodeLayoutItem
     {
         var words = text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-        if(textJustification == TextJustification.JustifyWrap)
+        if(textJustification == TextJustification.Full)
         {
             return DrawJustifiedText(canvas, text, rect.Left, rect.Top, rect.Width, lineHeight, font, brush);
         }

@@ -22,7 +22,7 @@ public class TestDescriptonNode : NodeLayoutItem
 
     public override TextJustification TextJustification
     {
-        get { return TextJustification.JustifyWrap; }
+        get { return TextJustification.Full; }
     }
 
     public override string Name

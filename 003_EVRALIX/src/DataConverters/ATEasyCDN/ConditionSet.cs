@@ -14,6 +14,7 @@ using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Tests.Results;
+using MatchType = EVRALIX.Project.Tests.Results.MatchType;
 
 namespace EVRALIX.DataConverters.ATEasyCDN
 {

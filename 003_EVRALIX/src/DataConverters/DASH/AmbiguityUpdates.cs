@@ -30,9 +30,9 @@ namespace EVRALIX.DataConverters.DASH
             RemoveAmbiguitySuspects = new SortedIntList();
             SetAmbiguitySuspects = new SortedIntList();
 
-            CalculationFaultGroups = new SortedIIDList<DASHFaultGroup>();
-            AddFaultGroups = new SortedIIDList<DASHFaultGroup>();
-            RemoveFaultGroups = new SortedIIDList<DASHFaultGroup>();
+            CalculationFaultGroups = new SortedIIDListBase<DASHFaultGroup>();
+            AddFaultGroups = new SortedIIDListBase<DASHFaultGroup>();
+            RemoveFaultGroups = new SortedIIDListBase<DASHFaultGroup>();
 
             Converter = converter;
             // A null converter leaves Design null too. The public update method then returns at
@@ -62,17 +62,17 @@ namespace EVRALIX.DataConverters.DASH
         /// <summary>
         /// List of calculated maintenance fault code groups used when calculating the Ambiguity Grouop suspects.
         /// </summary>
-        public SortedIIDList<DASHFaultGroup> CalculationFaultGroups { get; private set; }
+        public SortedIIDListBase<DASHFaultGroup> CalculationFaultGroups { get; private set; }
 
         /// <summary>
         /// List of calculated maintenance fault code groups to be added to the SET Ambiguity group.
         /// </summary>
-        public SortedIIDList<DASHFaultGroup> AddFaultGroups { get; private set; }
+        public SortedIIDListBase<DASHFaultGroup> AddFaultGroups { get; private set; }
 
         /// <summary>
         /// List of calculated maintenance fault code groups to be removed from the SET Ambiguity group.
         /// </summary>
-        public SortedIIDList<DASHFaultGroup> RemoveFaultGroups { get; private set; }
+        public SortedIIDListBase<DASHFaultGroup> RemoveFaultGroups { get; private set; }
 
         /// <summary>
         /// Reference to the current converter being used.

@@ -203,7 +203,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
             else if (NodeName.Equals("Filename"))
                 _filename   = reader.ReadTextNodeValue(nodeName: NodeName) ?? string.Empty;
             else if (NodeName.Equals("Worksheets"))
-                reader.ReadObjectData<DependencyMatrixWorksheetCollection>(_worksheets, nodeName: NodeName);
+                reader.ReadObjectData<DependencyMatrixWorksheetCollection>(_worksheets, NodeName);
             else
                 return false;
 
@@ -220,7 +220,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
                 writer.WriteElementString(localName: "Description", value: _description);
             if (!string.IsNullOrWhiteSpace(_filename))
                 writer.WriteElementString(localName: "Filename", value: _filename);
-            _worksheets.WriteXml(writer: writer, nodeName: "Worksheets");
+            _worksheets.WriteXml(writer: writer, NodeName: "Worksheets");
             writer.WriteEndElement();
         }
         public static DependencyMatrixConverter? LoadXML(Uri URI)
@@ -277,11 +277,11 @@ namespace EVRALIX.DataConverters.DependencyMatrix
                     }
                 }
                 else
-                    ErrorMessages.ErrorMessage(error: "Unable to locate file " + filename, title: "Error - File Open Error");
+                    ErrorMessages.ErrorMessage("Unable to locate file " + filename, "Error - File Open Error");
             }
             catch (Exception e)
             {
-                ErrorMessages.ErrorMessage(ex: e, title: "Error - Unable to Load Dependency Matrix Converter");
+                ErrorMessages.ErrorMessage(e, "Error - Unable to Load Dependency Matrix Converter");
             }
 
             return converter;

@@ -433,7 +433,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
       writer.WriteElementString("SelectionType", _selectionType.ToXmlString());
       // SubsetID is written only for a subset selection with a non-negative ID. When it is absent,
       // reload keeps -1.
-      if (_selectionType != SelectionType.AllItems && _subsetID >= 0)
+      if (_selectionType != SelectionType.Everything && _subsetID >= 0)
       {
         writer.WriteElementString("SubsetID", _subsetID.ToString());
       }
@@ -477,7 +477,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
       if (design == null) { return; }
       // When no subset matches SubsetID, every failure mode or function in the design is taken.
       AbstractSubset subset = diagnostic.AllSubsets.Find(SubsetID);
-      if (DependencyType == DependencyType.FailureMode)
+      if (DependencyType == DependencyType.FailureModes)
       {
         SortedIIDList<FailureMode> failures = new();
         if (subset == null)

@@ -9,6 +9,7 @@ using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Types;
 using System;
 using EVRALIX.Project.Design;
+using Item = EVRALIX.Project.Design.Item;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Tests.Implement;
 using EVRALIX.Project.Tests;

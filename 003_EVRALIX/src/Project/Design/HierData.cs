@@ -108,6 +108,18 @@ namespace EVRALIX.Project.Design
         internal bool FoundInOldData { get; set; }
 
         /// <summary>
+        /// The page of the assembly parentID (1000 is the top level) in the design. Its text is
+        /// measured with the 0.80 font adjustment that ObjectAppearance draws it with.
+        /// </summary>
+        public HierData(int parentID, ProjectData design)
+        {
+            ParentID = parentID;
+            Design = design;
+            Name = string.Empty;
+            fontAdjustment = 0.80;
+        }
+
+        /// <summary>
         /// Both lists are sorted with the same comparer, so object and back-annotation lists follow
         /// one ordering rule.
         /// </summary>
@@ -157,7 +169,7 @@ namespace EVRALIX.Project.Design
                         Typeface = typeface,
                         Size = (float)(text.FontSize * fontAdjustment),
                         ScaleX = 1,
-                        Skew = 0
+                        SkewX = 0
                     })
                     {
                         for (int i = 0; i < numLines; i++)
@@ -356,7 +368,7 @@ namespace EVRALIX.Project.Design
                 Typeface = SKTypeface.FromFamilyName("Arial", SKFontStyle.Bold),
                 Size = 11f,
                 ScaleX = 1,
-                Skew = 0
+                SkewX = 0
             };
 
             foreach (NetAppearance netAppearance in NetAppearances)

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using SkiaSharp;
 using EVRALIX.Project.IDs;
+using EVRALIX.Project.Design.ports;
 using EVRALIX.Serialization;
 using EVRALIX.Utility;
 using EVRALIX.Xml;

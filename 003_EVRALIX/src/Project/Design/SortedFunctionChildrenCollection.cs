@@ -123,7 +123,8 @@ public class SortedFunctionChildrenCollection : IEnumerable<FunctionChildren>
         if ((lower < count) && (_list[lower].ParentID == parentID))
         {
             // Already have a parent with this ID. See if this child is there
-            bool added = (_list[lower].Children.Add(childID));
+            bool added = !_list[lower].Children.Contains(childID);
+            _list[lower].Children.Add(childID);
             // The event is raised only when the set of children actually changes.
             if (added)
                 OnCollectionChanged(EventArgs.Empty);

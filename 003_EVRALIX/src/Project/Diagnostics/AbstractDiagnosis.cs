@@ -4,7 +4,6 @@ namespace EVRALIX.Project.Diagnostics
     using EVRALIX.Project.Maintenance;
     using EVRALIX.Project.Scripting;
     using EVRALIX.Project.Tests.Results;
-    using EVRALIX.ProjectLib.Diagnostics;
     using EVRALIX.Workbench.Session;
     using System;
     using System.Linq;

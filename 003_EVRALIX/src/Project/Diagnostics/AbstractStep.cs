@@ -1,15 +1,12 @@
 namespace EVRALIX.Project.Diagnostics
 {
     using EVRALIX.Project.IDs;
-    using EVRALIX.Project.Loader;
-    using EVRALIX.Project.Logging;
     using EVRALIX.Project.Maintenance;
     using EVRALIX.Project.Scripting;
     using EVRALIX.Project.Tests;
     using EVRALIX.Project.Tests.Results;
     using EVRALIX.Project.Types;
     using EVRALIX.Project.Views;
-    using EVRALIX.ProjectLib.Diagnostics;
     using SkiaSharp;
     using System;
     using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using EVRALIX.Xml;
 using EVRALIX.Serialization;
-using EVRALIX.Project.Xml;
 using EVRALIX.Collections;
 using EVRALIX.Project;
 using EVRALIX.Project.Exceptions;
@@ -12,7 +11,6 @@ using EVRALIX.Utility;
 using EVRALIX.Project.Types;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Tests.Results;
-using EVRALIX.Project.Instruments;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Workbench;
 using EVRALIX.Project.Scripting;
@@ -1079,7 +1077,7 @@ namespace EVRALIX.Project.Diagnostics
                 {
                     // Only a PassIfCovered link becomes the pass step; every other link type
                     // counts as a fail step.
-                    if (nextStep.StepType == StepType.PassIfCovered)
+                    if (nextStep.StepType == NextStepType.TestPassed)
                     {
                         step.NextPassStep = diags;
                     }

@@ -1,15 +1,14 @@
 using EVRALIX.Project.IDs;
-using EVRALIX.Project.Results;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Tests.Results;
 using EVRALIX.Project.Types;
-using EVRALIX.Project.Visuals;
-using EVRALIX.Tech400.Shared;
 using EVRALIX.Workbench;
 using EVRALIX.Workbench.Session;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EVRALIX.Collections;
+using EVRALIX.Project.Maintenance;
 
 namespace EVRALIX.Project.Diagnostics
 {
@@ -158,7 +157,7 @@ namespace EVRALIX.Project.Diagnostics
             {
                 if (this.DiagnosticProcedure == null)
                 { return false; }
-                if (this.DiagnosticProcedure.DetectionApproach != DetectionApproach.DetectionSteps)
+                if (this.DiagnosticProcedure.DetectionApproach != DetectionApproach.Sequence)
                 { return false; }
 
                 if (CurrentStep == null || DiagnosticProcedure.DetectionSteps.Count == 0)

@@ -295,11 +295,11 @@ namespace EVRALIX.Project.Diagnostics
         {
             return Find(ID) is not null;
         }
-        public IEnumerator GetEnumerator()
+        public IEnumerator<AbstractStep> GetEnumerator()
         {
             return List.GetEnumerator();
         }
-        IEnumerator<AbstractStep> IEnumerable<AbstractStep>.GetEnumerator()
+        IEnumerator IEnumerable.GetEnumerator()
         {
             return List.GetEnumerator();
         }

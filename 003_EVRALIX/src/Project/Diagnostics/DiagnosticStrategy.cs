@@ -1,4 +1,3 @@
-using EVRALIX.Project.Diagnostics.ML;
 using EVRALIX.Project.Exceptions;
 using EVRALIX.Project.IDs;
 using EVRALIX.Project.Types;

@@ -1,6 +1,5 @@
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Tests;
-using EVRALIX.Project.Utilities;
 
 namespace EVRALIX.Project.Diagnostics
 {
@@ -202,8 +201,9 @@ namespace EVRALIX.Project.Diagnostics
                 for (int index = 0; index < cnt; index++)
                 {
                     int id = data.ItemStatuses[index].Item_ID;
-                    if (this.StatusSet.Add(id))
+                    if (!this.StatusSet.Contains(id))
                     {
+                        this.StatusSet.Add(id);
                         switch (data.ItemStatuses[index].Status)
                         {
                             case Status.Good:

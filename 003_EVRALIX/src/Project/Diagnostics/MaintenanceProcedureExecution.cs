@@ -1,16 +1,10 @@
-using EVRALIX.Analytics;
-using EVRALIX.Analytics.Elements;
 using EVRALIX.Collections;
 using EVRALIX.Common;
 using EVRALIX.Enums;
-using EVRALIX.Generator;
-using EVRALIX.Logging;
-using EVRALIX.Project.Continuity;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.IDs;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Types;
-using EVRALIX.SchematicAnalytics;
 using EVRALIX.Serialization;
 using EVRALIX.Utility;
 using EVRALIX.Xml;

@@ -3,8 +3,6 @@ using EVRALIX.Project.IDs;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Scripting;
 using EVRALIX.Project.Tests;
-using EVRALIX.Project.Toolset;
-using EVRALIX.Project.Tools;
 using EVRALIX.Project.Types;
 using EVRALIX.Project.Views;
 using EVRALIX.Serialization;

@@ -1,6 +1,5 @@
 using EVRALIX.Events;
 using EVRALIX.Project.Design;
-using EVRALIX.Project.Xml;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using SkiaSharp;

@@ -75,7 +75,7 @@ namespace EVRALIX.Project.Diagnostics
             if (NodeName.Equals("Test_ID"))
             {
                 // Text IDs map to integers through the loader, as Test.Import does.
-                ID = TestID = ProjectLoader.MainLoader?.SortedTestIDs.FindorAddID(reader.ReadTextNodeValue(NodeName) ?? string.Empty) ?? 0;
+                ID = TestID = ProjectLoader.MainLoader?.SortedTestIDs.FindorAddID(reader.ReadTextNodeValue(NodeName) ?? string.Empty, null) ?? 0;
             }
             else if (NodeName.Equals("Message"))
             {

@@ -688,6 +688,12 @@ namespace EVRALIX.Project.IDs
         public int HashCode { get; private set; }
         public object HashItem { get; private set; }
 
+        public IIDHashList(IIDListObject iidObject, int hashCode)
+        {
+            IDObjects = new List<IIDListObject> { iidObject };
+            HashCode = hashCode;
+        }
+
         /// <summary>
         /// Returns every object whose ID list equals the given list; an empty result means none
         /// matched.

@@ -97,7 +97,7 @@ namespace EVRALIX.Project.IDs
 
 		/// <summary>Finds the ID for the object with the specified DiagMLID. If DiagMLID does not yet
 		/// exist in the list, this function adds it.</summary>
-		public int FindorAddID(string diagMLID, object IDObject)
+		public int FindorAddID(string diagMLID, object IDObject = null)
 		{
 			// return 0 for an empty string
 			if (string.IsNullOrWhiteSpace(diagMLID))

@@ -17,7 +17,7 @@ public class InfoDescription : IDSISerializer, IXmlReader, IDisposable, ICompara
 
 	private InfoDescriptionSource? source;
 
-	private ItemContext context = ItemContext.None;
+	private ItemContext context = ItemContext.Object;
 	private string displayName = string.Empty;
 
 	private string description = string.Empty;
@@ -269,7 +269,7 @@ public class InfoDescription : IDSISerializer, IXmlReader, IDisposable, ICompara
 			writer.WriteElementString("Category", category);
 		}
 
-		if (context != ItemContext.None) {
+		if (context != ItemContext.Object) {
 			writer.WriteElementString("Context", context.ToXmlString());
 		}
 

@@ -1,7 +1,5 @@
 using EVRALIX.Enums;
 using EVRALIX.Project.Diagnostics;
-using EVRALIX.Project.Diagnostics.Descriptions;
-using EVRALIX.Project.Graphics;
 
 namespace EVRALIX.Project.Maintenance
 {

@@ -1,5 +1,4 @@
 using EVRALIX.Project.Diagnostics;
-using EVRALIX.Project.Diagnostics.Descriptions;
 using System.Collections.Generic;
 
 namespace EVRALIX.Project.Maintenance

@@ -492,7 +492,7 @@ namespace EVRALIX.Project.Maintenance
                 {
                     description = FaultGroupDescriptionFromRepairItems(design);
                 }
-                descriptionControl.SetSource(diagnostic, descriptionSource, description, useDefault: true);
+                descriptionControl.SetSource(diagnostic, descriptionSource, description, isRTF: true);
             }
             else
             {

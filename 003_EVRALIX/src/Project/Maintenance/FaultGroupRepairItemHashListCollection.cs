@@ -99,7 +99,7 @@ namespace EVRALIX.Project.Maintenance
         /// 12], target 9 stops at index 1 and merges there; target 10 stops at index 2 and is
         /// inserted before 12.
         /// </summary>
-        public void Add(FaultGroup faultGroup, EVRALIX.Project.Design.ProjectData design)
+        public void Add(FaultGroup faultGroup, EVRALIX.Project.ProjectData design)
         {
             int hashCode = faultGroup.RepairItemsHashCode;
             if (hashCode == 0)
@@ -154,7 +154,7 @@ namespace EVRALIX.Project.Maintenance
         /// Same sorted insert-or-merge as the single-group Add, applied from the last group to the
         /// first. A zero hash is not recalculated here.
         /// </summary>
-        public void Add(FaultGroupCollection faultGroupCollection, EVRALIX.Project.Design.ProjectData design)
+        public void Add(FaultGroupCollection faultGroupCollection, EVRALIX.Project.ProjectData design)
         {
             FaultGroup faultGroup;
             int groupCount = faultGroupCollection.Count;
@@ -243,7 +243,7 @@ namespace EVRALIX.Project.Maintenance
         /// matching hashes removes every loaded group. Walks backwards so removals do not skip
         /// entries.
         /// </summary>
-        public void ClearEmptyGroupsAndValidate(EVRALIX.Project.Design.ProjectData design, FaultGroupDefaults defaults, MessagesCollection allMessages)
+        public void ClearEmptyGroupsAndValidate(EVRALIX.Project.ProjectData design, FaultGroupDefaults defaults, MessagesCollection allMessages)
         {
             int count = _list.Count;
             while (--count >= 0)

@@ -225,7 +225,7 @@ namespace EVRALIX.Project.Overlays
 							if (isGroup)
 								Views[i].PaintSelected(layout, SelectionFillType.GroupItems);
 							else
-								Views[i].PaintSelected(layout, isAssembly ? SelectionFillType.AllAssemblyItems : SelectionFillType.AllSchematicItems);
+								Views[i].PaintSelected(layout, isAssembly ? SelectionFillType.Assembly : SelectionFillType.Component);
 						}
 				}
 		}

@@ -267,7 +267,7 @@ namespace EVRALIX.Project.Overlays
             AssociationView view = new AssociationView()
             {
                 // create the associated usage
-                Usages = { new Usage(UsageType.Undefined) }
+                Usages = { new Usage(UsageType.None, 0) }
             };
             association.Views.Add(view);
 
@@ -275,7 +275,7 @@ namespace EVRALIX.Project.Overlays
             view.Vectors.Add(new OverlayVector());
 
             // add new element to the view
-            layout.View?.Overlay?.Associations.Add(association);
+            layout.View?.Overlay?.Associations.Add(association, true);
 
             return association;
         }

@@ -1,11 +1,8 @@
 using System;
 using Avalonia.Media;
 using EVRALIX.Draw;
-using EVRALIX.Entities.Components;
-using EVRALIX.Extensions;
 using EVRALIX.Project.Layout;
 using EVRALIX.Project.Overlays.VectorElements;
-using EVRALIX.Basic;
 using SkiaSharp;
 using System.Collections.Generic;
 using System.Xml;
@@ -462,7 +459,7 @@ public sealed class AssociationView : IXmlReader, IXmlReaderPostProcessing
         // Guarantees at least one Usage after loading. An empty list is replaced by an Empty usage
         // with ID 0.
         if (Usages.Count == 0)
-            Usages.Add(new Usage(UsageType.Empty, 0));
+            Usages.Add(new Usage(UsageType.None, 0));
     }
     #endregion
 

@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using EVRALIX.Draw;
-using EVRALIX.Project.Controls;
 using EVRALIX.Project.Layout;
 using EVRALIX.Project.Overlays.VectorElements;
 using EVRALIX.Xml;

@@ -5,7 +5,6 @@ using EVRALIX.Workbench.PopupMessages;
 using EVRALIX.Xml;
 using EVRALIX.Views;
 using EVRALIX.Draw;
-using EVRALIX.Project.Console;
 using EVRALIX.Project.Types;
 using EVRALIX.Project.Layout;
 using EVRALIX.Project.Design;
@@ -79,7 +78,7 @@ namespace EVRALIX.Project.Overlays
                         OverwritePromptYesNo prompt = 
                             new OverwritePromptYesNo("Overlay Overwrite Confirmation", 
                             Path.GetFileName(Filename));
-                        if (prompt.ShowDialog(owner)!=null && prompt.Results == DialogResult.Yes) {
+                        if (prompt.ShowDialog(owner)!=null && prompt.Results == OverwritePromptYesNo.Overwrite.Yes) {
                             if (File.Exists(Filename)) {
                                 if (SaveBackup) {
                                     // The suffix is appended with no dot, so "page1.xml" becomes
@@ -331,7 +330,7 @@ namespace EVRALIX.Project.Overlays
             return false;
             }
 
-        public bool Contains(Message message) {
+        public bool Contains(EVRALIX.Workbench.PopupMessages.Message message) {
             return PopupMessages.Contains(message);            
             }
 

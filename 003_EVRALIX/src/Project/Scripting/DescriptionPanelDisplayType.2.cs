@@ -3,7 +3,6 @@ using System.ComponentModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 
 using EVRALIX.Enums;
-using EVRALIX.Utils;
 
 namespace EVRALIX.Project.Scripting
 {

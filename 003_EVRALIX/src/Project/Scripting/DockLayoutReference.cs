@@ -3,13 +3,9 @@ using Avalonia.Controls.Shapes;
 using Avalonia.Media;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.Messaging;
-using EVRALIX.Avalonia;
 using EVRALIX.Enums;
-using EVRALIX.Exceptions;
-using EVRALIX.MessengerMessages;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
-using RalneVel.Controls;
 using System.Diagnostics.CodeAnalysis;
 
 namespace EVRALIX.Project.Scripting

@@ -1,10 +1,7 @@
 using EVRALIX.Enums;
 using Avalonia.Controls;
 using Avalonia.Threading;
-using EVRALIX.Project.Models;
-using EVRALIX.Project.ViewModels;
 using EVRALIX.Xml;
-using EVRALIX.Project.Models.Mimic.Shapes;
 
 namespace EVRALIX.Project.Scripting
 {

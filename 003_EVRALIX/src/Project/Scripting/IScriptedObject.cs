@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel; 
 using CommunityToolkit.Mvvm.ComponentModel;
-using EVRALIX.Analysis.DFA;
 
 namespace EVRALIX.Project.Scripting
 {

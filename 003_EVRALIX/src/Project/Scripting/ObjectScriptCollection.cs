@@ -1,5 +1,4 @@
 using EVRALIX.Project.Diagnostics;
-using EVRALIX.Project.Employees;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Serialization;
 using EVRALIX.Project.Tests;

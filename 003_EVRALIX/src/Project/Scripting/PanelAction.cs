@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 
 using EVRALIX.Enums;
-using EVRALIX.Utils;
 
 namespace EVRALIX.Project.Scripting
 {

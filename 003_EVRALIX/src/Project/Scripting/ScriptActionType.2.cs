@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 
 using EVRALIX.Enums;
-using EVRALIX.Utils;
 
 namespace EVRALIX.Project.Scripting
 {

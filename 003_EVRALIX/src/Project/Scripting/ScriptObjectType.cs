@@ -2,17 +2,9 @@ using System;
 
 using CommunityToolkit.Mvvm.ComponentModel;
 
-using EVRALIX.Analysis.DFA;
-using EVRALIX.Analysis.Debug;
 using EVRALIX.Common;
-using EVRALIX.Entities;
-using EVRALIX.Entities.Design;
-using EVRALIX.Implement;
-using EVRALIX.Interactive;
 using EVRALIX.Project;
-using EVRALIX.Scripting;
-using EVRALIX.Standards.SAE.AS5117;
-using EVRALIX.Utils;
+using EVRALIX.Enums;
 
 namespace EVRALIX.Project.Scripting
 {

@@ -1,6 +1,4 @@
-using EVRALIX.Entities.Design;
 using EVRALIX.Project;
-using EVRALIX.Utils;
 using EVRALIX.Enums;
 
 namespace EVRALIX.Project.Scripting

@@ -1,5 +1,4 @@
 using System.Xml;
-using EVRALIX.Project.Common;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 

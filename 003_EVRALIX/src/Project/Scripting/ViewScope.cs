@@ -1,4 +1,3 @@
-using EVRALIX.Utils;
 using EVRALIX.Enums;
 
 namespace EVRALIX.Project.Scripting

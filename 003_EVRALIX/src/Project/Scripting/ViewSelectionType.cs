@@ -1,7 +1,6 @@
 using System.ComponentModel;
 
 using EVRALIX.Enums;
-using EVRALIX.Utils;
 
 namespace EVRALIX.Project.Scripting
 {

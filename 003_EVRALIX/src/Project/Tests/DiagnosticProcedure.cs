@@ -1,20 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EVRALIX.Diagnostics;
 using EVRALIX.Project.Diagnostics;
-using EVRALIX.Project.ExternalData;
-using EVRALIX.Project.Report;
-using EVRALIX.Project.Resources;
-using EVRALIX.Project.Serialization;
 using EVRALIX.Xml;
 using System.Xml;
 using System.Xml.Serialization;
-using static EVRALIX.Serialization.EVRALIXSizeofHelper;
 
-using static EVRALIX.ResourceStrings.ApStrings;
 
-using ApX = EVRALIX.Project.Xml.ActionProcedure;
 
 namespace EVRALIX.Project.Tests
 {

@@ -169,7 +169,7 @@ namespace EVRALIX.Project.Tests
             doc.FontTable.Add(new RtfFont("Wingdings"));
             StringBuilder LocationString = new StringBuilder();
 
-            RtfParagraphFormatting rftParagraphFormatting = new RtfParagraphFormatting(10.25f, RtfTextAlign.Both);
+            RtfParagraphFormatting rftParagraphFormatting = new RtfParagraphFormatting(10.25f, RtfTextAlign.Justified);
             RtfParagraphFormatting rftParagraphFormattingList = new RtfParagraphFormatting(10.25f, RtfTextAlign.Left);
 
             if (Procedure.Description.Length > 0)

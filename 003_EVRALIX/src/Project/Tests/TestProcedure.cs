@@ -1,13 +1,6 @@
-using EVRALIX.Calibration;
-using EVRALIX.Common.Interfaces.TestProcedures;
-using EVRALIX.ComponentDescriptors;
-using EVRALIX.Project.Assets;
-using EVRALIX.Project.History;
 using EVRALIX.Project.IDs;
-using EVRALIX.Project.Interfaces;
 using EVRALIX.Project.Tests.Implement;
 using EVRALIX.Project.Types;
-using EVRALIX.Project.Xml;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using System.Xml;

@@ -1,4 +1,3 @@
-using EVRALIX.Project.Xml;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EVRALIX.Common;
 using EVRALIX.Xml;
 using System.Xml;
 using EVRALIX.Project;

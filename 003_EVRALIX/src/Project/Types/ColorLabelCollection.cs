@@ -111,7 +111,7 @@ namespace EVRALIX.Project.Types
                                         SKColor color,
                                         bool isPipe,
                                         bool parentIsObject,
-                                        bool isWire)
+                                        bool isWire = false)
         {
             ColorLabel colorLabel;
             bool colorLabelFound = false;

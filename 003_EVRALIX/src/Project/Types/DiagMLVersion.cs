@@ -253,7 +253,7 @@ namespace EVRALIX.Project.Types
 			// Only a change to true is passed on, so resetting the tool does not clear this flag.
 			if (tool.UpdateRequired) UpdateRequired = true;
 		}
-		public void WriteXml(XmlWriter writer, string localName, bool updateDate)
+		public void WriteXml(XmlWriter writer, string localName, bool updateDate = false)
 		{
 			writer.WriteStartElement(localName);
 

@@ -226,7 +226,7 @@ namespace EVRALIX.Project.Types
                 SKColor textColor;
                 // The format's own text color applies only in tree view. Otherwise the color is
                 // chosen for contrast with the symbol.
-                if (layout.ViewMode == ViewModes.TreeView && !fmt.IsDefaultColor)
+                if (layout.ViewMode == DesignViewMode.DesignView && !fmt.IsDefaultColor)
                     textColor = fmt.TextColor;
                 else if (title.Blue * 0.11 + title.Green * 0.59 + title.Red * 0.3 < 80 && Symbol.Symbol.IsFilled())  //edge case for dark symbols
                     textColor = SKColors.White;

@@ -98,7 +98,7 @@ namespace EVRALIX.Project.Views
             }
         }
 
-        private DefaultViewType viewType = DefaultViewType.NA;
+        private DefaultViewType viewType = DefaultViewType.Design;
         /// <summary>
         ///		The type of View that is to be displayed in the PanelLayout.
         /// </summary>
@@ -114,7 +114,7 @@ namespace EVRALIX.Project.Views
             }
         }
 
-        private PanelType panelType = PanelType.None;
+        private PanelType panelType = PanelType.Unspecified;
         /// <summary>
         ///		The PanelType
         /// </summary>
@@ -148,7 +148,7 @@ namespace EVRALIX.Project.Views
             }
         }
 
-        private DockLocation location = DockLocation.NA;
+        private DockLocation location = DockLocation.Document;
         /// <summary>
         ///		The Location is where the PanelLayout display.
         /// </summary>
@@ -561,7 +561,7 @@ namespace EVRALIX.Project.Views
             // Every default panel starts docked at Bottom on screen 1 with AllSucceedingNodes
             // true. Saved settings then override the state and alignment derived from that
             // location.
-            PanelLayout viewDetails = new PanelLayout(panelName, 0, 0, DefaultViewType.Normal, panelType, 1, DockLocation.Bottom);
+            PanelLayout viewDetails = new PanelLayout(panelName, 0, 0, DefaultViewType.PanelView, panelType, 1, DockLocation.Bottom);
 
             // Restore the last ViewState from the workbench settings
             viewDetails.LoadLastPanelState();
@@ -573,7 +573,7 @@ namespace EVRALIX.Project.Views
         {
             // Here the caller's defaults, not the state derived from Bottom, apply when nothing
             // has been saved.
-            PanelLayout viewDetails = new PanelLayout(panelName, 0, 0, DefaultViewType.Normal, panelType, 1, DockLocation.Bottom);
+            PanelLayout viewDetails = new PanelLayout(panelName, 0, 0, DefaultViewType.PanelView, panelType, 1, DockLocation.Bottom);
 
             // Restore the last ViewState from the workbench settings
             viewDetails.LoadLastPanelState(defaultState, defaultAlignment);

@@ -283,7 +283,7 @@ namespace EVRALIX.Project.Views
 		{
 			// None never matches, even when a layout has PanelType None. Otherwise the first
 			// layout of that type is returned.
-			if (panelType == PanelType.None) return null;
+			if (panelType == PanelType.Unspecified) return null;
 			return views.Find(view => view.PanelType == panelType);
 		}
 

@@ -11,6 +11,7 @@ using EVRALIX.Project.Design;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Types;
 using EVRALIX.Project.Diagnostics;
+using EVRALIX.Project.Design.Suspects;
 using EVRALIX.Xml;
 
 namespace EVRALIX.Workbench.Defaults
@@ -798,7 +799,7 @@ namespace EVRALIX.Workbench.Defaults
             RtfDocument document,
             string text)
         {
-            RtfParagraphFormatting paragraphFormatting = new (10.25f, RtfTextAlign.Justify);
+            RtfParagraphFormatting paragraphFormatting = new (10.25f, RtfTextAlign.Justified);
 
             // The count check short-circuits before indexing, so an empty document never reads
             // Contents[-1].
@@ -883,7 +884,7 @@ namespace EVRALIX.Workbench.Defaults
             {
                 if(obj is SuspectItem suspect)
                 {
-                    string coverageItemValue = $"    • {suspect.Item.Name}";
+                    string coverageItemValue = $"    • {suspect.IItemObject.Name}";
                     var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);
                     rtfParagraph.Contents.Add(new RtfFormattedText(coverageItemValue, RtfCharacterFormatting.None, 0, 10.25f));
                     document.Contents.Add(rtfParagraph);
@@ -927,9 +928,9 @@ namespace EVRALIX.Workbench.Defaults
                 {
                     AddRootFailures(document, test, itemList.Children);
                 }
-                else if(obj is Failure failure)
+                else if(obj is FailureItem failure)
                 {
-                    string rootFailure = GetTestRootFailure(test, failure.FailureItem);
+                    string rootFailure = GetTestRootFailure(test, failure);
                     string value2 = $"    • {rootFailure}";
                     var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);
                     rtfParagraph.Contents.Add(new RtfFormattedText(value2, RtfCharacterFormatting.None, 0, 10.25f));
@@ -959,7 +960,7 @@ namespace EVRALIX.Workbench.Defaults
 
                 if(obj is ItemList itemList)
                 {
-                    string coverageItemValue = GetCoverageItemValue(test, itemList.Item);
+                    string coverageItemValue = GetCoverageItemValue(test, itemList.IItemObject);
                     value2 = "      " + token + token + coverageItemValue;
 
                     var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);
@@ -968,9 +969,9 @@ namespace EVRALIX.Workbench.Defaults
 
                     AddCoverageChildren(document, test, itemList.Children, level+1);
                 }
-                else if(obj is Failure failure)
+                else if(obj is FailureItem failure)
                 {
-                    string rootFailure = GetTestRootFailure(test, failure.FailureItem);
+                    string rootFailure = GetTestRootFailure(test, failure);
                     value2 = "      " + token + token + rootFailure;
 
                     var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);

@@ -113,7 +113,7 @@ namespace EVRALIX.Workbench.PopupMessages
             _overallWidth = 250;
             _captionTextColor = SKColors.Black;
             _captionBackgroundColor = SKColors.CornflowerBlue;
-            _captionJustification = TextJustification.Centered;
+            _captionJustification = TextJustification.Center;
             _captionFontName = "Arial";
             _captionFontSize = 10f;
             _messageTextColor = SKColors.Black;

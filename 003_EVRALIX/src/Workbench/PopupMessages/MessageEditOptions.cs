@@ -468,7 +468,7 @@ namespace EVRALIX.Workbench.PopupMessages
                                 foreach (ViewDetails viewDetails in diagnostic.AllViews)
                                 {
                                     // Object views are skipped, as are views without an overlay.
-                                    if (viewDetails.ViewType != ViewType.Object && // exclude object views
+                                    if (// no ViewDetailsType is an object view, so only the overlay is checked
                                         viewDetails.Overlay != null)
                                     {
                                         Overlay overlay = viewDetails.Overlay;
@@ -540,7 +540,7 @@ namespace EVRALIX.Workbench.PopupMessages
                 overlay.PopupMessages.Add(reference);
                 // Saves right away, but only when a reference was added; leaders added below are
                 // not saved here.
-                overlay.SaveXML(saveIfEmpty: false, forceSave: true, owner);
+                overlay.SaveXML(false, true, owner);
                 #endregion
 
 

@@ -407,7 +407,7 @@ namespace EVRALIX.Workbench.Session
                             {
                                 // Only diagnostic test and diagnostic procedure steps compete on
                                 // probability.
-                                if (cStep.Execution.ExecutionType != ExecutionType.DiagnosticTest && cStep.Execution.ExecutionType != ExecutionType.DiagnosticProcedure)
+                                if (cStep.Execution.ExecutionType != ExecutionType.Test && cStep.Execution.ExecutionType != ExecutionType.DiagnosticProcedure)
                                 {
                                     continue;
                                 }
@@ -793,7 +793,7 @@ namespace EVRALIX.Workbench.Session
                 _currentMainDiagnosis.DiagnosticProcedure.SetProcedureTestsAsUsed();
                 foreach (AbstractStep? step in _currentMainDiagnosis.DiagnosticProcedure.DetectionSteps)
                 {
-                    if (step != null && step.Execution.ExecutionType == ExecutionType.DiagnosticTest)
+                    if (step != null && step.Execution.ExecutionType == ExecutionType.Test)
                     {
                         if (step.Execution is TestExecution te && te.Test != null)
                         {
@@ -1689,7 +1689,7 @@ namespace EVRALIX.Workbench.Session
                     {
                         var Prompt = new OverwritePromptYesNo("Workbench Session Overwrite Confirmation", System.IO.Path.GetFileName(Filename));
                         var result = Prompt.ShowDialog(owner);
-                        if (result != null && Prompt.Results == PromptResult.Yes)
+                        if (result != null && Prompt.Results == OverwritePromptYesNo.Overwrite.Yes)
                         {
                             if (System.IO.File.Exists(Filename))
                             {
@@ -2583,7 +2583,7 @@ namespace EVRALIX.Workbench.Session
                 {
                     var Prompt = new OverwritePromptYesNo("Workbench Session Overwrite Confirmation", System.IO.Path.GetFileName(Filename));
                     var result = Prompt.ShowDialog(owner);
-                    if (result != null && Prompt.Results == PromptResult.Yes)
+                    if (result != null && Prompt.Results == OverwritePromptYesNo.Overwrite.Yes)
                     {
                         if (System.IO.File.Exists(Filename))
                         {
@@ -3341,7 +3341,7 @@ namespace EVRALIX.Workbench.Session
                 // any collection.
                 result = new TestResult(test, ResultBy.Unknown,
                     Result.Unknown, DateTimeEx.Empty,
-                    DateTimeEx.Empty);
+                    DateTimeEx.Empty, string.Empty, string.Empty, OutcomeType.Unknown);
             }
             return result;
         }
@@ -3582,14 +3582,14 @@ namespace EVRALIX.Workbench.Session
                 }
                 // Forward marking follows only diagnostic test steps. A step of another kind stops
                 // that branch, and the graph must be free of cycles.
-                if (step.NextPassStep != null && step.NextPassStep.Execution.ExecutionType == ExecutionType.DiagnosticTest)
+                if (step.NextPassStep != null && step.NextPassStep.Execution.ExecutionType == ExecutionType.Test)
                 {
                     SetStepInSequence(step.NextPassStep);
                 }
 
                 foreach (AbstractStep? failStep in step.NextFailSteps)
                 {
-                    if (failStep != null && failStep.Execution.ExecutionType == ExecutionType.DiagnosticTest)
+                    if (failStep != null && failStep.Execution.ExecutionType == ExecutionType.Test)
                     {
                         SetStepInSequence(failStep);
                     }

@@ -28,16 +28,16 @@ namespace EVRALIX.Controls.GridView.ViewSettings
         /// </summary>
         private static readonly GridContextItem[] _functionDetails =
         {
-            new GridContextItem ("Object", GridDataType.String,  ContextItemType.ItemDetails, isEnabled: true),
-            new GridContextItem ("Context", GridDataType.String,  ContextItemType.ItemDetails, isEnabled: true),
-            new GridContextItem ("Distribution", GridDataType.String,  ContextItemType.ItemDetails, isEnabled: true),
-            new GridContextItem("Fault Group Message", GridDataType.Boolean,  ContextItemType.ItemDetails, isEnabled : false, Draw.Colors.GreenYellow.ToSKColor(), new ComboBoxGridItem[]
+            new GridContextItem ("Object", GridDataType.String,  ContextItemType.ItemDetails, readOnly: true),
+            new GridContextItem ("Context", GridDataType.String,  ContextItemType.ItemDetails, readOnly: true),
+            new GridContextItem ("Distribution", GridDataType.String,  ContextItemType.ItemDetails, readOnly: true),
+            new GridContextItem("Fault Group Message", GridDataType.Boolean,  ContextItemType.ItemDetails, readOnly: false, Draw.Colors.GreenYellow.ToSKColor(), new ComboBoxGridItem[]
             {
                 new ComboBoxGridItem("True", true, Draw.Colors.GreenYellow.ToSKColor()),
                 new ComboBoxGridItem("False", false, Draw.Colors.LightBlue.ToSKColor())
             },
             typeof(bool)),
-            new GridContextItem ("Relative Failure Probability", GridDataType.Reliability, ContextItemType.ItemDetails,  isEnabled: true, Draw.Colors.NavajoWhite.ToSKColor())
+            new GridContextItem ("Relative Failure Probability", GridDataType.Reliability, ContextItemType.ItemDetails,  readOnly: true, Draw.Colors.NavajoWhite.ToSKColor())
         };
 
         /// <summary>
@@ -46,10 +46,10 @@ namespace EVRALIX.Controls.GridView.ViewSettings
         /// </summary>
         private static readonly GridContextItem[] _functionRelationships =
         {
-            new GridContextItem ("Failure Modes", GridDataType.String,  ContextItemType.ItemDetails,  isEnabled : true),
-            new GridContextItem ("Aspects", GridDataType.String,  ContextItemType.ItemDetails,  isEnabled : false),
-            new GridContextItem ("Dependent Ports", GridDataType.String,  ContextItemType.ItemDetails,  isEnabled : true),
-            new GridContextItem ("Parent Functions", GridDataType.String,  ContextItemType.ItemDetails,  isEnabled : true),
+            new GridContextItem ("Failure Modes", GridDataType.String,  ContextItemType.ItemDetails,  readOnly: true),
+            new GridContextItem ("Aspects", GridDataType.String,  ContextItemType.ItemDetails,  readOnly: false),
+            new GridContextItem ("Dependent Ports", GridDataType.String,  ContextItemType.ItemDetails,  readOnly: true),
+            new GridContextItem ("Parent Functions", GridDataType.String,  ContextItemType.ItemDetails,  readOnly: true),
         };
 
         #endregion Private Fields
@@ -215,7 +215,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 Header = "Output Function Abbreviation",
                 IsReadOnly = false,
                 MinWidth = 200,
-                Tag = new GridContextItem("Output Function Abbreviation", GridDataType.String, ContextItemType.ItemDetails, isEnabled: false, Draw.Colors.NavajoWhite.ToSKColor())
+                Tag = new GridContextItem("Output Function Abbreviation", GridDataType.String, ContextItemType.ItemDetails, readOnly: false, Draw.Colors.NavajoWhite.ToSKColor())
                 {
                     MinimumColumnWidth = 200,
                 },

@@ -43,24 +43,24 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             SKColor defaultColor = ColorsExtensions.ToSKColor(Colors.LightBlue);
             _portDetails = new GridContextItem[]
             {
-                new(name: "Object"          , dataType:GridDataType.String, contextItemType: ContextItemType.ItemDetails, visible: true),
-                new(name: "Object Context"  , dataType:GridDataType.String, contextItemType: ContextItemType.ItemDetails, visible: true),
-                new(name: "Object Type" , dataType:GridDataType.Enum, contextItemType: ContextItemType.ItemDetails, visible: true, defaultColor:defaultColor,
+                new(columnName: "Object"          , dataType:GridDataType.String, itemType: ContextItemType.ItemDetails, readOnly: true),
+                new(columnName: "Object Context"  , dataType:GridDataType.String, itemType: ContextItemType.ItemDetails, readOnly: true),
+                new(columnName: "Object Type" , dataType:GridDataType.Enum, itemType: ContextItemType.ItemDetails, readOnly: true, defaultColor:defaultColor,
                     comboBoxItems: [ new ComboBoxGridItem("Component", ObjectType.Component, ColorsExtensions.ToSKColor(Colors.LightGreen)),
                                      new ComboBoxGridItem("Assembly" , ObjectType.Assembly , ColorsExtensions.ToSKColor(Colors.Yellow)),
                                      new ComboBoxGridItem("IO Flag"  , ObjectType.IOFlag   , ColorsExtensions.ToSKColor(Colors.LightCyan)),
                                      new ComboBoxGridItem("Annotation", ObjectType.Annotation, ColorsExtensions.ToSKColor(Colors.LightGoldenrodYellow))
                                    ],
-                    typeName:typeof(ObjectType)),
-                new(name: "Flow Direction"  , dataType: GridDataType.Enum  , contextItemType: ContextItemType.ItemDetails, visible: true, defaultColor:ColorsExtensions.ToSKColor(Colors.LightCoral),
+                    valueType:typeof(ObjectType)),
+                new(columnName: "Flow Direction"  , dataType: GridDataType.Enum  , itemType: ContextItemType.ItemDetails, readOnly: true, defaultColor:ColorsExtensions.ToSKColor(Colors.LightCoral),
                      comboBoxItems: [ new ComboBoxGridItem("Input"        , PortType.Input        , ColorsExtensions.ToSKColor(Colors.LightCoral)),
                                       new ComboBoxGridItem("Output"       , PortType.Output       , ColorsExtensions.ToSKColor(Colors.LightGoldenrodYellow)),
                                       new ComboBoxGridItem("Bidirectional", PortType.Bidirectional, ColorsExtensions.ToSKColor(Colors.LightSkyBlue)),
                                       new ComboBoxGridItem("Control"      , PortType.Control      , ColorsExtensions.ToSKColor(Colors.AliceBlue)),
                                       new ComboBoxGridItem("Unused"       , PortType.Unused       , ColorsExtensions.ToSKColor(Colors.WhiteSmoke))
                                     ],
-                    typeName:typeof(PortType)),
-                new(name: "Net"             , dataType: GridDataType.String, contextItemType: ContextItemType.ItemDetails, visible: true, defaultColor: defaultColor),
+                    valueType:typeof(PortType)),
+                new(columnName: "Net"             , dataType: GridDataType.String, itemType: ContextItemType.ItemDetails, readOnly: true, defaultColor: defaultColor),
 
             };
         }
@@ -121,8 +121,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
             // This item describes the Port Name column for filtering and editing. It is created
             // with visible false, and only its Tag links it to the grid column.
-            var infoColumn = new GridContextItem(name: "Port Name", dataType: GridDataType.String,
-                                              contextItemType: ContextItemType.ItemDetails, visible: false,
+            var infoColumn = new GridContextItem(columnName: "Port Name", dataType: GridDataType.String,
+                                              itemType: ContextItemType.ItemDetails, readOnly: false,
                                               defaultColor:ColorsExtensions.ToSKColor(Colors.LightBlue) )
             { MinimumColumnWidth = 200 };
             // Port Name must be added before BuildGridColumns so that it stays at index 0.
@@ -155,7 +155,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             // current hierarchy object's ParentID contributes all of its ports.
             if (selectedObjects.HierDataIsSelected)
             {
-                foreach (Design.Item item1 in design.Items)
+                foreach (Project.Design.Item item1 in design.Items)
                 {
                     if (item1.HierID == selectedObjects.CurrentHierDataObject?.ParentID)
                     {
@@ -176,7 +176,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         }
                         else
                         {
-                            foreach (Design.Port item2 in item1.Ports)
+                            foreach (Project.Design.Port item2 in item1.Ports)
                             {
                                 if (!ports.Contains(item2))
                                 {
@@ -207,7 +207,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             // under the current hierarchy parent.
             if (selectedObjects.AllComponents || selectedObjects.AllAssemblies)
             {
-                foreach (Design.Item item3 in design.Items)
+                foreach (Project.Design.Item item3 in design.Items)
                 {
                     if (item3.HierID != selectedObjects.CurrentHierDataObject?.ParentID)
                     {
@@ -230,7 +230,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     {
                         foreach (ItemObject obj in item3.Objects)
                         {
-                            foreach (Design.Port port in obj.Ports)
+                            foreach (Project.Design.Port port in obj.Ports)
                             {
                                 if (!ports.Contains(port))
                                 {
@@ -241,7 +241,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     }
                     else
                     {
-                        foreach (Design.Port item4 in item3.Ports)
+                        foreach (Project.Design.Port item4 in item3.Ports)
                         {
                             if (!ports.Contains(item4))
                             {
@@ -257,7 +257,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     if (@object is FunctionalObject functionalObject)
                     {
-                        foreach (Design.Port port in functionalObject.Ports)
+                        foreach (Project.Design.Port port in functionalObject.Ports)
                         {
                             if (!ports.Contains(port))
                             {
@@ -317,9 +317,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     IItemObject? parentObject = function.ParentItemObject;
                     if (parentObject == null) { continue; }
-                    foreach (DepPortID item in function.DepPortIDs)
+                    foreach (DepPortID depPortID in function.DepPortIDs)
                     {
-                        foreach (int parentPortID in item.ParentPortIDs)
+                        foreach (int parentPortID in depPortID.ParentPortIDs)
                         {
                             Port? port = parentObject.Ports.Find(parentPortID);
                             if (port != null && !ports.Contains(port))
@@ -337,7 +337,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             List<object> rowMap = new(num);
             for (int y = 0; y < num; y++)
             {
-                Design.Port port2 = ports[y];
+                Project.Design.Port port2 = ports[y];
 
                 // Rows that fail the filter are left out of both list and rowMap, so the two stay
                 // the same length and entry i of rowMap is the port behind row i.
@@ -363,11 +363,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                 array[x+2] = port2.ParentObject != null ? port2.ParentObject.Name : "<Unknown Object>";
                                 break;
                             case "Object Context":
-                                if (port2.ParentObject is Design.IItemObject itemObject7)
+                                if (port2.ParentObject is Project.Design.IItemObject itemObject7)
                                 {
                                     array[x+2] = itemObject7.GetContext();
                                 }
-                                else if (port2.ParentObject is Design.IoObject ioObject5)
+                                else if (port2.ParentObject is Project.Design.IoObject ioObject5)
                                 {
                                     array[x+2] = ioObject5.Context;
                                 }
@@ -379,15 +379,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                 }
                                 break;
                             case "Object Type":
-                                if (port2.ParentObject is Design.IItemObject)
+                                if (port2.ParentObject is Project.Design.IItemObject)
                                 {
                                     array[x+2] = ObjectType.Component;
                                 }
-                                else if (port2.ParentObject is Design.ItemObject)
+                                else if (port2.ParentObject is Project.Design.ItemObject)
                                 {
                                     array[x+2] = ObjectType.Component;
                                 }
-                                else if (port2.ParentObject is Design.IoObject)
+                                else if (port2.ParentObject is Project.Design.IoObject)
                                 {
                                     array[x+2] = ObjectType.IOFlag;
                                 }
@@ -455,11 +455,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     // Object>" text that FillGrid shows in the cell.
                     return port2.ParentObject?.Name?.Contains(filterStr, StringComparison.CurrentCultureIgnoreCase) ?? "<Unknown Object>".Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
                 case "Object Context":
-                    if (port2.ParentObject is Design.IItemObject itemObject7)
+                    if (port2.ParentObject is Project.Design.IItemObject itemObject7)
                     {
                         return itemObject7.GetContext().Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
                     }
-                    if (port2.ParentObject is Design.IoObject ioObject5)
+                    if (port2.ParentObject is Project.Design.IoObject ioObject5)
                     {
                         return ioObject5.Context.Contains(filterStr, StringComparison.InvariantCultureIgnoreCase);
                     }
@@ -468,11 +468,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     return true;
                 case "Object Type":
                     ObjectType type = ObjectType.Unknown;
-                    if (port2.ParentObject is Design.ItemObject)
+                    if (port2.ParentObject is Project.Design.ItemObject)
                     {
                         type = ObjectType.Component;
                     }
-                    else if (port2.ParentObject is Design.IoObject)
+                    else if (port2.ParentObject is Project.Design.IoObject)
                     {
                         type = ObjectType.IOFlag;
                     }

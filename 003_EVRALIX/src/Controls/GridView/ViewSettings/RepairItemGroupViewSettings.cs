@@ -90,7 +90,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
         {
             if (value is Project.Maintenance.MainType mainType)
             {
-                return mainType.ToDisplayString();
+                return mainType.ToDisplayValue();
             }
             return "<Unknown Value>";
         }
@@ -189,12 +189,12 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     case "Repair Item Group Details":
                         {
-                            AbstractViewSettings.AddRemoveChildren(node, RepairItemGroupViewSettings._faultGroupsDetails);
+                            AddRemoveChildren(node, RepairItemGroupViewSettings._faultGroupsDetails);
                             break;
                         }
                     case "Repair Item Group Relationships":
                         {
-                            AbstractViewSettings.AddRemoveChildren(node, RepairItemGroupViewSettings._faultGroupRelationships);
+                            AddRemoveChildren(node, RepairItemGroupViewSettings._faultGroupRelationships);
                             break;
                         }
                     case "Repair Item Group Attributes":
@@ -210,7 +210,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                 }
                                 valueTemplates1.Add(attribute);
                             }
-                            AbstractViewSettings.AddAttributeChildren(node, valueTemplates1, design);
+                            AddAttributeChildren(node, valueTemplates1, design);
                             break;
                         }
                     default:

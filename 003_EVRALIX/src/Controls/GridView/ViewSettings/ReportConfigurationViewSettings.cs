@@ -104,7 +104,7 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
         GridContextItem item = new GridContextItem("Report Name", GridDataType.String, ContextItemType.ItemDetails, false, Colors.Pink.ToSKColor()) { MinimumColumnWidth = 200 };
         DataGridTextColumn col = new DataGridTextColumn
         {
-            Header = "Report Name", IsReadOnly = true, MinWidth = 200, Binding = new Binding("Values[0]", BindingMode.TwoWay), Tag = item
+            Header = "Report Name", IsReadOnly = true, MinWidth = 200, Binding = new Binding("Values[0]") { Mode = BindingMode.TwoWay }, Tag = item
         };
         gridView.Columns.Add(col);
         BuildGridColumns(gridView);

@@ -92,7 +92,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
         private static string MainTypeToDisplayString(object value)
         {
             if (value is MainType type)
-                return type.ToDisplayString();
+                return type.ToDisplayValue();
             return "<Unknown Value>";
         }
 

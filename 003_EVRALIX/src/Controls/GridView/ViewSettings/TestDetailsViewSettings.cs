@@ -709,7 +709,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                         // back to the stored ParameterBehavior; the cell stays
                                         // editable in all three branches. Otherwise the stored
                                         // value is shown read-only.
-                                        if(tester.ParameterBehaviorSource == ParameterBehaviorSource.Test)
+                                        if(tester.ParameterBehaviorSource == ParameterBehaviorSource.DefinedByAttribute)
                                         {
                                             var attribute = test.Attributes.FindAttibuteByName(tester.ParameterAttribute);
                                             var currentValue = string.Empty;
@@ -1338,9 +1338,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         {
                             foreach (var item in contextItem.ComboBoxItems)
                             {
-                                if (item is ViewPanelLayout layout2 && layout2.Name.Equals(vplString))
+                                if (item.Value is ViewPanelLayout layout2 && layout2.Name.Equals(vplString))
                                 {
-                                    dynamicRow.UpdateValue(columnName, item);
+                                    dynamicRow.UpdateValue(columnName, layout2);
                                     break;
                                 }
                             }

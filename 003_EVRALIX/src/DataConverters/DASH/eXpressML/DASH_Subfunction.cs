@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using EVRALIX.Project;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Maintenance;
 using EVRALIX.Project.Tests;
@@ -261,7 +262,7 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
                         {
                             DecisionPath decision_path = new DecisionPath(
                                 "TestOutcome", string.Empty,
-                                DecisionOperator.EqualTo, outcome.Name);
+                                DecisionOperator.EQ, outcome.Name);
 
                             // A fail step is matched to an outcome by comparing PriorStepOutcomeID
                             // with the outcome name. Outcomes that have no matching step are

@@ -358,7 +358,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             }
 
             //Is the converter setting for suspect updates - none
-            if (Converter.SuspectUpdateSettings.SuspectUpdates == SuspectUpdateType.None)
+            if (Converter.SuspectUpdateSettings.SuspectUpdates == SuspectUpdateType.Manual)
             {
                 return;
             }

@@ -92,7 +92,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
                     for (int i = 0; i < count; i++)
                     {
-                        _ = reader.Reader.MoveToAttribute(i);
+                        reader.Reader.MoveToAttribute(i);
 
                         if (reader.Reader.Name.Equals("macro_result"))
                         {
@@ -122,7 +122,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             // DescriptionText; the macro itself stays set.
             if (!string.IsNullOrWhiteSpace(FaultMacro))
             {
-                Conditions.Add(new Condition(ConditionOperator.EQUAL, FaultMacro, MacroResult.ToString().ToUpper(),string.Empty));
+                Conditions.Add(new Condition(ConditionOperator.EQ, FaultMacro, MacroResult.ToString().ToUpper(),string.Empty));
             }
         }
 

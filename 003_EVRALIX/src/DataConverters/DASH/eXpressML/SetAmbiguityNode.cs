@@ -283,7 +283,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             // node without connecting it to any path.
             PathNode nextNodePath = new PathNode();
             SetAmbiguityNode node = new(suspects, faultCode, nextID, string.Empty, ref nextNodePath);
-            _ = shapes.Add(node);
+            shapes.Add(node);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace EVRALIX.Project.Design.symbols
 	public class DefaultVector : SymbolShape
 	{
 		public DefaultVector()
-			: base(ShapeType.Frame, FillType.Filled, OutlineType.Tight)
+			: base(ShapeType.Frame, FillType.Foreground, OutlineType.Foreground)
 		{
 			// The two corner points span the full 0 to 10000 symbol space that AdjustedX and
 			// AdjustedY scale into the view.

@@ -1,5 +1,3 @@
-using EVRALIX.Dlg.msg;
-using EVRALIX.Project.Communications;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Diagnostics.Dynamic.Enums;
 using EVRALIX.Project.IDs;

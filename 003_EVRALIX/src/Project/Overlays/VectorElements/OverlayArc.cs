@@ -17,8 +17,8 @@ public sealed partial class OverlayArc : AbstractVectorElement, IDSISerializer {
 	/// before it reaches here.
 	/// </summary>
 	private SKRect rectangle;
-	private readonly float startAngle; /* In degrees float.*/
-	private readonly float sweepAngle;/* In degrees float.*/
+	private float startAngle; /* In degrees float.*/
+	private float sweepAngle;/* In degrees float.*/
 
 	/// <summary>
 	/// Setting an equal rectangle leaves UpdateRequired untouched, so repeated identical temp
@@ -141,7 +141,7 @@ public sealed partial class OverlayArc : AbstractVectorElement, IDSISerializer {
 			else {
 				// Temp points keep the rectangle following the cursor, and only a committed second
 				// point finishes creation.
-				Rectangle = editPoint.FloatFromDiagonal(p);
+				Rectangle = RectangleExtensions.FloatFromDiagonal(editPoint, p);
 				if (!IsTempPoint) {
 					EndEditing();
 				}
@@ -181,35 +181,35 @@ public sealed partial class OverlayArc : AbstractVectorElement, IDSISerializer {
 	/// the handle's side.
 	/// </summary>
 	public void MoveTopLeftPoint(SKPoint point) {
-		Rectangle = point.FloatFromDiagonal(new SKPoint(rectangle.Right, rectangle.Bottom));
+		Rectangle = RectangleExtensions.FloatFromDiagonal(point, new SKPoint(rectangle.Right, rectangle.Bottom));
 	}
 
 	public void MoveTopRightPoint(SKPoint point) {
-		Rectangle = point.FloatFromDiagonal(new SKPoint(rectangle.Left, rectangle.Bottom));
+		Rectangle = RectangleExtensions.FloatFromDiagonal(point, new SKPoint(rectangle.Left, rectangle.Bottom));
 	}
 
 	public void MoveBottomLeftPoint(SKPoint point) {
-		Rectangle = point.FloatFromDiagonal(new SKPoint(rectangle.Right, rectangle.Top));
+		Rectangle = RectangleExtensions.FloatFromDiagonal(point, new SKPoint(rectangle.Right, rectangle.Top));
 	}
 
 	public void MoveBottomRightPoint(SKPoint point) {
-		Rectangle = point.FloatFromDiagonal(new SKPoint(rectangle.Left, rectangle.Top));
+		Rectangle = RectangleExtensions.FloatFromDiagonal(point, new SKPoint(rectangle.Left, rectangle.Top));
 	}
 
 	public void MoveX1(float x1) {
-		Rectangle = new SKPoint(x1, rectangle.Top).FloatFromDiagonal(new SKPoint(rectangle.Right, rectangle.Bottom));
+		Rectangle = RectangleExtensions.FloatFromDiagonal(new SKPoint(x1, rectangle.Top), new SKPoint(rectangle.Right, rectangle.Bottom));
 	}
 
 	public void MoveX2(float x2) {
-		Rectangle = new SKPoint(x2, rectangle.Top).FloatFromDiagonal(new SKPoint(rectangle.Left, rectangle.Bottom));
+		Rectangle = RectangleExtensions.FloatFromDiagonal(new SKPoint(x2, rectangle.Top), new SKPoint(rectangle.Left, rectangle.Bottom));
 	}
 
 	public void MoveY1(float y1) {
-		Rectangle = new SKPoint(rectangle.Left, y1).FloatFromDiagonal(new SKPoint(rectangle.Right, rectangle.Bottom));
+		Rectangle = RectangleExtensions.FloatFromDiagonal(new SKPoint(rectangle.Left, y1), new SKPoint(rectangle.Right, rectangle.Bottom));
 	}
 
 	public void MoveY2(float y2) {
-		Rectangle = new SKPoint(rectangle.Left, y2).FloatFromDiagonal(new SKPoint(rectangle.Right, rectangle.Top));
+		Rectangle = RectangleExtensions.FloatFromDiagonal(new SKPoint(rectangle.Left, y2), new SKPoint(rectangle.Right, rectangle.Top));
 	}
 
 
@@ -270,6 +270,24 @@ public sealed partial class OverlayArc : AbstractVectorElement, IDSISerializer {
 
 	public override SKRect GetBounds() {
 		return rectangle;
+	}
+
+	static readonly short FILEVER = 100;
+
+	public void Read(ProjectReader reader) {
+		reader.ReadInt16(); // file version
+		rectangle = reader.ReadRectangle();
+		startAngle = reader.ReadSingle();
+		sweepAngle = reader.ReadSingle();
+	}
+
+	public int Write(ProjectWriter writer) {
+		writer.Write(FILEVER);
+		writer.Write(rectangle);
+		writer.Write(startAngle);
+		writer.Write(sweepAngle);
+		// 2-byte version, four floats of rectangle, two angle floats.
+		return 26;
 	}
 
 }

@@ -211,4 +211,13 @@ public sealed partial class OverlayCurve : AbstractVectorElement, IXmlReader {
 		return false;
 	}
 
+	/// <summary>
+	/// The bounds of the drawn spline; empty when there are fewer than two points.
+	/// </summary>
+	public override SKRect GetBounds() {
+		using var path = new SKPath();
+		AddVectorToPath(path);
+		return path.Bounds;
+	}
+
 }

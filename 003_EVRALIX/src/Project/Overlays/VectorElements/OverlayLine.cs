@@ -1,7 +1,5 @@
 using Avalonia;
 using EVRALIX.Draw;
-using EVRALIX.Logging;
-using EVRALIX.PluginHandling;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using SkiaSharp;

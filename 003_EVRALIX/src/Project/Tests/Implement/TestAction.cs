@@ -1,5 +1,4 @@
 using EVRALIX.Project.Tests.Implement.Details;
-using EVRALIX.Project.Tests.Measurements;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using System.Xml;

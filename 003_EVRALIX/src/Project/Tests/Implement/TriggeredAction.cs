@@ -1,4 +1,3 @@
-using EVRALIX.Project.Data.Tests;
 using EVRALIX.Project.Tests.Implement.Details;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;

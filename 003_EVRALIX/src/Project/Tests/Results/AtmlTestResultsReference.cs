@@ -1,5 +1,3 @@
-using EVRALIX.Project.Definitions;
-using EVRALIX.Project.Interfaces;
 using EVRALIX.Xml;
 using System.Xml;
 

@@ -79,6 +79,13 @@ namespace EVRALIX.Project.Tests.Results
 
         readonly static short EmbeddedFILEVER = 100;
 
+        public override void ReadEmbeddedFormat(ProjectReader reader)
+        {
+            base.ReadEmbeddedFormat(reader);
+            reader.ReadInt16(); // embedded version
+            _overrideFileMatchType = reader.ReadBoolean();
+        }
+
         public override int WriteEmbeddedFormat(ProjectWriter writer)
         {
             int written = base.WriteEmbeddedFormat(writer);

@@ -1,4 +1,3 @@
-using EVRALIX.Project.Interfaces;
 using EVRALIX.Project.Types;
 
 namespace EVRALIX.Project.Tests.Results

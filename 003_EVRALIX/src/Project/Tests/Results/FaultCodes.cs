@@ -1,4 +1,3 @@
-using EVRALIX.Project.Interfaces;
 
 namespace EVRALIX.Project.Tests.Results
 {

@@ -1,4 +1,3 @@
-using EVRALIX.Project.Definitions;
 using EVRALIX.Project.Tests.Results;
 using MsBox.Avalonia;
 using System;

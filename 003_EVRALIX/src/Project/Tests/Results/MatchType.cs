@@ -1,4 +1,3 @@
-using EVRALIX.Common.ResultsLibrary;
 using EVRALIX.Enums;
 using System;
 using System.Reflection;

@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+
 namespace EVRALIX.Project.Tests.Results
 {
-    public class TestMatches
+    /// <summary>
+    /// The tests that one results key matches.
+    /// </summary>
+    public class TestMatches : List<Test>
     {
     }
 }

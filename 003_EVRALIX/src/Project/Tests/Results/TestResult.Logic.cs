@@ -1,6 +1,5 @@
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
-using EVRALIX.Project.Tests.Data;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Utility;

@@ -1,6 +1,5 @@
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Tests;
-using EVRALIX.Project.Tests.Data;
 using EVRALIX.Xml;
 using EVRALIX.Serialization;
 using EVRALIX.Utility;

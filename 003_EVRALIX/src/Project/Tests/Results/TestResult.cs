@@ -1,7 +1,6 @@
 using EVRALIX.Events;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Tests;
-using EVRALIX.Project.Tests.Data;
 using EVRALIX.Serialization;
 using EVRALIX.Utility;
 using EVRALIX.Xml;

@@ -254,7 +254,7 @@ public class TestResults : IXmlReader, IEnumerable<TestResult>,
             result = new TestResult(test.Test, ResultBy.Guided,
                 test.IsPassing ? Result.Pass : Result.Fail,
                 DateTime.Now, DateTime.Now,
-                string.Empty, string.Empty, OutcomeType.Test)
+                string.Empty, string.Empty, OutcomeType.Sequence)
             { Test_ID = test.Name };
         }
         else
@@ -268,7 +268,7 @@ public class TestResults : IXmlReader, IEnumerable<TestResult>,
                     result = new TestResult(test.Test, ResultBy.Guided,
                         test.IsPassing ? Result.Pass : Result.Fail,
                         DateTime.Now, DateTime.Now,
-                        string.Empty, string.Empty, OutcomeType.Test)
+                        string.Empty, string.Empty, OutcomeType.Sequence)
                     { Test_ID = id };
                 }
             }
@@ -284,7 +284,7 @@ public class TestResults : IXmlReader, IEnumerable<TestResult>,
                 bool isFailure = tests.Contains(result.Test.ID);
                 if (isFailure)
                 {
-                    result.SetResult(Result.Fail, OutcomeType.Test, false);
+                    result.SetResult(Result.Fail, OutcomeType.Sequence, false);
                 }
                 Add(result);
             }
@@ -907,7 +907,7 @@ public class TestResults : IXmlReader, IEnumerable<TestResult>,
                 if (OverwritePrompt)
                 {
                     OverwritePromptYesNo dlg = new (Path.GetFileName(Filename));
-                    if (dlg.ShowDialog(owner) != null && dlg.Results == OverwriteButtons.Yes)
+                    if (dlg.ShowDialog(owner) != null && dlg.Results == OverwritePromptYesNo.Overwrite.Yes)
                     {
                         if (File.Exists(Filename))
                         {

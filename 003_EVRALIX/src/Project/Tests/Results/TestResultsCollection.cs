@@ -7,7 +7,6 @@ using System.Dynamic;
 using System.Linq;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
-using EVRALIX.Workbench.Results;
 
 namespace EVRALIX.Project.Tests.Results
 {

@@ -137,7 +137,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
             // When no icon is set, this falls back to no icon at a small size.
             message.Icon = Message.Icon?.Icon ?? MessageIcon.None;
             message.IconFile = Message.Icon?.File ?? string.Empty;
-            message.IconSize = Message.Icon?.Size ?? IconSize.Small16;
+            message.IconSize = Message.Icon?.Size ?? IconSize.Size16X16;
             message.MessageBackgroundColor = new SKColor(Message.BackgroundColor.R, Message.BackgroundColor.G, Message.BackgroundColor.B, Message.BackgroundColor.A);
             message.MessageFontName = Message.FontName;
             message.MessageFontSize = Message.FontSize;

@@ -1,0 +1,34 @@
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
+using EVRALIX.DataConverters.MSWordReports;
+using EVRALIX.DataConverters.MSWordReports.DataFields;
+using EVRALIX.Xml;
+using Xunit;
+
+namespace DesignViewer.Tests.DataConverters;
+
+public class TRDDefinitionTests
+{
+    [Fact]
+    public void ReportScriptIsWrittenInSortOrderAndReadBack()
+    {
+        var definition = new TRDDefinition(1, "Report", "Maintenance report", null);
+        definition.Script.Add(new ScriptItem(2, "Body", "body.docx"));
+        definition.Script.Add(new ScriptItem(1, "Cover", "cover.docx"));
+
+        var xml = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(xml))
+            definition.WriteXml(writer);
+
+        XElement root = XDocument.Parse(xml.ToString()).Root!;
+        Assert.Equal("Report", root.Element("Name")!.Value);
+        Assert.Equal(new[] { "Cover", "Body" },
+            root.Element("Script")!.Elements("Field").Select(f => f.Element("Name")!.Value));
+
+        using var reader = new MlReader(XmlReader.Create(new StringReader(xml.ToString())));
+        TRDDefinition loaded = reader.ReadClassData<TRDDefinition>("TRDDefinition");
+        Assert.Equal("Maintenance report", loaded.Description);
+        Assert.Equal(new[] { "cover.docx", "body.docx" }, loaded.Script.Select(s => s.Filename));
+    }
+}

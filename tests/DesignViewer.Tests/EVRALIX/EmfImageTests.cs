@@ -1,0 +1,83 @@
+using System.IO;
+using EVRALIX.Draw.EMF;
+using EVRALIX.Draw.EMF.GDI;
+using SkiaSharp;
+using Xunit;
+
+namespace DesignViewer.Tests.EvralixLib;
+
+public class EmfImageTests
+{
+    /// <summary>
+    /// An enhanced metafile as [MS-EMF] lays it out: an 88-byte header, then the given records,
+    /// then EMR_EOF; the header counts every record and byte.
+    /// </summary>
+    private static byte[] Metafile(params byte[][] records)
+    {
+        var body = new MemoryStream();
+        foreach (var r in records) body.Write(r);
+        body.Write(Record(14, 0, 0, 20));                     // EMR_EOF
+        int records_ = records.Length + 2, bytes = 88 + (int)body.Length;
+        var file = new MemoryStream();
+        var w = new BinaryWriter(file);
+        w.Write(1u); w.Write(88u);                            // EMR_HEADER, size
+        foreach (int v in new[] { 0, 0, 63, 63, 0, 0, 1667, 1667 }) w.Write(v); // bounds, frame
+        w.Write(0x464D4520u); w.Write(0x10000u);              // " EMF", version
+        w.Write(bytes); w.Write(records_);
+        w.Write((ushort)2); w.Write((ushort)0);               // handles, reserved
+        w.Write(0u); w.Write(0u); w.Write(0u);                // description, palette
+        foreach (int v in new[] { 1024, 768, 270, 203 }) w.Write(v); // device pixels, millimetres
+        w.Write(body.ToArray());
+        return file.ToArray();
+    }
+
+    private static byte[] Record(uint type, params int[] values)
+    {
+        var m = new MemoryStream();
+        var w = new BinaryWriter(m);
+        w.Write(type);
+        w.Write(8 + 4 * values.Length);
+        foreach (int v in values) w.Write(v);
+        return m.ToArray();
+    }
+
+    private static SKBitmap Draw(byte[] emf)
+    {
+        using var image = new EMFImage(new MemoryStream(emf));
+        var bitmap = new SKBitmap(64, 64);
+        using var canvas = new SKCanvas(bitmap);
+        canvas.Clear(SKColors.White);
+        image.Paint(canvas);
+        return bitmap;
+    }
+
+    // Solid red brush as object 1, selected with the null pen, filling (10,10)-(50,40).
+    private static readonly byte[][] RedRectangle =
+    {
+        Record(39, 1, 0, 0x0000FF, 0),                        // EMR_CREATEBRUSHINDIRECT: BS_SOLID, red COLORREF
+        Record(37, 1),                                        // EMR_SELECTOBJECT brush
+        Record(37, unchecked((int)0x80000008)),               // EMR_SELECTOBJECT NULL_PEN
+        Record(43, 10, 10, 50, 40),                           // EMR_RECTANGLE
+    };
+
+    [Fact]
+    public void FilledRectangleIsReadAndDrawn()
+    {
+        using var image = new EMFImage(new MemoryStream(Metafile(RedRectangle)));
+        Assert.NotNull(image.Header);
+        Assert.Contains(image.Records, r => r.RecordType == RecordType.EMR_RECTANGLE);
+
+        using SKBitmap bitmap = Draw(Metafile(RedRectangle));
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(30, 25));
+        Assert.Equal(SKColors.White, bitmap.GetPixel(5, 5));
+        Assert.Equal(SKColors.White, bitmap.GetPixel(55, 45));
+    }
+
+    [Fact]
+    public void UnknownRecordIsSkippedAndTheRestStillDraws()
+    {
+        byte[][] records = { Record(0x7FFF, 1, 2, 3, 4), RedRectangle[0], RedRectangle[1], RedRectangle[2], RedRectangle[3] };
+        using SKBitmap bitmap = Draw(Metafile(records));
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(30, 25));
+    }
+}

@@ -1,0 +1,97 @@
+using EVRALIX.Project;
+using EVRALIX.Project.Design;
+using EVRALIX.Xml;
+using Xunit;
+
+namespace DesignViewer.Tests.Project;
+
+public class ProjectDataTests
+{
+    private static readonly string Sample = Path.Combine(AppContext.BaseDirectory, "Project", "Data", "PumpStation.xml");
+
+    /// <summary>Loads the shipped DiagML file, failing on any error the loader reports.</summary>
+    private static ProjectData LoadSample()
+    {
+        var errors = new List<string>();
+        ErrorMessages.ErrorHandler = (message, title) => errors.Add(title + ": " + message);
+        try
+        {
+            ProjectData design = ProjectData.LoadXML(Sample);
+            Assert.Empty(errors);
+            Assert.NotNull(design);
+            return design;
+        }
+        finally
+        {
+            ErrorMessages.ErrorHandler = null;
+        }
+    }
+
+    private static void AssertPumpStation(ProjectData design)
+    {
+        Assert.Equal("Pump Station", design.Name);
+        Assert.Equal(new[] { "Pump Station", "Pump", "Valve" }, design.Items.Select(i => i.Name));
+
+        Item pump = design.Items.Find(1001);
+        Assert.Equal(1000, pump.Parent_Item_ID);
+        Assert.Equal("Outlet", Assert.Single(pump.Ports).Name);
+        Assert.Equal("Inlet", Assert.Single(design.Items.Find(1002).Ports).Name);
+
+        Net line = Assert.Single(design.Nets);
+        Assert.Equal("Water Line", line.Name);
+        Assert.Equal(new[] { "Outlet", "Inlet" }, line.Ports.Select(p => p.Name).OrderByDescending(n => n));
+        Assert.All(line.Ports, p => Assert.Equal(line.ID, p.NetID));
+
+        TestProcedure procedure = Assert.Single(design.TestProcedures);
+        Assert.Equal("Check Flow", procedure.Name);
+        Assert.Equal(procedure.ID, Assert.Single(design.Tests).TestProcedure_ID);
+
+        // The two parts sit in the hierarchy of the assembly that holds them.
+        Assert.NotNull(design.HierDataCollection.Find(1000));
+    }
+
+    [Fact]
+    public void LoadXmlReadsTheDiagMLDesign()
+    {
+        AssertPumpStation(LoadSample());
+    }
+
+    [Fact]
+    public void SaveThenLoadGivesBackTheDesign()
+    {
+        ProjectData design = LoadSample();
+        string file = Path.Combine(Path.GetTempPath(), "PumpStation-" + Guid.NewGuid().ToString("N") + ".pd");
+        try
+        {
+            design.Save(file, false, false);
+            ProjectData back = ProjectData.Load(file);
+
+            Assert.NotNull(back);
+            AssertPumpStation(back);
+            Assert.Equal(file, back.Filename);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void LoadXmlRefusesAFileThatIsNotDiagML()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "NotDiagML-" + Guid.NewGuid().ToString("N") + ".xml");
+        File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><Drawing><Name>x</Name></Drawing>");
+        string title = null;
+        ErrorMessages.ErrorHandler = (message, t) => title = t;
+        try
+        {
+            Assert.Null(ProjectData.LoadXML(file));
+            Assert.Equal("Error - Invalid DiagML File", title);
+        }
+        finally
+        {
+            ErrorMessages.ErrorHandler = null;
+            File.Delete(file);
+        }
+    }
+}
