@@ -45,6 +45,16 @@ namespace EVRALIX.Draw
         }
 
         /// <summary>
+        /// The color with red, green and blue reduced by the given percentage (50 halves them);
+        /// alpha is kept.
+        /// </summary>
+        public static SKColor Darken(this SKColor color, int percent)
+        {
+            float factor = Math.Clamp(100 - percent, 0, 100) / 100f;
+            return new SKColor((byte)(color.Red * factor), (byte)(color.Green * factor), (byte)(color.Blue * factor), color.Alpha);
+        }
+
+        /// <summary>
         /// Brightness of the color from 0 (black) to 255 (white), weighted as the eye sees it.
         /// </summary>
         public static int GrayShade(SKColor color)

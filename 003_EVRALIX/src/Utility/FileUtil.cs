@@ -11,7 +11,7 @@ namespace EVRALIX.Utility
         /// True when the path is usable as a file path on Windows as well: not blank, no control
         /// characters or &lt; &gt; " | ? *, and a colon only after a drive letter ("C:\...").
         /// </summary>
-        public static bool IsValidWindowsPath(string path)
+        public static bool IsValidWindowsPath(this string path)
         {
             if (string.IsNullOrWhiteSpace(path))
                 return false;
@@ -21,6 +21,14 @@ namespace EVRALIX.Utility
             if (colon >= 0 && (colon != 1 || !char.IsAsciiLetter(path[0])))
                 return false;
             return !string.IsNullOrWhiteSpace(Path.GetFileName(path.TrimEnd('\\', '/')));
+        }
+
+        /// <summary>
+        /// True when the text is an absolute URI, such as a full file path or a web address.
+        /// </summary>
+        public static bool IsValidURI(this string text)
+        {
+            return !string.IsNullOrWhiteSpace(text) && Uri.TryCreate(text, UriKind.Absolute, out _);
         }
 
         /// <summary>

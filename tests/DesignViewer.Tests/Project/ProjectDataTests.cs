@@ -46,8 +46,8 @@ public class ProjectDataTests
         Assert.Equal("Check Flow", procedure.Name);
         Assert.Equal(procedure.ID, Assert.Single(design.Tests).TestProcedure_ID);
 
-        // The two parts sit in the hierarchy of the assembly that holds them.
-        Assert.NotNull(design.HierDataCollection.Find(1000));
+        // The top of the hierarchy is named after the unit under test.
+        Assert.Equal("Pump Station", design.HierDataCollection.Find(1000).Name);
     }
 
     [Fact]

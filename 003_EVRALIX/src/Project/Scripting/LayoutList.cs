@@ -5,11 +5,11 @@ using EVRALIX.Xml;
 namespace EVRALIX.Project.Scripting
 {
     /// <summary>
-    /// The screen layouts of a diagnostic, written as the Layouts element.
+    /// The screen layouts of a diagnostic, written as the LayoutList element.
     /// </summary>
     public class LayoutList : UpdatableList<ViewPanelLayout>
     {
-        protected override string ElementName => "Layouts";
+        protected override string ElementName => "LayoutList";
 
         /// <summary>
         /// One more than the highest layout ID, at least 1.

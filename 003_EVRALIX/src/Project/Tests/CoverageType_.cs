@@ -13,6 +13,9 @@ namespace EVRALIX.Project.Tests
         Warning,
         [StringValue("Fail")]
         Fail,
+        // A coverage that covers nothing; the diagnostic flow gives it no fail step.
+        [StringValue("None")]
+        None,
     }
 
     /// <summary>

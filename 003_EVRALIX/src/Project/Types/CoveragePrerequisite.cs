@@ -64,12 +64,12 @@ namespace EVRALIX.Project.Types
             if (NodeName.Equals("Function_ID"))
             {
                 int funcID = reader.ReadIntNodeValue(NodeName);
-                FailureID = new PrerequisiteFailureID(FailureIDType.FunctionID, funcID);
+                FailureID = new PrerequisiteFailureID(FailureIDType.Function, funcID);
             }
             else if (NodeName.Equals("FailureMode_ID"))
             {
                 int failureID = reader.ReadIntNodeValue(NodeName);
-                FailureID = new PrerequisiteFailureID(FailureIDType.FailureID, failureID);
+                FailureID = new PrerequisiteFailureID(FailureIDType.FailureMode, failureID);
             }
             else if (NodeName.Equals("Status"))
             {
@@ -96,7 +96,7 @@ namespace EVRALIX.Project.Types
             {
                 // Only one ID element is written, chosen by IDType, matching the two element names
                 // that Import accepts.
-                if (FailureID.IDType == FailureIDType.FunctionID)
+                if (FailureID.IDType == FailureIDType.Function)
                     writer.WriteElementString("Function_ID", FailureID.ID.ToString());
                 else
                     writer.WriteElementString("FailureMode_ID", FailureID.ID.ToString());

@@ -65,7 +65,7 @@ namespace EVRALIX.Project.Types
         /// </summary>
         /// <param name="val"></param>
         /// <returns>True when either the Failure or FailureMode bits are set.</returns>
-        public static bool IsFailureAttribute(this EntityType val) => (val & EntityType.Failure | val & EntityType.FailureMode) > 0;
+        public static bool IsFailureAttribute(this EntityType val) => (val & EntityType.Function | val & EntityType.FailureMode) > 0;
 
         /// <summary>
         /// Determines whether the flags of EntityType contain the TestProcedure bitmask.

@@ -85,7 +85,7 @@ namespace EVRALIX.Project.Types
             {
                 // Any kind byte other than PrimitiveValue is read as a CustomValue, matching the
                 // two branches in Write.
-                if (reader.ReadByte() == (byte)ValueType.PrimitiveValue)
+                if (reader.ReadByte() == (byte)ValueType.Primitive)
                 {
                     DefaultValue = reader.ReadObject<PrimitiveValue>();
                 }
@@ -121,7 +121,7 @@ namespace EVRALIX.Project.Types
                 writer.Write(true);
                 writer.Write((byte)DefaultValue.ValueType);
                 s++;
-                if ((byte)DefaultValue.ValueType == (byte)ValueType.PrimitiveValue)
+                if ((byte)DefaultValue.ValueType == (byte)ValueType.Primitive)
                 {
                     s += writer.WriteObject(DefaultValue as PrimitiveValue);
                 }
@@ -168,7 +168,7 @@ namespace EVRALIX.Project.Types
 
             if (reader.ReadBoolean())
             {
-                if (reader.ReadByte() == (byte)ValueType.PrimitiveValue)
+                if (reader.ReadByte() == (byte)ValueType.Primitive)
                 {
                     DefaultValue = reader.ReadEmbeddedObject<PrimitiveValue>();
                 }
@@ -200,7 +200,7 @@ namespace EVRALIX.Project.Types
                 writer.Write(true);
                 writer.Write((byte)DefaultValue.ValueType);
                 s++;
-                if ((byte)DefaultValue.ValueType == (byte)ValueType.PrimitiveValue)
+                if ((byte)DefaultValue.ValueType == (byte)ValueType.Primitive)
                 {
                     s += writer.WriteEmbeddedObject(DefaultValue as PrimitiveValue);
                 }

@@ -17,7 +17,7 @@ namespace EVRALIX.Project.Types
         static private readonly Int16 FILEVER = 102;
         static private readonly Int16 EmbeddedFILEVER = 101;
 
-        private EntityType entity = EntityType.None;
+        private EntityType entity = EntityType.Unknown;
         private Int32 tid = 0;
 
         #endregion Fields

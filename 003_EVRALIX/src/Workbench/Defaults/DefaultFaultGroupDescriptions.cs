@@ -3,6 +3,7 @@ using EVRALIX.Project;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Maintenance;
+using EVRALIX.Workbench.Session;
 using EVRALIX.Xml;
 
 namespace EVRALIX.Workbench.Defaults
@@ -75,6 +76,15 @@ namespace EVRALIX.Workbench.Defaults
                 suspectedFailures.RepairItems.Select(r => r.SuspectID),
                 suspectedFailures.SuspectedFunctions.Select(r => r.SuspectID),
                 suspectedFailures.SuspectedFailureModes.Select(r => r.SuspectID));
+        }
+
+        /// <summary>
+        /// The description of the fault group a session has reached at a location, from the
+        /// suspects of the session's current procedure.
+        /// </summary>
+        public string GetDefaultFaultGroupDescription(WorkbenchDiagnostic diagnostic, WorkbenchSession session, FaultGroupLocation location)
+        {
+            return GetDefaultFaultGroupDescription(diagnostic, location, session?.CurrentSuspectedFailures ?? new SuspectedFailures());
         }
 
         private string Fill(ProjectData design, IEnumerable<int> repairItems, IEnumerable<int> functions, IEnumerable<int> failureModes)
