@@ -104,7 +104,7 @@ namespace DesignViewer.Commenting
 			{
 				writer.WriteAttributeString("ID", Entity_ID);
 			}
-			if (EntityType != eXpressCommentEntityType.None)
+			if (EntityType != eXpressCommentEntityType.Unknown)
 			{
 				writer.WriteAttributeString("type", RedlineEntityTypeClass.ToXmlString(EntityType));
 			}

@@ -26,7 +26,7 @@ namespace DesignViewer.Panels
             // Null, empty or whitespace-only names have no hue to compute and fall back to gray.
             if (string.IsNullOrWhiteSpace(name)) return Avalonia.Media.Brushes.Gray;
 
-            var c = Avalonia.Media.Color.FromHsv(DesignLibrary.ColorHelper.ComputeHue(name), 0.6, 0.85);
+            var c = Avalonia.Media.HsvColor.ToRgb(DesignLibrary.ColorHelper.ComputeHue(name), 0.6, 0.85);
             return new Avalonia.Media.SolidColorBrush(c);
         }
 

@@ -239,8 +239,8 @@ public class ColorLegendItemViewModel
         // full 16.
         SwatchHeight = labelType switch
         {
-            ColorLabelType.NetObject => 2,
-            ColorLabelType.Dynamic_NetObject => 6,
+            ColorLabelType.Wire => 2,
+            ColorLabelType.Pipe => 6,
             _ => 16,
         };
     }

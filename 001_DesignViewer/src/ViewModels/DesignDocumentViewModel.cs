@@ -67,7 +67,7 @@ public class DesignDocumentViewModel : Document, IDisposable
     private bool _iItemObjectIsVisible;
     private bool _batchChangesIsVisible;
     private bool _gridControlIsVisible;
-    private GridContentsType _selectedContentsType = GridContentsType.Undefined;
+    private GridContentsType _selectedContentsType = GridContentsType.None;
     private bool _hasFeedback;    
     private AttributeRowViewModel? _selectedAttributeRow;
     private bool _attributeValueHasRedline;
@@ -148,7 +148,7 @@ public class DesignDocumentViewModel : Document, IDisposable
                     // Leaving fit width falls back to absolute zoom only when fit page is not the
                     // new mode, since the other setter has already set its own mode.
                     if (!_isFitPage)
-                        _zoomController.ZoomMode = EVRALIX.Project.Viewers.ZoomMode.AbsoluteZoom;
+                        _zoomController.ZoomMode = EVRALIX.Project.Viewers.ZoomMode.ZoomPercent;
                 }
             }
         }
@@ -170,7 +170,7 @@ public class DesignDocumentViewModel : Document, IDisposable
                 else
                 {
                     if (!_isFitWidth)
-                        _zoomController.ZoomMode = EVRALIX.Project.Viewers.ZoomMode.AbsoluteZoom;
+                        _zoomController.ZoomMode = EVRALIX.Project.Viewers.ZoomMode.ZoomPercent;
                 }
             }
         }
@@ -503,7 +503,7 @@ public class DesignDocumentViewModel : Document, IDisposable
             // Dispose releases them.
             _diagnostic = new WorkbenchDiagnostic();
             _diagnostic.Design = Design;
-            _session = new WorkbenchSession(readonlySession: false);
+            _session = new WorkbenchSession(isSessionForWorkbench: false);
             _session.Design = Design;
             _session.ViewModeChanged += OnSessionViewModeChanged;
             
@@ -785,7 +785,7 @@ public class DesignDocumentViewModel : Document, IDisposable
     /// </summary>
     private void OnContentsTypeChanged()
     {
-        if (_selectedContentsType == GridContentsType.Undefined)
+        if (_selectedContentsType == GridContentsType.None)
             return;
 
         AbstractViewSettings? settings = _viewSettings.Find(_selectedContentsType);
@@ -856,7 +856,7 @@ public class DesignDocumentViewModel : Document, IDisposable
         // The first available type is chosen only when none is set yet; an earlier choice is kept
         // even if the new selection lacks it.
         if (AvailableContentsTypes.Count > 0
-            && _selectedContentsType == GridContentsType.Undefined)
+            && _selectedContentsType == GridContentsType.None)
         {
             SelectedContentsType = AvailableContentsTypes[0];
         }     
@@ -869,13 +869,13 @@ public class DesignDocumentViewModel : Document, IDisposable
         {
             RedLines = new eXpressCommentsCollection(
                 Design,
-                publisherName: RedlineOptions.PublisherName,
-                publisherDescription: RedlineOptions.PublisherDescription,
-                publisherLocation: RedlineOptions.PublisherLocation,
-                publisherContact: RedlineOptions.PublisherContact,
-                versionRevision: RedlineOptions.VersionRevision,
-                versionPurpose: RedlineOptions.VersionPurpose,
-                versionHistory: RedlineOptions.VersionHistory);
+                name: RedlineOptions.PublisherName,
+                description: RedlineOptions.PublisherDescription,
+                address: RedlineOptions.PublisherLocation,
+                supportContact: RedlineOptions.PublisherContact,
+                revision: RedlineOptions.VersionRevision,
+                purpose: RedlineOptions.VersionPurpose,
+                history: RedlineOptions.VersionHistory);
         }
     }
     private void LoadDesignComments()
@@ -1793,46 +1793,44 @@ public class DesignDocumentViewModel : Document, IDisposable
 
         switch (test.Procedure.TestType)
         {
-            case TestType.ObsTest:
-            case TestType.FdepTest: locationName = "Measurement Location"; break;
-            case TestType.FunctionTest: locationName = "Functions Being Tested"; break;
-            case TestType.SigTest: locationName = "Location(s) for Testing"; break;
+            case TestType.Operational:
+            case TestType.UserInitiated: locationName = "Measurement Location"; break;
+            case TestType.Probe: locationName = "Functions Being Tested"; break;
+            case TestType.Signature: locationName = "Location(s) for Testing"; break;
             // Inspection tests show no location folder; their coverage keeps the default
             // "Coverage" label.
-            case TestType.InspectTest: hasLocation = false; break;
-            case TestType.HierarchyTest:
+            case TestType.Inspection: hasLocation = false; break;
+            case TestType.Hierarchical:
                 DesignViewerTreeNode insertedTestsNode = new DesignViewerTreeNode(testNode, "Inherited Lower-Level Test") { IsExpanded = true, IconOverride = "avares://DesignViewer/SvgImages/FolderOpen16.svg" };
                 string typeImage;
                 switch (test.Procedure.TreeTestType)
                 {
-                    case TestType.ObsTest: typeImage = "avares://DesignViewer/SvgImages/OpTest.svg"; break;
-                    case TestType.FdepTest: typeImage = "avares://DesignViewer/SvgImages/UserInitTest.svg"; break;
-                    case TestType.FunctionTest: typeImage = "avares://DesignViewer/SvgImages/ProbeTest.svg"; break;
-                    case TestType.SigTest: typeImage = "avares://DesignViewer/SvgImages/SigTest.svg"; break;
-                    case TestType.InspectTest: typeImage = "avares://DesignViewer/SvgImages/InspectTest.svg"; break;
-                    case TestType.HierarchyTest: typeImage = "avares://DesignViewer/SvgImages/HierTest.svg"; break;
-                    case TestType.GroupTest: typeImage = "avares://DesignViewer/SvgImages/GroupTest.svg"; break;
-                    case TestType.EffectsTest: typeImage = "avares://DesignViewer/SvgImages/efftest.svg"; break;
-                    case TestType.BITTest: typeImage = "avares://DesignViewer/SvgImages/BITTest.svg"; break;
-                    case TestType.FaultTest: typeImage = "avares://DesignViewer/SvgImages/FaultGroup.svg"; break;
-                    case TestType.AltTest:
-                    case TestType.CondTest: typeImage = "avares://DesignViewer/SvgImages/GroupTest.svg"; break;
+                    case TestType.Operational: typeImage = "avares://DesignViewer/SvgImages/OpTest.svg"; break;
+                    case TestType.UserInitiated: typeImage = "avares://DesignViewer/SvgImages/UserInitTest.svg"; break;
+                    case TestType.Probe: typeImage = "avares://DesignViewer/SvgImages/ProbeTest.svg"; break;
+                    case TestType.Signature: typeImage = "avares://DesignViewer/SvgImages/SigTest.svg"; break;
+                    case TestType.Inspection: typeImage = "avares://DesignViewer/SvgImages/InspectTest.svg"; break;
+                    case TestType.Hierarchical: typeImage = "avares://DesignViewer/SvgImages/HierTest.svg"; break;
+                    case TestType.Group: typeImage = "avares://DesignViewer/SvgImages/GroupTest.svg"; break;
+                    case TestType.Effect: typeImage = "avares://DesignViewer/SvgImages/efftest.svg"; break;
+                    case TestType.BIT: typeImage = "avares://DesignViewer/SvgImages/BITTest.svg"; break;
+                    case TestType.DiagnosticProc:
+                    case TestType.MultipleOutcome: typeImage = "avares://DesignViewer/SvgImages/GroupTest.svg"; break;
                     default: typeImage = "avares://DesignViewer/SvgImages/Test16.svg"; break;
                 }
                 // This second switch looks at the inner tree test type and only adjusts the
                 // location flag and the coverage label; the icon was chosen above.
                 switch (test.Procedure.TreeTestType)
                 {
-                    case TestType.TestGroup:
-                    case TestType.SigTest:
-                    case TestType.EffectsTest:
-                    case TestType.BITTest:
-                    case TestType.FaultTest:
-                    case TestType.AltTest:
-                    case TestType.CondTest:
+                    case TestType.Group:
+                    case TestType.Signature:
+                    case TestType.Effect:
+                    case TestType.BIT:
+                    case TestType.DiagnosticProc:
+                    case TestType.MultipleOutcome:
                         hasLocation = false;
                         break;
-                    case TestType.InspectTest:
+                    case TestType.Inspection:
                         hasLocation = false;
                         coverageCategoryName = "Object being Inspected";
                         break;
@@ -1841,8 +1839,8 @@ public class DesignDocumentViewModel : Document, IDisposable
                 insertedTestsNode.Children.Add(insertedTestNode);
                 testNode.Children.Add(insertedTestsNode);
                 break;
-            case TestType.GroupTest: hasLocation = false; break;
-            case TestType.EffectsTest:
+            case TestType.Group: hasLocation = false; break;
+            case TestType.Effect:
                 hasLocation = false;
                 coverageCategoryName = "Failures Covered by Test";
                 DesignViewerTreeNode effectNode = new DesignViewerTreeNode(testNode, "Failure Effect") { IsExpanded = true, IconOverride = "avares://DesignViewer/SvgImages/FolderOpen16.svg" };
@@ -1870,7 +1868,7 @@ public class DesignDocumentViewModel : Document, IDisposable
             // The hash code only serves as an identity to compare coverages; it is not a stored
             // database ID.
             int covID = cov.GetHashCode();
-            bool pass = cov.CoverageType == CoverageType.Good;
+            bool pass = cov.CoverageType == CoverageType.Pass;
             categories.Add((cov, coverageCategoryName, covID, pass, !pass));
             currentCoverageType = pass ? LocalCoverageType.Pass : LocalCoverageType.Fail;
         }
@@ -1879,7 +1877,7 @@ public class DesignDocumentViewModel : Document, IDisposable
             Coverage cov1 = test.Coverages[0]; Coverage cov2 = test.Coverages[1];
             int id1 = cov1.GetHashCode();
             int id2 = cov2.GetHashCode();
-            bool pass1 = cov1.CoverageType == CoverageType.Good;
+            bool pass1 = cov1.CoverageType == CoverageType.Pass;
             categories.Add((cov1, cov1.ToString(), id1, pass1, !pass1));
             // When both coverages share one hash code they are treated as one entry covering both
             // results, so only a single category is kept, it is renamed to the generic coverage
@@ -1887,7 +1885,7 @@ public class DesignDocumentViewModel : Document, IDisposable
             if (id1 == id2) { categories[0] = (cov1, coverageCategoryName, id1, pass1, !pass1); currentCoverageType = LocalCoverageType.Both; }
             else
             {
-                bool pass2 = cov2.CoverageType == CoverageType.Good;
+                bool pass2 = cov2.CoverageType == CoverageType.Pass;
                 categories.Add((cov2, cov2.ToString(), id2, pass2, !pass2));
             }
         }
@@ -1898,7 +1896,7 @@ public class DesignDocumentViewModel : Document, IDisposable
             for (int i = test.Coverages.Count - 1; i >= 0; i--)
             {
                 Coverage cov = test.Coverages[i];
-                bool pass = cov.CoverageType == CoverageType.Good;
+                bool pass = cov.CoverageType == CoverageType.Pass;
                 string covName = cov.ToString();
                 if (!pass)
                 {
@@ -1970,11 +1968,11 @@ public class DesignDocumentViewModel : Document, IDisposable
         if (!hasLocation) return;
         int parentId = hierData.ParentID;
         var items = new List<object>();
-        foreach (Location loc in test.Locations)
+        foreach (EVRALIX.Project.Tests.Location loc in test.Locations)
         {
             switch (loc.LocationType)
             {
-                case LocationType.Io: IoObject? iot = design.IoObjects.Find(loc.ID); if (iot is not null && iot.Parent_Item_ID == parentId) items.Add(iot); break;
+                case LocationType.IoObject: IoObject? iot = design.IoObjects.Find(loc.ID); if (iot is not null && iot.Parent_Item_ID == parentId) items.Add(iot); break;
                 case LocationType.Item: Item? mainItem = design.Items.Find(loc.ID); if (mainItem is not null && mainItem.Parent_Item_ID == parentId) items.Add(mainItem); break;
                 // For an item object, the parent filter is checked on its owning item, not on the
                 // object itself.
@@ -1986,11 +1984,11 @@ public class DesignDocumentViewModel : Document, IDisposable
         // at this level.
         if (items.Count == 0 && test.Appearance is not null)
         {
-            foreach (Location loc in test.Appearance.Locations)
+            foreach (EVRALIX.Project.Tests.Location loc in test.Appearance.Locations)
             {
                 switch (loc.LocationType)
                 {
-                    case LocationType.Io: IoObject? iot = design.IoObjects.Find(loc.ID); if (iot is not null && iot.Parent_Item_ID == parentId) items.Add(iot); break;
+                    case LocationType.IoObject: IoObject? iot = design.IoObjects.Find(loc.ID); if (iot is not null && iot.Parent_Item_ID == parentId) items.Add(iot); break;
                     case LocationType.Item: Item? mainItem = design.Items.Find(loc.ID); if (mainItem is not null && mainItem.Parent_Item_ID == parentId) items.Add(mainItem); break;
                     case LocationType.ItemObject: IItemObject? itemObject = design.FindItemOrObjectByID(loc.ID); if (itemObject?.ParentItemObject?.Parent_Item_ID == parentId) items.Add(itemObject); break;
                     // When a net comes from the appearance, the folder is renamed for nets; the
@@ -2007,7 +2005,7 @@ public class DesignDocumentViewModel : Document, IDisposable
             string imgPath;
             switch (item) {
                 case IoObject io: typeName = io.Name;
-                    imgPath = io.FlagType == FlagType.InputOutput ? "avares://DesignViewer/SvgImages/BidirectionalFlag.svg" : "avares://DesignViewer/SvgImages/OutputFlag.svg"; break;
+                    imgPath = io.FlagType == FlagType.Bidirectional ? "avares://DesignViewer/SvgImages/BidirectionalFlag.svg" : "avares://DesignViewer/SvgImages/OutputFlag.svg"; break;
                 case Item i: typeName = i.Name; imgPath = "avares://DesignViewer/SvgImages/Component16.svg"; break;
                 case IItemObject ioo: typeName = ioo.GetContextName(); imgPath = "avares://DesignViewer/SvgImages/Component16.svg"; break;
                 case Net net: typeName = net.Name; imgPath = "avares://DesignViewer/SvgImages/net.svg"; break;
@@ -2035,7 +2033,7 @@ public class DesignDocumentViewModel : Document, IDisposable
             switch (io.FlagType)
             {
                 case FlagType.Input: imgPath = "avares://DesignViewer/SvgImages/InputFlag.svg"; break;
-                case FlagType.InputOutput: imgPath = "avares://DesignViewer/SvgImages/BidirectionalFlag.svg"; break;
+                case FlagType.Bidirectional: imgPath = "avares://DesignViewer/SvgImages/BidirectionalFlag.svg"; break;
                 default: imgPath = "avares://DesignViewer/SvgImages/InputFlag.svg"; break;
             }
             stimuliFolder.Children.Add(new DesignViewerTreeNode(stimuliFolder, io.Name, io) { IconOverride = imgPath });

@@ -27,7 +27,7 @@ public class DiagnosticTreeNode(string text, string iconPath, object? tag = null
 
         switch (step.Execution.ExecutionType)
         {
-            case ExecutionType.SubProcedure:
+            case ExecutionType.DiagnosticProcedure:
                 string procedureName = ((DiagnosticProcedureExecution)step.Execution).Procedure.Name;
                 // If the description contains "::", the text before the last "::" replaces the
                 // procedure name. For example, "Power::Check" gives "Power".
@@ -43,7 +43,7 @@ public class DiagnosticTreeNode(string text, string iconPath, object? tag = null
                 if (test?.TestDetails != null)
                     return $"{step.Name}::{test.TestDetails.Name}";
                 else return $"{step.Name}::{step.Description}";
-            case ExecutionType.Maintenance:
+            case ExecutionType.MaintenanceProcedure:
                 var maintenanceExecution = step.Execution as MaintenanceProcedureExecution;
                 // Falls back to the bare step name when there is no design, the procedure is not
                 // found, or its description is blank.
@@ -69,9 +69,9 @@ public class DiagnosticTreeNode(string text, string iconPath, object? tag = null
         {
             case ExecutionType.Test:
                 return "avares://DesignViewer/SvgImages/Test16.svg";
-            case ExecutionType.SubProcedure:
+            case ExecutionType.DiagnosticProcedure:
                 return "avares://DesignViewer/SvgImages/Test16.svg";
-            case ExecutionType.Maintenance:
+            case ExecutionType.MaintenanceProcedure:
                 return "avares://DesignViewer/SvgImages/FaultGroup.svg";
 
         }

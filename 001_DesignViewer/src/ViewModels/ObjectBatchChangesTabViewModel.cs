@@ -40,9 +40,9 @@ public class ObjectBatchChangesTabViewModel : ObservableObject
 
     public IReadOnlyList<ObjectTypeItem> ObjectTypes { get; } = new[]
     {
-        new ObjectTypeItem("Component", EVRALIX.Project.Design.ObjectType.Object),
-        new ObjectTypeItem("Assembly", EVRALIX.Project.Design.ObjectType.Group),
-        new ObjectTypeItem("I/O Flag", EVRALIX.Project.Design.ObjectType.Port),
+        new ObjectTypeItem("Component", EVRALIX.Project.Design.ObjectType.Component),
+        new ObjectTypeItem("Assembly", EVRALIX.Project.Design.ObjectType.Assembly),
+        new ObjectTypeItem("I/O Flag", EVRALIX.Project.Design.ObjectType.IOFlag),
         new ObjectTypeItem("Annotation", EVRALIX.Project.Design.ObjectType.Annotation),
     };
 

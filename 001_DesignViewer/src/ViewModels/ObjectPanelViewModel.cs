@@ -13,6 +13,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using EVRALIX.Project.IDs;
 
 namespace DesignViewer.ViewModels
 {
@@ -433,9 +434,9 @@ namespace DesignViewer.ViewModels
 
         private static string GetPortIconPath(PortType portType) => portType switch
         {
-            PortType.In            => "avares://DesignViewer/SvgImages/InputPort.svg",
-            PortType.Out           => "avares://DesignViewer/SvgImages/OutputPort.svg",
-            PortType.InOut         => "avares://DesignViewer/SvgImages/BidirectionalPort.svg",
+            PortType.Input          => "avares://DesignViewer/SvgImages/InputPort.svg",
+            PortType.Output        => "avares://DesignViewer/SvgImages/OutputPort.svg",
+            PortType.Bidirectional       => "avares://DesignViewer/SvgImages/BidirectionalPort.svg",
             PortType.Control       => "avares://DesignViewer/SvgImages/ControlPort.svg",
             PortType.Unused        => "avares://DesignViewer/SvgImages/UnusedPort.svg",
             _                      => "avares://DesignViewer/SvgImages/ports.svg"

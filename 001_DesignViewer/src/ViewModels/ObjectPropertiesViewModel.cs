@@ -13,7 +13,7 @@ namespace DesignViewer.ViewModels
     /// Dock tool that shows exactly one of four property panels, chosen from the current selection
     /// of the attached document.
     /// </summary>
-    public class ObjectPropertiesViewModel : Tool
+    public class ObjectPropertiesViewModel : Dock.Model.Mvvm.Controls.Tool
     {
         private DesignDocumentViewModel? _document;
         private SelectedObjectCollection2? _selectedObjects;

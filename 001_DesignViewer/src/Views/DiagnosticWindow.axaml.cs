@@ -149,7 +149,7 @@ public partial class DiagnosticWindow : Window
         // A tag that is neither a step nor a procedure leaves the flow unchanged.
         if (node.Tag is AbstractStep selectedStep)
         {
-            _flowControl.AddNodesFromNode(new StepOutcomeID(selectedStep));
+            _flowControl.AddNodesFromNode(new StepOutcomeID(selectedStep, 1));
         }
         else if (node.Tag is ITroubleshootingProcedure tp)
         {
@@ -219,7 +219,7 @@ public partial class DiagnosticWindow : Window
         {
             foreach (AbstractStep step in ((ITroubleshootingProcedure)proc).DiagnosticSteps)
             {
-                if (step.Execution.ExecutionType != ExecutionType.RemovalReplacement) continue;
+                if (step.Execution.ExecutionType != ExecutionType.MaintenanceProcedure) continue;
                 if (step.Execution.ID != fg.ID) continue;
 
                 // Found it — work backwards to find the detection step
@@ -246,7 +246,7 @@ public partial class DiagnosticWindow : Window
 
                 if (isolationOnly)
                 {
-                    _flowControl!.AddIsolationSequenceFromNode(new StepOutcomeID(step));
+                    _flowControl!.AddIsolationSequenceFromNode(new StepOutcomeID(step, 1));
                 }
                 else
                 {
@@ -315,14 +315,14 @@ public partial class DiagnosticWindow : Window
 
             // All detection steps
             foreach (AbstractStep step in dp.DetectionSteps)
-                startItems.Add(new StepOutcomeID(step));
+                startItems.Add(new StepOutcomeID(step, 1));
 
             // Last detection step's NextPassStep
             if (dp.DetectionSteps.Count > 0)
             {
                 AbstractStep lastDetection = dp.DetectionSteps[dp.DetectionSteps.Count - 1];
                 if (lastDetection.NextPassStep != null)
-                    startItems.Add(new StepOutcomeID(lastDetection.NextPassStep));
+                    startItems.Add(new StepOutcomeID(lastDetection.NextPassStep, 1));
             }
 
             if (startItems.Count > 0)
@@ -331,14 +331,14 @@ public partial class DiagnosticWindow : Window
             }
             else if (((ITroubleshootingProcedure)dp).FirstStep != null)
             {
-                _flowControl.AddNodesFromNode(new StepOutcomeID(((ITroubleshootingProcedure)dp).FirstStep));
+                _flowControl.AddNodesFromNode(new StepOutcomeID(((ITroubleshootingProcedure)dp).FirstStep, 1));
             }
         }
         else if (procedure is IndependentProcedure ip)
         {
             AbstractStep? firstStep = ((ITroubleshootingProcedure)ip).FirstStep;
             if (firstStep != null)
-                _flowControl.AddNodesFromNode(new StepOutcomeID(firstStep));
+                _flowControl.AddNodesFromNode(new StepOutcomeID(firstStep, 1));
         }
     }
 }

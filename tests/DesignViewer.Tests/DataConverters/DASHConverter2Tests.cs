@@ -15,7 +15,7 @@ public class DASHConverter2Tests
     [Fact]
     public void DesignIsConvertedToLinkedNodeLists()
     {
-        var test = new Test { ID = 5, Name = "Pressure test" };
+        var test = new Test(true) { ID = 5, Name = "Pressure test" };
         DiagnosticStep step = DiagnosticStep.CreateTestStep(1, "Check pressure", test);
         step.IsDetectionTest = true;
         var procedure = new DiagnosticProcedure();

@@ -14,7 +14,7 @@ public class RALNERELDiagnosticSpreadsheetExportTests
     [Fact]
     public void EachDetectionStepBecomesATaskSheetWithTitleAndAuthor()
     {
-        var test = new Test { ID = 5, Name = "Pressure test" };
+        var test = new Test(true) { ID = 5, Name = "Pressure test" };
         DiagnosticStep step = DiagnosticStep.CreateTestStep(1, "Check pressure", test);
         step.IsDetectionTest = true;
         var procedure = new DiagnosticProcedure();

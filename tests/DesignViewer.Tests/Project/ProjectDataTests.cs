@@ -1,5 +1,6 @@
 using EVRALIX.Project;
 using EVRALIX.Project.Design;
+using EVRALIX.Project.Tests;
 using EVRALIX.Xml;
 using Xunit;
 

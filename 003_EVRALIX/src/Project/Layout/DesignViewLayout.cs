@@ -38,7 +38,7 @@ namespace EVRALIX.Project.Layout
 
         }
 
-        public DesignViewLayout(ProjectData design, Workbench.WorkbenchDiagnostic diagnostic, Workbench.Session.WorkbenchSession session, ViewDetails viewDetails, SkiaSharp.SKSize clientSize, DesignViewMode viewMode) :
+        public DesignViewLayout(ProjectData design, Workbench.WorkbenchDiagnostic diagnostic, Workbench.Session.WorkbenchSession session, ViewDetails viewDetails, SkiaSharp.SKSize clientSize, DesignViewMode viewMode = DesignViewMode.DesignView) :
             base(design, diagnostic, session, clientSize, viewMode)
         {
             _view = viewDetails;

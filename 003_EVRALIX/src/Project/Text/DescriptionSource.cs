@@ -375,7 +375,7 @@ namespace EVRALIX.Project.Text
 				case TextSourceType.File:
 					// A file counts only if the reference is a valid URI and the file exists at
 					// that exact path. It is not resolved against the design root.
-					if (FileUtil.IsValidWindowsPath(TextReference) && System.IO.File.Exists(TextReference))
+					if (TextReference.IsValidURI() && System.IO.File.Exists(TextReference))
 						return false;
 					return true;
 

@@ -826,7 +826,7 @@ namespace EVRALIX.Project.Views
             }
             // Names that fail the path check are ignored without notice, and the view is left
             // unchanged.
-            if (!FileUtil.IsValidWindowsPath(filename))// the filename cannot contain these characters
+            if (!filename.IsValidWindowsPath())// the filename cannot contain these characters
             {
                 return;
             }
