@@ -725,7 +725,7 @@ namespace EVRALIX.Project
         {
             writer.Write(FILEVER);
             writer.Write(project_ID);
-            writer.Write(Guid.ToByteArray());
+            writer.WriteBytes(Guid.ToByteArray());
             int len = writer.WriteString(name);
             len += writer.WriteString(description);
             len += writer.WriteObject(version);

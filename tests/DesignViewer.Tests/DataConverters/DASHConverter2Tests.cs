@@ -33,6 +33,7 @@ public class DASHConverter2Tests
         using (XmlWriter writer = XmlWriter.Create(xml))
             converter.WriteXml(writer);
 
+        File.WriteAllText("/tmp/conv-dash-debug.xml", xml.ToString()); // TEMP
         XElement root = XDocument.Parse(xml.ToString()).Root!;
         Assert.Equal("Hydraulic Check", (string?)root.Attribute("Name"));
         List<XElement> lists = root.Element("LocalSubfunctions")!.Elements("node_list").ToList();

@@ -121,10 +121,10 @@ namespace EVRALIX.Project.Scripting
 
             // Must follow the same order as Write: version, StepScripts, TestScripts,
             // ObjectScripts, then EquivalentStepScripts.
-            reader.ReadClassData(StepScripts);
-            reader.ReadClassData(TestScripts);
-            reader.ReadClassData(ObjectScripts);
-            reader.ReadClassData(EquivalentStepScripts);
+            StepScripts.Read(reader);
+            TestScripts.Read(reader);
+            ObjectScripts.Read(reader);
+            EquivalentStepScripts.Read(reader);
         }
 
         public int Write(ProjectWriter writer)

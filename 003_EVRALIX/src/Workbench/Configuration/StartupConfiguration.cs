@@ -301,15 +301,15 @@ namespace EVRALIX.Workbench.Configuration
       this._mode = (OperatingMode) reader.ReadByte();
       this.monitorModeActive = reader.ReadBoolean();
       this.viewToolTipsActive = reader.ReadBoolean();
-      reader.ReadClassData<StartupProportions>(this._startupProportions);
+      this._startupProportions.Read(reader);
       this._defaultLayout = reader.ReadString();
       this._defaultLayoutID = reader.ReadInt32();
-      reader.ReadClassData<ResolutionHistoryConfiguration>(this._resolutionHistoryConfiguration);
-      reader.ReadClassData<SuspectListConfiguration>(this._suspectListConfiguration);
-      reader.ReadClassData<SuspectedConnectionsConfiguration>(this._suspectedConnectionsConfiguration);
-      reader.ReadClassData<GuidedTroubleshootingConfiguration>(this._guidedTroubleshootingConfiguration);
-      reader.ReadClassData<TestResultsStartupConfiguration>(this._testResultsConfiguration);
-      reader.ReadClassData<IsolationSequenceConfiguration>(this._isolationSequenceConfiguration);
+      this._resolutionHistoryConfiguration.Read(reader);
+      this._suspectListConfiguration.Read(reader);
+      this._suspectedConnectionsConfiguration.Read(reader);
+      this._guidedTroubleshootingConfiguration.Read(reader);
+      this._testResultsConfiguration.Read(reader);
+      this._isolationSequenceConfiguration.Read(reader);
     }
 
     /// <summary>
