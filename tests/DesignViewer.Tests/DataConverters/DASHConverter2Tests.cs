@@ -2,9 +2,11 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using EVRALIX.DataConverters.DASH;
+using EVRALIX.DataConverters.DASH.eXpressML;
 using EVRALIX.Project;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Tests;
+using EVRALIX.Serialization;
 using EVRALIX.Workbench;
 using Xunit;
 
@@ -33,17 +35,43 @@ public class DASHConverter2Tests
         using (XmlWriter writer = XmlWriter.Create(xml))
             converter.WriteXml(writer);
 
-        File.WriteAllText("/tmp/conv-dash-debug.xml", xml.ToString()); // TEMP
         XElement root = XDocument.Parse(xml.ToString()).Root!;
         Assert.Equal("Hydraulic Check", (string?)root.Attribute("Name"));
         List<XElement> lists = root.Element("LocalSubfunctions")!.Elements("node_list").ToList();
-        Assert.NotEmpty(lists);
+        // The procedure's sequence calls the subfunction made for its detection test.
+        Assert.Equal(2, lists.Count);
+        Assert.Contains(lists[0].Elements("node"), n => (string?)n.Attribute("type") == "SubFunctionShape"
+            && (string?)n.Attribute("function") == "Pressure_test");
         foreach (XElement list in lists)
         {
             // Every path leads to a node of the same subfunction.
             var names = list.Elements("node").Select(n => (string?)n.Attribute("name")).ToHashSet();
             foreach (XElement path in list.Descendants("path"))
                 Assert.Contains(path.Value, names);
+        }
+    }
+
+    [Fact]
+    public void SavedShapeKeepsItsPathsWhenLoaded()
+    {
+        var calling = new PathNode(PathType.Next);
+        var shape = new CommitActionsNode(3, ref calling);
+        Guid target = Guid.NewGuid();
+        calling.NextNodeID = target;
+
+        var stream = new MemoryStream();
+        using (var writer = new ProjectWriter(stream, Encoding.UTF8))
+        {
+            writer.WriteObject(shape);
+            writer.Flush();
+            stream.Position = 0;
+            var loaded = new ProjectReader(stream, Encoding.UTF8).ReadObject<CommitActionsNode>();
+
+            Assert.Equal(shape.Name, loaded.Name);
+            Assert.Equal(3, loaded.NodeID);
+            PathNode path = Assert.Single(loaded.NextNodes);
+            Assert.Equal(PathType.Next, path.PathType);
+            Assert.Equal(target, path.NextNodeID);
         }
     }
 }
