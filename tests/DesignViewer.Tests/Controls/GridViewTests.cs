@@ -2,6 +2,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using EVRALIX.AvaloniaTreeNodes;
 using EVRALIX.Collections.SelectedObjects;
 using EVRALIX.Controls.GridView;
 using EVRALIX.Controls.GridView.ViewSettings;
@@ -20,6 +21,12 @@ public class GridViewTests
     /// </summary>
     private static (Window, DataGrid) ShowNets(string filter, params string[] netNames)
     {
+        (Window window, DataGrid grid, _, _, _) = ShowNetsGrid(filter, netNames);
+        return (window, grid);
+    }
+
+    private static (Window, DataGrid, AbstractViewSettings, SelectedObjectCollection2, WorkbenchDiagnostic) ShowNetsGrid(string filter, params string[] netNames)
+    {
         ProjectData design = new ProjectData();
         SelectedObjectCollection2 selection = new SelectedObjectCollection2();
         foreach (string name in netNames)
@@ -37,7 +44,7 @@ public class GridViewTests
         AbstractViewSettings settings = new ViewSettingsCollection().Find(GridContentsType.Nets);
         settings.InitializeGrid(grid);
         settings.FillGrid(grid, selection, diagnostic, filter);
-        return (window, grid);
+        return (window, grid, settings, selection, diagnostic);
     }
 
     [AvaloniaFact]
@@ -61,5 +68,27 @@ public class GridViewTests
 
         DynamicRow[] rows = Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource).ToArray();
         Assert.Equal(new object[] { "PUMP_PWR", "PUMP_RET" }, rows.Select(r => r.GetValue("Net Name")));
+    }
+
+    [AvaloniaFact]
+    public void Checking_the_net_details_group_adds_its_columns_and_lists_each_port()
+    {
+        (Window window, DataGrid grid, AbstractViewSettings settings, SelectedObjectCollection2 selection, WorkbenchDiagnostic diagnostic) = ShowNetsGrid("", "PUMP_PWR");
+        selection.Nets[0].Ports.Add(new Port { Name = "OUT" });
+        selection.Nets[0].Ports.Add(new Port { Name = "IN" });
+        List<GridViewTreeNode> options = new();
+        settings.FillViewControlTree(options, diagnostic, new SelectedObjectGridContextTypeCollection());
+
+        // As the design view does when an option box is ticked: the settings take the check, the
+        // columns are rebuilt, the rows refilled.
+        options[0].IsChecked = true;
+        settings.TreeControlAfterCheck(options[0], diagnostic);
+        settings.BuildGridColumns(grid);
+        settings.FillGrid(grid, selection, diagnostic, "");
+
+        Assert.Equal(new object[] { "Net Name", "Parent Assembly", "Assembly Context", "Ports" }, grid.Columns.Select(c => c.Header));
+        Assert.All(options[0].Children, c => Assert.True(c.IsChecked));
+        DynamicRow row = Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource));
+        Assert.Equal("<Unknown Object>::OUT\r\n<Unknown Object>::IN", row.GetValue("Ports"));
     }
 }

@@ -15,7 +15,10 @@ namespace EVRALIX.Project.Diagnostics
 
         static readonly short FILEVER = 100;
 
-        public override int TestID { get; set; } = -1;
+        /// <summary>
+        /// The execution ID is the test's ID (see DiagnosticStep.CreateTestStep).
+        /// </summary>
+        public override int TestID { get => ID; set => ID = value; }
 
         /// <summary>
         /// The test run by the step; resolved from TestID after loading.

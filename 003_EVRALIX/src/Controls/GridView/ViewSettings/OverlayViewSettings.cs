@@ -16,6 +16,7 @@ public class OverlayViewSettings : AbstractViewSettings
 {
     public override GridContentsType ContentsType => GridContentsType.OverlayReferences;
 
+    /// <summary>No detail columns, so the option tree stays empty and no check reaches the settings.</summary>
     public override void FillViewControlTree(List<GridViewTreeNode> rootList, WorkbenchDiagnostic diagnostic, SelectedObjectGridContextTypeCollection contentTypes)
     {
     }
