@@ -161,7 +161,7 @@ namespace DesignViewer.ViewModels
 
         private async System.Threading.Tasks.Task RevertNameAsync(FailureModeRowViewModel? row)
         {
-            if (row is null || !await ConfirmRevertAsync()) return;
+            if (row is null || !await RedlineTabViewModel.ConfirmRevert()) return;
             Propose(row.FailureMode, "Name", row.FailureMode.Name, row.FailureMode.Name);
             row.Name = row.FailureMode.Name;
             row.SetRedlineState(false, row.PercentageHasRedline);
@@ -169,20 +169,11 @@ namespace DesignViewer.ViewModels
 
         private async System.Threading.Tasks.Task RevertPercentageAsync(FailureModeRowViewModel? row)
         {
-            if (row is null || !await ConfirmRevertAsync()) return;
+            if (row is null || !await RedlineTabViewModel.ConfirmRevert()) return;
             string rate = row.FailureMode.Rate.ToString();
             Propose(row.FailureMode, "Percentage", rate, rate);
             row.Percentage = row.FailureMode.Rate;
             row.SetRedlineState(row.NameHasRedline, false);
-        }
-
-        private static async System.Threading.Tasks.Task<bool> ConfirmRevertAsync()
-        {
-            var box = MsBox.Avalonia.MessageBoxManager.GetMessageBoxStandard("Confirm Revert",
-                "Select OK to confirm reverting to the original value.", MsBox.Avalonia.Enums.ButtonEnum.OkCancel, MsBox.Avalonia.Enums.Icon.Question);
-            var window = (Avalonia.Application.Current?.ApplicationLifetime as Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime)?.MainWindow;
-            var result = window != null ? await box.ShowWindowDialogAsync(window) : await box.ShowAsync();
-            return result == MsBox.Avalonia.Enums.ButtonResult.Ok;
         }
 
         partial void OnFailureModeFilterTextChanged(string? value) => ApplyFailureModeFilter();
@@ -253,7 +244,7 @@ namespace DesignViewer.ViewModels
         private async System.Threading.Tasks.Task RevertAffectedFunctionsAsync()
         {
             FailureMode? fm = SelectedRow?.FailureMode;
-            if (fm is null || !await ConfirmRevertAsync()) return;
+            if (fm is null || !await RedlineTabViewModel.ConfirmRevert()) return;
             string original = string.Join(",", fm.Function_IDs);
             Propose(fm, FunctionsField, original, original, FieldType.IDList);
             LoadAffectedFunctions();

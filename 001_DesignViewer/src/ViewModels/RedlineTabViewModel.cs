@@ -128,7 +128,7 @@ public abstract partial class RedlineTabViewModel : ViewModelBase
     }
 
     /// <summary>Asks, over the main window when there is one, whether to revert.</summary>
-    protected static async System.Threading.Tasks.Task<bool> ConfirmRevert()
+    protected internal static async System.Threading.Tasks.Task<bool> ConfirmRevert()
     {
         var box = MessageBoxManager.GetMessageBoxStandard("Confirm Revert",
             "Select OK to confirm reverting to the original value.", ButtonEnum.OkCancel, Icon.Question);

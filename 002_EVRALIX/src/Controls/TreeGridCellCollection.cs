@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 
 namespace EVRALIX.Controls;
@@ -7,7 +6,7 @@ namespace EVRALIX.Controls;
 /// Cells of a tree grid node by index. Reading an index past the end adds empty cells up to it,
 /// so a node can be filled and shown for any column without sizing it first.
 /// </summary>
-public class TreeGridCellCollection : IEnumerable<TreeGridCell>
+public class TreeGridCellCollection
 {
     private readonly List<TreeGridCell> _cells = new();
 
@@ -20,10 +19,4 @@ public class TreeGridCellCollection : IEnumerable<TreeGridCell>
             return _cells[index];
         }
     }
-
-    public int Count => _cells.Count;
-
-    public IEnumerator<TreeGridCell> GetEnumerator() => _cells.GetEnumerator();
-
-    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }

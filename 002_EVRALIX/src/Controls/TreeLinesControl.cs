@@ -14,12 +14,10 @@ public class TreeLinesControl : Control
     private static readonly Pen LinePen = new Pen(Brushes.Gray, 1, DashStyle.Dot);
 
     private readonly AvaloniaTreeGridNode _node;
-    private readonly AvaloniaTreeGridView _view;
 
     public TreeLinesControl(AvaloniaTreeGridNode node, AvaloniaTreeGridView view)
     {
         _node = node;
-        _view = view;
         Width = node.Level * IndentWidth;
         VerticalAlignment = Avalonia.Layout.VerticalAlignment.Stretch;
     }

@@ -12,7 +12,7 @@ namespace EVRALIX.Licensing
         {
             try
             {
-                return FlexNet.Feature.GetHostID() ?? string.Empty;
+                return LicenseManager.HostId;
             }
             catch (Exception ex) when (ex is DllNotFoundException or EntryPointNotFoundException or BadImageFormatException)
             {

@@ -55,30 +55,6 @@ namespace EVRALIX.Collections
             OnCollectionChanged();
         }
 
-        public bool Remove(T item)
-        {
-            if (!_list.Remove(item))
-                return false;
-            OnCollectionChanged();
-            return true;
-        }
-
-        public void RemoveAt(int index)
-        {
-            _list.RemoveAt(index);
-            OnCollectionChanged();
-        }
-
-        public void Clear()
-        {
-            _list.Clear();
-            OnCollectionChanged();
-        }
-
-        public bool Contains(T item) => _list.Contains(item);
-
-        public int IndexOf(T item) => _list.IndexOf(item);
-
         public void Sort(Comparison<T> comparison)
         {
             _list.Sort(comparison);

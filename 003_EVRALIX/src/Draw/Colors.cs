@@ -8,7 +8,6 @@ namespace EVRALIX.Draw
     /// </summary>
     public enum Colors : uint
     {
-        Transparent = 0x00FFFFFF,
         AliceBlue = 0xFFF0F8FF,
         AntiqueWhite = 0xFFFAEBD7,
         Aqua = 0xFF00FFFF,

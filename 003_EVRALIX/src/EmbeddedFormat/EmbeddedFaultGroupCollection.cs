@@ -17,8 +17,6 @@ namespace EVRALIX.EmbeddedFormat
         private static readonly short EmbeddedFILEVER = 100;
         private readonly List<FaultGroup> _list = new List<FaultGroup>();
 
-        public int Count => _list.Count;
-
         /// <summary>
         /// Adds the step's fault group once; a step without one takes the diagnostic's group that
         /// lists the step among its locations.

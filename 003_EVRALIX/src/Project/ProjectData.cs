@@ -5258,7 +5258,7 @@ namespace EVRALIX.Project
         #endregion
         #region GetAttributeValue
         /// <summary>
-        /// Defaults to ItemContext.Lower, which reads the attribute from the object itself.
+        /// Defaults to ItemContext.Object, which reads the attribute from the object itself.
         /// </summary>
         public object GetAttributeValue(string attributeName, IInfoObject infoObject)
         {
@@ -5279,7 +5279,7 @@ namespace EVRALIX.Project
             // Determine the target object based on the type of infoObject.
             if (infoObject is IItemObject iitemObject)
             {
-                // If the context is Lower, the target object is the infoObject itself.
+                // If the context is Object, the target object is the infoObject itself.
                 // Otherwise, the target object is the repair item of the IItemObject.
                 targetObject = context == ItemContext.Object ? infoObject : this.GetRepairItem(iitemObject);
             }

@@ -824,7 +824,7 @@ namespace EVRALIX.Project
             // Add the default view changes for the diagnostic creation; views selected in document properties - default views
             diag.Startup.Mode = Workbench.Configuration.OperatingMode.Custom;
             // The new diagnostic opens in custom mode with two panels. Guided troubleshooting is
-            // docked in the left column and the suspect list in the DancingFloor location.
+            // docked in the left column and the suspect list in the Document location.
             var defaultView = PanelType.GuidedTroubleShooting;
             diag.DefaultViews.Add(new PanelLayout(defaultView.ToString(), 0, 0, DefaultViewType.PanelView, defaultView, 0, DockLocation.Left, true, 0.5, true, false));
             defaultView = PanelType.SuspectList;

@@ -25,14 +25,6 @@ namespace EVRALIX.Settings
             return Read(EDVArea, Subkey, ValueName, "", false);
         }
 
-        /// <summary>
-        /// When the value is missing this stores DefaultValue and returns it.
-        /// </summary>
-        public static string ReadEDVKey(string Subkey, string ValueName, string DefaultValue)
-        {
-            return Read(EDVArea, Subkey, ValueName, DefaultValue, true);
-        }
-
         public static string ReadEDVKey(string Subkey, string ValueName, string DefaultValue, bool CreateDefault)
         {
             return Read(EDVArea, Subkey, ValueName, DefaultValue, CreateDefault);
@@ -43,11 +35,9 @@ namespace EVRALIX.Settings
             Write(EDVArea, Subkey, ValueName, Value ?? string.Empty);
         }
 
-        public static string ReadWorkbenchKey(string Subkey, string ValueName)
-        {
-            return Read(WorkbenchArea, Subkey, ValueName, "", false);
-        }
-
+        /// <summary>
+        /// When the value is missing this stores DefaultValue and returns it.
+        /// </summary>
         public static string ReadWorkbenchKey(string Subkey, string ValueName, string DefaultValue)
         {
             return Read(WorkbenchArea, Subkey, ValueName, DefaultValue, true);

@@ -874,7 +874,7 @@ namespace EVRALIX.Views
         protected override void OnSizeChanged(SizeChangedEventArgs e)
         {
             base.OnSizeChanged(e);
-            // In Absolute mode the zoom is kept as set when the control resizes.
+            // In Custom mode the zoom is kept as set when the control resizes.
             if (_zoomMode != PDFZoomMode.Custom)
                 RecalculateZoom();
         }

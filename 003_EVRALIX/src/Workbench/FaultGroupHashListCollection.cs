@@ -17,8 +17,6 @@ namespace EVRALIX.Workbench
 
         public event EventHandler UpdateStateChanged;
 
-        public int Count => _list.Count;
-
         private int IndexOf(int hashCode)
         {
             int lo = 0, hi = _list.Count;

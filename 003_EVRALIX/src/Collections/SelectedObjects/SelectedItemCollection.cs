@@ -29,11 +29,6 @@ namespace EVRALIX.Collections.SelectedObjects
             return true;
         }
 
-        public bool Remove(T item)
-        {
-            return _list.Remove(item);
-        }
-
         public void Clear()
         {
             _list.Clear();

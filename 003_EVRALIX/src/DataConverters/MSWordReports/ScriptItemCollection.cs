@@ -14,10 +14,6 @@ namespace EVRALIX.DataConverters.MSWordReports
     {
         private readonly List<ScriptItem> _list = new List<ScriptItem>();
 
-        public int Count { get { return _list.Count; } }
-
-        public ScriptItem this[int index] { get { return _list[index]; } }
-
         /// <summary>
         /// Adds the item at its place in SortPosition order (after items with the same position).
         /// </summary>

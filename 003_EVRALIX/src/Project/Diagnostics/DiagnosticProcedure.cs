@@ -1075,7 +1075,7 @@ namespace EVRALIX.Project.Diagnostics
                 AbstractStep? diags = DiagnosticSteps.Find(nextStep.DiagnosticStep_ID);
                 if (diags != null)
                 {
-                    // Only a PassIfCovered link becomes the pass step; every other link type
+                    // Only a TestPassed link becomes the pass step; every other link type
                     // counts as a fail step.
                     if (nextStep.StepType == NextStepType.TestPassed)
                     {

@@ -259,8 +259,8 @@ public class InfoDescription : IDSISerializer, IXmlReader, IDisposable, ICompara
 		source?.WriteXml(writer);
 
 		writer.WriteElementString("DisplayName", displayName);
-		// A blank description, a blank category and a None context are left out. On import, the
-		// missing nodes leave the defaults: empty strings and None.
+		// A blank description, a blank category and an Object context are left out. On import, the
+		// missing nodes leave the defaults: empty strings and Object.
 		if (!string.IsNullOrWhiteSpace(description)) {
 			writer.WriteElementString("Description", description);
 		}

@@ -106,7 +106,8 @@ namespace EVRALIX.Project.Views
    {
       [StringValue("DesignView")] Design,
       [StringValue("ProjectView")] ProjectView,
-      [StringValue("RelatedProjectView")] RelatedProjectView
+      [StringValue("RelatedProjectView")] RelatedProjectView,
+      [StringValue("ObjectView")] Object
    }
 
    public enum ProjectViewClassification : byte

@@ -15,19 +15,6 @@ namespace EVRALIX.Workbench.Configuration
 
         private readonly HashSet<Result> _hidden = new HashSet<Result>();
 
-        public bool Shows(Result result)
-        {
-            return !_hidden.Contains(result);
-        }
-
-        public void SetShown(Result result, bool shown)
-        {
-            if (shown)
-                _hidden.Remove(result);
-            else
-                _hidden.Add(result);
-        }
-
         /// <summary>
         /// The version, the count of hidden results, then each as a byte.
         /// </summary>

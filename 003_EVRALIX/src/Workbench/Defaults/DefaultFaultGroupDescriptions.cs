@@ -51,11 +51,6 @@ namespace EVRALIX.Workbench.Defaults
             }
         }
 
-        public void ResetUpdateRequired()
-        {
-            _updateRequired = false;
-        }
-
         /// <summary>
         /// The description of a fault group from its repair items and root failures.
         /// </summary>

@@ -5,13 +5,5 @@ namespace EVRALIX.Workbench.ErrorChecker
     /// </summary>
     public class DiagnosticErrorChecker
     {
-        public DiagnosticErrorChecker(WorkbenchDiagnostic diagnostic)
-        {
-            Diagnostic = diagnostic;
-        }
-
-        public WorkbenchDiagnostic Diagnostic { get; }
-
-        public List<ProjectError> Errors { get; } = new List<ProjectError>();
     }
 }

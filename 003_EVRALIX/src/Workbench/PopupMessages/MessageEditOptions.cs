@@ -468,7 +468,7 @@ namespace EVRALIX.Workbench.PopupMessages
                                 foreach (ViewDetails viewDetails in diagnostic.AllViews)
                                 {
                                     // Object views are skipped, as are views without an overlay.
-                                    if (// no ViewDetailsType is an object view, so only the overlay is checked
+                                    if (viewDetails.ViewType != ViewDetailsType.Object && // exclude object views
                                         viewDetails.Overlay != null)
                                     {
                                         Overlay overlay = viewDetails.Overlay;

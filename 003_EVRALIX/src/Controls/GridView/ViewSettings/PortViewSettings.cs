@@ -120,7 +120,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
         {
 
             // This item describes the Port Name column for filtering and editing. It is created
-            // with visible false, and only its Tag links it to the grid column.
+            // with readOnly false, and only its Tag links it to the grid column.
             var infoColumn = new GridContextItem(columnName: "Port Name", dataType: GridDataType.String,
                                               itemType: ContextItemType.ItemDetails, readOnly: false,
                                               defaultColor:ColorsExtensions.ToSKColor(Colors.LightBlue) )

@@ -222,8 +222,7 @@ public abstract class DASH_Shape : IXmlReaderScanAttributes, IDSISerializer
         OriginalName = Guid.Parse(g);
         OriginalTestInstructions = reader.ReadString();
 
-        // Only the path count is consumed here; the paths that Write stores after it are not read
-        // back, so the child fields are read from where the paths begin.
+        // The paths follow their count; each path's type byte tells which path subtype to build.
         int cnt = reader.ReadInt32();
         for (int i = 0; i < cnt; i++)
         {
