@@ -1814,6 +1814,7 @@ public class DesignDocumentViewModel : Document, IDisposable
                     case TestType.Group: typeImage = "avares://DesignViewer/SvgImages/GroupTest.svg"; break;
                     case TestType.Effect: typeImage = "avares://DesignViewer/SvgImages/efftest.svg"; break;
                     case TestType.BIT: typeImage = "avares://DesignViewer/SvgImages/BITTest.svg"; break;
+                    case TestType.FaultTest: typeImage = "avares://DesignViewer/SvgImages/FaultGroup.svg"; break;
                     case TestType.DiagnosticProc:
                     case TestType.MultipleOutcome: typeImage = "avares://DesignViewer/SvgImages/GroupTest.svg"; break;
                     default: typeImage = "avares://DesignViewer/SvgImages/Test16.svg"; break;
@@ -1826,6 +1827,7 @@ public class DesignDocumentViewModel : Document, IDisposable
                     case TestType.Signature:
                     case TestType.Effect:
                     case TestType.BIT:
+                    case TestType.FaultTest:
                     case TestType.DiagnosticProc:
                     case TestType.MultipleOutcome:
                         hasLocation = false;

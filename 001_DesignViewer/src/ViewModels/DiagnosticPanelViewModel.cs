@@ -95,7 +95,7 @@ public partial class DiagnosticPanelViewModel : ObservableObject
         UpdateStatistics(session);
 
         SuspectedFailures? failures = session.CurrentMainDiagnosis?.SuspectedFailures;
-        if (failures is null || failures.SuspectedFunctions.Count + failures.SuspectedFailureModes.Count + failures.RepairItems.Count == 0)
+        if (failures is null || !failures.HasSuspects)
         {
             return;
         }

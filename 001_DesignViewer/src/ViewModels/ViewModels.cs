@@ -199,7 +199,7 @@ public class SuspectNode : ObservableObject
             return roots;
 
         var suspects = diagnosis.SuspectedFailures;
-        if (suspects == null || suspects.SuspectedFunctions.Count + suspects.SuspectedFailureModes.Count + suspects.RepairItems.Count == 0)
+        if (suspects == null || !suspects.HasSuspects)
             return roots;
 
         var backColor = IsCurrentlyIsolated(session, design) ? IsolatedBrush : SuspectBrush;
@@ -323,7 +323,7 @@ public class SuspectNode : ObservableObject
             foreach (RootFailure screen in ctx.RepairItems)
             {
                 Item item = ctx.Design.Items.Find(screen.SuspectID);
-                if (item != null && item.RepairItemVisibility == RepairItemVisibility.PrimarySuspect)
+                if (item != null && item.RepairItemVisibility == RepairItemVisibility.RepairItem)
                 {
                     var itemList = GetItemRootList(ctx, null, item);
                     if (itemList != null)
@@ -410,7 +410,7 @@ public class SuspectNode : ObservableObject
 
     private static ItemListLocal GetItemRootList(BuildContext ctx, object? child, IItemObject nextHigher)
     {
-        if (ctx.Suspects.RepairItems.Any(r => r.SuspectID == nextHigher.ID))
+        if (ctx.Suspects.IsRepairItem(nextHigher.ID))
         {
             double isolatedProb = 0;
             foreach (RootFailure screen in ctx.RepairItems)
@@ -478,7 +478,9 @@ public class SuspectNode : ObservableObject
     {
         if (item.Item is Item designItem)
         {
-            return designItem.RepairItemVisibility != RepairItemVisibility.NeverDisplayed;
+            return designItem.RepairItemVisibility != RepairItemVisibility.Screened
+                && designItem.RepairItemVisibility != RepairItemVisibility.NotTestedOrRepaired
+                && designItem.RepairItemVisibility != RepairItemVisibility.ScreenedNotTestedOrRepaired;
         }
         return true;
     }

@@ -72,6 +72,12 @@ namespace EVRALIX.Controls.GridView
         DASHConverter,
         [Enums.DisplayValue("RALNEREL Diagnostic Spreadsheet")]
         RALNERELDiagnosticSpreadsheet,
+        [Enums.DisplayValue("Images")]
+        ImagesFolder,
+        [Enums.DisplayValue("Image")]
+        Image,
+        [Enums.DisplayValue("Application")]
+        Application,
     }
 
     /// <summary>

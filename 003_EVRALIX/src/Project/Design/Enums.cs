@@ -38,7 +38,23 @@ namespace EVRALIX.Project.Design
 
         [StringValue("NeverDisplayed")]
         [DisplayValue("Never Displayed")]
-        NeverDisplayed = 4
+        NeverDisplayed = 4,
+
+        [StringValue("RepairItem")]
+        [DisplayValue("Repair Item")]
+        RepairItem = 5,
+
+        [StringValue("Screened")]
+        [DisplayValue("Screened")]
+        Screened = 6,
+
+        [StringValue("NotTestedOrRepaired")]
+        [DisplayValue("Not Tested Or Repaired")]
+        NotTestedOrRepaired = 7,
+
+        [StringValue("ScreenedNotTestedOrRepaired")]
+        [DisplayValue("Screened, Not Tested Or Repaired")]
+        ScreenedNotTestedOrRepaired = 8
 
     }
 

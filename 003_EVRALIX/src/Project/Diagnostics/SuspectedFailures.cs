@@ -23,6 +23,16 @@ namespace EVRALIX.Project.Diagnostics
         /// </summary>
         public int MaintenanceCount { get; set; }
 
+        /// <summary>
+        /// True when any function, failure mode or repair item is suspected.
+        /// </summary>
+        public bool HasSuspects => SuspectedFunctions.Count > 0 || SuspectedFailureModes.Count > 0 || RepairItems.Count > 0;
+
+        /// <summary>
+        /// True when the item is among the suspected repair items.
+        /// </summary>
+        public bool IsRepairItem(int itemID) => RepairItems.Contains(itemID);
+
         public void Clear()
         {
             SuspectedFunctions.Clear();

@@ -34,5 +34,7 @@ namespace EVRALIX.Project.Tests
         DiagnosticProc = 11,
         [StringValue("MultipleOutcome")]
         MultipleOutcome = 12,
+        [StringValue("FaultTest")]
+        FaultTest = 13,
     }
 }
