@@ -1,21 +1,9 @@
-using System.Collections.ObjectModel;
-
 namespace DesignViewer.Shared;
 
 /// <summary>
-/// The checked entries of a subject: an entry is listed while its value is true.
+/// The checked entries of a subject: an entry is listed while its value is true. It keeps its
+/// entries as a design unit's NamedType does.
 /// </summary>
-public class SubjectType
+public class SubjectType : NamedType
 {
-    public string Name { get; set; } = string.Empty;
-
-    public ObservableCollection<BoolDesignStatementEntry> Entries { get; } = new();
-
-    public void AddOrRemove(BoolDesignStatementEntry entry)
-    {
-        if (!entry.CurrentValue)
-            Entries.Remove(entry);
-        else if (!Entries.Contains(entry))
-            Entries.Add(entry);
-    }
 }

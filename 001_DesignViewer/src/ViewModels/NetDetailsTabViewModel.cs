@@ -7,7 +7,6 @@ using CommunityToolkit.Mvvm.Input;
 using DesignViewer.Commenting;
 using EVRALIX.Draw;
 using EVRALIX.Project.Design;
-using SkiaSharp;
 
 namespace DesignViewer.ViewModels;
 
@@ -53,11 +52,6 @@ public partial class NetDetailsTabViewModel : RedlineTabViewModel
         NetColor = FindColor(LoadField("Color", Color, _ => { }, v => ColorHasRedline = v));
         Loading = false;
     }
-
-    private static string ToXml(ColorItem? item)
-        => item is null ? string.Empty : new SKColor(item.Color.R, item.Color.G, item.Color.B).ParseColorToXmlString();
-
-    private static ColorItem? FindColor(string xmlColor) => ColorItem.LesserExpressColors.FirstOrDefault(c => ToXml(c) == xmlColor);
 
     partial void OnNameChanged(string value) => FieldEdited("Name", string.Empty, _net?.Name, value, v => TextForeground = v, v => HasRedline = v);
     partial void OnWidthChanged(string value) => FieldEdited("Width", string.Empty, SegmentWidth, value, v => WidthForeground = v, v => WidthHasRedline = v);

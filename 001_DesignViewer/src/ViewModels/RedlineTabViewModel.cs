@@ -1,11 +1,14 @@
 using System;
+using System.Linq;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using DesignViewer.Commenting;
+using EVRALIX.Draw;
 using EVRALIX.Project.Design;
 using MsBox.Avalonia;
 using MsBox.Avalonia.Enums;
+using SkiaSharp;
 
 namespace DesignViewer.ViewModels;
 
@@ -126,6 +129,14 @@ public abstract partial class RedlineTabViewModel : ViewModelBase
 
         Propose(entity.Value, fieldName, fieldTag, original, original, FieldType.Property);
     }
+
+    /// <summary>A palette colour as the XML colour string that colour fields propose.</summary>
+    protected static string ToXml(ColorItem? item)
+        => item is null ? string.Empty : new SKColor(item.Color.R, item.Color.G, item.Color.B).ParseColorToXmlString();
+
+    /// <summary>The palette colour with that XML colour string, or null.</summary>
+    protected static ColorItem? FindColor(string xmlColor)
+        => ColorItem.LesserExpressColors.FirstOrDefault(c => ToXml(c) == xmlColor);
 
     /// <summary>Asks, over the main window when there is one, whether to revert.</summary>
     protected internal static async System.Threading.Tasks.Task<bool> ConfirmRevert()

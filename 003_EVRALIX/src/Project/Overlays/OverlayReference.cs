@@ -11,27 +11,11 @@ namespace EVRALIX.Project.Overlays
     /// A view's link to one overlay file, for one page of the view, with the hierarchies the
     /// overlay relates to.
     /// </summary>
-    public class OverlayReference : IXmlReader, IDisposable
+    public class OverlayReference : UpdatableObject, IXmlReader, IDisposable
     {
-        public event EventHandler UpdateStateChanged;
-
-        bool updateRequired;
-        public bool UpdateRequired
+        public override void ResetUpdateRequired()
         {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
+            base.ResetUpdateRequired();
             RelatedHierarchies.ResetUpdateRequired();
         }
 
@@ -55,18 +39,7 @@ namespace EVRALIX.Project.Overlays
         public int FilenameHash => StringComparer.OrdinalIgnoreCase.GetHashCode(filename);
 
         int page = 1;
-        public int Page
-        {
-            get => page;
-            set
-            {
-                if (page != value)
-                {
-                    page = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
+        public int Page { get => page; set => SetField(ref page, value); }
 
         public RelatedHierarchyCollection RelatedHierarchies { get; } = new RelatedHierarchyCollection();
 
@@ -115,7 +88,7 @@ namespace EVRALIX.Project.Overlays
             RelatedHierarchies.UpdateStateChanged -= RelatedHierarchies_UpdateStateChanged;
             RelatedHierarchies.Dispose();
             RelatedViews.Clear();
-            UpdateStateChanged = null;
+            ClearUpdateStateChanged();
         }
     }
 }

@@ -8,7 +8,7 @@ namespace EVRALIX.Project.Publishing
     /// <summary>
     /// Settings for publishing an authoring project in DASH form.
     /// </summary>
-    public class DASHPublishingOptions : IDSISerializer, IXmlReader, IDisposable
+    public class DASHPublishingOptions : UpdatableObject, IDSISerializer, IXmlReader, IDisposable
     {
         private static readonly short FILEVER = 100;
 
@@ -16,87 +16,16 @@ namespace EVRALIX.Project.Publishing
         private string publishDirectory = string.Empty;
         private string version = string.Empty;
         private bool includeDiagnostics = true;
-        private bool updateRequired;
 
-        public event EventHandler UpdateStateChanged;
+        public string ProjectName { get => projectName; set => SetField(ref projectName, value); }
 
-        public bool UpdateRequired
-        {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
+        public string PublishDirectory { get => publishDirectory; set => SetField(ref publishDirectory, value); }
 
-        /// <summary>
-        /// Clears the flag without raising UpdateStateChanged.
-        /// </summary>
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
-        }
+        public string Version { get => version; set => SetField(ref version, value); }
 
-        public void Dispose()
-        {
-            UpdateStateChanged = null;
-        }
+        public bool IncludeDiagnostics { get => includeDiagnostics; set => SetField(ref includeDiagnostics, value); }
 
-        public string ProjectName
-        {
-            get => projectName;
-            set
-            {
-                if (projectName != value)
-                {
-                    projectName = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
-
-        public string PublishDirectory
-        {
-            get => publishDirectory;
-            set
-            {
-                if (publishDirectory != value)
-                {
-                    publishDirectory = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
-
-        public string Version
-        {
-            get => version;
-            set
-            {
-                if (version != value)
-                {
-                    version = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
-
-        public bool IncludeDiagnostics
-        {
-            get => includeDiagnostics;
-            set
-            {
-                if (includeDiagnostics != value)
-                {
-                    includeDiagnostics = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
+        public void Dispose() => ClearUpdateStateChanged();
 
         public void SetValues(string projectName, string publishDirectory, string version, bool includeDiagnostics)
         {

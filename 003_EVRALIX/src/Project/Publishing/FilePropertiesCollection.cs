@@ -9,30 +9,15 @@ namespace EVRALIX.Project.Publishing
     /// <summary>
     /// The publishing settings of the project's files, in the order added.
     /// </summary>
-    public class FilePropertiesCollection : IEnumerable<FileProperty>, IDisposable
+    public class FilePropertiesCollection : UpdatableObject, IEnumerable<FileProperty>, IDisposable
     {
         private readonly List<FileProperty> _list = new List<FileProperty>();
-        private bool updateRequired;
 
-        public event EventHandler UpdateStateChanged;
         public event EventHandler CollectionChanged;
 
-        public bool UpdateRequired
+        public override void ResetUpdateRequired()
         {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
+            base.ResetUpdateRequired();
             foreach (FileProperty property in _list)
                 property.ResetUpdateRequired();
         }
@@ -96,7 +81,7 @@ namespace EVRALIX.Project.Publishing
             foreach (FileProperty property in _list)
                 property.Dispose();
             _list.Clear();
-            UpdateStateChanged = null;
+            ClearUpdateStateChanged();
             CollectionChanged = null;
         }
     }

@@ -7,13 +7,10 @@ namespace EVRALIX.Project.Publishing
     /// <summary>
     /// A file of the project and whether publishing takes it along.
     /// </summary>
-    public class FileProperty : IXmlReader, IDisposable
+    public class FileProperty : UpdatableObject, IXmlReader, IDisposable
     {
         private string filename = string.Empty;
         private PublishingAction action = PublishingAction.Include;
-        private bool updateRequired;
-
-        public event EventHandler UpdateStateChanged;
 
         public string Filename
         {
@@ -28,36 +25,9 @@ namespace EVRALIX.Project.Publishing
             }
         }
 
-        public PublishingAction Action
-        {
-            get => action;
-            set
-            {
-                if (action != value)
-                {
-                    action = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
+        public PublishingAction Action { get => action; set => SetField(ref action, value); }
 
-        public bool UpdateRequired
-        {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
-        }
+        public void Dispose() => ClearUpdateStateChanged();
 
         /// <summary>
         /// Moves the file name to the new root, as ProjectItem.RenameRoot does for its paths.
@@ -81,11 +51,6 @@ namespace EVRALIX.Project.Publishing
             writer.WriteElementString("Filename", filename);
             writer.WriteElementString("Action", action.ToString());
             writer.WriteEndElement();
-        }
-
-        public void Dispose()
-        {
-            UpdateStateChanged = null;
         }
     }
 }

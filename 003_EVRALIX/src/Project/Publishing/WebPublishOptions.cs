@@ -9,107 +9,25 @@ namespace EVRALIX.Project.Publishing
     /// Where and under which names a diagnostic is published for the web, and whether its
     /// diagnostics (maintenance procedures and strategies) go with it.
     /// </summary>
-    public class WebPublishOptions : IXmlReader, IDisposable
+    public class WebPublishOptions : UpdatableObject, IXmlReader, IDisposable
     {
         private string publishLoc = string.Empty;
         private string projectName = string.Empty;
         private string dataFilename = string.Empty;
         private string htmlFilename = string.Empty;
         private bool includeDiagnostics = true;
-        private bool updateRequired;
 
-        public event EventHandler UpdateStateChanged;
+        public string PublishLoc { get => publishLoc; set => SetField(ref publishLoc, value); }
 
-        public bool UpdateRequired
-        {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
+        public string ProjectName { get => projectName; set => SetField(ref projectName, value); }
 
-        /// <summary>
-        /// Clears the flag without raising UpdateStateChanged.
-        /// </summary>
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
-        }
+        public string DataFilename { get => dataFilename; set => SetField(ref dataFilename, value); }
 
-        public void Dispose()
-        {
-            UpdateStateChanged = null;
-        }
+        public string HtmlFilename { get => htmlFilename; set => SetField(ref htmlFilename, value); }
 
-        public string PublishLoc
-        {
-            get => publishLoc;
-            set
-            {
-                if (publishLoc != value)
-                {
-                    publishLoc = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
+        public bool IncludeDiagnostics { get => includeDiagnostics; set => SetField(ref includeDiagnostics, value); }
 
-        public string ProjectName
-        {
-            get => projectName;
-            set
-            {
-                if (projectName != value)
-                {
-                    projectName = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
-
-        public string DataFilename
-        {
-            get => dataFilename;
-            set
-            {
-                if (dataFilename != value)
-                {
-                    dataFilename = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
-
-        public string HtmlFilename
-        {
-            get => htmlFilename;
-            set
-            {
-                if (htmlFilename != value)
-                {
-                    htmlFilename = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
-
-        public bool IncludeDiagnostics
-        {
-            get => includeDiagnostics;
-            set
-            {
-                if (includeDiagnostics != value)
-                {
-                    includeDiagnostics = value;
-                    UpdateRequired = true;
-                }
-            }
-        }
+        public void Dispose() => ClearUpdateStateChanged();
 
         bool IXmlReader.Import(MlReader reader, string NodeName)
         {

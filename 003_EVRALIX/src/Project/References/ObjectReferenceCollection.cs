@@ -8,31 +8,11 @@ namespace EVRALIX.Project.References
     /// <summary>
     /// The object references read from a workbench file, in file order until SortByTypeAndObject.
     /// </summary>
-    public class ObjectReferenceCollection : IEnumerable<ObjectReference>, IDisposable
+    public class ObjectReferenceCollection : UpdatableObject, IEnumerable<ObjectReference>, IDisposable
     {
         private readonly List<ObjectReference> _list = new List<ObjectReference>();
-        private bool updateRequired;
 
-        public event EventHandler UpdateStateChanged;
         public event EventHandler CollectionChanged;
-
-        public bool UpdateRequired
-        {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
-        }
 
         public int Count => _list.Count;
 
@@ -85,7 +65,7 @@ namespace EVRALIX.Project.References
             foreach (ObjectReference reference in _list)
                 reference.Dispose();
             _list.Clear();
-            UpdateStateChanged = null;
+            ClearUpdateStateChanged();
             CollectionChanged = null;
         }
     }

@@ -12,29 +12,13 @@ namespace EVRALIX.Project.Scripting
     /// One script: an action attached to one or more scripted objects (steps, fault groups, tests,
     /// items, procedures). The objects are stored by ID and linked again by PopulateScripts.
     /// </summary>
-    public class ObjectScript : IDSISerializer, IXmlReader, IDisposable
+    public class ObjectScript : UpdatableObject, IDSISerializer, IXmlReader, IDisposable
     {
         static readonly short FILEVER = 100;
 
-        public event EventHandler UpdateStateChanged;
-
-        protected bool updateRequired;
-        public bool UpdateRequired
+        public override void ResetUpdateRequired()
         {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
+            base.ResetUpdateRequired();
             ScriptAction?.ResetUpdateRequired();
         }
 
@@ -126,7 +110,7 @@ namespace EVRALIX.Project.Scripting
         {
             if (disposing)
             {
-                UpdateStateChanged = null;
+                ClearUpdateStateChanged();
                 if (scriptAction != null)
                 {
                     scriptAction.UpdateStateChanged -= ScriptAction_UpdateStateChanged;
@@ -171,7 +155,7 @@ namespace EVRALIX.Project.Scripting
                 }
             }
             ScriptAction = action;
-            updateRequired = false;
+            base.ResetUpdateRequired();
         }
 
         public int Write(ProjectWriter writer)

@@ -15,27 +15,11 @@ namespace EVRALIX.Project.Tests
     /// layout, the buttons the user answers with, its behaviours, its popup messages and the host
     /// a remote command test is sent to.
     /// </summary>
-    public class TestDetails : IDescriptionSourceObject, IXmlReader, IXmlReaderPreProcess
+    public class TestDetails : UpdatableObject, IDescriptionSourceObject, IXmlReader, IXmlReaderPreProcess
     {
-        public event EventHandler UpdateStateChanged;
-
-        bool updateRequired;
-        public bool UpdateRequired
+        public override void ResetUpdateRequired()
         {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
+            base.ResetUpdateRequired();
             DescriptionSources.ResetUpdateRequired();
         }
 

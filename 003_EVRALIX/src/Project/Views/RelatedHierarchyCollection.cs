@@ -9,30 +9,14 @@ namespace EVRALIX.Project.Views
     /// <summary>
     /// The design hierarchies an overlay reference relates to, in the order added.
     /// </summary>
-    public class RelatedHierarchyCollection : IEnumerable<RelatedHierarchy>, IDSISerializer, IDisposable
+    public class RelatedHierarchyCollection : UpdatableObject, IEnumerable<RelatedHierarchy>, IDSISerializer, IDisposable
     {
         private static readonly short FILEVER = 100;
         private readonly List<RelatedHierarchy> _list = new List<RelatedHierarchy>();
-        private bool updateRequired;
 
-        public event EventHandler UpdateStateChanged;
-
-        public bool UpdateRequired
+        public override void ResetUpdateRequired()
         {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
+            base.ResetUpdateRequired();
             foreach (RelatedHierarchy hierarchy in _list)
                 hierarchy.ResetUpdateRequired();
         }
@@ -100,7 +84,7 @@ namespace EVRALIX.Project.Views
             foreach (RelatedHierarchy hierarchy in _list)
                 hierarchy.Dispose();
             _list.Clear();
-            UpdateStateChanged = null;
+            ClearUpdateStateChanged();
         }
     }
 }

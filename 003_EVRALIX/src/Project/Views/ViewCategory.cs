@@ -10,15 +10,12 @@ namespace EVRALIX.Project.Views
     /// A named group of views shown together in the workbench view list. The views keep the order
     /// they were added in; a change to the category or to one of its views sets UpdateRequired.
     /// </summary>
-    public class ViewCategory : IEnumerable<ViewDetails>, IXmlReader, IXmlReaderPreProcess, IDisposable
+    public class ViewCategory : UpdatableObject, IEnumerable<ViewDetails>, IXmlReader, IXmlReaderPreProcess, IDisposable
     {
         private readonly List<ViewDetails> _list = new List<ViewDetails>();
         private int id;
         private string name = string.Empty;
         private string description = string.Empty;
-        private bool updateRequired;
-
-        public event EventHandler UpdateStateChanged;
 
         public ViewCategory()
         {
@@ -30,7 +27,7 @@ namespace EVRALIX.Project.Views
             this.id = id;
         }
 
-        public int ID { get => id; set { if (id != value) { id = value; UpdateRequired = true; } } }
+        public int ID { get => id; set => SetField(ref id, value); }
 
         public string Name { get => name; set { if (name != value) { name = value ?? string.Empty; UpdateRequired = true; } } }
 
@@ -40,25 +37,12 @@ namespace EVRALIX.Project.Views
 
         public ViewDetails this[int index] => _list[index];
 
-        public bool UpdateRequired
-        {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
         /// <summary>
         /// Clears the flag of the category and of each of its views.
         /// </summary>
-        public void ResetUpdateRequired()
+        public override void ResetUpdateRequired()
         {
-            updateRequired = false;
+            base.ResetUpdateRequired();
             foreach (ViewDetails details in _list)
                 details.ResetUpdateRequired();
         }
@@ -108,7 +92,7 @@ namespace EVRALIX.Project.Views
             foreach (ViewDetails details in _list)
                 details.Dispose();
             _list.Clear();
-            UpdateStateChanged = null;
+            ClearUpdateStateChanged();
         }
 
         #region Xml

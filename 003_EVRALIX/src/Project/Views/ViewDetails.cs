@@ -16,7 +16,7 @@ namespace EVRALIX.Project.Views
     /// Only the identifying fields are stored; View, Overlay and OverlayReference are resolved after
     /// loading.
     /// </summary>
-    public class ViewDetails : IXmlReader, IXmlReaderPreProcess, IDisposable
+    public class ViewDetails : UpdatableObject, IXmlReader, IXmlReaderPreProcess, IDisposable
     {
         private int id;
         private int hierID;
@@ -27,9 +27,6 @@ namespace EVRALIX.Project.Views
         private int sortOrder;
         private ViewDisplayType displayType = ViewDisplayType.Visible;
         private ViewDetailsType viewType = ViewDetailsType.Design;
-        private bool updateRequired;
-
-        public event EventHandler UpdateStateChanged;
 
         public ViewDetails()
         {
@@ -46,13 +43,13 @@ namespace EVRALIX.Project.Views
             View = hierData;
         }
 
-        public int ID { get => id; set { if (id != value) { id = value; UpdateRequired = true; } } }
+        public int ID { get => id; set => SetField(ref id, value); }
 
-        public int HierID { get => hierID; set { if (hierID != value) { hierID = value; UpdateRequired = true; } } }
+        public int HierID { get => hierID; set => SetField(ref hierID, value); }
 
-        public int Page { get => page; set { if (page != value) { page = value; UpdateRequired = true; } } }
+        public int Page { get => page; set => SetField(ref page, value); }
 
-        public int SortOrder { get => sortOrder; set { if (sortOrder != value) { sortOrder = value; UpdateRequired = true; } } }
+        public int SortOrder { get => sortOrder; set => SetField(ref sortOrder, value); }
 
         /// <summary>
         /// While DefaultName is set the name follows the view; setting a name keeps it as given.
@@ -63,13 +60,13 @@ namespace EVRALIX.Project.Views
             set { if (name != value) { name = value ?? string.Empty; UpdateRequired = true; } }
         }
 
-        public bool DefaultName { get => defaultName; set { if (defaultName != value) { defaultName = value; UpdateRequired = true; } } }
+        public bool DefaultName { get => defaultName; set => SetField(ref defaultName, value); }
 
-        public bool IncludeInFilter { get => includeInFilter; set { if (includeInFilter != value) { includeInFilter = value; UpdateRequired = true; } } }
+        public bool IncludeInFilter { get => includeInFilter; set => SetField(ref includeInFilter, value); }
 
-        public ViewDisplayType DisplayType { get => displayType; set { if (displayType != value) { displayType = value; UpdateRequired = true; } } }
+        public ViewDisplayType DisplayType { get => displayType; set => SetField(ref displayType, value); }
 
-        public ViewDetailsType ViewType { get => viewType; set { if (viewType != value) { viewType = value; UpdateRequired = true; } } }
+        public ViewDetailsType ViewType { get => viewType; set => SetField(ref viewType, value); }
 
         /// <summary>The HierData or ProjectView shown; set after loading.</summary>
         public IProjectView View { get; set; }
@@ -89,24 +86,6 @@ namespace EVRALIX.Project.Views
 
         /// <summary>Other views that show an item of this one, built by BuildAlternateViewList.</summary>
         public List<ViewDetails> AlternateViews { get; } = new List<ViewDetails>();
-
-        public bool UpdateRequired
-        {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
-        }
 
         /// <summary>
         /// Adds a reference for each object the overlay's associations refer to.
@@ -174,7 +153,7 @@ namespace EVRALIX.Project.Views
 
         public void Dispose()
         {
-            UpdateStateChanged = null;
+            ClearUpdateStateChanged();
             Overlay = null;
             OverlayReference = null;
             View = null;

@@ -12,32 +12,11 @@ namespace EVRALIX.Project.Tests.Results
     /// Where a kind of test results comes from and how its entries are matched to the tests of
     /// the design.
     /// </summary>
-    public abstract class TestResultsReference : IXmlReader, IDSISerializer, IDSIEmbeddedSerializer
+    public abstract class TestResultsReference : UpdatableObject, IXmlReader, IDSISerializer, IDSIEmbeddedSerializer
     {
         static readonly short FILEVER = 100;
 
         public abstract TestResultsType ResultsType { get; }
-
-        public event EventHandler UpdateStateChanged;
-
-        bool updateRequired;
-        public bool UpdateRequired
-        {
-            get => updateRequired;
-            set
-            {
-                if (updateRequired != value)
-                {
-                    updateRequired = value;
-                    UpdateStateChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public void ResetUpdateRequired()
-        {
-            updateRequired = false;
-        }
 
         int id;
         public int ID

@@ -94,7 +94,18 @@ namespace EVRALIX.Project.Tests.Results
         }
 
         #region Serialization
-        public void Read(ProjectReader reader)
+        public void Read(ProjectReader reader) => ReadReferences(reader, r => reader.ReadClassData(r));
+
+        public int Write(ProjectWriter writer) => WriteReferences(writer, writer.WriteObject);
+
+        public void ReadEmbeddedFormat(ProjectReader reader) => ReadReferences(reader, r => reader.ReadEmbeddedClassData(r));
+
+        public int WriteEmbeddedFormat(ProjectWriter writer) => WriteReferences(writer, writer.WriteEmbeddedObject);
+
+        /// <summary>
+        /// Reads the version, the count and each reference's type byte and data, the data through readData.
+        /// </summary>
+        private void ReadReferences(ProjectReader reader, Action<TestResultsReference> readData)
         {
             reader.ReadInt16(); // file version
             int count = reader.ReadInt32();
@@ -103,12 +114,12 @@ namespace EVRALIX.Project.Tests.Results
                 TestResultsReference? reference = NewReference((TestResultsType)reader.ReadByte());
                 if (reference == null)
                     throw new InvalidDataException("Unknown test results reference type.");
-                reader.ReadClassData(reference);
+                readData(reference);
                 references.Add(reference);
             }
         }
 
-        public int Write(ProjectWriter writer)
+        private int WriteReferences(ProjectWriter writer, Func<TestResultsReference, int> writeObject)
         {
             writer.Write(FILEVER);
             writer.Write(references.Count);
@@ -116,34 +127,7 @@ namespace EVRALIX.Project.Tests.Results
             foreach (TestResultsReference r in references)
             {
                 writer.Write((byte)r.ResultsType);
-                size += 1 + writer.WriteObject(r);
-            }
-            return size;
-        }
-
-        public void ReadEmbeddedFormat(ProjectReader reader)
-        {
-            reader.ReadInt16(); // embedded version
-            int count = reader.ReadInt32();
-            for (int i = 0; i < count; i++)
-            {
-                TestResultsReference? reference = NewReference((TestResultsType)reader.ReadByte());
-                if (reference == null)
-                    throw new InvalidDataException("Unknown test results reference type.");
-                reader.ReadEmbeddedClassData(reference);
-                references.Add(reference);
-            }
-        }
-
-        public int WriteEmbeddedFormat(ProjectWriter writer)
-        {
-            writer.Write(FILEVER);
-            writer.Write(references.Count);
-            int size = 6;
-            foreach (TestResultsReference r in references)
-            {
-                writer.Write((byte)r.ResultsType);
-                size += 1 + writer.WriteEmbeddedObject(r);
+                size += 1 + writeObject(r);
             }
             return size;
         }
