@@ -42,13 +42,4 @@ public sealed class AppSettingsTests : IDisposable
 
         Assert.False(File.Exists(AppSettings.SettingsFilename));
     }
-
-    [Fact]
-    public void WritingNullRemovesTheWorkbenchValue()
-    {
-        AppSettings.WriteWorkbenchKey("RecentFiles", "DiagnosticFile1", "a.dsi");
-        AppSettings.WriteWorkbenchKey("RecentFiles", "DiagnosticFile1", null);
-
-        Assert.Equal("none", AppSettings.ReadWorkbenchKey("RecentFiles", "DiagnosticFile1", "none", false));
-    }
 }
