@@ -5,6 +5,7 @@ using DesignViewer.HelpResources;
 using EVRALIX.Licensing;
 using EVRALIX.Licensing.Views;
 using EVRALIX.Project;
+using EVRALIX.Utility;
 
 namespace DesignViewer.Views;
 
@@ -56,12 +57,20 @@ public partial class AboutWindow : Window
         if (result == true)
         {
             LicenseSourceStore.LicenseSources = vm.Sources;
-            LicenseManager.ApplyLicenseSource();
             // The held license is cleared before the new check-out so the recheck goes through the
-            // newly applied source. The error is not read; the UI refresh reports the result.
-            _licenseManager.ClearLicense();
-            FLEX_ERROR error = default;
-            _licenseManager.CheckOutRedlineLicense(out error);
+            // newly applied source. As at start, a licensing engine that cannot be loaded here is
+            // logged and counts as a refusal; the UI refresh reports the result.
+            try
+            {
+                LicenseManager.ApplyLicenseSource();
+                _licenseManager.ClearLicense();
+                FLEX_ERROR error = default;
+                _licenseManager.CheckOutRedlineLicense(out error);
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.Report(ex, "Redline licence check");
+            }
             UpdateRedlineUI();
         }
     }

@@ -11,7 +11,7 @@ namespace EVRALIX.Licensing
     public static class LicenseSourceStore
     {
         public static string StoreFile { get; set; } = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "EVRALIX", "LicenseSources.txt");
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "EVRALIX", "LicenseSources.txt");
 
         /// <summary>
         /// Reads the stored sources (empty when none are stored or the file cannot be read);

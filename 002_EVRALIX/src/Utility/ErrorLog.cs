@@ -17,7 +17,7 @@ namespace EVRALIX.Utility
         /// Full path of the log file.
         /// </summary>
         public static string LogFile { get; set; } = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "EVRALIX", "error.log");
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "EVRALIX", "error.log");
 
         /// <param name="ex">The exception caught.</param>
         /// <param name="context">What was being done, or null.</param>

@@ -18,7 +18,7 @@ namespace EVRALIX.Settings
         /// The settings file; the folder comes from the environment at each call.
         /// </summary>
         public static string SettingsFilename =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EVRALIX International", "settings.json");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "EVRALIX International", "settings.json");
 
         public static string ReadEDVKey(string Subkey, string ValueName)
         {
