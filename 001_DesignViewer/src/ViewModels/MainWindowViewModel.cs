@@ -115,6 +115,17 @@ public partial class MainWindowViewModel : ObservableObject
         return document;
     }
 
+    /// <summary>
+    /// Opens an assembly of an open document in a new document tab on the same design.
+    /// </summary>
+    public DesignDocumentViewModel OpenAssembly(DesignDocumentViewModel source, IItemObject assembly)
+    {
+        var document = new DesignDocumentViewModel(source, assembly);
+        _factory.AddDesignDocument(document);
+        SetActiveDocument(document);
+        return document;
+    }
+
     private void SetActiveDocument(DesignDocumentViewModel? document)
     {
         if (_activeDocument is not null)

@@ -3,6 +3,8 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using DesignViewer.Shared;
 using DesignViewer.ViewModels;
+using EVRALIX.AvaloniaTreeNodes;
+using EVRALIX.Project.Viewers;
 
 namespace DesignViewer.Views;
 
@@ -10,6 +12,13 @@ public partial class DesignDocumentView : UserControl
 {
     private void OnGridTreeNodeCheckBoxClick(object? sender, Avalonia.Interactivity.RoutedEventArgs e)
     {
+        // The grid view's option tree: the document rebuilds its columns for the checked option.
+        if (sender is CheckBox { DataContext: GridViewTreeNode node } && DataContext is DesignDocumentViewModel document)
+        {
+            document.OnGridTreeNodeChecked(node);
+            return;
+        }
+
         if (sender is not CheckBox checkBox ||
             checkBox.DataContext is not BoolDesignStatementEntry entry)
         {
@@ -48,5 +57,38 @@ public partial class DesignDocumentView : UserControl
     public DesignDocumentView()
     {
         InitializeComponent();
+        DesignCanvas.AssemblyOpenSelection += OnAssemblyOpenSelection;
+    }
+
+    /// <summary>
+    /// The dock can show another document in this view, so the canvas (the document's zoom
+    /// controller) and the grid of the grid view are handed to each document this view shows.
+    /// </summary>
+    protected override void OnDataContextChanged(EventArgs e)
+    {
+        base.OnDataContextChanged(e);
+        if (DataContext is DesignDocumentViewModel document)
+        {
+            document.AttachZoomController(DesignCanvas);
+            document.AttachGridView(GridViewDataGrid);
+        }
+    }
+
+    private void OnProjectTreeSelectionChanged(object? sender, SelectionChangedEventArgs e)
+    {
+        (DataContext as DesignDocumentViewModel)?.SyncSelectedNodes(ProjectTree.SelectedItems);
+    }
+
+    /// <summary>
+    /// A double click on an assembly in the drawing opens the assembly as a document of its own.
+    /// </summary>
+    private void OnAssemblyOpenSelection(object sender, AssemblyOpenSelectionArgs e)
+    {
+        // The hub is the main window's view model; a document floated into a window of its own
+        // finds it through the application's main window.
+        MainWindowViewModel? hub = TopLevel.GetTopLevel(this)?.DataContext as MainWindowViewModel
+            ?? MainWindowViewModel.GetMainWindow()?.DataContext as MainWindowViewModel;
+        if (DataContext is DesignDocumentViewModel document && hub is not null)
+            hub.OpenAssembly(document, e.Assembly);
     }
 }

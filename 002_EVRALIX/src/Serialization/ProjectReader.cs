@@ -99,13 +99,18 @@ public class ProjectReader : BinaryReader
         return obj;
     }
 
-    /// <summary>Reads into an existing object what WriteObject wrote for it.</summary>
-    public void ReadClassData<T>(T obj) where T : IDSISerializer
+    /// <summary>
+    /// Reads into an existing object what WriteObject wrote for it; false when WriteObject wrote
+    /// no object, which leaves obj as it was.
+    /// </summary>
+    public bool ReadClassData<T>(T obj) where T : IDSISerializer
     {
-        if (ReadBoolean())
+        if (!ReadBoolean())
         {
-            obj.Read(this);
+            return false;
         }
+        obj.Read(this);
+        return true;
     }
 
     public T ReadEmbeddedObject<T>() where T : IDSIEmbeddedSerializer, new()

@@ -37,6 +37,8 @@ public class ProjectDataTests
         Assert.Equal(1000, pump.Parent_Item_ID);
         Assert.Equal("Outlet", Assert.Single(pump.Ports).Name);
         Assert.Equal("Inlet", Assert.Single(design.Items.Find(1002).Ports).Name);
+        // The sample draws nothing, so no item has an appearance to paint.
+        Assert.Empty(design.Items.Where(i => i.Appearance != null).Select(i => i.Name));
 
         Net line = Assert.Single(design.Nets);
         Assert.Equal("Water Line", line.Name);

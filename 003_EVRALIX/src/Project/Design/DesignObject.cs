@@ -72,7 +72,9 @@ public abstract class DesignObject : IDSISerializer, IXmlReader, IID, IDSIEmbedd
         object objref = reader.Context;
         reader.Context = this;
         Appearance = new ObjectAppearance() { ParentObject = this };
-        reader.ReadClassData(Appearance);
+        // An object saved without an appearance comes back without one, so nothing is drawn for it.
+        if (!reader.ReadClassData(Appearance))
+            Appearance = null;
         reader.Context = objref;
         // Fields added in later versions are read only when the stream version is at least that
         // version; the order here must match Write.
