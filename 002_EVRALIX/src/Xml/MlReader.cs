@@ -1,6 +1,7 @@
 using SkiaSharp;
 
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 
@@ -304,8 +305,10 @@ public class MlReader : IDisposable
             Reader.MoveToElement();
             if (Place() == before)
             {
-                IXmlReader importer = obj as IXmlReader;
-                ReadChildren(name => importer != null && importer.Import(this, name));
+                // A class may hold a public Import(MlReader, string) without declaring IXmlReader.
+                Import import = obj is IXmlReader importer ? importer.Import
+                    : obj.GetType().GetMethod(nameof(IXmlReader.Import), BindingFlags.Public | BindingFlags.Instance, new[] { typeof(MlReader), typeof(string) })?.CreateDelegate<Import>(obj);
+                ReadChildren(name => import != null && import(this, name));
             }
             (obj as IXmlReaderPostProcessing)?.ReaderPostProcessing(this);
             return true;

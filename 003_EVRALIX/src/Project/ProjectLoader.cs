@@ -809,7 +809,7 @@ namespace EVRALIX.Project
             }
             else if (NodeName.Equals("Implementation"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportImplementationIDs), NodeName, Error_ImplementationIDs);
+                Succeeded &= reader.ReadIdDataTrue((r, n) => { Boolean child = true; ImportImplementationIDs(r, n, ref child); return child; }, NodeName, Error_ImplementationIDs);
             }
             else
             {

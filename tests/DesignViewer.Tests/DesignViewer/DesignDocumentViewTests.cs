@@ -2,6 +2,8 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Media;
+using DesignViewer.Commenting;
 using DesignViewer.Tests.Controls;
 using DesignViewer.ViewModels;
 using DesignViewer.Views;
@@ -43,7 +45,7 @@ public sealed class DesignDocumentViewTests : IDisposable
 
     private void SelectComponents(params string[] names)
     {
-        DesignViewerTreeNode folder = _document.ProjectNodes.Single(n => n.Text == "COMPONENTS");
+        DesignViewerTreeNode folder = ((DesignDocumentViewModel)_view.DataContext!).ProjectNodes.Single(n => n.Text == "COMPONENTS");
         folder.IsExpanded = true;
         TreeView tree = _view.FindControl<TreeView>("ProjectTree")!;
         foreach (DesignViewerTreeNode node in folder.Children.Where(c => names.Contains(c.Text)))
@@ -78,6 +80,35 @@ public sealed class DesignDocumentViewTests : IDisposable
         Assert.Equal(7, _document.PanelTabSelectedIndex);
         Assert.True(_document.BatchChangesIsVisible);
         Assert.False(_document.DetailsIsVisible);
+    }
+
+    [AvaloniaFact]
+    public void ABatchChangeSavedAsARedlineFileLoadsBackIntoTheReopenedDesign()
+    {
+        SelectComponents("Pump", "Valve");
+        _document.ObjectBatchChangesTab.SizeEnabled = true;
+        _document.ObjectBatchChangesTab.WidthText = "130";
+        _document.ObjectBatchChangesTab.ApplyCommand.Execute(null);
+        string redlines = Path.ChangeExtension(_file, ".xml");
+        try
+        {
+            _document.RedLines!.SaveXML(redlines, false, false);
+            DesignDocumentViewModel reopened = _hub.OpenDesignFile(_file)!;
+            _view.DataContext = reopened;
+            _view.FindControl<TreeView>("ProjectTree")!.SelectedItems.Clear();
+
+            // What File > Load Redline File runs on the picked file.
+            foreach (eXpressComments comments in eXpressCommentsCollection.LoadXML(redlines, Path.GetTempPath())!.ToList())
+                reopened.RedLines!.Add(comments, notify: true);
+            SelectComponents("Pump");
+
+            Assert.Equal("130", reopened.ObjectDetailsTab.ObjectWidth);
+            Assert.Same(Brushes.Red, reopened.ObjectDetailsTab.ObjectWidthColor);
+        }
+        finally
+        {
+            File.Delete(redlines);
+        }
     }
 
     [AvaloniaFact]

@@ -1,6 +1,8 @@
 using EVRALIX.Project;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Tests;
+using EVRALIX.Project.Tests.Implement;
+using EVRALIX.Project.Tests.Implement.Details;
 using EVRALIX.Xml;
 using Xunit;
 
@@ -57,6 +59,17 @@ public class ProjectDataTests
     public void LoadXmlReadsTheDiagMLDesign()
     {
         AssertPumpStation(LoadSample());
+    }
+
+    [Fact]
+    public void LoadXmlReadsATestActionWithItsMessage()
+    {
+        TestAction action = Assert.Single(LoadSample().TestActions);
+
+        Assert.Equal(TestActionType.Message, action.ActionType);
+        MessageDetails details = Assert.IsType<MessageDetails>(action.Details);
+        Assert.Equal("Open the valve and watch the flow gauge.", details.Message.Text);
+        Assert.Equal("Done", Assert.Single(details.Buttons));
     }
 
     [Fact]
