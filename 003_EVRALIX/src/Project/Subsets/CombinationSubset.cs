@@ -6,7 +6,7 @@ using EVRALIX.Xml;
 
 namespace EVRALIX.Project.Subsets
 {
-	public class CombinationSubset : AbstractSubset, IXmlReader, IXmlReaderPreProcess, IDSISerializer, IEnumerable<SelectionSetCombination>
+	public class CombinationSubset : AbstractSubset, IXmlReaderPreProcess, IDSISerializer, IEnumerable<SelectionSetCombination>
 	{
 		private static readonly short FILEVER = 100;
 
