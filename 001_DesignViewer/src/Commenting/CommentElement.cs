@@ -28,10 +28,10 @@ namespace DesignViewer.Commenting
 
         public CommentElement(DesignObject designObject)
         {
-            // The parent ID is combined with the item's ID by bitwise OR. With no parent the left
-            // side is 0, so ElementID is just io.ID.
+            // The parent ID is placed in the high 32 bits and the item's ID in the low 32 bits. With
+            // no parent the high bits are 0, so ElementID is just io.ID.
             if(designObject is ItemObject io)
-                ElementID = (io.ParentItemObject?.ID ?? 0) | io.ID;
+                ElementID = ((long)(io.ParentItemObject?.ID ?? 0) << 32) | (uint)io.ID;
             else
                 ElementID = designObject.ID;
             // Every object constructor sets IdType to Name. Only the parameterless and explicit
