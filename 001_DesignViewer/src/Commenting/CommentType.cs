@@ -26,7 +26,7 @@ namespace DesignViewer.Commenting
         //
         // Summary:
         //     Type is Type Unknown.
-        Unknown = 1,
+        Unknown = 0,
         //
         // Summary:
         //     No type set; never written and not offered for selection.
