@@ -649,10 +649,18 @@ public class eXpressComment : IXmlReaderPreProcess, IXmlReader, IDisposable
         if (source == null)
             return;
 
-        // Only an empty GlobalID is filled from the source; an existing one is kept. No other
-        // field is copied.
+        // Only an empty GlobalID is filled from the source; an existing one is kept.
         if (GlobalID == Guid.Empty && source.GlobalID != Guid.Empty)
             GlobalID = source.GlobalID;
+
+        Label = source.Label;
+        CommentText = source.CommentText;
+        PrimaryElement = source.PrimaryElement;
+        SecondaryElement = source.SecondaryElement;
+        ProposedValue = source.ProposedValue;
+        Type = source.Type;
+        Status = source.Status;
+        Source = source.Source;
 
         // Set even when nothing was copied, so every call marks this comment as updated.
         UpdateRequired = true;
