@@ -652,7 +652,9 @@ namespace DesignViewer.Commenting
                     XmlNamespaceManager nameSpace = new XmlNamespaceManager(new NameTable());
                     XmlParserContext context = new XmlParserContext(null, nameSpace, null, XmlSpace.Preserve);
                     // With no resolver, external DTDs and entities are not fetched while reading.
-                    MlReader? reader = new MlReader(new XmlTextReader(new FileStream(filename, FileMode.Open, FileAccess.Read), XmlNodeType.Document, context) { XmlResolver = null });
+                    using FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                    using XmlTextReader xmlReader = new XmlTextReader(stream, XmlNodeType.Document, context) { XmlResolver = null };
+                    MlReader? reader = new MlReader(xmlReader);
                     if ((reader != null) && (IseXpressML(reader)))
                     {
                         // The parameters are only set while the root element is read, for the
