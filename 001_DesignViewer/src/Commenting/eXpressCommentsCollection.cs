@@ -437,10 +437,10 @@ namespace DesignViewer.Commenting
         {
             if (string.IsNullOrWhiteSpace(modelID)) { return null; }
 
-            // This must match CalculateHashCode (ModelID.GetHashCode) so the lookup lands in the
-            // bucket Add used. The bucket then compares the full ModelID, so a model that only
+            // This must match CalculateHashCode (StableHash of the ModelID) so the lookup lands in
+            // the bucket Add used. The bucket then compares the full ModelID, so a model that only
             // shares the hash is not returned.
-            long HashCode = modelID.GetHashCode();
+            long HashCode = eXpressCommentsHashCodeList.StableHash(modelID);
 
             int low = 0;
             int high = _list.Count;

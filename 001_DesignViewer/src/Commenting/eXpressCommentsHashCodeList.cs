@@ -135,7 +135,19 @@ namespace DesignViewer.Commenting
             {
                 return  0;
             }
-            return expressComments.ModelID.GetHashCode();
+            return StableHash(expressComments.ModelID);
+        }
+        internal static int StableHash(string text)
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (char c in text)
+                {
+                    hash = hash * 31 + c;
+                }
+                return hash;
+            }
         }
         public void AddIfRequired(eXpressComments expressComments)
         {
