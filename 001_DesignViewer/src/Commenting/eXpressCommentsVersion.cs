@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using DesignViewer.HelpResources;
 using EVRALIX.Project;
@@ -49,12 +50,18 @@ namespace DesignViewer.Commenting
         }
 
         /// <summary>
-        /// Date is written but not matched here, so importing returns false for it and Date keeps
-        /// its construction-time value.
+        /// Date is read back in the sortable form it is written in; a value that cannot be read
+        /// leaves Date at its construction-time value.
         /// </summary>
         bool IXmlReader.Import(MlReader reader, string NodeName)
         {
-            if (NodeName.Equals("Revision"))
+            if (NodeName.Equals("Date"))
+            {
+                DateTime date;
+                if (DateTime.TryParseExact(reader.ReadTextNodeValue(NodeName), "s", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                    Date = date;
+            }
+            else if (NodeName.Equals("Revision"))
                 Revision = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
             else if (NodeName.Equals("DataFormat"))
             {
