@@ -60,6 +60,8 @@ namespace DesignViewer.Diagnostics.Nodes
                 // Nodes from a previous design are dropped before rebuilding. Setting null
                 // therefore leaves an empty node set.
                 AllNodes.Clear();
+                CurrentNodes.Clear();
+                currentNode = null;
 
                 if (_design != null)
                 {
@@ -106,6 +108,7 @@ namespace DesignViewer.Diagnostics.Nodes
                                     if (testStep.Execution is TestExecution testExec)
                                     {
                                         var currentStep = ((ITroubleshootingProcedure)proc).FirstStep;
+                                        testExec.FailSteps.Clear();
                                         foreach (var coverage in test.Coverages)
                                         {
                                             if (coverage.CoverageType != CoverageType.None)
@@ -121,9 +124,9 @@ namespace DesignViewer.Diagnostics.Nodes
                                                 fs.DiagnosticStep_ID = currentStep.ID;
                                                 fs.StepType = NextStepType.NormalStep;
 
-                                                // This adds to the test's own execution, so the fail
-                                                // list grows again on every new assignment of
-                                                // Design.
+                                                // This adds to the test's own execution; the fail
+                                                // list is emptied above, so each assignment of
+                                                // Design rebuilds it.
                                                 testExec.FailSteps.Add(fs);
 
                                                 currentStep = currentStep.NextPassStep;
@@ -344,11 +347,19 @@ namespace DesignViewer.Diagnostics.Nodes
         {
             private Rect _bounds;
             private DiagnosticFlowControl _owner;
+            private SKPicture _picture;
 
             public FlowDrawOp(Rect bounds, DiagnosticFlowControl owner)
             {
                 _bounds = bounds;
                 _owner = owner;
+                // The flow is recorded here, on the UI thread, so the render thread only replays it.
+                using (var recorder = new SKPictureRecorder())
+                {
+                    SKCanvas recCanvas = recorder.BeginRecording(new SKRect(0, 0, (float)bounds.Width, (float)bounds.Height));
+                    _owner.PaintDiagnosticFlow(recCanvas);
+                    _picture = recorder.EndRecording();
+                }
             }
 
             public Rect Bounds
@@ -372,6 +383,7 @@ namespace DesignViewer.Diagnostics.Nodes
 
             public void Dispose()
             {
+                _picture?.Dispose();
             }
 
             public void Render(ImmediateDrawingContext context)
@@ -387,7 +399,7 @@ namespace DesignViewer.Diagnostics.Nodes
                 using (var lease = leaseFeature.Lease())
                 {
                     SKCanvas canvas = lease.SkCanvas;
-                    _owner.PaintDiagnosticFlow(canvas);
+                    canvas.DrawPicture(_picture);
                 }
             }
         }
@@ -885,9 +897,13 @@ namespace DesignViewer.Diagnostics.Nodes
                         }
                     }
                     // If the procedure had no test detection steps, nextNode is still the caller's
-                    // prior node, so its successors are rebuilt from that node.
-                    BuildNextNode(step, nextNode, diagnosticProcedure);
-                    return firstNode;
+                    // prior node, so its successors are rebuilt from that node. With no prior node
+                    // either, the step gets a plain node below.
+                    if (nextNode != null)
+                    {
+                        BuildNextNode(step, nextNode, diagnosticProcedure);
+                        return firstNode;
+                    }
                 }
                 else
                 {
@@ -925,9 +941,8 @@ namespace DesignViewer.Diagnostics.Nodes
                 {
                     TestExecution tExec = (TestExecution)exec;
                     // FailOutcome is 1-based, so outcome 1 reads FailSteps[0]; an outcome above
-                    // FailSteps.Count throws here, and LayoutCurrentNodeList swallows any
-                    // exception it meets.
-                    NextTestStep fail = tExec.FailSteps[node.FailOutcome - 1];
+                    // FailSteps.Count reads as no fail outcome.
+                    NextTestStep fail = node.FailOutcome <= tExec.FailSteps.Count ? tExec.FailSteps[node.FailOutcome - 1] : null;
                     if (fail == null)
                     {
                         break;
