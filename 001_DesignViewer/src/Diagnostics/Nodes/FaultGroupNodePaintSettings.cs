@@ -92,6 +92,9 @@ namespace DesignViewer.Diagnostics.Nodes
                         faultGroupDescription = builder.ToString();
                         break;
                     case FaultGroupDescriptionType.DefaultFaultGroupDescription:
+                        var defaults = new DiagnosticDefaults();
+                        var faultGroupDefaults = new DefaultFaultGroupDescriptions(defaults);
+                        faultGroupDescription = faultGroupDefaults.GetDefaultFaultGroupDescription(design, diagnosticStep.FaultGroup);
                         break;
                     default:
                         break;
@@ -268,6 +271,7 @@ namespace DesignViewer.Diagnostics.Nodes
                         }
                     }
                     ReferenceBuilder.Clear();
+                    readingReference = false;
                     continue;
                 }
                 else if (readingReference)
