@@ -444,11 +444,12 @@ namespace DesignViewer.Diagnostics.Nodes
 
         #region Layout methods
         /// <summary>
-        /// Every setter that changes the box ends here, and it dereferences CurrentStep without a
-        /// check, so changing the size or position of a node built with a null step throws.
+        /// Every setter that changes the box ends here; a node built with a null step has no
+        /// stored extent, so nothing is updated for it.
         /// </summary>
         private void AdjustBounds()
         {
+            if (CurrentStep == null) { return; }
             int xl = Location.X;
             int yt = Location.Y;
             // AdjustBounds only ever grows the extent stored on CurrentStep: TopLeft moves left or
