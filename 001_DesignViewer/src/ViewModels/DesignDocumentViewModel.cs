@@ -1116,7 +1116,10 @@ public class DesignDocumentViewModel : Document, IDisposable
                 var row = new AttributeRowViewModel(attr);
 
                 // Restore existing attribute redline into the row
-                eXpressEntityComments? entityComments = DesignCommentsTab.EntityComments;
+                AttributeEntityInfo? info = GetAttributeEntityInfo();
+                eXpressEntityComments? entityComments = info is not null && RedLines is not null && HierData is not null
+                    ? RedLines.FindByModelIDandEntityID(HierData.Model_Ext_ID, info.Value.EntityID)
+                    : null;
                 if (entityComments is not null)
                 {
                     // Redlines are matched by attribute template name, so two attributes sharing a
