@@ -241,6 +241,8 @@ public partial class DiagnosticPanelViewModel : ObservableObject
         ProjectData? design = _document?.Design;
         if (design is null || design.Items.Count == 0)
         {
+            FaultGroupExtraColumnNames.Clear();
+            FaultGroups.Clear();
             return;
         }
 
