@@ -173,7 +173,7 @@ public partial class RedlineListViewModel : ObservableObject
 
     /// <summary>
     /// Raised when the canvas edits a redline. A change to the property currently selected here
-    /// only refreshes its text. A change to the "Comment" field updates the comment text, which in
+    /// only refreshes its text. A change to the selected comment's "Comment" field updates the comment text, which in
     /// turn writes back through OnCommentTextChanged unless it is unchanged. Any other change
     /// rebuilds the whole tree.
     /// </summary>
@@ -182,7 +182,7 @@ public partial class RedlineListViewModel : ObservableObject
         // Design Canvas changed values.  Update the details panel if matching data exists.
         if (!ReferenceEquals(e.ProposedValue, _selectedPropertyValue))
         {
-            if (e.ProposedValue?.FieldName == "Comment")
+            if (e.ProposedValue?.FieldName == "Comment" && ReferenceEquals(e.ProposedValue, _selectedComment?.ProposedValue))
             {
                 CommentText = e.ProposedValue.NewValue;
             }
@@ -634,7 +634,7 @@ public partial class RedlineListViewModel : ObservableObject
                 long elementId = redline.PrimaryElement.ElementID;
                 // When a secondary element exists, it decides the tree position and the filter,
                 // for example the component that owns a port, function or state.
-                if (redline.SecondaryElement != null && redline.PrimaryElement.ElementID != 0)
+                if (redline.SecondaryElement != null && redline.SecondaryElement.ElementID != 0)
                 {
                     elementId = redline.SecondaryElement.ElementID;
                 }
@@ -736,7 +736,7 @@ public partial class RedlineListViewModel : ObservableObject
         }
         if (_selectedObject is Port port)
         {
-            if (port.ID != elementId)
+            if (port.ID != redline.PrimaryElement!.ElementID)
             {
                 return false;
             }
@@ -750,7 +750,7 @@ public partial class RedlineListViewModel : ObservableObject
         }
         if (_selectedObject is FailureMode fm)
         {
-            if (((FailureItem)fm).ID != elementId)
+            if (((FailureItem)fm).ID != redline.PrimaryElement!.ElementID)
             {
                 return false;
             }
@@ -789,7 +789,7 @@ public partial class RedlineListViewModel : ObservableObject
                 node = AddItemOrObjectNodeAsRequired(elementId, redline);
                 if (node != null)
                 {
-                    if (node.Redline == null && redline.ProposedValue != null)
+                    if (redline.ProposedValue != null)
                     {
                         node = AddNode(node.Children, redline.Label!, node.Entity!, redline, "avares://DesignViewer/SvgImages/redline.svg");
                     }
