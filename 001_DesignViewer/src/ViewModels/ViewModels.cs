@@ -263,6 +263,7 @@ public class SuspectNode : ObservableObject
         public IBrush BackColor;
         public double TotalProb;
         public SortedList<int, ItemListLocal> RootLists = new();
+        public Dictionary<int, ItemListLocal> SubItemLists = new();
     }
 
     private class ItemListLocal
@@ -385,7 +386,7 @@ public class SuspectNode : ObservableObject
                             if (!existList.Children.Contains(childList))
                                 existList.Children.Add(childList);
                         }
-                        else if (childVal != null)
+                        else if (childVal != null && !existList.Children.Contains(childVal))
                         {
                             existList.Children.Add(childVal);
                         }
@@ -426,7 +427,7 @@ public class SuspectNode : ObservableObject
             if (ctx.RootLists.ContainsKey(nextHigher.ID))
             {
                 rootList = ctx.RootLists[nextHigher.ID] as SuspectItemLocal ?? new SuspectItemLocal(nextHigher, isolatedProb, ctx.Suspects.DownstreamConnections.FindByFaultGroupID(nextHigher.ID), ctx.Suspects.UpstreamConnections.FindByFaultGroupID(nextHigher.ID));
-                if (child != null) rootList.Children.Add(child);
+                if (child != null && !rootList.Children.Contains(child)) rootList.Children.Add(child);
             }
             else
             {
@@ -445,8 +446,12 @@ public class SuspectNode : ObservableObject
         }
         else
         {
-            var newChild = new ItemListLocal(nextHigher);
-            if (child != null) newChild.Children.Add(child);
+            if (!ctx.SubItemLists.TryGetValue(nextHigher.ID, out var newChild))
+            {
+                newChild = new ItemListLocal(nextHigher);
+                ctx.SubItemLists.Add(nextHigher.ID, newChild);
+            }
+            if (child != null && !newChild.Children.Contains(child)) newChild.Children.Add(child);
             return GetRootList(ctx, newChild)!;
         }
     }
