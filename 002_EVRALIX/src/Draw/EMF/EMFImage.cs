@@ -337,10 +337,14 @@ namespace EVRALIX.Draw.EMF
         {
             if (mapMode == MapMode.Isotropic)
             {
-                // Keeps the viewport width and rescales its height by the window width, using
-                // integer division. Example: viewport 200x300 with window width 100 gives height
-                // 200*300/100 = 600. windowSize.Width must be nonzero here.
-                viewportSize = new SKSizeI(viewportSize.Width, (viewportSize.Width * viewportSize.Height) / windowSize.Width);
+                // Keeps the viewport width and its height sign, and sets the height magnitude so the
+                // viewport matches the window aspect. Example: viewport 200x300 with window 100x50
+                // gives height 200*50/100 = 100. Nothing changes while the window width is zero.
+                if (windowSize.Width != 0)
+                {
+                    int height = (int)Math.Abs((long)viewportSize.Width * windowSize.Height / windowSize.Width);
+                    viewportSize = new SKSizeI(viewportSize.Width, viewportSize.Height < 0 ? -height : height);
+                }
             }
         }
         #endregion
@@ -715,7 +719,15 @@ namespace EVRALIX.Draw.EMF
                 // This pass runs after all handles are rewritten, so equal objects created under
                 // different handles now share one index and their repeated selections can be
                 // caught.
-                if (Records[i].RecordType == RecordType.EMR_SELECTOBJECT)
+                if (Records[i].RecordType == RecordType.EMR_RESTOREDC)
+                {
+                    // A restore may bring back older selections, so the current ones are unknown.
+                    CurrentPenIndex = -1;
+                    CurrentBrushIndex = -1;
+                    CurrentFontIndex = -1;
+                    NullRegionIndex = -1;
+                }
+                else if (Records[i].RecordType == RecordType.EMR_SELECTOBJECT)
                 {
                     int index = ((EMR_SelectObject)Records[i]).ObjectIndex;
                     // A selection of the object already current for its kind changes nothing and
@@ -779,6 +791,8 @@ namespace EVRALIX.Draw.EMF
         }
         #endregion
         #region Helpers
+        private readonly List<EMFRecord> substitutedSelects = new List<EMFRecord>();
+
         private void SubstituteObject(int StartIndex, int OriginalIndex, int NewIndex)
         {
             bool deleted = false;
@@ -794,8 +808,12 @@ namespace EVRALIX.Draw.EMF
                         {
                             try
                             {
-                                if (((EMR_SelectObject)Records[i]).ObjectIndex == OriginalIndex)
-                                    ((EMR_SelectObject)Records[i]).ObjectIndex = NewIndex;
+                                EMFRecord sel = Records[i];
+                                if (((EMR_SelectObject)sel).ObjectIndex == OriginalIndex && !substitutedSelects.Any(r => ReferenceEquals(r, sel)))
+                                {
+                                    ((EMR_SelectObject)sel).ObjectIndex = NewIndex;
+                                    substitutedSelects.Add(sel);
+                                }
                             }
                             catch
                             {
@@ -857,8 +875,7 @@ namespace EVRALIX.Draw.EMF
             PolyFillMode = SKPathFillType.Winding;
             TextAligment = 0;
             // Mapping values are set through the fields so neither ResetTransform nor
-            // FixViewPortSize runs; with an empty window size the isotropic fix would divide by
-            // zero.
+            // FixViewPortSize runs.
             windowSize = SKSizeI.Empty;
             viewportSize = SKSizeI.Empty;
             windowOrigin = SKPointI.Empty;
@@ -1018,16 +1035,16 @@ namespace EVRALIX.Draw.EMF
             // Compute translation to WindowsOrigin
             if (WindowOrigin.X != 0 || WindowOrigin.Y != 0)
             {
-                // A translation after Scale is multiplied by the scale, so dividing by it moves
-                // the drawing by exactly -origin in the units of InitialTransform. Example:
-                // viewport width 200 and window width 100 give scaleX 2; WindowOrigin.X 50
-                // translates by -25, which the scale turns into -50.
-                Canvas.Translate(-windowOrigin.X / scaleX, -windowOrigin.Y / scaleY);
+                // A translation after Scale is multiplied by the scale, so the logical window
+                // origin is scaled into device units. Example: viewport width 200 and window
+                // width 100 give scaleX 2; WindowOrigin.X 50 translates by -50, which the scale
+                // turns into -100.
+                Canvas.Translate(-windowOrigin.X, -windowOrigin.Y);
             }
             // Compute translation to ViewPortOrigin
             if (viewportOrigin.X != 0 || viewportOrigin.Y != 0)
             {
-                Canvas.Translate(-viewportOrigin.X / scaleX, -viewportOrigin.Y / scaleY);
+                Canvas.Translate(viewportOrigin.X / scaleX, viewportOrigin.Y / scaleY);
             }
         }
         #endregion
