@@ -45,9 +45,9 @@ namespace EVRALIX.Draw.EMF
                 {
                     // When the header leaves the image size as zero, it is computed from the row
                     // stride, rounded up to 4 bytes per row; e.g. width 10 at 24 bits gives 240
-                    // bits, rounded to 256, which is 32 bytes per row, times biHeight.
+                    // bits, rounded to 256, which is 32 bytes per row, times the unsigned biHeight.
                     biSizeImage = (((biWidth * biBitCount) + 31) & ~31) >> 3;
-                    biSizeImage *= biHeight;
+                    biSizeImage *= Math.Abs(biHeight);
                 }
                 biXPelsPerMeter = reader.ReadInt32();
                 biYPelsPerMeter = reader.ReadInt32();
@@ -170,17 +170,16 @@ namespace EVRALIX.Draw.EMF
             BytesRead += BitmapInfoHeader.size;
             if (bmi.biClrUsed != 0)
             {
-                // Skips padding between the palette end and offbits so the palette and pixels that
-                // follow are contiguous.
+                // Padding between the palette end and offbits is passed in as ColorSize, so it is
+                // read after the palette and before the pixels.
+                int n = 0;
                 if ((BytesRead + (bmi.biClrUsed * 4)) < offbits)
                 {
-                    int n = offbits - (BytesRead + (bmi.biClrUsed * 4));
-                    reader.ReadBytes(n);
-                    BytesRead += n;
+                    n = offbits - (BytesRead + (bmi.biClrUsed * 4));
                 }
-                retVal = GetImage(reader, bmi, 0);
+                retVal = GetImage(reader, bmi, n);
 
-                BytesRead += (bmi.biClrUsed * 4 + bmi.biSizeImage);
+                BytesRead += (bmi.biClrUsed * 4 + bmi.biSizeImage + n);
             }
             else
             {
@@ -230,20 +229,23 @@ namespace EVRALIX.Draw.EMF
             {
                 return null;
             }
-            long bufferLength = (long)sizeOfBmHeader + bmi.biSize + (long)bmi.biClrUsed * 4 + bmi.biSizeImage;
+            // Bytes read beyond the palette and pixels, such as padding before the pixels, stay
+            // between them.
+            long gapSize = Math.Max(0L, datas.Length - ((long)bmi.biClrUsed * 4 + bmi.biSizeImage));
+            long bufferLength = (long)sizeOfBmHeader + bmi.biSize + (long)bmi.biClrUsed * 4 + gapSize + bmi.biSizeImage;
             // The computed layout must hold the bytes actually read; otherwise the copy below
             // would run past the end of the buffer.
             if (bufferLength > int.MaxValue || (long)sizeOfBmHeader + bmi.biSize + datas.Length > bufferLength)
             {
                 return null;
             }
-            int sizeOfBmi = bmi.biSize + bmi.biClrUsed * 4 + bmi.biSizeImage;
+            int sizeOfBmi = bmi.biSize + bmi.biClrUsed * 4 + (int)gapSize + bmi.biSizeImage;
 
             bmHeader.Type = new char[2];
             bmHeader.Type[0] = 'B';
             bmHeader.Type[1] = 'M';
             bmHeader.Size = sizeOfBmHeader + sizeOfBmi;
-            bmHeader.OffBits = sizeOfBmHeader + bmi.biSize + bmi.biClrUsed * 4;
+            bmHeader.OffBits = sizeOfBmHeader + bmi.biSize + bmi.biClrUsed * 4 + (int)gapSize;
 
             byte[] buffer = new byte[bmHeader.Size];
             RawSerializeInto(bmHeader, buffer);
@@ -302,8 +304,8 @@ namespace EVRALIX.Draw.EMF
             bmHeader.Type[0] = 'B';
             bmHeader.Type[1] = 'M';
             bmHeader.Size = sizeOfBmHeader + bitCount;
-            // Pixel offset assumes no palette sits between the header and pixels.
-            bmHeader.OffBits = sizeOfBmHeader + biSize;
+            // Pixel offset lands after the header and any colour table that follows it.
+            bmHeader.OffBits = sizeOfBmHeader + biSize + PackedPaletteSize(datas, biSize);
 
             byte[] buffer = new byte[bmHeader.Size];
             RawSerializeInto(bmHeader, buffer);
@@ -319,6 +321,29 @@ namespace EVRALIX.Draw.EMF
             var retVal = tempBitmap.Copy();
             ms.Close();
             return retVal;
+        }
+
+        /// <summary>
+        /// Returns the byte length of the colour table that follows a packed header of the given size.
+        /// </summary>
+        private static int PackedPaletteSize(byte[] datas, int biSize)
+        {
+            if (biSize == BitmapCoreHeader.size && datas.Length >= 12)
+            {
+                int coreBitCount = datas[10] | (datas[11] << 8);
+                return (coreBitCount >= 1 && coreBitCount <= 8) ? (1 << coreBitCount) * 3 : 0;
+            }
+            if (biSize >= 36 && datas.Length >= 36)
+            {
+                int infoBitCount = datas[14] | (datas[15] << 8);
+                int clrUsed = datas[32] | (datas[33] << 8) | (datas[34] << 16) | (datas[35] << 24);
+                if (clrUsed == 0 && infoBitCount >= 1 && infoBitCount <= 8)
+                {
+                    clrUsed = 1 << infoBitCount;
+                }
+                return clrUsed * 4;
+            }
+            return 0;
         }
 
         /// <summary>
