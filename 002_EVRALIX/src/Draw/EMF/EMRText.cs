@@ -73,10 +73,15 @@ namespace EVRALIX.Draw.EMF
 
             OutputDX = new List<int>();
             // Every remaining 4-byte value is taken as an inter-character spacing.
-            while (BytesRead < Length)
+            while (BytesRead + 4 <= Length)
             {
                 OutputDX.Add(reader.ReadInt32());
                 BytesRead += 4;
+            }
+            if (BytesRead < Length)
+            {
+                reader.ReadBytes(Length - BytesRead);
+                BytesRead = Length;
             }
         }
     }
