@@ -22,10 +22,6 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
             SKSizeI DestinationSize = reader.ReadSize();
 
             this.Destination = new SKRectI(DestinationOrigin.X, DestinationOrigin.Y, DestinationOrigin.X + DestinationSize.Width, DestinationOrigin.Y + DestinationSize.Height);
-            // Ignore the Raster Operation, alpha blending is controlled by the BlendFunction variable
-            reader.ReadByte();
-            // Ignore the Image Color so it will force the use of the desintation width/height
-            reader.ReadByte();
             // Read in the blending function
             this.BlendFunction = new BlendFunction(reader);
 
