@@ -28,7 +28,7 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
             this.ImageSize = reader.ReadInt32();
             if (this.ImageSize == 0)
             {
-                this.ImageSize = ((Width * BitCount + 31) / 32 * 4) * Height;
+                this.ImageSize = ((Width * BitCount + 31) / 32 * 4) * System.Math.Abs(Height);
             }
             this.XPelsPerMeter = reader.ReadInt32();
             this.YPelsPerMeter = reader.ReadInt32();
