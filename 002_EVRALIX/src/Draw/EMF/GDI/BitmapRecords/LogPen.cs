@@ -57,19 +57,20 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
                 }
                 else
                 {
-                    if (HasPenStyle(PenStyle.PS_DASH))
+                    PenStyle lineStyle = Style & ~(PenStyle.PS_GEOMETRIC | PenStyle.PS_ENDCAP_SQUARE | PenStyle.PS_ENDCAP_FLAT | PenStyle.PS_JOIN_BEVEL | PenStyle.PS_JOIN_MITER);
+                    if (lineStyle == PenStyle.PS_DASH)
                     {
                         img.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3 }, 0);
                     }
-                    else if (HasPenStyle(PenStyle.PS_DOT))
+                    else if (lineStyle == PenStyle.PS_DOT)
                     {
                         img.PathEffect = SKPathEffect.CreateDash(new float[] { 2, 2 }, 0);
                     }
-                    else if (HasPenStyle(PenStyle.PS_DASHDOT))
+                    else if (lineStyle == PenStyle.PS_DASHDOT)
                     {
                         img.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3, 2, 3 }, 0);
                     }
-                    else if (HasPenStyle(PenStyle.PS_DASHDOTDOT))
+                    else if (lineStyle == PenStyle.PS_DASHDOTDOT)
                     {
                         img.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3, 2, 3, 2, 3 }, 0);
                     }
