@@ -193,24 +193,24 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
                     break;
             }
 
-            if (HasPenStyle(PenStyle.PS_DASH))
+            if (HasBasePenStyle(PenStyle.PS_DASH))
             {
                 brush.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3 }, 0);
             }
-            else if (HasPenStyle(PenStyle.PS_DOT))
+            else if (HasBasePenStyle(PenStyle.PS_DOT))
             {
                 brush.PathEffect = SKPathEffect.CreateDash(new float[] { 2, 2 }, 0);
             }
-            else if (HasPenStyle(PenStyle.PS_DASHDOT))
+            else if (HasBasePenStyle(PenStyle.PS_DASHDOT))
             {
                 brush.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3, 2, 3 }, 0);
             }
-            else if (HasPenStyle(PenStyle.PS_DASHDOTDOT))
+            else if (HasBasePenStyle(PenStyle.PS_DASHDOTDOT))
             {
                 brush.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3, 2, 3, 2, 3 }, 0);
             }
 
-            if (HasPenStyle(PenStyle.PS_NULL))
+            if (HasBasePenStyle(PenStyle.PS_NULL))
             {
                 brush.Color = SKColors.Transparent;
             }
@@ -258,6 +258,11 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
         public bool HasPenStyle(PenStyle style)
         {
             return (Style & style) == style;
+        }
+
+        private bool HasBasePenStyle(PenStyle style)
+        {
+            return ((int)Style & 0x0F) == (int)style;
         }
 
         public override string ToString()
