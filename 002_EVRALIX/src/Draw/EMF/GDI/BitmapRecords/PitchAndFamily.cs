@@ -7,11 +7,11 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
     {
         public static FamilyFont GetFamilyFont(byte PitchAndFamily)
         {
-            return (FamilyFont)(byte)(PitchAndFamily & 0x0F);
+            return (FamilyFont)(byte)((PitchAndFamily & 0xF0) >> 4);
         }
         public static PitchFont GetPitchFont(byte PitchAndFamily)
         {
-            return (PitchFont)(byte)((PitchAndFamily & 0xC0) >> 4);
+            return (PitchFont)(byte)(PitchAndFamily & 0x03);
         }
     }
 }
