@@ -58,7 +58,7 @@ namespace EVRALIX.Draw.EMF.GDI
             { //7,8,9
                 angle = 180 - angle;
             }
-            if (Center.X < AngleRef.Y)
+            if (Center.Y < AngleRef.Y)
             { //1,4,5
                 angle = 360 - angle;
             }
