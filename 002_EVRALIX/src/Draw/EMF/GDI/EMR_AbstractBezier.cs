@@ -38,8 +38,9 @@ namespace EVRALIX.Draw.EMF.GDI
             // While a path is being recorded the curves join it; otherwise a temporary path is
             // built and stroked.
             var path = emf.Path != null ? emf.Path : new SKPath();
-            // MoveTo only on an empty path so a recorded path stays continuous.
-            if (path.PointCount == 0)
+            // The "To" variants MoveTo only on an empty path so a recorded path stays continuous;
+            // plain beziers always start at their first point.
+            if (path.PointCount == 0 || !(this.GetType().Equals(typeof(EMR_PolyBezierTo)) || this.GetType().Equals(typeof(EMR_PolyBezierTo16))))
                 path.MoveTo(last.X, last.Y);
             // A trailing group of fewer than three points is ignored.
             for (int i = startIndex; i + 2 < points.Length; i += 3)
