@@ -36,8 +36,8 @@ namespace EVRALIX.Draw.EMF.GDI
             Box = new SKRectI(p.X - nRadius, p.Y - nRadius, p.X + nRadius, p.Y + nRadius);
             // The start angle is mirrored as 360 minus the stored value, so a stored 30 becomes
             // 330.
-            StartAngle = 360 - reader.ReadInt32();  // EMR_ARCTO is ALWAYS counter clockwise
-            SweepAngle = reader.ReadInt32();
+            StartAngle = 360 - (int)reader.ReadSingle();  // EMR_ARCTO is ALWAYS counter clockwise
+            SweepAngle = (int)reader.ReadSingle();
             // Moving the start back by the sweep makes the same arc run the other way: start 330,
             // sweep 60 gives 270.
             StartAngle -= SweepAngle;
