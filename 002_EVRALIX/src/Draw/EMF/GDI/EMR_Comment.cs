@@ -78,9 +78,9 @@ namespace EVRALIX.Draw.EMF.GDI
                         PrivateData[2] = (byte)((((uint)CommentType) & 0x00ff0000) >> 16);
                         PrivateData[3] = (byte)((((uint)CommentType) & 0xff000000) >> 24);
 
-                        // Reading goes up to dataSize plus dataSize mod 4: 10 gives 12 and 4 gives
-                        // 4.
-                        int totalDataSize = dataSize + (dataSize % 4);
+                        // Reading goes up to dataSize rounded up to a multiple of 4: 10 gives 12 and
+                        // 4 gives 4.
+                        int totalDataSize = (dataSize + 3) & ~3;
                         // Reading starts at index 4 because the identifier bytes were already
                         // consumed from the stream.
                         for (int i = 4; i < totalDataSize; i++)
