@@ -52,9 +52,9 @@ namespace EVRALIX.Draw.EMF.GDI
 
 			// Read the region mode
 			this.RegionMode = (RegionMode)reader.ReadInt32();
-			// Any COPY record resets clipping, whatever cbRgnData says. Its region data is
-			// consumed below but never parsed.
-			this.SetToDefault = this.RegionMode == RegionMode.COPY;
+			// A COPY record with no region data resets clipping; otherwise its region data is
+			// parsed below.
+			this.SetToDefault = this.RegionMode == RegionMode.COPY && cbRgnData <= 0;
 
 			// Record header (8) + cbRgnData (4) + RegionMode (4)
 			int bytesRead = 16;
@@ -70,7 +70,7 @@ namespace EVRALIX.Draw.EMF.GDI
 				// nothing is skipped.
 				bytesRead += cbRgnData;
 
-				if (this.RegionMode != RegionMode.COPY)
+				if (!this.SetToDefault)
 				{
 					// If parsing throws, Rectangles stays as it was (empty unless set earlier), so
 					// Render returns without touching the clip.
@@ -228,9 +228,16 @@ namespace EVRALIX.Draw.EMF.GDI
 							break;
 					}
 
-					// Skia applies a region clip in device coordinates, so the current canvas
-					// matrix does not move it.
-					emf.Canvas.ClipRegion(clipRegion, clipOp);
+					// The rectangles are in metafile device units, which InitialTransform maps onto
+					// the canvas, so the clip is applied under that matrix and the current one put
+					// back.
+					SKMatrix current = emf.Canvas.TotalMatrix;
+					emf.Canvas.SetMatrix(emf.InitialTransform);
+					using (SKPath clipPath = clipRegion.GetBoundaryPath())
+					{
+						emf.Canvas.ClipPath(clipPath, clipOp);
+					}
+					emf.Canvas.SetMatrix(current);
 				}
 			}
 		}
