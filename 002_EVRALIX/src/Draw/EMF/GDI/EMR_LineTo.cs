@@ -63,8 +63,8 @@ namespace EVRALIX.Draw.EMF.GDI
             // While a path is open, the line goes into the path instead of being drawn.
             if (emf.Path != null)
             {
-                // An empty path gets no MoveTo here, so its first segment starts wherever Skia
-                // places an empty path's start.
+                // An empty path gets a MoveTo to the current position, so its first segment
+                // starts there.
                 if (emf.Path.Points.Length > 0)
                 {
                     // Check if the current point is the same as the last point in the path
@@ -75,6 +75,10 @@ namespace EVRALIX.Draw.EMF.GDI
                     {
                         emf.Path.MoveTo(emf.CurrentPosition.X, emf.CurrentPosition.Y);
                     }
+                }
+                else
+                {
+                    emf.Path.MoveTo(emf.CurrentPosition.X, emf.CurrentPosition.Y);
                 }
 
                 // Add a line to the current Path Object
