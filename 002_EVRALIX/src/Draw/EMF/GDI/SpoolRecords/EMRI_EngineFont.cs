@@ -33,7 +33,7 @@ namespace EVRALIX.Draw.EMF.GDI.SpoolRecords
 
             // Each font will need to have the length of a multiple of 8, so
             // calculate the padding and arbitrarily read those bytes
-            int padding = (int)(totalBytes % 8);
+            int padding = (int)((8 - (totalBytes % 8)) % 8);
             if (padding > 0)
             {
                 reader.ReadBytes(padding);
