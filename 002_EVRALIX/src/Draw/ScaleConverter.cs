@@ -72,7 +72,9 @@ namespace EVRALIX.Draw
 			if (destinationType == typeof(InstanceDescriptor) && value is Scale)
 			{
 				Scale scale = (Scale)value;
-				return new Scale(scale.XScale, scale.YScale);
+				ConstructorInfo ctor = typeof(Scale).GetConstructor(new Type[] { typeof(float), typeof(float) });
+				if (ctor != null)
+					return new InstanceDescriptor(ctor, new object[] { scale.XScale, scale.YScale });
 			}
 			return base.ConvertTo(context, culture, value, destinationType);
 		}
