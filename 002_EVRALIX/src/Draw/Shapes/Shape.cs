@@ -71,6 +71,7 @@ namespace EVRALIX.Draw.Shapes
 				  value.Y,
 				  value.X + this.bounds.Width,
 				  value.Y + this.bounds.Height);
+				CreateTextBox();
 			}
 		}
 
@@ -220,13 +221,13 @@ namespace EVRALIX.Draw.Shapes
 
 			// Integer division: a width of 11 puts the rotation centre 5 units right of Location.
 			SKPoint midPt = new SKPoint(Location.X + ShapeBounds.Width / 2, Location.Y + ShapeBounds.Height / 2);
-			// Rotation is about the shape centre in unzoomed coordinates, applied before zoom and
+			// Rotation is about the shape centre in zoomed coordinates, applied before zoom and
 			// translation.
-			transform = SKMatrix.Concat(transform, SKMatrix.CreateRotationDegrees((float)Orientation.Rotation, midPt.X, midPt.Y));
+			transform = SKMatrix.Concat(transform, SKMatrix.CreateRotationDegrees((float)Orientation.Rotation, zoom * midPt.X, zoom * midPt.Y));
 			transform = SKMatrix.Concat(transform, SKMatrix.CreateScale(zoom, zoom));
-			// The translation is multiplied by zoom, so at zoom 2 a shape at X 10 moves by 20
-			// before scaling.
-			transform = SKMatrix.Concat(transform, SKMatrix.CreateTranslation(zoom * Location.X, zoom * Location.Y));
+			// The translation is in unzoomed units; the scale above multiplies it by zoom, so at
+			// zoom 2 a shape at X 10 moves by 20.
+			transform = SKMatrix.Concat(transform, SKMatrix.CreateTranslation(Location.X, Location.Y));
 
 			// Set new transformation
 			canvas.SetMatrix(transform);
@@ -259,9 +260,10 @@ namespace EVRALIX.Draw.Shapes
 				using var font = new SKFont(this.Font.Typeface, this.Font.Size, 
 					this.Font.ScaleX, this.Font.SkewX);
 
-				// The ascent is negative, so adding it raises the origin to put the text top at
+				transform2 = SKMatrix.Concat(transform2, SKMatrix.CreateScale(zoom, zoom));
+				// The ascent is negative, so subtracting it lowers the baseline to put the text top at
 				// the box top.
-				transform2 = SKMatrix.Concat(transform2, SKMatrix.CreateTranslation(TextBox.Left, TextBox.Top + font.Metrics.Ascent));
+				transform2 = SKMatrix.Concat(transform2, SKMatrix.CreateTranslation(TextBox.Left, TextBox.Top - font.Metrics.Ascent));
 
 				if (this.VerticalText)
 				{
@@ -299,11 +301,11 @@ namespace EVRALIX.Draw.Shapes
 				})
 				{
 					// Simplify logic
-					var left = Location.X - 3;
+					var left = -3;
 					// Corner glyphs are 7 units wide and start 3 left of Location; right is offset
 					// by -3 twice, from left and again here.
 					var right = left + ShapeBounds.Width - 3;
-					var top = Location.Y - 3;
+					var top = -3;
 					var bottom = top + ShapeBounds.Height - 3;
 
 					canvas.DrawOval(left, top, left + 7, top + 7, edgePaint);
@@ -327,12 +329,12 @@ namespace EVRALIX.Draw.Shapes
 				})
 				{
 					// Simplify logic
-					var left = Location.X - 3;
+					var left = -3;
 					// Mid glyphs sit half way along each side; width 20 with Location.X 0 gives
 					// xMid 4.
 					var xMid = left + ShapeBounds.Width / 2 - 3;
 					var right = left + ShapeBounds.Width - 3;
-					var top = Location.Y - 3;
+					var top = -3;
 					var yMid = top + ShapeBounds.Height / 2 - 3;
 					var bottom = top + ShapeBounds.Height - 3;
 
