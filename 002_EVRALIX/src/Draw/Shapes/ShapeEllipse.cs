@@ -40,7 +40,7 @@ namespace EVRALIX.Draw.Shapes
 			// The text box is relative to the shape, starting at 17% of width and height with a
 			// size of 66% of each; a 100 by 50 ellipse gives left 17, top 8.5, width 66, height
 			// 33.
-			this.TextBox = new SKRect(0.17f * shapeBounds.Width, 0.17f * shapeBounds.Height,
+			this.TextBox = SKRect.Create(0.17f * shapeBounds.Width, 0.17f * shapeBounds.Height,
 			  0.66f * shapeBounds.Width, 0.66f * shapeBounds.Height);
 		}
 		/// <summary>
