@@ -218,8 +218,19 @@ namespace EVRALIX.Draw.Shapes
 				case FillType.ForwardDiagonalGradient:
 				case FillType.HorzontalGradient:
 				case FillType.VerticalGradient:
+					// A linear gradient with fewer than two colors falls back to a solid fill,
+					// using white when no color was read.
+					if (tempColors.Count < 2)
+					{
+						this.FillType = FillType.Solid;
+						if (tempColors.Count == 0)
+						{
+							tempColors.Add(SKColors.White);
+						}
+					}
+					break;
 				case FillType.TextureGradient:
-					// Any gradient type without an image falls back to a solid fill, using white
+					// A texture fill without an image falls back to a solid fill, using white
 					// when no color was read.
 					if(this.Image == null)
 					{
