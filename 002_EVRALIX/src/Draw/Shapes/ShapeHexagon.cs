@@ -22,6 +22,8 @@ namespace EVRALIX.Draw.Shapes
             set
             {
                 this.hexOrientation = value;
+                this.ShapeBounds = this.shapeBounds;
+                this.Bounds = this.bounds;
                 CreatePath();
             }
         }
