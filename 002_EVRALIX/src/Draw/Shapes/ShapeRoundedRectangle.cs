@@ -37,15 +37,15 @@ namespace EVRALIX.Draw.Shapes
                 // Arcs are added in clockwise order from the top-left, each joined to the previous
                 // point by a line.
                 path.MoveTo(0, ry2);
-                path.AddArc(new SKRect(0, 0, rx2, ry2), 180, 90);
+                path.ArcTo(new SKRect(0, 0, rx2, ry2), 180, 90, false);
                 path.LineTo(rx1, 0);
-                path.AddArc(new SKRect(rx1 - rx, 0, width, ry2), 270, 90);
+                path.ArcTo(new SKRect(rx1 - rx, 0, width, ry2), 270, 90, false);
 
                 path.LineTo(width, ry1);
-                path.AddArc(new SKRect(width - rx2, height - ry2, width, height), 0, 90);
+                path.ArcTo(new SKRect(width - rx2, height - ry2, width, height), 0, 90, false);
 
                 path.LineTo(rx, height);
-                path.AddArc(new SKRect(0, height - ry2, rx2, height), 90, 90);
+                path.ArcTo(new SKRect(0, height - ry2, rx2, height), 90, 90, false);
                 path.Close();
             }
             else
