@@ -34,6 +34,7 @@ namespace EVRALIX.Draw.Shapes
 
         protected override void CreatePath()
         {
+            this.path?.Reset();
             switch (Direction)
             {
                 case ShapeDirection.Left:
