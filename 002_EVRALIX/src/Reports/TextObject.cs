@@ -90,7 +90,7 @@ namespace EVRALIX.Reports
             textControl.Selection.ForeColor = TextColor;
             textControl.Selection.ParagraphFormat.Alignment = Alignment.ToTXTextAlignment();
             textControl.Selection.Length = 0;
-            textControl.Selection.Start = (textField.Start + textField.Length);
+            textControl.Selection.Start = (textField.Start - 1 + textField.Length);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace EVRALIX.Reports
             else if (NodeName.Equals("FontStyle"))
             {
                 // Style names are matched by substring within the concatenated string, for example
-                // "BoldItalic". Strikeout is written but never read back.
+                // "BoldItalic". Strikeout is read back the same way.
                 string styles = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
                 if (styles.Contains("Bold"))
                     IsBold = true;
@@ -116,6 +116,8 @@ namespace EVRALIX.Reports
                     IsItalic = true;
                 if (styles.Contains("Underline"))
                     IsUnderline = FontUnderlineStyle.Single;
+                if (styles.Contains("Strikeout"))
+                    IsStrikeout = true;
             }
             else if (NodeName.Equals("PointSize"))
             {
@@ -136,7 +138,7 @@ namespace EVRALIX.Reports
             {
                 // Only the low 24 bits are used, with alpha forced to 255. This matches the ARGB
                 // value from ToUInt32, except that transparency is lost.
-                int color = reader.ReadIntNodeValue(NodeName);
+                long color = reader.ReadLongNodeValue(NodeName);
                 TextColor = Color.FromArgb(255, (byte)(color >> 16), (byte)(color >> 8), (byte)color);
             }
             else
@@ -188,8 +190,8 @@ namespace EVRALIX.Reports
 
             if (TextColor != Colors.Black)
             {
-                // This is a uint value, but Import reads it back as an int. With alpha 255 it goes
-                // past int.MaxValue.
+                // This is a uint value; Import reads it back as a long, since with alpha 255 it
+                // goes past int.MaxValue.
                 writer.WriteElementString("TextColor", TextColor.ToUInt32().ToString());
             }
 
