@@ -113,7 +113,7 @@ namespace EVRALIX.TXTextControl
         [DefaultValue(Frame.None)]
         public Frame Frame { get; set; } = Frame.None;
 
-        public int[] TabPositions { get; set; } = [MaxTabs];
+        public int[] TabPositions { get; set; } = new int[MaxTabs];
 
         public TabType[] TabTypes { get; set; } = [];
 
