@@ -122,6 +122,16 @@ namespace EVRALIX.TXTextControl
  throw new InvalidOperationException("Selected rows must be adjacent to merge.");
  }
  }
+ foreach (var row in selectedRows)
+ {
+ foreach (var cell in row.Cells)
+ {
+ if (cell.IsMerged)
+ {
+ throw new InvalidOperationException("Cannot merge cells that are already part of a merge.");
+ }
+ }
+ }
  // Every cell of every selected row shares this one collection instance.
  var mergedRows = new MergedCellCollection();
  foreach (var row in selectedRows)
@@ -205,6 +215,10 @@ namespace EVRALIX.TXTextControl
  {
  throw new InvalidOperationException("Selected cells must form a rectangular region to merge.");
  }
+ }
+ if (selectedCells.Any(c => c.IsMerged))
+ {
+ throw new InvalidOperationException("Cannot merge cells that are already part of a merge.");
  }
  // Adjacency and shape are validated before any cell is assigned to this group.
  var mergedGroup = new MergedCellCollection();
