@@ -73,7 +73,7 @@ public class TableCell
             var skStyle = new SkiaSharp.SKFontStyle(
                 Bold ? SkiaSharp.SKFontStyleWeight.Bold : SkiaSharp.SKFontStyleWeight.Normal,
                 SkiaSharp.SKFontStyleWidth.Normal,
-                Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Oblique);
+                Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Upright);
             using var typeface = SkiaSharp.SKTypeface.FromFamilyName(FontName, skStyle);
             using var font = new SkiaSharp.SKFont(typeface, fontPt, scaleX: 1.0f, skewX: 0.0f);
             font.GetFontMetrics(out var metrics);
