@@ -75,7 +75,7 @@ namespace EVRALIX.Utility
                         // already has.
                         if (root.GetValue(valueName, null) == null)
                         {
-                            root.SetValue(valueName, value, RegistryValueKind.DWord);
+                            root.SetValue(valueName, unchecked((int)Convert.ToInt64(value)), RegistryValueKind.DWord);
                         }
                         else
                         {
@@ -84,11 +84,11 @@ namespace EVRALIX.Utility
                             RegistryValueKind kind = root.GetValueKind(valueName);
                             if (kind == RegistryValueKind.DWord)
                             {
-                                root.SetValue(valueName, value, RegistryValueKind.DWord);
+                                root.SetValue(valueName, unchecked((int)Convert.ToInt64(value)), RegistryValueKind.DWord);
                             }
                             else if (kind == RegistryValueKind.Binary)
                             {
-                                uint newvalue = (uint)value;
+                                uint newvalue = unchecked((uint)Convert.ToInt64(value));
                                 byte[] bytes = {
                                          (byte)((newvalue & 0x000000FF)),
                                          (byte)((newvalue & 0x0000FF00) >> 1),
@@ -107,7 +107,7 @@ namespace EVRALIX.Utility
                             else if (kind == RegistryValueKind.String)
                             {
                                 // For example, 255 is stored as "x000000FF".
-                                root.SetValue(valueName, "x" + ((uint)value).ToString("X8"));
+                                root.SetValue(valueName, "x" + unchecked((uint)Convert.ToInt64(value)).ToString("X8"));
                             }
                         }
                     }
