@@ -14,7 +14,7 @@ public class WebTest
     public static bool Exists(string url)
     {
         var res = Status(url);
-        return res != WebTestStatus.Exists;
+        return res == WebTestStatus.Exists;
     }
 
     /// <summary>
