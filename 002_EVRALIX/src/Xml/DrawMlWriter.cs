@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using Draw = EVRALIX.Draw;
 
@@ -13,10 +14,10 @@ namespace EVRALIX.Xml
         public static void WriteAttributeScaleValue(XmlWriter writer, Draw.Scale scale, string NodeName)
         {
             writer.WriteStartElement(NodeName);
-            // ToString uses the current culture, so the decimal separator in the XML can differ
-            // from one machine to another.
-            writer.WriteAttributeString("XScale", scale.XScale.ToString());
-            writer.WriteAttributeString("YScale", scale.YScale.ToString());
+            // ToString uses the invariant culture, so the decimal separator in the XML is the same
+            // on every machine.
+            writer.WriteAttributeString("XScale", scale.XScale.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("YScale", scale.YScale.ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
         }
 
