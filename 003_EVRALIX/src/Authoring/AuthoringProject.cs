@@ -296,15 +296,13 @@ public sealed class AuthoringProject : IDSISerializer, IXmlReader, IXmlReaderPre
                     name += ".wbc";
                     string wbcname = Path.Combine(Path.GetDirectoryName(Filename) ?? string.Empty, name);
                     Project.Configuration.Save(owner, wbcname, false, false);
+                    ResetUpdateRequired();
                 }
                 catch (Exception ex)
                 {
                     ErrorMessages.ErrorMessage(ex, "Error opening file for writing: " + Filename);
                 }
             }
-            // This is reached after a declined overwrite and after a write error caught above, so
-            // the flags are cleared in those cases too.
-            ResetUpdateRequired();
         }
         catch (Exception ex)
         {
@@ -346,7 +344,7 @@ public sealed class AuthoringProject : IDSISerializer, IXmlReader, IXmlReaderPre
     {
         if ((URI != null) && URI.IsFile && (File.Exists(URI.LocalPath)))
         {
-            String path = System.IO.Path.GetDirectoryName(URI.AbsolutePath) ?? string.Empty;
+            String path = System.IO.Path.GetDirectoryName(URI.LocalPath) ?? string.Empty;
             return LoadXML(URI.LocalPath, TopLevelOnly, path);
         }
         return null;
@@ -623,10 +621,10 @@ public sealed class AuthoringProject : IDSISerializer, IXmlReader, IXmlReaderPre
     #region Support Methods
     private void Object_UpdateStateChanged(object? sender, System.EventArgs e)
     {
-        // Any child raising UpdateStateChanged re-evaluates the combined flag from the project and
-        // Workbench options. The setter only raises UpdateStateChanged when the result differs
+        // Any child raising UpdateStateChanged re-evaluates the combined flag from the project,
+        // Workbench options and DASH options. The setter only raises UpdateStateChanged when the result differs
         // from the stored value.
-        UpdateRequired = _project.UpdateRequired || _workbenchOptions.UpdateRequired;
+        UpdateRequired = _project.UpdateRequired || _workbenchOptions.UpdateRequired || _DASHPublishingOptions.UpdateRequired;
     }
     #endregion
 
