@@ -218,7 +218,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
                         {
                             // With the detection approach omitted, DetectionSteps[0] is the step
                             // synthesized above.
-                            if (firstProcedure.FirstStep != null)
+                            if (firstProcedure.FirstStep != null && firstProcedure.DetectionSteps.Count > 0)
                                 AddNodesFromNode(new StepOutcomeID(firstProcedure.DetectionSteps[0], 1));
                         }
                         else
@@ -1155,6 +1155,10 @@ namespace EVRALIX.Controls.DiagnosticFlow
                             AllNodes.AddToAllNodes(newNode);
                             BuildNextNode(newNode.CurrentStep, newNode, subProcedure);
                             subPriorNode = newNode;
+
+                            // Moves past the extra-outcome nodes of the same step to the chain's last node.
+                            while (subPriorNode.NextPassStep != null && subPriorNode.CurrentStep == subPriorNode.NextPassStep.CurrentStep)
+                                subPriorNode = subPriorNode.NextPassStep;
                         }
                     }
 
@@ -1212,11 +1216,11 @@ namespace EVRALIX.Controls.DiagnosticFlow
                 case ExecutionType.Test:
                     TestExecution testExec = (TestExecution)execution;
                     // FailOutcome is 1-based, so outcome 1 reads FailSteps[0].
-                    NextTestStep? nextTestStep = testExec.FailSteps[node.FailOutcome - 1];
-                    if (nextTestStep == null)
+                    NextTestStep? nextTestStep = node.FailOutcome <= testExec.FailSteps.Count ? testExec.FailSteps[node.FailOutcome - 1] : null;
+                    if (nextTestStep == null && testExec.FailSteps.Count > 0)
                         return;
 
-                    nextStep = procedure.DiagnosticSteps.Find(nextTestStep.DiagnosticStep_ID);
+                    nextStep = nextTestStep != null ? procedure.DiagnosticSteps.Find(nextTestStep.DiagnosticStep_ID) : null;
                     if (nextStep != null)
                         node.NextFailStep = AddNode(procedure, nextStep, node.NodeColumn + 1, 1, node, false);
 
