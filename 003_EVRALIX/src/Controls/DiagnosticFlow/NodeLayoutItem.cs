@@ -254,7 +254,8 @@ public abstract class NodeLayoutItem
                                 }
                                 else
                                 {
-                                    canvas.DrawText(line, textTop, lineTop + lineHeight, textAlign, font, textBrush);
+                                    var lineLeft = textAlign == SKTextAlign.Center ? textTop + textWidth / 2 : textAlign == SKTextAlign.Right ? textTop + textWidth : textTop;
+                                    canvas.DrawText(line, lineLeft, lineTop + lineHeight, textAlign, font, textBrush);
                                 }
                             }
                             else
@@ -412,7 +413,7 @@ public abstract class NodeLayoutItem
             {
                 // The free width is shared equally among the gaps. For example, 3 words that are
                 // 100 wide on a 130-wide line leave 30 across 2 gaps, so each gap gets 15 beyond
-                // the word widths.
+                // a normal space.
                 var extraSpacePerSpace = (maxTextWidth - (totalWordLength - spaceWidth)) / (lastWord - firstWord);
                 var x = left;
 
@@ -420,7 +421,7 @@ public abstract class NodeLayoutItem
                 for (int j = firstWord; j <= lastWord; j++)
                 {
                     canvas.DrawText(words[j], x, top + font.Size, font, brush);
-                    x += measuredWidths[j] + extraSpacePerSpace;
+                    x += measuredWidths[j] + spaceWidth + extraSpacePerSpace;
                 }
             }
 
