@@ -203,7 +203,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
         {
             // A step whose execution is not a test gives null, which CalculatedHeight turns into a
             // zero-height row.
-            TestExecution exec = node.CurrentStep.Execution as TestExecution;
+            TestExecution exec = node.CurrentStep?.Execution as TestExecution;
             if (exec == null || exec.Test == null)
             {
                 return null;
