@@ -82,12 +82,12 @@ namespace EVRALIX.Controls.DiagnosticFlow
 
             // For example, with 3 failing outcomes, a FailOutcome of 4 gives null, while 3 picks
             // the last one.
-            if (outcomes.Count < node.FailOutcome)
+            if (outcomes.Count < node.FailOutcome || node.FailOutcome < 1)
             {
                 return null;
             }
 
-            // A FailOutcome of 0 passes both checks and gives index -1 here.
+            // A FailOutcome below 1 gives null above, so the index here is never negative.
             return outcomes[node.FailOutcome - 1].Description;
         }
 
