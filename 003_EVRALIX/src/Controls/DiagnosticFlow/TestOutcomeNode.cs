@@ -79,13 +79,12 @@ namespace EVRALIX.Controls.DiagnosticFlow
 
             // If FailOutcome is larger than the number of failing outcomes, the row is empty; for
             // example, 2 failing outcomes and a FailOutcome of 3 give null.
-            if (outcomes.Count < node.FailOutcome)
+            if (node.FailOutcome < 1 || outcomes.Count < node.FailOutcome)
             {
                 return null;
             }
 
-            // Converts the count from 1 to a list index; a FailOutcome of 0 would give index -1
-            // here.
+            // Converts the count from 1 to a list index; a FailOutcome below 1 gives null above.
             return outcomes[node.FailOutcome - 1].Name;
         }
 
