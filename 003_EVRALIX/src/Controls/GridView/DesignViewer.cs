@@ -51,8 +51,8 @@ namespace EVRALIX.Controls.GridView
             this.value = val;
 
             // The 16x16 swatch is filled with the colour parsed from val, so val must be a colour
-            // string SKColor.Parse accepts; this includes the empty string used by the default
-            // constructor.
+            // string SKColor.Parse accepts, or the empty string used by the default constructor,
+            // which leaves the swatch transparent.
             this.img = new SkiaSharp.SKBitmap(16, 16, false);
 
             SkiaSharp.SKCanvas canvas = new(this.img);
@@ -60,7 +60,7 @@ namespace EVRALIX.Controls.GridView
             using (SkiaSharp.SKPaint paint = new())
             {
                 paint.Style = SkiaSharp.SKPaintStyle.Fill;
-                paint.Color = SkiaSharp.SKColor.Parse(val);
+                paint.Color = val.Length == 0 ? SkiaSharp.SKColors.Empty : SkiaSharp.SKColor.Parse(val);
 
                 canvas.DrawRect(new SkiaSharp.SKRect(0, 0, img.Width, img.Height), paint);
             }
