@@ -168,14 +168,10 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     List<ValueTemplate> functionAttributes = new();
 
-                    // Only attributes whose entity reports IsFailureModeAttribute are offered
-                    // under this branch.
-                    foreach (ValueTemplate attribute in design.Attributes)
+                    // The design's function attributes are offered under this branch.
+                    foreach (ValueTemplate attribute in design.FunctionAttributes)
                     {
-                        if (attribute.Entity.IsFailureModeAttribute())
-                        {
-                            functionAttributes.Add(attribute);
-                        }
+                        functionAttributes.Add(attribute);
                     }
 
                     AddAttributeChildren(node, functionAttributes, design);
@@ -976,12 +972,16 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
                         case "Fault Group Message":
                         {
-                            // A bool value changes the flag without setting UpdateRequired; only a
-                            // parsed string marks the design as changed. The probability case
-                            // below behaves the same way.
+                            // A bool value or a parsed string changes the flag and marks the
+                            // design as changed. The probability case below marks it only for a
+                            // parsed string.
                             if (value is bool b)
                             {
                                 function.FaultGroupMessage = b;
+                                if (design != null)
+                                {
+                                    design.UpdateRequired = true;
+                                }
                             }
                             else if (value is string str && bool.TryParse(str, out bool val))
                             {
