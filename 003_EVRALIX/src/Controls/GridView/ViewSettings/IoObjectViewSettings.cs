@@ -1222,7 +1222,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             if (value is not string fnts) { return; }
                             if (TryParsePointString(fnts, out var resp))
                             {
-                                fntl.XAnchor = resp.X; fntl.YAnchor = resp.Y;
+                                fntl.XAnchor = resp.X; fntl.YAnchor = resp.Y; design.UpdateRequired = true;
                             }
                             return;
                     }
