@@ -199,15 +199,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         }
                     case "Repair Item Group Attributes":
                         {
-                            // Only attributes whose entity passes IsFunctionAttribute are offered
-                            // as children of the attributes node.
+                            // The design's maintenance attributes are offered as children of the
+                            // attributes node.
                             List<Project.Types.ValueTemplate> valueTemplates1 = new List<Project.Types.ValueTemplate>();
-                            foreach (Project.Types.ValueTemplate attribute in design.Attributes)
+                            foreach (Project.Types.ValueTemplate attribute in design.MaintenanceAttributes)
                             {
-                                if (!attribute.Entity.IsFunctionAttribute())
-                                {
-                                    continue;
-                                }
                                 valueTemplates1.Add(attribute);
                             }
                             AddAttributeChildren(node, valueTemplates1, design);
@@ -600,7 +596,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 Project.Maintenance.MainType mainType;
                 string str4;
                 Project.Maintenance.MainType mainType1;
-                if (columnName.Equals("Root Failure Group Name"))
+                if (columnName.Equals("Repair Item Group Name"))
                 {
                     str = value as string;
                     if (str == null)
@@ -608,6 +604,14 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         return;
                     }
                     selectedObject1.Name = str;
+                    return;
+                }
+                else if (columnName.Equals("Description"))
+                {
+                    if (value is string description)
+                    {
+                        selectedObject1.Description = description;
+                    }
                     return;
                 }
                 else if (columnName.Equals("Default Name"))
@@ -743,7 +747,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 Project.Maintenance.MainType mainType;
                 string str4;
                 Project.Maintenance.MainType mainType1;
-                if (columnName.Equals("Root Failure Group Name"))
+                if (columnName.Equals("Repair Item Group Name"))
                 {
                     str = value as string;
                     if (str == null)
@@ -751,6 +755,14 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         return;
                     }
                     dynamicRow.UpdateValue(columnName, str);
+                    return;
+                }
+                else if (columnName.Equals("Description"))
+                {
+                    if (value is string description)
+                    {
+                        dynamicRow.UpdateValue(columnName, description);
+                    }
                     return;
                 }
                 else if (columnName.Equals("Default Name"))
