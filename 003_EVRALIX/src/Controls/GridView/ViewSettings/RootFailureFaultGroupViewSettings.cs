@@ -176,10 +176,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         if (true)
                         {
                             List<ValueTemplate> units = new List<ValueTemplate>();
-                            foreach (ValueTemplate t in design.Attributes)
+                            foreach (ValueTemplate t in design.MaintenanceAttributes)
                             {
-                                if (t.Entity.IsFunctionAttribute())
-                                    units.Add(t);
+                                units.Add(t);
                             }
                             AddAttributeChildren(node, units, design);
                         }
@@ -583,6 +582,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             faultGroup.DefaultName = defaultStringFlag;
                         return;
                     }
+                    else if (attrName.Equals("Description"))
+                    {
+                        if (value is string text) faultGroup.Description = text;
+                        return;
+                    }
                     else if (attrName.Equals("Button Text"))
                     {
                         if (value is string text) faultGroup.ButtonText = text;
@@ -657,6 +661,12 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             dynamicRow.UpdateValue(attrName, defaultFlag);
                         else if (value is string defaultString && bool.TryParse(defaultString, out bool defaultStringFlag))
                             dynamicRow.UpdateValue(attrName, defaultStringFlag);
+                        return;
+                    }
+                    else if (attrName.Equals("Description"))
+                    {
+                        if (value is string text)
+                            dynamicRow.UpdateValue(attrName, text);
                         return;
                     }
                     else if (attrName.Equals("Button Text"))
