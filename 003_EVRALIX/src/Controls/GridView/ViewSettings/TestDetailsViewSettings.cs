@@ -357,7 +357,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
                 return parameterBehavior.ToDisplayValue();
             };
-            _guidedTroubleshootingDetails[5].ValueToString = sv =>
+            _guidedTroubleshootingDetails[4].ValueToString = sv =>
             {
                 if (sv is not ButtonIconType icon)
                 {
@@ -610,13 +610,13 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
                 if(test is null)
                 {
-                    return;
+                    continue;
                 }
 
                 var procedure = test.Procedure;
                 if(procedure is null)
                 {
-                    return;
+                    continue;
                 }
 
                 if (RowIsNotFiltered(testDetails, filter, item, diagnostic))
