@@ -513,6 +513,28 @@ namespace EVRALIX.DataConverters.ATEasyCDN
 					}
 				}
 
+				if (item != null)
+				{
+					foreach (ItemObject obj in item.Objects)
+					{
+						foreach (int id in obj.FailureModeIDs)
+						{
+							if (rootFailureModeIDs.Contains(id))
+							{
+								FailureMode? fm = design.FailureModes.Find(id);
+								if (fm != null && !fm.FaultGroupMessage)
+								{
+									item = null;
+									break;
+								}
+							}
+						}
+
+						if (item == null)
+							break;
+					}
+				}
+
 				return item;
 			}
 
