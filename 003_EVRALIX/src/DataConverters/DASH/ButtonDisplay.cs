@@ -99,9 +99,8 @@ namespace EVRALIX.DataConverters.DASH
         {
             Xml.Append("\r\n");
             Xml.Append(new string(' ', depth * 2));
-            // This short form omits the originals and does not escape Text, so a quote or '<' in
-            // the label yields broken XML.
-            Xml.Append(String.Format("<button index='{0}' text='{1}'/>", Index, Text));
+            // This short form omits the originals.
+            Xml.Append(String.Format("<button index='{0}' text='{1}'/>", Index, System.Security.SecurityElement.Escape(Text)));
         }
 
         /// <summary>
