@@ -201,10 +201,9 @@ namespace EVRALIX.DataConverters.DASH
 
             StringBuilder buffer = new StringBuilder(scondition.Length);
             int index = 0;
-            // The scan stops before the final character, so when a field ends the string its last
-            // character is never copied by the loop. For example, "Speed >= 10" yields the value
-            // "1".
-            int length = scondition.Length - 1;
+            // The scan runs to the end of the string, so a field that ends the string is read
+            // whole. For example, "Speed >= 10" yields the value "10".
+            int length = scondition.Length;
 
 
             GetNextField(buffer, scondition, ref index, length);
@@ -215,10 +214,9 @@ namespace EVRALIX.DataConverters.DASH
 
             sfieldPath = token;
             GetNextField(buffer, scondition, ref index, length);
-            if (index >= length) return null;
-
             token = buffer.ToString();
             string sToken = token.ToUpper();
+            if (index >= length && sToken != "EXISTS") return null;
             // The words AND, & and && introduce a mask as the token after the field path, so the
             // operator comes one token later.
             if (sToken == "AND" || token == "&" || token == "&&")
@@ -228,10 +226,9 @@ namespace EVRALIX.DataConverters.DASH
                 if (index >= length) return null;
 
                 GetNextField(buffer, scondition, ref index, length);
-                if (index >= length) return null;
-
                 token = buffer.ToString();
                 sToken = token.ToUpper();
+                if (index >= length && sToken != "EXISTS") return null;
             }
 
 
@@ -285,8 +282,7 @@ namespace EVRALIX.DataConverters.DASH
         private static void GetNextField(StringBuilder buffer, string name, ref int start, int end)
         {
             // Reads one token from start, and on return start points at the next unread character.
-            // end is exclusive and is the string's last index, so the final character is never
-            // read in the loop.
+            // end is exclusive and is the string's length.
             buffer.Clear();
             int index = start;
             char quote = ' ';
@@ -311,12 +307,13 @@ namespace EVRALIX.DataConverters.DASH
                 // becomes its own token.
                 if ((name[index] == '=') || (name[index] == '<') || name[index] == '>')
                 {
-                    if (bReading)
+                    if (bReading && !bInEqual)
                     {
                         start = index;
                         return;
                     }
 
+                    buffer.Append(name[index]);
                     bReading = true;
                     bInEqual = true;
                     continue;
@@ -325,7 +322,7 @@ namespace EVRALIX.DataConverters.DASH
                 {
                     // A run of & characters forms its own token. When & follows other text, the
                     // text token ends there and the & is not consumed.
-                    if (!bReading) while (name[index] == '&')
+                    if (!bReading) while (index < end && name[index] == '&')
                         {
                             buffer.Append('&');
                             ++index;
@@ -338,7 +335,7 @@ namespace EVRALIX.DataConverters.DASH
                     if (!bReading) continue;
                     if (quote == ' ')
                     {
-                        while (name[index] == ' ') ++index;
+                        while (index < end && name[index] == ' ') ++index;
                         start = index;
                         return;
                     }
@@ -397,9 +394,8 @@ namespace EVRALIX.DataConverters.DASH
                 if (!bReading) bReading = true;
             }
 
-            // If the string's last character is not the open quote, it is appended. This restores
-            // a closing quote that the end-exclusive scan skipped, though it also adds one to a
-            // token that was never closed.
+            // If the string's last character is not the open quote, it is appended. This adds a
+            // closing quote to a token that was never closed.
             if (quote.Equals('\"') && name[name.Length - 1] != quote)
             {
                 buffer.Append(quote);
