@@ -353,7 +353,7 @@ namespace EVRALIX.DataConverters.DASH
 
         private void SequencingSettings_UpdateStateChanged(object? sender, EventArgs e)
         {
-            if (_sequencingSettings.UpdateRequired)
+            if (_sequencingSettings.UpdateRequired || _suspectUpdateSettings.UpdateRequired)
             {
                 UpdateRequired = true;
             }
@@ -495,8 +495,8 @@ namespace EVRALIX.DataConverters.DASH
         {
             // The folder of the URI path becomes the root for the relative lookup in the other
             // overload.
-            string directory = Path.GetDirectoryName(URI.AbsolutePath);
-            return LoadXML(URI.AbsoluteUri, directory);
+            string directory = Path.GetDirectoryName(URI.LocalPath);
+            return LoadXML(URI.LocalPath, directory);
         }
         /// <summary>
         /// Loads the XML.
@@ -727,7 +727,7 @@ namespace EVRALIX.DataConverters.DASH
             // one.
             string EmptyID = Guid.Empty.ToString();
             // An open path from the previous shape decides this shape's name unless the shape
-            // already carries a parsable Guid.
+            // already carries a parsable Guid or a name that is already mapped.
             if (priorPath != null)
             {
                 if (string.IsNullOrWhiteSpace(importNodeName) || importNodeName.Equals(EmptyID))
@@ -745,7 +745,13 @@ namespace EVRALIX.DataConverters.DASH
                     shape.Name = id;
                 }
                 else
+                {
+                    if (subfunctionNames.TryGetValue(importNodeName, out Guid mappedID))
+                        priorPath.NextNodeID = mappedID;
+                    else
+                        subfunctionNames.Add(importNodeName, priorPath.NextNodeID);
                     shape.Name = priorPath.NextNodeID;
+                }
             }
             else
             {
