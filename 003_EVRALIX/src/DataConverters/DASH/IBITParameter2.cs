@@ -99,9 +99,8 @@ namespace EVRALIX.DataConverters.DASH
         {
             Xml.Append("\r\n");
             Xml.Append(new string(' ', depth * 2));
-            // Key and Value go in unescaped. A single quote or an ampersand in them produces
-            // malformed XML, unlike the XmlWriter overload.
-            Xml.Append(string.Format("<parameter value='{1}' key='{0}'/>", this.Key, this.Value));
+            // Key and Value are escaped, like in the XmlWriter overload.
+            Xml.Append(string.Format("<parameter value='{1}' key='{0}'/>", System.Security.SecurityElement.Escape(this.Key), System.Security.SecurityElement.Escape(this.Value)));
         }
         #endregion
 
