@@ -103,10 +103,9 @@ namespace EVRALIX.DataConverters.DASH
 
                 for( int i = this._list.Count - 1; i >= 0; i--)
                 {
-                    // This compares by reference unless IBITParameter2 overrides Equals, which it
-                    // does not here. Because the snapshot holds clones, this reports a change
-                    // whenever the list is not empty.
-                    if (!this._list[i].Equals(this.OriginalParameters[i])) return true;
+                    // IBITParameter2 does not override Equals and the snapshot holds clones, so
+                    // each pair is compared by key and value.
+                    if (this._list[i].Key != this.OriginalParameters[i].Key || this._list[i].Value != this.OriginalParameters[i].Value) return true;
                 }
                 return false;
             }
