@@ -154,7 +154,7 @@ namespace EVRALIX.DataConverters.DASH {
 		{
 			// Each value is wrapped in double quotes and the line ends with "\n". For example, key
 			// A, text B, image C and file D give "A","B","C","D".
-			lookupTable.AppendFormat("\"{0}\",\"{1}\",\"{2}\",\"{3}\"\n", _key, _text, _image, _file);
+			lookupTable.AppendFormat("\"{0}\",\"{1}\",\"{2}\",\"{3}\"\n", _key?.Replace("\"", "\"\""), _text?.Replace("\"", "\"\""), _image?.Replace("\"", "\"\""), _file?.Replace("\"", "\"\""));
 		}
 
 		#region IDisposable Support
