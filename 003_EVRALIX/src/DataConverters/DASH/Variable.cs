@@ -38,7 +38,7 @@ namespace EVRALIX.DataConverters.DASH
         {
             Xml.Append("\r\n");
             Xml.Append(new string(' ', depth * 2));
-            Xml.Append(string.Format("<assign key='{0}' value='{1}'/>", Key, Value));
+            Xml.Append(string.Format("<assign key='{0}' value='{1}'/>", System.Security.SecurityElement.Escape(Key), System.Security.SecurityElement.Escape(Value)));
         }
 
         public Variable Clone()
