@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Text;
 using System.Xml;
 using EVRALIX.Serialization;
@@ -49,14 +50,16 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         }
 
         /// <summary>
-        /// FaultCode is not compared here, so changing only the fault code is not reported as an
-        /// edit even though its baseline is kept.
+        /// FaultCode, MaintenanceLink and Notes are each compared with their baselines.
         /// </summary>
         public override bool HasLimitedChange
         {
             get
             {
                 if (base.HasLimitedChange)
+                    return true;
+
+                if (this.FaultCode != this.OriginalFaultCode)
                     return true;
 
                 if (this.MaintenanceLink != this.OriginalMaintenanceLink)
@@ -135,8 +138,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
         protected override void WriteCustomAttributes(StringBuilder Xml)
         {
-            Xml.Append(string.Format(" fault_code='{0}'", FaultCode));
-            Xml.Append(string.Format(" maint_link='{0}'", MaintenanceLink));
+            Xml.Append(string.Format(" fault_code='{0}'", SecurityElement.Escape(FaultCode)));
+            Xml.Append(string.Format(" maint_link='{0}'", SecurityElement.Escape(MaintenanceLink)));
         }
 
         protected override void WriteDASHNodeBody(XmlWriter writer)
@@ -150,9 +153,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         protected override void WriteDASHNodeBody(StringBuilder Xml, int level)
         {
             string tabs = "\r\n" + new string(' ', level);
-            // Notes are inserted without escaping, so markup characters in the text pass into the
-            // output unchanged.
-            Xml.Append(string.Format("{0}<Notes>{1}</Notes>", tabs, Notes));
+            // Notes are escaped, so markup characters in the text are written as entities.
+            Xml.Append(string.Format("{0}<Notes>{1}</Notes>", tabs, SecurityElement.Escape(Notes)));
         }
         #region File IO
         private static readonly Int16 FILEVER = 100;
