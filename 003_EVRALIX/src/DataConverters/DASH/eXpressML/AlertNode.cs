@@ -151,9 +151,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         protected override void WriteCustomAttributes(StringBuilder Xml)
         {
             base.WriteCustomAttributes(Xml);
-            // This string closes the element tag with "/>", so any body written afterwards lands
-            // outside the element.
-            Xml.AppendFormat(" statement_key='{0}' alert_type='{1}' image_position='{2}'/>",
+            // This string writes attributes only; the element tag is left open for the body.
+            Xml.AppendFormat(" statement_key='{0}' alert_type='{1}' image_position='{2}'",
                         PromptID, AlertType.ToString(), ImagePositionClass.ToXmlString(ImagePosition));    
         }
 
