@@ -84,15 +84,15 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             Xml.AppendFormat(" type='{0}'", ConditionOperatorClass.ToXmlString(this.Operator));
             if (!string.IsNullOrWhiteSpace(this.Key) && this.Operator != ConditionOperator.EXPRESSION)
             {
-                Xml.AppendFormat(" field_path='{0}'", Key); 
+                Xml.AppendFormat(" field_path='{0}'", System.Security.SecurityElement.Escape(Key)); 
             }
             if (!string.IsNullOrWhiteSpace(this.Mask))
             { 
-                Xml.AppendFormat(" mask='{0}'", this.Mask); 
+                Xml.AppendFormat(" mask='{0}'", System.Security.SecurityElement.Escape(this.Mask)); 
             }
             if (!string.IsNullOrWhiteSpace(this.Value) && this.Operator != ConditionOperator.EXISTS)
             { 
-                Xml.AppendFormat(" value='{0}'", this.Value); 
+                Xml.AppendFormat(" value='{0}'", System.Security.SecurityElement.Escape(this.Value)); 
             }
             Xml.AppendFormat("/>");
         }
