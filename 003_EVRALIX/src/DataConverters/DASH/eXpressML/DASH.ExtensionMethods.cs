@@ -157,7 +157,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
             foreach (Variable var in AssignmentList)
             {
-                Xml.AppendFormat("{0}<assign value='{1}' key='{2}'/>", indent2, var.Value, var.Key);
+                Xml.AppendFormat("{0}<assign value='{1}' key='{2}'/>", indent2, System.Security.SecurityElement.Escape(var.Value), System.Security.SecurityElement.Escape(var.Key));
             }
             Xml.AppendFormat("{0}</assignment_list>", indent1);
         }
