@@ -335,10 +335,11 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             // the by-test group is dropped rather than joined to it.
             priorShapePathCall = null;
             SetupGroup(false, null, null, afterTest, n1, n1, null, ref priorShapePathCall);
-            // Whatever path is still open after the after-test group goes to nextSectionStart,
-            // which at this point is the first after-test shape or n1.
+            // Whatever path is still open after the after-test group goes to the n1 return node,
+            // and the after-pass group starts a fresh chain, reached from the by-test pass path.
             if (priorShapePathCall != null)
-                priorShapePathCall.NextNodeID = nextSectionStart;
+                priorShapePathCall.NextNodeID = n1;
+            priorShapePathCall = null;
 
             nextSectionStart = afterTest.Count > 0 ? afterTest[0]?.Name ?? n1 : n1;
             SetupGroup(false, null, null, afterPassOutcome?.Shapes, n1, nextSectionStart, afterPassOutcome?.SubfunctionCall, ref priorShapePathCall);
@@ -426,11 +427,11 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             }
 
             // The after-test group is linked only once here, after all fail outcomes, and its open
-            // path goes to nextSectionStart.
+            // path goes to the return node n.
             priorShapePathCall = null;
             SetupGroup(false, null, null, afterTest, n, n, null, ref priorShapePathCall);
             if (priorShapePathCall != null)
-                priorShapePathCall.NextNodeID = nextSectionStart;
+                priorShapePathCall.NextNodeID = n;
 
 
             // The NONE return node takes name n, matching every path that was pointed at n above.
@@ -605,13 +606,12 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                 // Without a step there is always a pass outcome, with no next step, so after-pass
                 // actions have somewhere to go.
                 afterPassOutcome = new NextOutcome(0, "TestPassed", null);
-                afterFailOutcomes = [];
+                afterFailOutcomes ??= new List<NextOutcome>();
             }
 
             afterTest = [];
-            // The target collection carries over between iterations, so a fail action whose
-            // outcome is not found is added to whichever group the previous action used, or to
-            // this throwaway collection when it is the first.
+            // The target collection carries over between iterations; a fail action whose outcome
+            // is not found goes to a throwaway collection and is dropped.
             DASH_ShapeCollection targetCollection = new DASH_ShapeCollection();
             foreach (TriggeredAction triggeredAction in triggeredActions)
             {
@@ -633,8 +633,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                         break;
                     case TriggeredType.AfterFail:
                         NextOutcome failOutcome = afterFailOutcomes.Find(no => no.OutcomeID == triggeredAction.OutcomeID);
-                        if (failOutcome != null)
-                            targetCollection = failOutcome.Shapes;
+                        targetCollection = failOutcome?.Shapes ?? new DASH_ShapeCollection();
                         break;
                 }
 
