@@ -157,12 +157,13 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
         }
 
         DASH_Subfunction retVal = new DASH_Subfunction();
-        // Registered with the converter before recursing, so the converter already holds this
-        // subfunction while its pass and fail branches are being built.
-        converter.LocalSubfunctions.Add(retVal);
         retVal.Prefix = converter.GetNextPrefix();
         retVal.Step = step;
         retVal.StepID = step.ID;
+        retVal.OriginalFunctionName = retVal.FunctionName = step.Name.Replace(' ', '_');
+        // Registered with the converter before recursing, so the converter already holds this
+        // subfunction while its pass and fail branches are being built.
+        converter.LocalSubfunctions.Add(retVal);
         PathNode nextNodeInSequence;
         retVal.Shapes = new DASH_ShapeCollection(retVal.Prefix, 0, retVal, out nextNodeInSequence);
         Guid endNodeName = Guid.NewGuid();
@@ -221,6 +222,7 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
             // A test with a single outcome links only the first fail step. Any further fail steps
             // are still turned into subfunctions by the loop at the end, but they are not linked
             // from here.
+            List<AbstractStep> convertedFailSteps = new List<AbstractStep>();
             if (!test.IsMultiOutcomeTest)
             {
                 if (step.NextFailSteps.Count > 0)
@@ -229,6 +231,7 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
                     if (fail_step != null)
                     {
                         DASH_Subfunction sub_for_fail = GetIndependentStepSubfunction(fail_step, converter);
+                        convertedFailSteps.Add(fail_step);
                         if (sub_for_fail != null)
                         {
                             SubfunctionNode failSubfunctionNode = new SubfunctionNode(
@@ -275,6 +278,7 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
                             outcome_switch.AddDecisionPath(decision_path);
 
                             DASH_Subfunction sub_for_fail = GetIndependentStepSubfunction(next_step, converter);
+                            convertedFailSteps.Add(next_step);
                             if (sub_for_fail != null)
                             {
                                 SubfunctionNode sub_node = new SubfunctionNode(
@@ -293,10 +297,10 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
                 }
             }
 
-            // Every fail step is built again here, so each one that is also reached above is
-            // converted twice and both results are added to LocalSubfunctions.
+            // Fail steps that were not already built above are turned into subfunctions here.
             foreach (AbstractStep fail_next_step in step.NextFailSteps)
             {
+                if (convertedFailSteps.Contains(fail_next_step)) { continue; }
                 GetIndependentStepSubfunction(fail_next_step, converter);
             }
         }
@@ -497,9 +501,9 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
         }
         else
         {
-            // With no test, the procedure ID is stored in TestID. ReaderPostProcessing will then
-            // look it up as a test ID.
-            TestID = procedure.ID;
+            // With no test, TestID holds the negated procedure ID. It keeps each procedure's
+            // sequence apart in AddSequenceFunction, and ReaderPostProcessing finds no test for it.
+            TestID = -procedure.ID;
             Test = null;
         }
 
@@ -830,8 +834,10 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
             // The converter is passed to the shape readers through reader.Parameters, so it must
             // be set before Shapes are read. It is null on an instance built with the default
             // constructor.
+            var readerParameters = reader.Parameters;
             reader.Parameters = new object[] { Converter };
             reader.ReadObjectData(Shapes, NodeName);
+            reader.Parameters = readerParameters;
             return true;
         }
 
