@@ -55,12 +55,11 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         }
 
         /// <summary>
-        /// The clone has no converter, and Add fills only the name index, so the clone enumerates
-        /// as empty and FindOrAdd on it returns null.
+        /// The clone shares the converter and holds the same subfunction instances in both indexes.
         /// </summary>
         public DASH_SubfunctionCollection Clone()
         {
-            DASH_SubfunctionCollection clone = new DASH_SubfunctionCollection();
+            DASH_SubfunctionCollection clone = new DASH_SubfunctionCollection(Converter);
 
             foreach (DASH_Subfunction sub in this)
             {
@@ -71,11 +70,21 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         }
 
         /// <summary>
-        /// Only the name index is updated; the step list is left unchanged, so the subfunction is
-        /// not reachable through enumeration or FindByStep.
+        /// Inserts the subfunction into the step list in StepID order and into the name index.
         /// </summary>
         internal void Add(DASH_Subfunction subfunction)
         {
+            int index = _stepList.FindIndex(s => s.StepID > subfunction.StepID);
+
+            if (index < 0)
+            {
+                _stepList.Add(subfunction);
+            }
+            else
+            {
+                _stepList.Insert(index, subfunction);
+            }
+
             _ = SortedFunctionList.FindOrAdd(subfunction);
         }
 
