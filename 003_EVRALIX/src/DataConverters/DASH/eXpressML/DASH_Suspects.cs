@@ -372,14 +372,15 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             if (SetAmbiguitySuspects.Count > 0)
             {
                 // Fault code nodes are emitted once per added group only when the prior step is a
-                // detection test; each one uses the same faultCode argument.
+                // detection test; each one uses its group's fault code, or the faultCode argument
+                // when the group has none.
                 if (step.PriorStep != null && step.PriorStep.IsDetectionTest)
                 {
                     foreach (DASH_FaultGroup faultGroup in AddFaultGroups)
                     {
                         if (callingNode != null)
                         {
-                            AddFaultCodesNode faultCodeNode = new AddFaultCodesNode(faultCode, localShapes.Count + 1, ref callingNode);
+                            AddFaultCodesNode faultCodeNode = new AddFaultCodesNode(string.IsNullOrWhiteSpace(faultGroup.FaultCode) ? faultCode : faultGroup.FaultCode, localShapes.Count + 1, ref callingNode);
 
                             localShapes.Add(faultCodeNode);
                         }
