@@ -248,9 +248,9 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
             ((BinaryWriter)writer).Write(OriginalMacroResult);
 
-            // The 10 counts the bytes written directly: the 2-byte version, two 4-byte counts, and
-            // excludes the two booleans and object sizes returned by the helpers.
-            return size + 10;
+            // The 12 counts the bytes written directly: the 2-byte version, two 4-byte counts, and
+            // the two 1-byte booleans; object sizes are returned by the helpers.
+            return size + 12;
         }
 
         #endregion Binary Serialization
