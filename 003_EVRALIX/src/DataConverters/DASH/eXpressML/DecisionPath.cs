@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security;
 using System.Text;
 using System.Xml;
 using EVRALIX.Serialization;
@@ -236,18 +237,17 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 				case DecisionOperator.LE:
 				case DecisionOperator.GE:
 				case DecisionOperator.NE:
-					// Values are inserted between single quotes without escaping, so a quote or
-					// '<' in Key, Mask or Value ends up in the markup as written.
-					Xml.AppendFormat(" value='{0}'", Value);
-					Xml.AppendFormat(" field_path='{0}'", Key);
+					// Values are escaped and inserted between single quotes.
+					Xml.AppendFormat(" value='{0}'", SecurityElement.Escape(Value));
+					Xml.AppendFormat(" field_path='{0}'", SecurityElement.Escape(Key));
 					if ( !string.IsNullOrWhiteSpace( Mask ) )
-						Xml.AppendFormat(" mask='{0}'", Mask);
+						Xml.AppendFormat(" mask='{0}'", SecurityElement.Escape(Mask));
 					break;
 				case DecisionOperator.EXISTS:
-					Xml.AppendFormat(" field_path='{0}'", Key);
+					Xml.AppendFormat(" field_path='{0}'", SecurityElement.Escape(Key));
 					break;
 				case DecisionOperator.EXPRESSION:
-					Xml.AppendFormat(" value='{0}'", Value);
+					Xml.AppendFormat(" value='{0}'", SecurityElement.Escape(Value));
 					break;
 			}
 			Xml.AppendFormat(" type='{0}'", DecisionOperatorClass.ToXmlString(Operator));
@@ -360,8 +360,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 						Xml.Append(" >= ");
 						break;
 					case DecisionOperator.NE:
-						// NE writes " = ", the same text as EQ.
-						Xml.Append(" = ");
+						// NE writes its mnemonic, which the parser reads back as NE.
+						Xml.Append(" NE ");
 						break;
 				}
 
@@ -438,9 +438,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 			DecisionOperator eOperator = DecisionOperator.DEFAULT;
 
 			int start = 0;
-			// end is the last index, and GetNextField stops before end, so the final character of
-			// name is never read.
-			int end = name.Length - 1;
+			// end is one past the last index; GetNextField stops before end.
+			int end = name.Length;
 
 			GetNextField(sb, name, ref start, end);
 			if(start >= end)
@@ -466,12 +465,10 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 				upper = value.ToUpper();
 
                 // Check for the optional bit mask string.
-                if (value == "AND" || value == "&" && value == "&&")
+                if (value == "AND" || value == "&" || value == "&&")
                 {
-                    // Setting start to end makes the next GetNextField loop run no times, so mask
-                    // is empty and the start >= end check then returns null.
-                    start = end;
-                    end = name.Length - 1;
+                    // start already points past the separator, so the mask is read next.
+                    end = name.Length;
 
                     // Grab the mask.
                     GetNextField(sb, name, ref start, end);
@@ -482,7 +479,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                     GetNextField(sb, name, ref start, end);
                     if (start >= end)
                         return null;
-                    value = mask.ToString();
+                    value = sb.ToString();
                     upper = value.ToUpper();
                 }
 
@@ -591,7 +588,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 				{
 					// An operator character after key text ends the key without consuming the
 					// operator, so "key==value" splits at the '='.
-					if (IsKey)
+					if (IsKey && !OperatorExpected)
 					{
 						start = index;
 						return;
@@ -621,9 +618,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 						continue;
 					if (LastToken == ' ')
 					{
-						// This loop also has no end-of-string check, so trailing spaces make it
-						// read past the string.
-						for (; name[index] == ' '; index++) ;
+						// Skip the run of spaces, stopping at end.
+						for (; index < end && name[index] == ' '; index++) ;
 						start = index;
 						return;
 					}
@@ -686,11 +682,11 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 					IsKey = true;
 			}
 
-			// Puts back a missing closing quote when the input ran out inside a quoted field; with
-			// an empty buffer the index -1 throws.
+			// Puts back a missing closing quote when the input ran out inside a quoted field whose
+			// opening quote was kept in the buffer.
 			if (LastToken.Equals('"') && buffer[buffer.Length - 1] != LastToken)
 				buffer.Append(LastToken);
-			else if (LastToken.Equals('\'') && buffer[buffer.Length - 1] != LastToken)
+			else if (LastToken.Equals('\'') && buffer.Length > 0 && buffer[0] == LastToken)
 				buffer.Append(LastToken);
 		}
 		#endregion Fex Import and Export Methods
