@@ -191,9 +191,11 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 			LRU = node.LRU;
 			IBIT_ID = node.IBIT_ID;
 			Polling = node.Polling;
-			// Resets the new, still empty parameter list's original state; the source's parameters
-			// are not copied into the clone.
+			// Resets the new, still empty parameter list's original state, then copies the source's
+			// parameters into the clone.
 			Parameters.SetOriginalValues();
+			foreach (IBITParameter2 param in node.Parameters)
+				Parameters.Add(param.Clone());
 			OriginalPathType = node.OriginalPathType;
 			OriginalLRU = node.OriginalLRU;
 			OriginalIBIT_ID = node.OriginalIBIT_ID;
