@@ -210,7 +210,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         {
             // The format arguments are out of order on purpose-free positions: {2} is PromptID,
             // {0} is Append and {1} the image position; keep them matched if reordering.
-            Xml.AppendFormat(" statement_key='{2}' append='{0}' image_position='{1}'", Append, ImagePositionClass.ToXmlString(ImagePosition), PromptID);
+            Xml.AppendFormat(" statement_key='{2}' append='{0}' image_position='{1}'", Append, ImagePositionClass.ToXmlString(ImagePosition), System.Security.SecurityElement.Escape(PromptID));
         }
 
         protected override void WriteDASHNodeBody(System.Text.StringBuilder Xml, int level)
@@ -232,7 +232,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                 Xml.AppendFormat("{0}<button index='{1}' text='{2}'/>"
                 , Tabs1
                 , key.Key - 1
-                , key.Label
+                , System.Security.SecurityElement.Escape(key.Label)
                 );
             }
 
