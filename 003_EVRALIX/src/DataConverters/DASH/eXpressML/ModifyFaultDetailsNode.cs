@@ -127,12 +127,12 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
         protected override void WriteCustomAttributes(System.Text.StringBuilder Xml)
         {
-            // Values go inside single quotes unescaped, so text holding a quote or an ampersand
-            // gives invalid XML here, unlike the XmlWriter overload.
-            Xml.Append($" fault='{FaultCode}'");
+            // Values go inside single quotes and are escaped, so text holding a quote or an
+            // ampersand gives valid XML here, like the XmlWriter overload.
+            Xml.Append($" fault='{System.Security.SecurityElement.Escape(FaultCode)}'");
             Xml.Append($" action='{ModifyActionClass.ToXmlString(ActionType)}'");
-            Xml.Append($" category='{Category}'");
-            Xml.Append($" detail='{Detail}'");
+            Xml.Append($" category='{System.Security.SecurityElement.Escape(Category)}'");
+            Xml.Append($" detail='{System.Security.SecurityElement.Escape(Detail)}'");
         }
 
         #region Serialization
