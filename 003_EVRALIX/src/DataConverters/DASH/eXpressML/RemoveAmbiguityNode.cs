@@ -47,9 +47,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             {
                 this.AmbiguityList.Add(ambiguity);
             }
-            // The original fault code comes from the source's current code, while the original
-            // list comes from the source's snapshot.
-            this.OriginalFaultCode = node.FaultCode;
+            // The original fault code and the original list both come from the source's snapshot.
+            this.OriginalFaultCode = node.OriginalFaultCode;
             foreach (string ambiguity in node.OriginalAmbiguityList)
             {
                 this.OriginalAmbiguityList.Add(ambiguity);
