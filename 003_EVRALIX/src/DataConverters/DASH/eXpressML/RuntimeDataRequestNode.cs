@@ -83,12 +83,12 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         /// <param name="value">Value text.</param>
         public override void ScanAttributes(String name, String value)
         {
-            // Attribute names are matched in lower case; any name other than these two is ignored.
+            // Attribute names are matched in lower case; any name other than these is ignored.
             switch (name.ToLower())
             {
-                // The attribute read here is "lru", but the writers emit "lru_identity", so a
-                // written file does not set LRU through this method.
-                case "lru": this.LRU = value; break;
+                // The writers emit "lru_identity"; "lru" is also accepted.
+                case "lru":
+                case "lru_identity": this.LRU = value; break;
                 case "rtd_id": this.RTD_ID = value; break;
             }
         }
