@@ -1,6 +1,7 @@
 using EVRALIX.Xml;
 using EVRALIX.Serialization;
 using System;
+using System.Security;
 using System.Text;
 using System.Xml;
 
@@ -106,9 +107,12 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         {
             switch (name.ToLower())
             {
-                // Only path_type comes from attributes; the module, function and parameters come
-                // from child elements through Import.
+                // The module, function and parameters may come from attributes or from child
+                // elements through Import.
                 case "path_type": this.PathType = DASHPathTypeClass.Parse(value); break;
+                case "module_path": this.ModulePath = value ?? String.Empty; break;
+                case "function": this.Function = value ?? String.Empty; break;
+                case "parameters": this.Parameters = value ?? String.Empty; break;
             }
         }
         /// <summary>
@@ -183,11 +187,11 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         /// <param name="Xml"><see cref="StringBuilder"/> to be written to.</param>
         protected override void WriteCustomAttributes(StringBuilder Xml)
         {
-            Xml.AppendFormat(" module_path='{0}'", this.ModulePath);
-            Xml.AppendFormat(" function='{0}'", this.Function);
+            Xml.AppendFormat(" module_path='{0}'", SecurityElement.Escape(this.ModulePath));
+            Xml.AppendFormat(" function='{0}'", SecurityElement.Escape(this.Function));
             // Must follow the same omission rule as the XmlWriter overload so both outputs match.
             if (!String.IsNullOrWhiteSpace(this.Parameters))
-                Xml.AppendFormat(" parameters='{0}'", this.Parameters);
+                Xml.AppendFormat(" parameters='{0}'", SecurityElement.Escape(this.Parameters));
         }
 
         /// <summary>
