@@ -80,7 +80,16 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 		}
 
 		public SubfunctionNode(SubfunctionNode subfunction)
-			: base(subfunction) { Function = subfunction.Function; }
+			: base(subfunction)
+		{
+			Function = subfunction.Function;
+			PathType = subfunction.PathType;
+			SubfunctionType = subfunction.SubfunctionType;
+			StepToCall = subfunction.StepToCall;
+			OriginalFunction = subfunction.OriginalFunction;
+			OriginalPathType = subfunction.OriginalPathType;
+			OriginalSubfunctionType = subfunction.OriginalSubfunctionType;
+		}
 		public override DASH_Shape Clone() { return new SubfunctionNode(this); }
 
 		protected override void WriteCustomAttributes(XmlWriter writer)
