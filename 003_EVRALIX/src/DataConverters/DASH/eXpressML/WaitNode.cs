@@ -238,7 +238,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             writer.Write((byte)this.OriginalImagePosition);
             writer.Write(this.OriginalWaitTime);
             writer.Write(this.OriginalWaitTime_Raw);
-            return HeaderSize + 12;  // Return data length
+            return HeaderSize + 24;  // Return data length
         }
         #endregion
 
