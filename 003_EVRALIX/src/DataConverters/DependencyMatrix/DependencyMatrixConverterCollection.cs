@@ -256,6 +256,9 @@ namespace EVRALIX.DataConverters.DependencyMatrix
             DependencyMatrixConverter matrix = new DependencyMatrixConverter(GetNextID(), name, description);
             // GetNextID exceeds every existing ID, so appending keeps the list sorted.
             _list.Add(matrix);
+            matrix.UpdateStateChanged += Object_UpdateStateChanged;
+            UpdateRequired = true;
+            OnCollectionChanged(EventArgs.Empty);
             return matrix;
         }
         #endregion
@@ -269,7 +272,10 @@ namespace EVRALIX.DataConverters.DependencyMatrix
             {
                 DependencyMatrixConverter? matrix = reader.ReadClassData<DependencyMatrixConverter>(nodeName: NodeName);
                 if (matrix is not null)
+                {
                     _list.Add(matrix);
+                    matrix.UpdateStateChanged += Object_UpdateStateChanged;
+                }
             }
             else
                 return false;
