@@ -199,7 +199,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
     }
 
     /// <summary>
-    /// Changes to this list set UpdateRequired through the handler hooked up in the public
+    /// Changes to this list set UpdateRequired through the handler hooked up in the
     /// constructors.
     /// </summary>
     public SortedIntList IncludedGroups { get; private set; } = new();
@@ -317,6 +317,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
       // The groups are copied into the new sheet's own list, so later edits to either list stay
       // separate.
       IncludedGroups.AddSortedList(includedGroups);
+      IncludedGroups.CollectionChanged += Object_UpdateStateChanged;
       _dependencyType = dependencyType;
       _detectedSymbol = detectedSymbol;
       _notDetectedSymbol = notDetectedSymbol;
@@ -333,10 +334,12 @@ namespace EVRALIX.DataConverters.DependencyMatrix
     /// </summary>
     public DependencyMatrixWorksheet Clone()
     {
-      return new DependencyMatrixWorksheet(_sheetName, _sheetDescription, IncludedGroups,
+      DependencyMatrixWorksheet clone = new DependencyMatrixWorksheet(_sheetName, _sheetDescription, IncludedGroups,
                                            _dependencyType, _detectedSymbol, _notDetectedSymbol,
                                            _provenSymbol, _notProvenSymbol, _selectionType,
                                            _subsetID, _backgroundColorType, _orientation);
+      clone._symbolDisplayType = _symbolDisplayType;
+      return clone;
     }
 
     /// <summary>
