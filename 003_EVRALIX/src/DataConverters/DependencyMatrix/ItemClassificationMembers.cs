@@ -273,7 +273,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
             {
                 Classification? C = reader.ReadClassData<Classification>(NodeName);
                 if (C != null)
-                    _members.Add(C);
+                    Add(C, false);
             }
             else
                 return false;
