@@ -238,7 +238,7 @@ namespace EVRALIX.DataConverters.MSWordReports
             _entityField = field._entityField;
             _listItemSelection = field._listItemSelection;
             _entityField = field._entityField;
-            _sortBy = DataFieldListSortBy.Original;
+            _sortBy = field._sortBy;
             // Children are cloned, so the copy and the source never share child field instances.
             // The Parent of each clone is not set here.
             foreach (DataField item in field.Fields)
