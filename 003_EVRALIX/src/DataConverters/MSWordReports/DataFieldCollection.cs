@@ -331,7 +331,7 @@ namespace EVRALIX.DataConverters.MSWordReports
             {
                 return foundField;
             }
-            if (foundField.Name == _hashList[index].Name)
+            if (foundField.Name == field.Name)
             {
                 return foundField;
             }
@@ -538,7 +538,7 @@ namespace EVRALIX.DataConverters.MSWordReports
                     {
                         if (_hashList[i].Name == name)
                         {
-                            _hashList.RemoveAt(min);
+                            _hashList.RemoveAt(i);
                             _NameList.Remove(field);
                             return true;
                         }
@@ -550,7 +550,7 @@ namespace EVRALIX.DataConverters.MSWordReports
                     {
                         if (_hashList[i].Name == name)
                         {
-                            _hashList.RemoveAt(min);
+                            _hashList.RemoveAt(i);
                             _NameList.Remove(field);
                             return true;
                         }
