@@ -41,8 +41,8 @@ namespace EVRALIX.DataConverters.MSWordReports.DataFields
                             DataField existingField = Fields[fieldIndex];
                             // When the name at this position differs, the old field is parked in
                             // SavedFields and the wanted one is restored from there or created
-                            // with "<Unknown>". Removing and then appending moves the replacement
-                            // to the end of the list, so positions can shift for later names.
+                            // with "<Unknown>". Fields is kept in name order, so the replacement
+                            // takes its name's place, not this position.
                             if (existingField.Name != fieldName)
                             {
                                 // the new field format is different...need to remove the field from Fields
