@@ -202,8 +202,8 @@ namespace EVRALIX.DataConverters.MSWordReports.DataFields
                     this.PageHeight = 624;
                     break;
                 case PaperSize.PaperEnvelopeItaly:
-                    this.PageWidth = 110;
-                    this.PageHeight = 230;
+                    this.PageWidth = 312;
+                    this.PageHeight = 652;
                     break;
                 case PaperSize.PaperEnvelopeMonarch:
                     this.PageWidth = 279;
