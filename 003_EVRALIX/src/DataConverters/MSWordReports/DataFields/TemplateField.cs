@@ -144,8 +144,7 @@ namespace EVRALIX.DataConverters.MSWordReports.DataFields
 		}
 
 		/// <summary>
-		/// DataSelection is not written here, so it returns to its default after a save and reload
-		/// unless a base class writes it.
+		/// Writes the Filename, TemplateType, DataSelection and Fields elements after the base elements.
 		/// </summary>
 		protected override void WriteXmlElements(XmlWriter writer)
 		{
@@ -153,6 +152,7 @@ namespace EVRALIX.DataConverters.MSWordReports.DataFields
 
 			writer.WriteElementString("Filename", _filename);
 			writer.WriteElementString("TemplateType", TemplateTypeClass.ToXmlString(_templateType));
+			writer.WriteElementString("DataSelection", _dataSelection.ToString());
 			Fields.WriteXml(writer);
 		}
 		/// <summary>
