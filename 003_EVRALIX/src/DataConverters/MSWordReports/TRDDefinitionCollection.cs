@@ -366,7 +366,9 @@ namespace EVRALIX.DataConverters.MSWordReports
             // NextStepID is above every stored ID, so Add never meets a duplicate and the new
             // definition goes at the end.
             TRDDefinition newDefinition = new TRDDefinition(NextStepID, name, description, template);
+            newDefinition.UpdateStateChanged += new EventHandler(Object_UpdateStateChanged);
             Add(newDefinition);
+            UpdateRequired = true;
             return newDefinition;
         }
         #endregion //Methods
