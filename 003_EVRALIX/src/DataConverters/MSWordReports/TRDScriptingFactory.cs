@@ -96,9 +96,9 @@ namespace EVRALIX.DataConverters.MSWordReports
                     //primary header (even header for Word)
                     CopyHeaderOrFooter(currentSection.Headers, templateSection.Headers, HeaderFooterIndex.HeaderFooterPrimary);
 
-                    // Even-page headers are copied only when the document does not use odd/even
+                    // Even-page headers are copied only when the document uses odd/even
                     // headers.
-                    if (!document.PageSetup.OddAndEvenPagesHeaderFooter)
+                    if (document.PageSetup.OddAndEvenPagesHeaderFooter)
                         CopyHeaderOrFooter(currentSection.Headers, templateSection.Headers, HeaderFooterIndex.HeaderFooterEvenPages);
                 }
 
@@ -111,8 +111,8 @@ namespace EVRALIX.DataConverters.MSWordReports
                     CopyHeaderOrFooter(currentSection.Footers, templateSection.Footers, HeaderFooterIndex.HeaderFooterPrimary);
 
                     // Same rule as for headers: even-page footers are copied only when odd/even is
-                    // off.
-                    if (!document.PageSetup.OddAndEvenPagesHeaderFooter)
+                    // on.
+                    if (document.PageSetup.OddAndEvenPagesHeaderFooter)
                         CopyHeaderOrFooter(currentSection.Footers, templateSection.Footers, HeaderFooterIndex.HeaderFooterEvenPages);
                 }
             }
