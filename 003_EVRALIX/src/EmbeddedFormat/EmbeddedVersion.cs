@@ -230,6 +230,7 @@ namespace EVRALIX.EmbeddedFormat
             _revision = string.Empty;
             _publisher = string.Empty;
             _publishTool = new Tool();
+            _publishTool.UpdateStateChanged += new EventHandler(Object_UpdateStateChanged);
             _comment = string.Empty;
         }
 
@@ -252,6 +253,7 @@ namespace EVRALIX.EmbeddedFormat
                 _publisher = string.Empty;
             }
             _publishTool = new Tool(publishingTool, publishingRevision);
+            _publishTool.UpdateStateChanged += new EventHandler(Object_UpdateStateChanged);
             _comment = string.Empty;
             _name = diagnostic.Name + " " + _revision;
         }
@@ -270,6 +272,7 @@ namespace EVRALIX.EmbeddedFormat
                 _revision = StringUtil.Increment(olderRevision.Revision, IncrementMode.Alpha);
             _publisher = olderRevision._publisher;
             _publishTool = new Tool(publishingTool, publishingRevision);
+            _publishTool.UpdateStateChanged += new EventHandler(Object_UpdateStateChanged);
             _publisher = olderRevision._publisher;
             _comment = string.Empty;
             // The name is rebuilt from the current diagnostic name and the new revision, e.g.
@@ -388,11 +391,16 @@ namespace EVRALIX.EmbeddedFormat
             else if (NodeName.Equals("PublishTool"))
             {
                 // A null result keeps the current tool, so an unreadable PublishTool node leaves
-                // the existing tool in place. The field is set directly, bypassing the setter and
-                // its handler wiring.
+                // the existing tool in place. The field is set directly, bypassing the setter, so
+                // importing does not mark the version dirty.
                 Tool readTool = reader.ReadClassData<Tool>(NodeName);
                 if (readTool != null)
+                {
+                    if (_publishTool != null)
+                        _publishTool.UpdateStateChanged -= new EventHandler(Object_UpdateStateChanged);
                     _publishTool = readTool;
+                    _publishTool.UpdateStateChanged += new EventHandler(Object_UpdateStateChanged);
+                }
             }
             else if (NodeName.Equals("Comment"))
                 _comment = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
