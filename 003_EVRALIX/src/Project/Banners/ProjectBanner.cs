@@ -397,6 +397,12 @@ public sealed class ProjectBanner : IDSISerializer, IDisposable, IXmlReaderPrePr
                 _alignment = ImageAlignmentClass.ParseString(reader.ReadTextNodeValue(NodeName)??string.Empty);
                 break;
 
+            case "TextAlignment":
+                // Unparsable text leaves the current text alignment in place.
+                if (Enum.TryParse(reader.ReadTextNodeValue(NodeName)??string.Empty, true, out TextAlignment textAlignment))
+                    _textAlignment = textAlignment;
+                break;
+
             default:
                 return false;
         }
@@ -456,6 +462,7 @@ public sealed class ProjectBanner : IDSISerializer, IDisposable, IXmlReaderPrePr
             }
             writer.WriteElementString("Alignment", _alignment.ToXmlString());
             writer.WriteElementString("ImageScale", _scale.ToXmlString());
+            writer.WriteElementString("TextAlignment", _textAlignment.ToString());
             writer.WriteElementString("Justification", _justification.ToXmlString());
         }
 
