@@ -207,6 +207,10 @@ public sealed class RtfDiagnosticBanner : IDSISerializer, IXmlReader, IXmlReader
             case "Height":
                 _height = reader.ReadIntNodeValue(NodeName);
                 break;
+            case "DisplayStyle":
+                if (DiagnosticBannerDisplayClass.TryParseString(reader.ReadTextNodeValue(NodeName) ?? string.Empty, out DiagnosticBannerDisplay style))
+                    _displayStyle = style;
+                break;
             case "Rtf":
                 _rtf = reader.ReadTextNodeValue(NodeName)??string.Empty;
                 break;
@@ -252,7 +256,7 @@ public sealed class RtfDiagnosticBanner : IDSISerializer, IXmlReader, IXmlReader
         xml.AppendFormat("\r\n{0}<Position>{1}</Position>", fmt2, _position.ToXmlString());
         xml.AppendFormat("\r\n{0}<Height>{1}</Height>", fmt2, _height);
         if (_rtf.Trim().Length > 0)
-            xml.AppendFormat("\r\n{0}<RTF>{1}</RTF>", fmt2, _rtf);
+            xml.AppendFormat("\r\n{0}<Rtf>{1}</Rtf>", fmt2, System.Security.SecurityElement.Escape(_rtf));
         xml.AppendFormat("\r\n{0}</{1}>", fmt, nodeName);
     }
 }
