@@ -214,14 +214,14 @@ namespace EVRALIX.Project.Banners
             {
                 xml.Append("\r\n");
             }
-            xml.AppendFormat("{0}<{1}>", tabsc, nodeName);
+            xml.AppendFormat("{0}<{1}", tabsc, nodeName);
 
-            xml.AppendFormat("\r\n{0}<Visible>{1}</Visible>", iTabsc, _visibile);
+            xml.AppendFormat(" Visible=\"{0}\">", _visibile);
             xml.AppendFormat("\r\n{0}<Position>{1}</Position>", iTabsc, _position.ToXmlString());
             xml.AppendFormat("\r\n{0}<Height>{1}</Height>", iTabsc, _height);
             if (_rtf.Trim().Length > 0)
             {
-                xml.AppendFormat("\r\n{0}<RTF>{1}</RTF>", iTabsc, _rtf);
+                xml.AppendFormat("\r\n{0}<Rtf>{1}</Rtf>", iTabsc, System.Security.SecurityElement.Escape(_rtf));
             }
             xml.AppendFormat("\r\n{0}</{1}>", tabsc, nodeName);
         }
