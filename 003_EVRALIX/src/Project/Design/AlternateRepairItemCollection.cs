@@ -421,6 +421,7 @@ namespace EVRALIX.Project.Design
 				AlternateRepairItem alternateItem = reader.ReadObject<AlternateRepairItem>();
 				if (alternateItem != null)
 				{
+					alternateItem.UpdateStateChanged += new EventHandler(AlternateRepairItem_UpdateStateChanged);
 					_list.Add(alternateItem);
 				}
 			}
@@ -465,6 +466,7 @@ namespace EVRALIX.Project.Design
 				AlternateRepairItem items = reader.ReadClassData<AlternateRepairItem>(NodeName);
 				if (items != null)
 				{
+					items.UpdateStateChanged += new EventHandler(AlternateRepairItem_UpdateStateChanged);
 					_list.Add(items);
 				}
 			}
