@@ -477,6 +477,7 @@ namespace EVRALIX.Project.Design
 					// Appended in document order rather than through Add, so no duplicate-ID check
 					// is made.
 					_list.Add(classification);
+					classification.UpdateStateChanged += Object_UpdateStateChanged;
 				}
 			}
 			else
