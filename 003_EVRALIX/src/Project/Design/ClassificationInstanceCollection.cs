@@ -263,7 +263,12 @@ namespace EVRALIX.Project.Design
             }
             // An ID that is not present results in no change.
             if ((startSearch < _list.Count) && (_list[startSearch].ClassificationID == classificationID))
+            {
+                _list[startSearch].UpdateStateChanged -= Object_UpdateStateChanged;
                 _list.RemoveAt(startSearch);
+                UpdateRequired = true;
+                OnCollectionChanged(EventArgs.Empty);
+            }
         }
         #endregion
 
@@ -368,7 +373,10 @@ namespace EVRALIX.Project.Design
             {
                 ClassificationInstance item = reader.ReadClassData<ClassificationInstance>(NodeName);
                 if (item != null)
+                {
                     _list.Add(item);
+                    item.UpdateStateChanged += Object_UpdateStateChanged;
+                }
             }
             else return false;
             return true;
@@ -407,6 +415,7 @@ namespace EVRALIX.Project.Design
                 if (instance != null)
                 {
                     _list.Add(instance);
+                    instance.UpdateStateChanged += Object_UpdateStateChanged;
                 }
             }   
         }
