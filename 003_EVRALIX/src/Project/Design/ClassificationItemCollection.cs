@@ -250,7 +250,10 @@ namespace EVRALIX.Project.Design
                 _list.RemoveAt(startSearch);
 
                 if (notify)
+                {
+                    UpdateRequired = true;
                     OnCollectionChanged(EventArgs.Empty);
+                }
 
                 return true;
             }
@@ -353,7 +356,10 @@ namespace EVRALIX.Project.Design
             {
                 ClassificationItem item = reader.ReadClassData<ClassificationItem>(NodeName);
                 if (item != null)
+                {
                     this._list.Add(item);
+                    item.UpdateStateChanged += Object_UpdateStateChanged;
+                }
             }
             else return false;
             return true;
