@@ -34,6 +34,11 @@ namespace EVRALIX.Project.Design
                     result = result | ClassificationItemType.FailureMode;
                     hasFoundValidEnum = true;
                 }
+                else if (str == "Tests")
+                {
+                    result = result | ClassificationItemType.Tests;
+                    hasFoundValidEnum = true;
+                }
             }
             // Returns false for an empty string or for text containing no known names.
             return hasFoundValidEnum;
