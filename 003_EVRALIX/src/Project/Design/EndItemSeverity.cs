@@ -72,7 +72,7 @@ namespace EVRALIX.Project.Design
             var other = obj as EndItemSeverity;
 
 
-            return base.Equals(other);
+            return Equals(other);
         }
         public bool Equals(EndItemSeverity? other)
         {
@@ -117,7 +117,7 @@ namespace EVRALIX.Project.Design
 
         public override int GetHashCode()
         {
-            return Value.GetHashCode() * 397 + (Label != null ? Label.GetHashCode() : 0);
+            return Value.GetHashCode();
         }
     }
 }
