@@ -120,9 +120,9 @@ public abstract class FailureItem : IParentItemObject, IID, IDSISerializer, IXml
         size += writer.WriteString(Ext_ID);
         writer.Write(FaultGroupMessage);
 
-        // Fixed part is the version short, the ID and the two parent ints, counted as four ints,
-        // plus the bool.
-        return size + sizeof(short) + (sizeof(int) * 4) + sizeof(bool);
+        // Fixed part is the version short, the ID and the two parent ints, counted as three ints,
+        // plus the double and the bool.
+        return size + sizeof(short) + (sizeof(int) * 3) + sizeof(double) + sizeof(bool);
     }
 
     public override string ToString()
@@ -164,7 +164,7 @@ public abstract class FailureItem : IParentItemObject, IID, IDSISerializer, IXml
         // Version is written only when it holds data.
         if ((Version != null) && (Version.HasData)) Version?.WriteXml(writer, "Version", false);
         Distribution?.WriteXml(writer, "Distribution");
-        writer.WriteElementString("RelativeFailProb", RelativeFailProb.ToString());
+        writer.WriteElementString("RelativeFailProb", XmlConvert.ToString(RelativeFailProb));
     }
 
     public string GetNameWithItemContext()
