@@ -757,7 +757,7 @@ namespace EVRALIX.Project.Design
             {
                 // Colour follows the parent object's scope, but status follows the appearance's
                 // own scope. The two can differ.
-                if (appearance.ParentObject.InScope)
+                if (appearance.ParentObject?.InScope ?? appearance.InScope)
                 {
                     appearance.ForegroundColor = DefaultColors.Session;
                 }
