@@ -39,7 +39,7 @@ public class IItemObjectCollection : IEnumerable<IItemObject>, EVRALIX.Serializa
     internal void AddItemAsItemObject(Item item)
     {
         ItemObject itemObject = new ItemObject(item);   // Note: Using ItemObject inside the Design.Item class elimantes any circular reference problems
-        _list.Add(itemObject);
+        Add(itemObject);
     }
 
 
