@@ -97,7 +97,7 @@ namespace EVRALIX.Project.Design
                 }
                 else
                 {
-                    return context + ":" + parent?.Context;
+                    return context + ":" + parent.Name;
                 }
             }
 
