@@ -213,9 +213,8 @@ public class IoObject : FunctionalObject, IID, IDSISerializer, IXmlReader, IDSIE
     {
         writer.WriteStartElement(localName);
         writer.WriteElementString("IoObject_ID", ID.ToString());
-        // Writes eXpressID under this element rather than the IoObject_Ext_ID string read on
-        // import.
-        writer.WriteElementString("IoObject_Ext_ID", eXpressID.ToString());
+        // Writes the IoObject_Ext_ID string read on import under this element.
+        writer.WriteElementString("IoObject_Ext_ID", IoObject_Ext_ID);
         writer.WriteElementString("Parent_Item_ID", Parent_Item_ID.ToString());
         writer.WriteElementString("Parent_Object_ID", Parent_Object_ID.ToString());
 
