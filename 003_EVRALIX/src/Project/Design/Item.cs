@@ -6,6 +6,7 @@ using EVRALIX.Project.Types;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using System;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 
@@ -423,8 +424,8 @@ public sealed class Item : FunctionalObject, IID, IXmlReader, IReferenceObject, 
             attr.WriteXml(writer, "Item_Attribute");
         }
         Distribution?.WriteXml(writer, "Distribution");
-        writer.WriteElementString("FailureRate", FailureRate.ToString());
-        writer.WriteElementString("RelativeFailProb", RelativeFailProb.ToString());
+        writer.WriteElementString("FailureRate", FailureRate.ToString(CultureInfo.InvariantCulture));
+        writer.WriteElementString("RelativeFailProb", RelativeFailProb.ToString(CultureInfo.InvariantCulture));
 
         foreach (var port in Ports)
         {
