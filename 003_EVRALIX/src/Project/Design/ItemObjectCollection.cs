@@ -186,6 +186,7 @@ public class ItemObjectCollection : IEnumerable<ItemObject>, Serialization.IDSIS
         if(count == 1)
         {
             writer.Write(0);
+            bytes += 4;
         }
         else
         {
@@ -196,7 +197,7 @@ public class ItemObjectCollection : IEnumerable<ItemObject>, Serialization.IDSIS
                 bytes += writer.WriteEmbeddedObject(_list[i]);
         }
         
-        return 2 + 4 + bytes;
+        return 2 + bytes;
     }
     #endregion
 }
