@@ -17,7 +17,7 @@ public class ItemReference : IDSISerializer, IXmlReader, IXmlReaderPreProcess
     public int eXpress_Object_ID            { get; protected set;}
     public bool IsRelative                  { get; set; }
 
-    public ulong ID => (uint)eXpress_ID | (uint)eXpress_Object_ID;
+    public ulong ID => ((ulong)(uint)eXpress_Object_ID << 32) | (uint)eXpress_ID;
 
     public IReferenceObject? ReferenceObject {get; set; } = null;
 
