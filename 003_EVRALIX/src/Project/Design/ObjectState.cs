@@ -50,9 +50,9 @@ public class ObjectState : IDSISerializer, IXmlReader
         writer.Write(Item_ID);
         writer.Write(Object_ID);
         byteCount += writer.WriteSortedIntList(this.FunctionIDs);
-        // 10 counts only the version and two of the integers; the return value does not include
-        // the 4-byte Item_ID and Object_ID writes.
-        return 10 + byteCount;
+        // 18 counts the version and the four integers, including the 4-byte Item_ID and Object_ID
+        // writes.
+        return 18 + byteCount;
     }
 
     public bool Import(MlReader reader, string NodeName)
