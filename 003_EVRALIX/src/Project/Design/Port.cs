@@ -156,7 +156,7 @@ public class Port : IID, IDSISerializer, IXmlReader, IDSIEmbeddedSerializer
         this.NetID = reader.ReadInt32();
         this.PortType = (ports.PortType)reader.ReadByte();
         this.Name = reader.ReadString();
-        this.Appearance = reader.ReadObject<ports.PortAppearance>();
+        this.Appearance = reader.ReadEmbeddedObject<ports.PortAppearance>();
 
         // for now, we have to overlook serialization of the @Function. This value gets set in the loader at the end.
         int cFunctions = reader.ReadInt32();
@@ -234,8 +234,7 @@ public class Port : IID, IDSISerializer, IXmlReader, IDSIEmbeddedSerializer
     }
 
     /// <summary>
-    /// Element names written here do not all match what Import accepts. The type is written as
-    /// "PortType", while Import reads "Type". Port_Ext_ID and Description are not written at all.
+    /// Element names written here match what Import accepts, including Port_Ext_ID and Description.
     /// </summary>
     public void WriteXml(System.Xml.XmlWriter writer, string localName)
     {
@@ -243,8 +242,10 @@ public class Port : IID, IDSISerializer, IXmlReader, IDSIEmbeddedSerializer
 
         writer.WriteElementString("Port_ID", ID.ToString());
         writer.WriteElementString("Net_ID", NetID.ToString());
-        writer.WriteElementString("PortType", PortType.ToXmlString());
+        writer.WriteElementString("Port_Ext_ID", Port_Ext_ID);
+        writer.WriteElementString("Type", PortType.ToXmlString());
         writer.WriteElementString("Name", Name);
+        writer.WriteElementString("Description", Description);
 
         Appearance?.WriteXml(writer, "Appearance");
 
