@@ -89,7 +89,7 @@ namespace EVRALIX.Project.Design.Suspects
 
         /// <summary>
         /// Finds or creates the entry for item, and on creation also adds all its ancestors, then
-        /// links child under the new entry.
+        /// links child under the entry, new or not.
         /// </summary>
         public SuspectObject Add(IItemObject item, SuspectObject child)
         {
@@ -135,16 +135,15 @@ namespace EVRALIX.Project.Design.Suspects
 
                 if (item.ParentItemObject != null)
                 {
-                    // Climbs to the parent with the same child, not with this entry as child.
-                    Add(item.ParentItemObject, child);
+                    // Climbs to the parent with this entry as its child.
+                    Add(item.ParentItemObject, theParent);
                 }
+            }
 
-                // The child is linked only when the entry is new; an existing entry does not get
-                // it.
-                if (child != null)
-                {
-                    theParent.ChildItems.AddChild(child);
-                }
+            // The child is linked whether the entry is new or already existed.
+            if (child != null)
+            {
+                theParent.ChildItems.AddChild(child);
             }
 
             return theParent;
