@@ -756,7 +756,7 @@ namespace EVRALIX.Project
 
         public void Save(Uri URI, bool OverwritePrompt, bool SaveBackup, Window owner)
         {
-            Filename     = URI.AbsoluteUri;
+            Filename     = URI.LocalPath;
             Save(OverwritePrompt, SaveBackup, owner);
         }
 
@@ -946,7 +946,7 @@ namespace EVRALIX.Project
         public bool SaveXML(Uri URI, bool OverwritePrompt, bool SaveBackup, 
                                  bool workbenchOnly, Window owner)
         {
-            Filename = URI.AbsoluteUri;
+            Filename = URI.LocalPath;
             return SaveXML(OverwritePrompt, SaveBackup, workbenchOnly, owner);
         }
 
@@ -1083,8 +1083,8 @@ namespace EVRALIX.Project
             {
                 if (URI.IsFile)
                 {
-                    if (File.Exists(URI.AbsoluteUri))
-                        return LoadXML(URI.AbsoluteUri, TopLevelOnly, owner);
+                    if (File.Exists(URI.LocalPath))
+                        return LoadXML(URI.LocalPath, TopLevelOnly, owner);
                 }
             }
 
