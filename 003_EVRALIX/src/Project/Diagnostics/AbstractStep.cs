@@ -304,18 +304,20 @@ namespace EVRALIX.Project.Diagnostics
                     if (objScript.ScriptAction != null &&
                         objScript.ScriptAction.ScriptActionType == type)
                     {
+                        bool alreadyPresent = false;
                         foreach  (ObjectScript checkScript in scripts)
                         {
                             if (checkScript.ScriptAction != null &&
                                 checkScript.ScriptAction.ScriptActionType == type &&
-                                !checkScript.IsEquivalentType(objScript))
+                                checkScript.IsEquivalentType(objScript))
                             {
-                                scripts.Add(objScript);
-                                if (singleType)
-                                {
-                                    break;
-                                }
+                                alreadyPresent = true;
+                                break;
                             }
+                        }
+                        if (!alreadyPresent)
+                        {
+                            scripts.Add(objScript);
                         }
                         if (scripts.Count > 0 &&
                             singleType)
