@@ -1084,6 +1084,7 @@ namespace EVRALIX.Project.Diagnostics
                     else
                     {
                         step.NextFailSteps.Add(diags);
+                        SetStepReferencesAndProbability(diags as DiagnosticStep, step);
                     }
 
                     DiagnosticProcedure? dp = ParentStrategy.SecondaryProcedures.Find(dpexec.ID);
@@ -1215,8 +1216,8 @@ namespace EVRALIX.Project.Diagnostics
                 }
             }
 
-            // Pass steps that are detection tests or test steps are not followed.
-            if ((step.NextPassStep != null) && !step.NextPassStep.IsDetectionTest && !(step.NextPassStep.Execution is TestExecution))
+            // Pass steps that are detection tests or not test steps are not followed.
+            if ((step.NextPassStep != null) && !step.NextPassStep.IsDetectionTest && (step.NextPassStep.Execution is TestExecution))
             {
                 if ((result == null) || result.Result.IsPassOrUnknown())
                 {
