@@ -544,13 +544,15 @@ namespace EVRALIX.Project.Diagnostics
                     else if (ds.NextFailSteps.Count > 1)
                     {
                         // Among several fail branches, the last branch that matches the failure
-                        // outcome wins. If none match, ds is unchanged and the next pass looks up
-                        // the same step again.
+                        // outcome wins. If none match, the walk stops at this step.
+                        bool matched = false;
                         foreach (AbstractStep step in ds.NextFailSteps)
                         {
                             if (step.HasFailureOutcome(testResult))
-                            { ds = step.GetDiagnosticStep(); }
+                            { ds = step.GetDiagnosticStep(); matched = true; }
                         }
+                        if (!matched)
+                        { break; }
                     }
                     else
                     { break; }
