@@ -289,7 +289,7 @@ namespace EVRALIX.Project.Diagnostics
         {
             // The lookup goes through Find, so it uses whichever key the current collection type
             // selects.
-            return Find(step.ID) is not null;
+            return Find(collectionType == StepCollectionType.ExecutionSorted ? step.Execution.ID : step.ID) is not null;
         }
         public bool Contains(int ID)
         {
