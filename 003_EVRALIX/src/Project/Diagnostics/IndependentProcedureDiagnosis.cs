@@ -151,12 +151,14 @@ namespace EVRALIX.Project.Diagnostics
                   else if (candidateNextTest.NextFailSteps.Count > 1)
                   {
                     // If no fail branch matches the outcome, the candidate is unchanged and the
-                    // same step is examined again on the next pass.
+                    // walk stops on this step.
+                    Exit = true;
                     foreach (AbstractStep ns in candidateNextTest.NextFailSteps)
                     {
                       if (ns.HasFailureOutcome(tr))
                       {
                         candidateNextTest = ns as ChildStep;
+                        Exit = false;
                         break;
                       }
                     }
@@ -199,8 +201,7 @@ namespace EVRALIX.Project.Diagnostics
                         else
                         {
                           NextTestStep nts = dpexec.NextSteps.Find(ns => ns.StepType == NextStepType.TestPassed);
-                          if (nts != null)
-                            Procedure.DiagnosticSteps.FindByID(nts.DiagnosticStep_ID);
+                          candidateNextTest = nts != null ? Procedure.DiagnosticSteps.FindByID(nts.DiagnosticStep_ID) : null;
                         }
 
                         if (candidateNextTest == null)
