@@ -38,7 +38,7 @@ namespace EVRALIX.Project.Diagnostics
         public MaintenanceProcedureExecution(int diagnosticStep_ID)
         {
             Initialize();
-            ID = diagnosticStep_ID;
+            DiagnosticStep_ID = diagnosticStep_ID;
         }
 
         public void Initialize()
