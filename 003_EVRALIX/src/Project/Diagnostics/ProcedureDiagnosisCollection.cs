@@ -91,6 +91,8 @@ namespace EVRALIX.Project.Diagnostics
 
             _list.Clear();
 
+            SetSelectedDiagnosis(null);
+
             ClearSuspectsAndStatus();
         }
 
