@@ -503,6 +503,9 @@ namespace EVRALIX.Project.Diagnostics
             Name = reader.ReadString();
             Description = reader.ReadString();
             PriorStepOutcomeID = reader.ReadString();
+            // The prior outcome description is written for other readers and not kept here.
+            reader.ReadString();
+            reader.ReadEmbeddedClassData(this.ItemStatusData);
 
             // A type outside Test and FaultGroup reads only the common header and leaves Execution
             // unchanged.
@@ -525,6 +528,7 @@ namespace EVRALIX.Project.Diagnostics
             Execution = testExecution;
 
             // TestStep
+            short subVersion = reader.ReadInt16();
             testExecution.ID = testExecution.TestID = reader.ReadInt32();
             // The test is resolved only when the reader carries ProjectData; otherwise only its ID
             // is set.
@@ -533,9 +537,6 @@ namespace EVRALIX.Project.Diagnostics
             {
                 testExecution.Test = projectData.Tests.FindTestByID(testExecution.ID);
             }
-            // Skip the left over operations count
-            reader.ReadInt32();
-
             // Pass step
             testExecution.PassStep = new NextTestStep
             {
@@ -567,6 +568,7 @@ namespace EVRALIX.Project.Diagnostics
             Execution = execution;
 
             // Maintenance Procedure
+            reader.ReadInt16();
             execution.ID = reader.ReadInt32();
         }
 
@@ -708,23 +710,25 @@ namespace EVRALIX.Project.Diagnostics
             writer.Write(procedureExecution.TestID);
             int count = procedureExecution.NextSteps.Count;
             int nonPassStepsCt = 0;
-            // Each passed next step writes its ID here, in the slot the test reader treats as the
-            // single pass step.
+            int passStepID = 0;
+            // The first passed next step gives the ID for the slot the test reader treats as the
+            // single pass step; 0 is written when there is none.
             for (int i = 0; i < count; i++)
             {
                 NextTestStep nextStep = procedureExecution.NextSteps[i];
                 if (nextStep.StepType == NextStepType.TestPassed)
                 {
-                    writer.Write(nextStep.DiagnosticStep_ID);
+                    if (passStepID == 0)
+                        passStepID = nextStep.DiagnosticStep_ID;
                 }
-                else
+                else if (nextStep.StepType == NextStepType.TestFailed)
                 {
                     nonPassStepsCt++;
                 }
             }
+            writer.Write(passStepID);
 
-            // The count covers every step that is not a pass, but the loop below writes IDs only
-            // for failed steps.
+            // The count covers only the failed steps, whose IDs the loop below writes.
             writer.Write(nonPassStepsCt);
             for (int i = 0; i < count; i++)
             {
@@ -735,8 +739,8 @@ namespace EVRALIX.Project.Diagnostics
                 }
             }
             writer.Write(IsDetectionTest);
-            // The count term uses every next step, passed or not.
-            return 2 + 4 + 4 + 4 + 4*count + 1;
+            // The count term uses the failed steps written above.
+            return 2 + 4 + 4 + 4 + 4*nonPassStepsCt + 1;
         }
 
         private static int WriteFaultGroupStepEmbeddedFormat(ProjectWriter writer, MaintenanceProcedureExecution mexec)
