@@ -98,8 +98,8 @@ namespace EVRALIX.Project.Diagnostics
 
             // The byte count is the version (2), the rate (8), the count (4), plus flag and ID per
             // object, added to the string's length. That sum varies with the object count, so the
-            // constant 17 does not follow from these fields alone.
-            return (17 + inc);
+            // per-object flag and ID bytes are added to the constant 17.
+            return (17 + inc + numExcludedObjects * (sizeof(bool) + sizeof(int)));
         }
 
         public override string ToString()
