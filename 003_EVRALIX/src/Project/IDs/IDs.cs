@@ -95,9 +95,11 @@ namespace EVRALIX.Project.IDs
         private bool ImportStepIDs(MlReader reader, string NodeName, ref bool succeeded)
         {
             
-            // Once the list is known to be non-numeric, the rest of the element is skipped instead
-            // of parsed, and the node still counts as handled.
-            if (!SortedStepIDs.CanParse)
+            // Once the list is known to be non-numeric, elements other than the step ID and the
+            // executions are skipped instead of parsed, and the node still counts as handled.
+            if (!SortedStepIDs.CanParse && !NodeName.Equals("DiagnosticStep_ID")
+                && !NodeName.Equals("TestExecution") && !NodeName.Equals("MaintenanceProcedureExecution")
+                && !NodeName.Equals("DiagnosticProcedureExecution"))
             {
                 reader.ReadToEndElement(NodeName);
                 succeeded = true;
