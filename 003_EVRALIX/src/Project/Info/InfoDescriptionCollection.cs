@@ -181,6 +181,11 @@ namespace EVRALIX.Project.Info
 
             // InfoDesign.Read clears this collection before this runs.
             reader.ReadList<InfoDescription>(infoItems);
+            foreach (InfoDescription item in infoItems)
+            {
+                item.UpdateStateChanged -= NodeView_UpdateStateChanged;
+                item.UpdateStateChanged += NodeView_UpdateStateChanged;
+            }
 		}
 		#endregion Read
 
