@@ -181,12 +181,16 @@ namespace EVRALIX.Project.Info
             infoDesigns.Capacity = count;
             for (int i = 0; i < count; i++)
             {
-                // Each design is preceded by a one-byte InfoType tag. Only InfoType.Object reads
-                // an ObjectInfoDesign; every other tag reads a TestInfoDesign.
+                // Each design is preceded by a one-byte InfoType tag. InfoType.Objects reads an
+                // ObjectInfoDesign, InfoType.FaultGroups reads a FaultGroupInfoDesign, and every
+                // other tag reads a TestInfoDesign.
                 InfoType type = (InfoType)reader.ReadByte();
                 InfoDesign design;
                 if (type == InfoType.Objects) {
                     design = reader.ReadObject<ObjectInfoDesign>();
+                }
+                else if (type == InfoType.FaultGroups) {
+                    design = reader.ReadObject<FaultGroupInfoDesign>();
                 }
                 else {
                     design = reader.ReadObject<TestInfoDesign>();
