@@ -211,7 +211,7 @@ namespace EVRALIX.Project.Instructions
 				this.InstructionFile = reader.ReadTextNodeValue( NodeName ) ?? string.Empty;
 			} else if( NodeName.Equals( "Step" ) ) {
 				Steps.Add( ( InstructionStep )reader.ReadClassData<InstructionStep>( NodeName ) );
-			} else if( NodeName.Equals( "Requirement_ID" ) ) {
+			} else if( NodeName.Equals( "Requirement_ID" ) || NodeName.Equals( "RequirementID" ) ) {
 				RequirementIDs.Add( reader.ReadIntNodeValue( NodeName ) );
 			} else {
 				return false;
