@@ -133,6 +133,9 @@ namespace EVRALIX.Project.Instructions
 			reader.ReadInt16( );
 			var tempsteps =reader.ReadList<InstructionStep>( );
 			if( tempsteps is not null ) {
+				foreach( var item in tempsteps ) {
+					item.UpdateStateChanged += new EventHandler( this.InstructionStep_UpdateStateChanged );
+				}
 				steps.AddRange( tempsteps );
 			}
 
