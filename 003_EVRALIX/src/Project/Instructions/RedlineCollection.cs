@@ -96,6 +96,11 @@ public sealed class RedlineCollection : IDSISerializer, IDisposable {
 		reader.ReadInt16();
 
 		reader.ReadList(redlines);
+
+		foreach (Redline rl in redlines) {
+			rl.UpdateStateChanged -= Redline_UpdateStateChanged;
+			rl.UpdateStateChanged += Redline_UpdateStateChanged;
+		}
 	}
 
 	public int Write(ProjectWriter writer) {
