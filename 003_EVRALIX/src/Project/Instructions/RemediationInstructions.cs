@@ -164,8 +164,8 @@ namespace EVRALIX.Project.Instructions
 
             writer.WriteElementString("Remediation_Item_ID", remediation_Item_ID.ToString());
             writer.WriteElementString("Remediation_Object_ID", remediation_Object_ID.ToString());
-            // Exports the StringValue attribute text, whereas ParseString matches the enum member
-            // name, so import only round-trips where the two are equal.
+            // Exports the StringValue attribute text, which ParseString accepts as well as the enum
+            // member name.
             writer.WriteElementString("RemediationType", remediationType.ToXmlString());
             // Uses the current culture, so the decimal separator depends on the machine that
             // exports.
@@ -199,8 +199,8 @@ namespace EVRALIX.Project.Instructions
     public class RemediationTypeClass
     {
         /// <summary>
-        /// Case-sensitive comparison against enum member names. Input that matches no member yields
-        /// Replace.
+        /// Case-sensitive comparison against enum member names, then StringValue attribute text.
+        /// Input that matches no member yields Replace.
         /// </summary>
         public static RemediationType ParseString(string val)
         {
@@ -208,6 +208,11 @@ namespace EVRALIX.Project.Instructions
             foreach (RemediationType rt in vals)
             {
                 if (rt.ToString().Equals(val))
+                    return rt;
+            }
+            foreach (RemediationType rt in vals)
+            {
+                if (val.Length > 0 && rt.ToXmlString().Equals(val))
                     return rt;
             }
 
