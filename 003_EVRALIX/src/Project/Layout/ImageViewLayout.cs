@@ -453,8 +453,8 @@ namespace EVRALIX.Project.Layout
                     return;
                 }
 
-                // Each PDF page is cached in Pages. Setting Image disposes the image it replaces,
-                // including _scaledImage, before the cached page is taken in.
+                // Each PDF page is cached in Pages. PDFViewLayout's Image setter disposes only
+                // _scaledImage, so the page it replaces stays in the cache.
                 this.Image = pdfLayout.Pages[pdfLayout.CurrentPage - 1];
                 if (this.Image == null)
                 {
@@ -724,6 +724,15 @@ namespace EVRALIX.Project.Layout
                 var newImage = RotateImage(_image, 90);
                 if (newImage != null)
                 {
+                    // A cached PDF page is replaced in the cache by its rotated copy.
+                    if (this is PDFViewLayout pdfLayout && pdfLayout.Pages != null)
+                    {
+                        int index = Array.IndexOf(pdfLayout.Pages, _image);
+                        if (index >= 0)
+                        {
+                            pdfLayout.Pages[index] = newImage;
+                        }
+                    }
                     try
                     {
                         _image?.Dispose();
@@ -766,6 +775,15 @@ namespace EVRALIX.Project.Layout
                 var newImage = RotateImage(_image, 270);
                 if (newImage != null)
                 {
+                    // A cached PDF page is replaced in the cache by its rotated copy.
+                    if (this is PDFViewLayout pdfLayout && pdfLayout.Pages != null)
+                    {
+                        int index = Array.IndexOf(pdfLayout.Pages, _image);
+                        if (index >= 0)
+                        {
+                            pdfLayout.Pages[index] = newImage;
+                        }
+                    }
                     try
                     {
                         _image?.Dispose();
