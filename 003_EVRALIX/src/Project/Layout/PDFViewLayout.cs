@@ -407,6 +407,10 @@ namespace EVRALIX.Project.Layout
             continue;
           }
         }
+
+        // The loop leaves the last rendered page as the current image, so the shown page is restored.
+        if (this.Pages != null)
+          this.Image = this.Pages[currentPage - 1];
       }
       catch (Exception)
       {
