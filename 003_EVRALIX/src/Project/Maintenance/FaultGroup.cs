@@ -1070,6 +1070,9 @@ namespace EVRALIX.Project.Maintenance
 				Description = Description = reader.ReadString()
 			};
 
+			reader.ReadString();
+
+			reader.ReadBoolean();
 			reader.ReadInt16();
 
 			int actionCount = reader.ReadInt32();
@@ -1086,7 +1089,7 @@ namespace EVRALIX.Project.Maintenance
 
 			reader.ReadDouble();
 
-			reader.ReadClassData(Attributes);
+			reader.ReadEmbeddedClassData(Attributes);
 
 			design?.MaintenanceProcedures.Add(AssignedMaintenanceProcedure);
 		}
@@ -1231,6 +1234,7 @@ namespace EVRALIX.Project.Maintenance
 					wSize += writer.WriteEmbeddedObject(act);
 				}
 			}
+			_isolatedProbability = sum;
 			// 6 covers the Int16 version and the Int32 action count (2 + 4), which are written
 			// outside wSize.
 			return 6 + wSize;
