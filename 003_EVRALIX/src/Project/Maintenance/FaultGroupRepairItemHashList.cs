@@ -302,7 +302,7 @@ namespace EVRALIX.Project.Maintenance
         {
             get
             {
-                return FaultGroups.Count > 0;
+                return FaultGroups.Count > 1;
             }
         }
 
