@@ -161,7 +161,7 @@ namespace EVRALIX.Project.Maintenance
             while (--groupCount >= 0)
             {
                 faultGroup = faultGroupCollection[groupCount];
-                int hashCode = faultGroup.FaultGroupHashCode;
+                int hashCode = faultGroup.RepairItemsHashCode;
                 int low = 0;
                 int mid;
                 int size = _list.Count;
