@@ -123,6 +123,10 @@ namespace EVRALIX.Project.Media {
             //read file ver and throw away
             reader.ReadInt16();
             reader.ReadList(media);
+            foreach(Medium item in media) {
+                item.UpdateStateChanged -= new EventHandler(Medium_UpdateStateChanged);
+                item.UpdateStateChanged += new EventHandler(Medium_UpdateStateChanged);
+            }
         }
 
         static readonly short FILEVER = 100;
