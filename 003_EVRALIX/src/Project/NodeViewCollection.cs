@@ -87,6 +87,7 @@ namespace EVRALIX.Project
 			// Added without notification, so loading from XML neither raises CollectionChanged nor
 			// sets UpdateRequired; the view is still subscribed, so later edits do.
 			NodeView view = reader.ReadClassData<NodeView>(NodeName);
+			view.ResetUpdateRequired();
 			Add(view, false);
 		}
 		/// <summary>
@@ -114,6 +115,11 @@ namespace EVRALIX.Project
 			reader.ReadInt16();//internal version number
 			// The list layout must match what WriteList produces in Write.
 			reader.ReadList(views);
+			foreach(NodeView view in views)
+			{
+				view.UpdateStateChanged -= NodeView_UpdateStateChanged;
+				view.UpdateStateChanged += NodeView_UpdateStateChanged;
+			}
 		}
 		/// <summary>Writes the object out to the specified writer.</summary>
 		/// <param name="writer">The writer to write out to.</param>
