@@ -199,7 +199,12 @@ namespace EVRALIX.Project.Overlays
             else if (NodeName.Equals("FontFamily"))
                 fontFamily = reader.ReadTextNodeValue(NodeName) ?? "Arial";
             else if (NodeName.Equals("FontStyle"))
-                fontStyle = (SKFontStyle)Enum.Parse(typeof(SKFontStyle), reader.ReadTextNodeValue(NodeName) ?? "Normal");
+            {
+                string styleText = reader.ReadTextNodeValue(NodeName) ?? "Normal";
+                bool bold = styleText.Contains("Bold");
+                bool italic = styleText.Contains("Italic");
+                fontStyle = bold && italic ? SKFontStyle.BoldItalic : bold ? SKFontStyle.Bold : italic ? SKFontStyle.Italic : SKFontStyle.Normal;
+            }
             else if (NodeName.Equals("FontSize"))
                 fontSize = reader.ReadFloatNodeValue(NodeName);
 
