@@ -506,6 +506,7 @@ namespace EVRALIX.Project.Overlays
 
             // Appending here keeps the list sorted because NextID is always greater than every ID
             // already present.
+            group.UpdateStateChanged += AsssociationGroup_UpdateStateChange;
             _list.Add(group);
 
             UpdateRequired = true;
@@ -628,12 +629,15 @@ namespace EVRALIX.Project.Overlays
         {
             if (NodeName.Equals("AssociationGroup"))
             {
-                // A group the reader returns as null is skipped. Groups added here get no update
+                // A group the reader returns as null is skipped. Groups added here get the update
                 // handler attached.
                 AssociationGroup? g = reader.ReadClassData<AssociationGroup>(NodeName);
 
                 if (g != null)
+                {
+                    g.UpdateStateChanged += AsssociationGroup_UpdateStateChange;
                     _list.Add(g);
+                }
             }
             else
                 return false;
