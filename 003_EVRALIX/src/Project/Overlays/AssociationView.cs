@@ -387,23 +387,26 @@ public sealed class AssociationView : IXmlReader, IXmlReaderPostProcessing
         for (int k = vector.VectorElements.Count; --k >= 0;)
         {
             if (vector.VectorElements[k] is not OverlayHotspot elem)
-                return;
+                break;
             var rect = elem.GetRegionSpot(layout);
             var bounds = Bounds;
             bounds.Union(rect);
+            Bounds = bounds;
         }
         for (int i = Vectors.Count; --i >= 1;)
         {
             vector = Vectors[i];
             var bounds = Bounds;
             bounds.Union(vector.Path.TightBounds);
+            Bounds = bounds;
             for (int k = vector.VectorElements.Count; --k >= 0;)
             {
                 if (vector.VectorElements[k] is not OverlayHotspot elem)
-                    return;
+                    break;
                 var rect = elem.GetRegionSpot(layout);
                 bounds = Bounds;
                 bounds.Union(rect);
+                Bounds = bounds;
             }
         }
     }
