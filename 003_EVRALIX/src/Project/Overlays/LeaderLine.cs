@@ -152,7 +152,7 @@ namespace EVRALIX.Project.Overlays
 							SKPoint e;
 							// Only outline squares get a shortened curve end; an outline circle
 							// ends at its centre.
-							if (iEnd == ptCount - 1 && EndShape == LeaderEndShape.OutlineSquare)
+							if (iControl == ptCount - 1 && EndShape == LeaderEndShape.OutlineSquare)
 							{
 								var pt0 = points[iControl];
 								e = OpenSquareEndPoint(c2, pt0);
