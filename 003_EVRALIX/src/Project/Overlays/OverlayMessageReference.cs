@@ -198,9 +198,12 @@ namespace EVRALIX.Project.Overlays
                     highX = thisX;
             }
 
+            // With no leader lines the horizontal middle of the message box is used instead.
+            if (lowX > highX)
+                lowX = highX = _region + (_wide / 2);
+
             // X is divided back out of screen scale into page units; Y is half the height below
-            // the top, also in page units. With no leader lines lowX and highX stay at their
-            // extremes, so this value is not usable then.
+            // the top, also in page units.
             return new Point((lowX + ((highX - lowX)/2))/scale.XScale, instance.Location.Y + (ydiv2/scale.YScale));
         }
 
