@@ -21,7 +21,9 @@ namespace EVRALIX.Project.Overlays
                 }
             set {
                 if (version != value) {
+                    if (version != null) version.UpdateStateChanged -= Object_UpdateStateChanged;
                     version = value;
+                    if (version != null) version.UpdateStateChanged += Object_UpdateStateChanged;
                     UpdateRequired = true;
                     }
                 }
@@ -335,9 +337,12 @@ namespace EVRALIX.Project.Overlays
             if (NodeName.Equals("MessageReference")) {
                 OverlayMessageReference messageReference
                     = reader.ReadClassData<OverlayMessageReference>(NodeName);
-                // Appended without sorting or subscribing. ReaderPostProcessing sorts by ID once
+                // Appended without sorting. ReaderPostProcessing sorts by ID once
                 // all references are read.
-                if (messageReference != null) _list.Add(messageReference);
+                if (messageReference != null) {
+                    messageReference.UpdateStateChanged += Message_UpdateStateChange;
+                    _list.Add(messageReference);
+                    }
                 }
             else return false;
             return true;
