@@ -63,7 +63,7 @@ namespace EVRALIX.Project.Overlays
 
         public void SaveXML(Uri URI, bool OverwritePrompt, bool SaveBackup,
                 Avalonia.Controls.Window window) {
-            Filename = URI.AbsoluteUri;
+            Filename = URI.LocalPath;
             SaveXML(OverwritePrompt, SaveBackup, window);
             }
 
