@@ -128,7 +128,11 @@ namespace EVRALIX.Project.Overlays
                 case "UsageType":
                     // An absent text value becomes an empty string, which ParseString turns into
                     // Global unless some enum value is tagged with an empty string.
-                    UsageType = OverlayUsageClass.ParseString(reader.ReadTextNodeValue(NodeName) ?? string.Empty); break;
+                    // A combined flag value has no tag of its own and is stored as its number.
+                    string usageText = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
+                    UsageType = usageText.Length > 0 && char.IsDigit(usageText[0]) && Enum.TryParse(usageText, out UsageType combined)
+                        ? combined
+                        : OverlayUsageClass.ParseString(usageText); break;
                 case "Test_ID":
                     Test_IDs.Add(reader.ReadIntNodeValue(NodeName)); break;
                 case "TestSetup_ID":
@@ -148,7 +152,8 @@ namespace EVRALIX.Project.Overlays
         {
             writer.WriteStartElement("Usage");
             // Written before the ID lists so the type comes first in the element.
-            writer.WriteElementString("UsageType", UsageType.ToXmlString());
+            string usageTag = UsageType.ToXmlString();
+            writer.WriteElementString("UsageType", usageTag.Length > 0 || UsageType == UsageType.None ? usageTag : UsageType.ToString("D"));
             for (int i = 0, count = Test_IDs.Count; i < count; ++i)
             {
                 writer.WriteElementString("Test_ID", Test_IDs[i].ToString());
