@@ -381,6 +381,8 @@ namespace EVRALIX.Project.Views
             _ = reader.ReadInt16();
 
             reader.ReadList(views);
+            foreach (DefaultView view in views)
+                view.UpdateStateChanged += DefaultView_UpdateStateChanged;
         }
 
         public int Write(ProjectWriter writer)
