@@ -162,6 +162,8 @@ namespace EVRALIX.Project.Views
 			reader.ReadInt16();
 
 			reader.ReadList(views);
+			foreach (PanelLayout view in views)
+				view.UpdateStateChanged += DefaultView_UpdateStateChanged;
 		}
 
 		/// <summary>
