@@ -947,7 +947,7 @@ namespace EVRALIX.Workbench
 		
 		public void SaveXML(Uri URI, bool OverwritePrompt, bool SaveBackup, Window owner)
 		{
-			Filename = URI.AbsoluteUri;
+			Filename = URI.LocalPath;
 			SaveXML(OverwritePrompt, SaveBackup, owner);
 		}
 
