@@ -1667,7 +1667,7 @@ namespace EVRALIX.Workbench.Session
         /// <param name="owner"></param>
         public void SaveXML(Uri URI, bool OverwritePrompt, bool SaveBackup, ProjectData? design, Window? owner)
         {
-            Filename = URI.AbsoluteUri;
+            Filename = URI.LocalPath;
             SaveXML(OverwritePrompt, SaveBackup, design, owner);
         }
 
@@ -2557,7 +2557,7 @@ namespace EVRALIX.Workbench.Session
         /// <param name="owner">Owner window.</param>
         public void Save(Uri uri, bool overwritePrompt, bool saveBackup, Window? owner)
         {
-            Filename = uri.AbsoluteUri;
+            Filename = uri.LocalPath;
             Save(overwritePrompt, saveBackup, owner);
         }
 
