@@ -889,7 +889,7 @@ public class TestResults : IXmlReader, IEnumerable<TestResult>,
     }
     public void SaveXML(Uri URI, bool OverwritePrompt, bool SaveBackup, Avalonia.Controls.Window? owner)
     {
-        this.Filename = URI.AbsoluteUri;
+        this.Filename = URI.LocalPath;
         this.SaveXML(OverwritePrompt, SaveBackup, owner);
     }
     /// <summary>
