@@ -138,11 +138,14 @@ namespace EVRALIX.Collections.SelectedObjects
 					n = resultIndex;
 				}
 			}
-			// Only the first entry with this ID is compared, and by reference. A different object
+			// Every entry with this ID is compared, by reference. A different object
 			// with the same ID is still inserted, ahead of the existing ones.
-			if (index < max && _list[index] == item)
+			for (int j = index; j < max && _list[j].ID == itemID; j++)
 			{
-				return false;
+				if (_list[j] == item)
+				{
+					return false;
+				}
 			}
 
 			if (index >= max)
@@ -198,11 +201,14 @@ namespace EVRALIX.Collections.SelectedObjects
 					n = resultIndex;
 				}
 			}
-			// Removes only the identical object that sits first among equal IDs.
-			if (index < max && _list[index] == item)
+			// Removes only the identical object among entries with equal IDs.
+			for (int j = index; j < max && _list[j].ID == itemID; j++)
 			{
-				_list.RemoveAt(index);
-				return true;
+				if (_list[j] == item)
+				{
+					_list.RemoveAt(j);
+					return true;
+				}
 			}
 			return false;
 		}
