@@ -4641,7 +4641,7 @@ namespace EVRALIX.Project
         public void Save(Uri uri, bool overwritePrompt, bool saveBackup, Window owner = null)
         {
             webPublishingOptions = null;
-            Filename = uri.AbsoluteUri;
+            Filename = uri.LocalPath;
             Save(overwritePrompt, saveBackup, owner);
         }
         /// <summary>
