@@ -1120,10 +1120,10 @@ namespace EVRALIX.Workbench
 
 		public static WorkbenchDiagnostic LoadXML(Uri URI, bool TopLevelOnly, LicensedProduct product, string version)
 		{
-			if (URI != null && URI.IsFile && File.Exists(URI.AbsoluteUri))
+			if (URI != null && URI.IsFile && File.Exists(URI.LocalPath))
 			{
 				string rootPath = Path.GetDirectoryName(URI.AbsolutePath) ?? string.Empty;
-				return LoadXML(URI.AbsoluteUri, TopLevelOnly, rootPath, product, version);
+				return LoadXML(URI.LocalPath, TopLevelOnly, rootPath, product, version);
 			}
 
 			return null;
