@@ -225,7 +225,7 @@ namespace EVRALIX.Workbench.Session
         //------------------------------------------------------
         public static SessionUpdates LoadXml(Uri URI, WorkbenchSession session)
         {
-            return LoadXml(URI.AbsoluteUri, session);
+            return LoadXml(URI.LocalPath, session);
         }
 
         //------------------------------------------------------
