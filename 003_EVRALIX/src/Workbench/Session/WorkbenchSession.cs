@@ -1755,10 +1755,10 @@ namespace EVRALIX.Workbench.Session
         /// <returns></returns>
         public static WorkbenchSession? LoadXML(WorkbenchDiagnostic diagnostic, Uri URI, bool TopLevelOnly)
         {
-            if (URI != null && URI.IsFile && System.IO.File.Exists(URI.AbsoluteUri))
+            if (URI != null && URI.IsFile && System.IO.File.Exists(URI.LocalPath))
             {
                 string rootPath = System.IO.Path.GetDirectoryName(URI.AbsolutePath) ?? string.Empty;
-                return LoadXML(diagnostic, URI.AbsoluteUri, TopLevelOnly, rootPath, true);
+                return LoadXML(diagnostic, URI.LocalPath, TopLevelOnly, rootPath, true);
             }
             return null;
         }
@@ -2474,7 +2474,7 @@ namespace EVRALIX.Workbench.Session
         /// <returns>WorkbenchSession object if successful; otherwise null.</returns>
         public static WorkbenchSession? Load(Uri uri)
         {
-            return Load(uri.AbsoluteUri);
+            return Load(uri.LocalPath);
         }
 
         /// <summary>
