@@ -1,6 +1,7 @@
 using SkiaSharp;
 
 using System.Globalization;
+using System.Numerics;
 using System.Reflection;
 using System.Text;
 using System.Xml;
@@ -360,9 +361,9 @@ public class MlReader : IDisposable
 
     public long ReadLongNodeValue(string nodeName) => Parse<long>(ReadElementText());
 
-    public float ReadFloatNodeValue(string nodeName) => Parse<float>(ReadElementText());
+    public float ReadFloatNodeValue(string nodeName) => ParseNumber<float>(ReadElementText());
 
-    public double ReadDoubleNodeValue(string nodeName) => Parse<double>(ReadElementText());
+    public double ReadDoubleNodeValue(string nodeName) => ParseNumber<double>(ReadElementText());
 
     public bool ReadBooleanNodeValue(string nodeName) => Parse<bool>(ReadElementText());
 
@@ -411,6 +412,20 @@ public class MlReader : IDisposable
         return default;
     }
 
+    /// <summary>
+    /// As Parse, but without group separators, as ParseData reads: a value written in the
+    /// invariant culture (0.25) is then not read as 25 where the point groups thousands.
+    /// </summary>
+    private static T ParseNumber<T>(string text) where T : INumberBase<T>
+    {
+        text = text?.Trim();
+        if (T.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out T value) || T.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+        {
+            return value;
+        }
+        return default;
+    }
+
     #endregion
 
     #region Attribute values
@@ -428,7 +443,7 @@ public class MlReader : IDisposable
     /// <summary>A colour written as its ARGB value in decimal.</summary>
     public SKColor ReadAttributeColorValue(string name) => new SKColor(Parse<uint>(Reader.GetAttribute(name)));
 
-    private float Attribute(string name) => Parse<float>(Reader.GetAttribute(name));
+    private float Attribute(string name) => ParseNumber<float>(Reader.GetAttribute(name));
 
     public SKPointI ReadAttributePointValue(string NodeName) => new SKPointI((int)Attribute("X"), (int)Attribute("Y"));
 
