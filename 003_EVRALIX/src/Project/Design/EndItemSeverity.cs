@@ -110,7 +110,7 @@ namespace EVRALIX.Project.Design
             writer.WriteStartElement(localName);
             
             writer.WriteElementString("Severity_Label",Label);
-            writer.WriteElementString("Severity_Value",Value.ToString());
+            writer.WriteElementString("Severity_Value",XmlConvert.ToString(Value));
 
             writer.WriteEndElement();
         }
