@@ -7,7 +7,7 @@ namespace EVRALIX.Project.Design
     public static class ClassificationItemTypeExtensions
     {
         /// <summary>
-        /// Flags are written in the fixed order Item, Function, FailureMode, joined by '|'.
+        /// Flags are written in the fixed order Item, Function, FailureMode, Tests, joined by '|'.
         /// Example: Item plus FailureMode gives "Item|FailureMode". With none of these bits set the
         /// result is "None".
         /// </summary>
@@ -33,6 +33,14 @@ namespace EVRALIX.Project.Design
                     sb.Append("|");
                 }
                 sb.Append("FailureMode");
+            }
+            if ((val & ClassificationItemType.Tests) == ClassificationItemType.Tests)
+            {
+                if (sb.Length > 0)
+                {
+                    sb.Append("|");
+                }
+                sb.Append("Tests");
             }
             if (sb.Length == 0)
             {
