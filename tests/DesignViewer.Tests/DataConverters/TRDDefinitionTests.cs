@@ -3,6 +3,7 @@ using System.Xml;
 using System.Xml.Linq;
 using EVRALIX.DataConverters.MSWordReports;
 using EVRALIX.DataConverters.MSWordReports.DataFields;
+using EVRALIX.DataConverters.MSWordReports.Enums;
 using EVRALIX.Xml;
 using Xunit;
 
@@ -30,5 +31,20 @@ public class TRDDefinitionTests
         TRDDefinition loaded = reader.ReadClassData<TRDDefinition>("TRDDefinition");
         Assert.Equal("Maintenance report", loaded.Description);
         Assert.Equal(new[] { "cover.docx", "body.docx" }, loaded.Script.Select(s => s.Filename));
+    }
+
+    [Fact]
+    public void ScriptItemDataSelectionIsKeptOnReload()
+    {
+        var definition = new TRDDefinition(1, "Report", "Parts report", null);
+        definition.Script.Add(new ScriptItem(1, "Parts", "parts.docx") { DataSelection = DataSelection.AllParentItems });
+
+        var xml = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(xml))
+            definition.WriteXml(writer);
+
+        using var reader = new MlReader(XmlReader.Create(new StringReader(xml.ToString())));
+        TRDDefinition loaded = reader.ReadClassData<TRDDefinition>("TRDDefinition");
+        Assert.Equal(DataSelection.AllParentItems, Assert.Single(loaded.Script).DataSelection);
     }
 }
