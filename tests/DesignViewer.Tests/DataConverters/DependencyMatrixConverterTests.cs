@@ -34,4 +34,22 @@ public class DependencyMatrixConverterTests
         Assert.Equal("Valve failures", back.Worksheets.Find("Valves")!.SheetDescription);
         Assert.Equal(2, back.Worksheets.Count());
     }
+
+    [Fact]
+    public void EditingALoadedMatrixMarksTheCollectionChanged()
+    {
+        var matrices = new DependencyMatrixConverterCollection();
+        matrices.GetNewMatrix("Hydraulics", "Pump and valves");
+        var xml = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(xml))
+            matrices.WriteXml(writer);
+
+        var loaded = new DependencyMatrixConverterCollection();
+        using var reader = new MlReader(XmlReader.Create(new StringReader(xml.ToString())));
+        reader.ReadObjectData(loaded, "DependencyMatrices");
+        loaded.ResetUpdateRequired();
+
+        Assert.Single(loaded).Description = "Pumps only";
+        Assert.True(loaded.UpdateRequired);
+    }
 }
