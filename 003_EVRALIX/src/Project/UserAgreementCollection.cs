@@ -291,6 +291,7 @@ namespace EVRALIX.Project
                 if (newUserAggreement != null)
                 {
                     _list.Add(newUserAggreement);
+                    newUserAggreement.UpdateStateChanged += Object_UpdateStateChanged;
                 }
             }
         }
@@ -320,6 +321,7 @@ namespace EVRALIX.Project
                 if (newAgreement != null)
                 {
                     _list.Add(newAgreement);
+                    newAgreement.UpdateStateChanged += Object_UpdateStateChanged;
                 }
             }
             else
