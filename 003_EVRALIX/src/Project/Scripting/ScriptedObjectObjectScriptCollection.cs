@@ -265,7 +265,10 @@ namespace EVRALIX.Project.Scripting
 			{
 				var newitem = reader.ReadObject<ObjectScript>();
 				if (newitem != null)
+				{
 					objectScripts.Add(newitem);
+					newitem.UpdateStateChanged += Item_UpdateStateChanged;
+				}
 			}
 		}
 
