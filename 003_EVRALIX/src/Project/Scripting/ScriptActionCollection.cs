@@ -279,7 +279,10 @@ namespace EVRALIX.Project.Scripting
 						break;
 				}
 				if (newitem != null)
+				{
 					references.Add(newitem);
+					newitem.UpdateStateChanged += Item_UpdateStateChanged;
+				}
 			}
 		}
 
