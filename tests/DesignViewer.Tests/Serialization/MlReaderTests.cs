@@ -39,6 +39,25 @@ public class MlReaderTests
     }
 
     [Fact]
+    public void TextObjectWrittenByWriteXmlKeepsItsColourAndStrikeout()
+    {
+        var textObject = new TextObject("Pump failed", 12, Colors.Red, isStrikeout: true);
+
+        var text = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(text))
+        {
+            textObject.WriteXml(writer);
+        }
+
+        using MlReader reader = ReaderOver(text.ToString());
+        Assert.True(reader.IsType("TextObject", "Error"));
+        TextObject back = reader.ReadClassData<TextObject>("TextObject");
+
+        Assert.Equal(Colors.Red, back.TextColor);
+        Assert.True(back.IsStrikeout);
+    }
+
+    [Fact]
     public void UnknownElementIsSkippedAndMissingOnesKeepDefaults()
     {
         const string xml = "<Column><Caption> Flow </Caption><Extra><Width>5</Width></Extra><Fill>True</Fill></Column>";
