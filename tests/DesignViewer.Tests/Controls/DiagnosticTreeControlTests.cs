@@ -81,6 +81,19 @@ public class DiagnosticTreeControlTests
     }
 
     [AvaloniaFact]
+    public void A_fail_step_whose_test_has_no_fail_steps_is_still_drawn()
+    {
+        ProjectData design = SmallDiagnostic();
+        DiagnosticStep step1 = (DiagnosticStep)design.FirstProcedure!.DiagnosticSteps[1];
+        ((TestExecution)step1.Execution).FailSteps.Clear();
+
+        (Window window, DiagnosticTreeControl control) = Show(design);
+
+        Assert.Equal(2, control.CurrentNodes.Count);
+        Assert.Same(step1, control.CurrentNodes[1].CurrentStep);
+    }
+
+    [AvaloniaFact]
     public void A_design_without_a_strategy_gets_a_placeholder_and_paints_blank()
     {
         ProjectData design = new ProjectData();
