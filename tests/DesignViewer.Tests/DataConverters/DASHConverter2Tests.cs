@@ -6,6 +6,8 @@ using EVRALIX.DataConverters.DASH.eXpressML;
 using EVRALIX.Project;
 using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Tests;
+using EVRALIX.Project.Tests.Implement;
+using EVRALIX.Project.Tests.Implement.Details;
 using EVRALIX.Serialization;
 using EVRALIX.Workbench;
 using Xunit;
@@ -73,5 +75,46 @@ public class DASHConverter2Tests
             Assert.Equal(PathType.Next, path.PathType);
             Assert.Equal(target, path.NextNodeID);
         }
+    }
+
+    [Fact]
+    public void AfterTestActionDoesNotLeadBackToItself()
+    {
+        var test = new Test(true) { ID = 5, Name = "Pressure test" };
+        DiagnosticStep step = DiagnosticStep.CreateTestStep(1, "Check pressure", test);
+        step.IsDetectionTest = true;
+        var procedure = new DiagnosticProcedure();
+        procedure.DetectionSteps.Add(step);
+        var strategy = new DiagnosticStrategy();
+        strategy.PrimaryProcedures.Add(procedure);
+        var design = new ProjectData();
+        design.DiagnosticStrategies.Add(strategy);
+        var details = new CustomDetails();
+        details.DASHShapes.Add(new CommitActionsNode());
+        design.TestActions.Add(new TestAction { ID = 1, Details = details });
+        test.Procedure!.Implementation.TriggeredActions.Add(new TriggeredAction { ID = 1, ActionID = "A1", Triggered = TriggeredType.AfterTest });
+        var diagnostic = new WorkbenchDiagnostic { Name = "Hydraulic Check" };
+        diagnostic.Design = design;
+
+        var converter = new DASHConverter2(diagnostic, design);
+        converter.ParseDesignTODASHShapes();
+        var xml = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(xml))
+            converter.WriteXml(writer);
+
+        XElement root = XDocument.Parse(xml.ToString()).Root!;
+        List<XElement> nodes = root.Element("LocalSubfunctions")!.Descendants("node").ToList();
+        Assert.Contains(nodes, n => (string?)n.Attribute("type") == "CommitActionsShape");
+        Assert.DoesNotContain(nodes, n => n.Elements("path").Any(p => p.Value == (string?)n.Attribute("name")));
+    }
+
+    [Fact]
+    public void ChangingASuspectUpdateSettingMarksTheConverterChanged()
+    {
+        var converter = new DASHConverter2();
+
+        converter.SuspectUpdateSettings.FaultCodeAttribute = "Fault code";
+
+        Assert.True(converter.UpdateRequired);
     }
 }
