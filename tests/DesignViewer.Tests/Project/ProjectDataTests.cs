@@ -1,5 +1,8 @@
+using System.Globalization;
+using System.Xml;
 using EVRALIX.Project;
 using EVRALIX.Project.Design;
+using EVRALIX.Project.Design.ports;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Tests.Implement;
 using EVRALIX.Project.Tests.Implement.Details;
@@ -90,6 +93,54 @@ public class ProjectDataTests
         {
             File.Delete(file);
         }
+    }
+
+    /// <summary>Exports the design as DiagML in writeCulture and loads that file in readCulture.</summary>
+    private static ProjectData ExportAndLoad(ProjectData design, string writeCulture = "", string readCulture = "")
+    {
+        string file = Path.Combine(Path.GetTempPath(), "PumpStation-" + Guid.NewGuid().ToString("N") + ".xml");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo(writeCulture);
+            using (XmlWriter writer = XmlWriter.Create(file))
+            {
+                design.WriteXml(writer);
+            }
+            CultureInfo.CurrentCulture = new CultureInfo(readCulture);
+            return ProjectData.LoadXML(file);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void ExportedXmlKeepsThePortTypes()
+    {
+        ProjectData design = LoadSample();
+        design.Items.Find(1001).Ports[0].PortType = PortType.Output;
+        design.Items.Find(1002).Ports[0].PortType = PortType.Input;
+
+        ProjectData back = ExportAndLoad(design);
+
+        Assert.Equal(PortType.Output, Assert.Single(back.Items.Find(1001).Ports).PortType);
+        Assert.Equal(PortType.Input, Assert.Single(back.Items.Find(1002).Ports).PortType);
+    }
+
+    [Theory]
+    [InlineData("de-DE")]
+    [InlineData("en-US")]
+    public void XmlExportedWithADecimalCommaKeepsTheFailureProbability(string readCulture)
+    {
+        ProjectData design = LoadSample();
+        design.Items.Find(1001).RelativeFailProb = 0.25;
+
+        ProjectData back = ExportAndLoad(design, "de-DE", readCulture);
+
+        Assert.Equal(0.25, back.Items.Find(1001).RelativeFailProb);
     }
 
     [Fact]
