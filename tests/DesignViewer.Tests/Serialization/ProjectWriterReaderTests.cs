@@ -1,4 +1,5 @@
 using System.Text;
+using EVRALIX.Project.Info;
 using EVRALIX.Project.Types;
 using EVRALIX.Serialization;
 using SkiaSharp;
@@ -32,6 +33,24 @@ public class ProjectWriterReaderTests
         Assert.Equal(label.Instance_ID, back.Instance_ID);
         Assert.Equal(SKColors.Crimson, back.Color);
         Assert.Equal((1042, 7, true), (back.Parent_Item_ID, back.Parent_Object_ID, back.IsPipe));
+        Assert.Equal(stream.Length, stream.Position);
+    }
+
+    [Fact]
+    public void FaultGroupInfoDesignReadsBackAsAFaultGroupDesign()
+    {
+        var designs = new InfoDesignCollection();
+        designs.Add(new FaultGroupInfoDesign { DisplayItemDetails = true });
+        var stream = new MemoryStream();
+        var writer = new ProjectWriter(stream, Encoding.UTF8);
+        designs.Write(writer);
+        writer.Flush();
+
+        stream.Position = 0;
+        var back = new InfoDesignCollection();
+        back.Read(new ProjectReader(stream));
+
+        Assert.True(Assert.IsType<FaultGroupInfoDesign>(Assert.Single(back)).DisplayItemDetails);
         Assert.Equal(stream.Length, stream.Position);
     }
 
