@@ -112,6 +112,24 @@ public sealed class DesignDocumentViewTests : IDisposable
     }
 
     [AvaloniaFact]
+    public void AnAttributeChangeIsStillShownWhenItsComponentIsSelectedAgain()
+    {
+        TreeView tree = _view.FindControl<TreeView>("ProjectTree")!;
+        SelectComponents("Pump");
+        _document.SelectedAttributeRow = Assert.Single(_document.AttributeItems);
+        _document.AttributeValueText = "Acme";
+        tree.SelectedItems.Clear();
+        SelectComponents("Valve");
+        tree.SelectedItems.Clear();
+
+        SelectComponents("Pump");
+
+        AttributeRowViewModel row = Assert.Single(_document.AttributeItems);
+        Assert.Equal("Acme", row.Value);
+        Assert.True(row.HasRedline);
+    }
+
+    [AvaloniaFact]
     public void GridViewListsARowForEachSelectedComponent()
     {
         SelectComponents("Pump", "Valve");
