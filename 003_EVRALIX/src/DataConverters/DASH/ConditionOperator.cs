@@ -138,11 +138,11 @@ namespace EVRALIX.DataConverters.DASH
             Xml.Append("\r\n");
             // Each depth level indents by two spaces, so depth 3 gives six spaces.
             if (depth > 0) Xml.Append(new string(' ', depth * 2));
-            // Values are inserted without escaping, and the attributes are single quoted.
-            Xml.AppendFormat("<condition type='{0}' field_path='{1}'", ConditionOperatorClass.ToXmlString(Operator), FieldPath);
+            // Values are escaped, and the attributes are single quoted.
+            Xml.AppendFormat("<condition type='{0}' field_path='{1}'", ConditionOperatorClass.ToXmlString(Operator), System.Security.SecurityElement.Escape(FieldPath));
             if (!string.IsNullOrWhiteSpace(Mask))
-                Xml.AppendFormat(" mask='{0}'", Mask);
-            Xml.AppendFormat(" value='{0}'/>", Value);
+                Xml.AppendFormat(" mask='{0}'", System.Security.SecurityElement.Escape(Mask));
+            Xml.AppendFormat(" value='{0}'/>", System.Security.SecurityElement.Escape(Value));
         }
 
 
