@@ -248,7 +248,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             Xml.Append("\r\n");
             Xml.Append(new string(' ', depth * 2));
             int index = Key - 1;
-            Xml.Append(String.Format("<button index='{0}' text='{1}'/>", index, Label));
+            Xml.Append(String.Format("<button index='{0}' text='{1}'/>", index, System.Security.SecurityElement.Escape(Label)));
         }
 
         public SoftKey Clone()
