@@ -142,7 +142,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         }
         protected override void WriteCustomAttributes(System.Text.StringBuilder Xml)
         {
-            Xml.AppendFormat(" fault_code='{0}'", FaultCode);
+            Xml.AppendFormat(" fault_code='{0}'", System.Security.SecurityElement.Escape(FaultCode));
         }
 
         protected override void WriteDASHNodeBody(System.Text.StringBuilder Xml, int level)
