@@ -99,7 +99,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 		
 		protected override void WriteCustomAttributes(StringBuilder Xml)
 		{
-			Xml.AppendFormat(" function='{0}'", Function);
+			Xml.AppendFormat(" function='{0}'", System.Security.SecurityElement.Escape(Function));
 		}
 
 		//Shape DATA
