@@ -231,9 +231,9 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
 		protected override void WriteCustomAttributes(StringBuilder Xml)
 		{
-			Xml.AppendFormat(" ibit_id='{0}'", IBIT_ID);
+			Xml.AppendFormat(" ibit_id='{0}'", System.Security.SecurityElement.Escape(IBIT_ID));
 			Xml.AppendFormat(" status_polling='{0}'", Polling.ToString().ToUpper());
-			Xml.AppendFormat(" lru_identity='{0}'", LRU);
+			Xml.AppendFormat(" lru_identity='{0}'", System.Security.SecurityElement.Escape(LRU));
 		}
 
 		protected override void WriteDASHNodeBody(StringBuilder Xml, int level)
@@ -245,7 +245,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 			foreach (IBITParameter2 param in Parameters)
 			{
 				Xml.AppendFormat("{0}<parameter value='{1}' key='{2}'/>"
-				    , indentAttribute, param.Value, param.Key);
+				    , indentAttribute, System.Security.SecurityElement.Escape(param.Value), System.Security.SecurityElement.Escape(param.Key));
 			}
 			Xml.AppendFormat("{0}</ibit_parameters>", indentTag);
 		}
