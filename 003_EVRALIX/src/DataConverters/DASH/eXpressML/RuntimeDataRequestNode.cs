@@ -127,9 +127,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         /// <param name="Xml"><see cref="StringBuilder"/> to be written to.</param>
         protected override void WriteCustomAttributes(StringBuilder Xml)
         {
-            // Values are inserted without escaping; a quote in a value ends the attribute early.
-            Xml.AppendFormat(" lru_identity='{0}'", this.LRU);
-            Xml.AppendFormat(" rtd_id='{0}'", this.RTD_ID);
+            Xml.AppendFormat(" lru_identity='{0}'", System.Security.SecurityElement.Escape(this.LRU));
+            Xml.AppendFormat(" rtd_id='{0}'", System.Security.SecurityElement.Escape(this.RTD_ID));
         }
 
         /// <summary>
