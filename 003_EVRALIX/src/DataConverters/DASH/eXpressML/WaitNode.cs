@@ -187,7 +187,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             Xml.AppendFormat(" wait_time='{0}'", WaitTime.ToString());
             Xml.AppendFormat(" append='{0}'", Append.ToString().ToUpper());
             Xml.AppendFormat(" image_position='{0}'", ImagePositionClass.ToXmlString(this.ImagePosition));
-            Xml.AppendFormat(" statement_key='{0}'", this.PromptID);
+            Xml.AppendFormat(" statement_key='{0}'", System.Security.SecurityElement.Escape(this.PromptID));
         }
         #endregion
 
