@@ -153,7 +153,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             base.WriteCustomAttributes(Xml);
             // This string writes attributes only; the element tag is left open for the body.
             Xml.AppendFormat(" statement_key='{0}' alert_type='{1}' image_position='{2}'",
-                        PromptID, AlertType.ToString(), ImagePositionClass.ToXmlString(ImagePosition));    
+                        System.Security.SecurityElement.Escape(PromptID), AlertType.ToString(), ImagePositionClass.ToXmlString(ImagePosition));    
         }
 
         protected override void WriteDASHNodeBody(XmlWriter writer)
