@@ -187,8 +187,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         /// <param name="Xml"><see cref="StringBuilder"/> to be written to.</param>
         protected override void WriteCustomAttributes(StringBuilder Xml)
         {
-            // The fault code is not escaped, the same as the other StringBuilder writers.
-            Xml.AppendFormat(" fault_code='{0}'", this.FaultCode);
+            Xml.AppendFormat(" fault_code='{0}'", System.Security.SecurityElement.Escape(this.FaultCode));
         }
         /// <summary>
         /// Writes the ambiguity_list as a child element body for each list item.
