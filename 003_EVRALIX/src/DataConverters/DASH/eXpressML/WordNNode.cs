@@ -127,14 +127,14 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         }
 
         /// <summary>
-        /// Values are inserted as they are, inside single quotes, matching the attributes the
-        /// XmlWriter overload writes.
+        /// Values are escaped and go inside single quotes, matching the attributes the XmlWriter
+        /// overload writes.
         /// </summary>
         protected override void WriteCustomAttributes(StringBuilder Xml)
         {
-            Xml.AppendFormat(" array='{0}'", Array);
+            Xml.AppendFormat(" array='{0}'", System.Security.SecurityElement.Escape(Array));
             Xml.AppendFormat(" index='{0}'", Index.ToString());
-            Xml.AppendFormat(" variable='{0}'", Variable);
+            Xml.AppendFormat(" variable='{0}'", System.Security.SecurityElement.Escape(Variable));
         }
         #endregion
 
