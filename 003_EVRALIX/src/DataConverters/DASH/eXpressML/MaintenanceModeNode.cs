@@ -112,7 +112,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
         protected override void WriteCustomAttributes(System.Text.StringBuilder Xml)
         {
-            Xml.AppendFormat(" lru_identity='{0}' state='{1}'", LRU_Identity, MaintenanceStateClass.ToXmlString(State));
+            Xml.AppendFormat(" lru_identity='{0}' state='{1}'", System.Security.SecurityElement.Escape(LRU_Identity), MaintenanceStateClass.ToXmlString(State));
         }
 
         #region Serialization
