@@ -96,7 +96,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
 		protected override void WriteCustomAttributes(StringBuilder Xml)
 		{
-			Xml.AppendFormat(" function='{0}'", Function);
+			Xml.AppendFormat(" function='{0}'", System.Security.SecurityElement.Escape(Function));
 		}
 
 		/// <summary>
