@@ -243,7 +243,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 			Xml.AppendFormat(" append='{0}'", Append.ToString().ToUpper());
 			Xml.AppendFormat(" timeout_value='{0}'", WaitTime.ToString());
 			Xml.AppendFormat(" image_position='{0}'", ImagePositionClass.ToXmlString(ImagePosition));
-			Xml.AppendFormat(" statement_key='{0}'", PromptID);
+			Xml.AppendFormat(" statement_key='{0}'", System.Security.SecurityElement.Escape(PromptID));
 		}
 
 		protected override void WriteDASHNodeBody(StringBuilder Xml, int level)
