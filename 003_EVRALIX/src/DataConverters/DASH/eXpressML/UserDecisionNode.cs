@@ -138,7 +138,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 			// The placeholders are out of argument order, so statement_key (argument 2) is emitted
 			// first, then append and image_position.
 			Xml.AppendFormat(" statement_key='{2}' append='{0}' image_position='{1}'",
-				Append, ImagePositionClass.ToXmlString(ImagePosition), PromptID);
+				Append, ImagePositionClass.ToXmlString(ImagePosition), System.Security.SecurityElement.Escape(PromptID));
 		}
 
 		protected override void WriteDASHNodeBody(StringBuilder Xml, int level)
