@@ -603,9 +603,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 				{
 					if (!IsKey)
 					{
-						// A run of ampersands is returned as one field; if the run reaches the
-						// string end this loop reads past it and throws.
-						for (; name[index] == '&'; index++)
+						// A run of ampersands is returned as one field, stopping at end.
+						for (; index < end && name[index] == '&'; index++)
 							buffer.Append('&');
 					}
 					start = index;
