@@ -8,6 +8,7 @@ using EVRALIX.Controls.GridView;
 using EVRALIX.Controls.GridView.ViewSettings;
 using EVRALIX.Project;
 using EVRALIX.Project.Design;
+using EVRALIX.Project.Tests;
 using EVRALIX.Workbench;
 using Xunit;
 
@@ -90,5 +91,25 @@ public class GridViewTests
         Assert.All(options[0].Children, c => Assert.True(c.IsChecked));
         DynamicRow row = Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource));
         Assert.Equal("<Unknown Object>::OUT\r\n<Unknown Object>::IN", row.GetValue("Ports"));
+    }
+
+    [AvaloniaFact]
+    public void Test_details_grid_skips_a_test_without_a_procedure_and_lists_the_others()
+    {
+        ProjectData design = new ProjectData();
+        SelectedObjectCollection2 selection = new SelectedObjectCollection2();
+        selection.TestDetails.Add(new TestDetails(new Test { ID = 1, Name = "Draft check" }));
+        selection.TestDetails.Add(new TestDetails(new Test(true) { ID = 2, Name = "Fuse check" }));
+        WorkbenchDiagnostic diagnostic = new WorkbenchDiagnostic { Design = design };
+
+        DataGrid grid = new DataGrid();
+        Window window = new Window { Width = 600, Height = 300, Content = grid };
+        window.Show();
+        AbstractViewSettings settings = new ViewSettingsCollection().Find(GridContentsType.TestsDetails);
+        settings.InitializeGrid(grid);
+        settings.FillGrid(grid, selection, diagnostic, "");
+
+        DynamicRow row = Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource));
+        Assert.Equal("Fuse check", row.GetValue("Test Name"));
     }
 }
