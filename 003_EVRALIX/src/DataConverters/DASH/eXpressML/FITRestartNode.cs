@@ -82,8 +82,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
 		public FITRestartNode(FITRestartNode node) : base(node)
 		{
-			// OriginalFunction is not copied, so a clone compares against an empty original.
 			Function = node.Function;
+			OriginalFunction = node.OriginalFunction;
         }
         public override DASH_Shape Clone()
 		{
