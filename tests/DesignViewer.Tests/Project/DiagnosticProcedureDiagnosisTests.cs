@@ -1,0 +1,45 @@
+using EVRALIX.Project;
+using EVRALIX.Project.Diagnostics;
+using EVRALIX.Project.Tests;
+using EVRALIX.Project.Tests.Results;
+using EVRALIX.Workbench.Session;
+using EVRALIX.Xml;
+using System.Xml;
+using Xunit;
+using TestResult = EVRALIX.Project.Tests.Results.TestResult;
+
+namespace DesignViewer.Tests.Project;
+
+public class DiagnosticProcedureDiagnosisTests
+{
+    [Fact]
+    public void FailOutcomeMatchingNoBranchStopsAtTheFailedStep()
+    {
+        var pressure = new Test(true) { ID = 5, Name = "Pressure test" };
+        DiagnosticStep start = DiagnosticStep.CreateTestStep(1, "Check pressure", pressure);
+        DiagnosticStep leak = DiagnosticStep.CreateTestStep(2, "Check seals", new Test(true) { ID = 6, Name = "Seal test" });
+        DiagnosticStep blocked = DiagnosticStep.CreateTestStep(3, "Check filter", new Test(true) { ID = 7, Name = "Filter test" });
+        leak.PriorStepOutcomeID = "Leak";
+        blocked.PriorStepOutcomeID = "Blocked";
+        start.NextFailSteps.Add(leak);
+        start.NextFailSteps.Add(blocked);
+        var procedure = new DiagnosticProcedure();
+        procedure.DiagnosticSteps.Add(start);
+        procedure.DiagnosticSteps.Add(leak);
+        procedure.DiagnosticSteps.Add(blocked);
+        var design = new ProjectData();
+        design.Tests.Add(pressure);
+        using var reader = new MlReader(XmlReader.Create(new StringReader("<DiagnosticStrategy/>"))) { Parent = design };
+        var strategy = reader.ReadClassData<DiagnosticStrategy>("DiagnosticStrategy");
+        strategy.PrimaryProcedures.Add(procedure);
+        procedure.ParentStrategy = strategy;
+        var results = new TestResults();
+        results.AddTestResult(new TestResult(pressure, ResultBy.ManualEntry, Result.Fail, DateTime.Now, DateTime.Now, string.Empty, "Noise", default));
+
+        var diagnosis = new DiagnosticProcedureDiagnosis(procedure, new WorkbenchSession());
+        Task apply = Task.Run(() => diagnosis.ApplyTestResults2(results));
+
+        Assert.True(apply.Wait(TimeSpan.FromSeconds(5)), "applying the results did not finish");
+        Assert.Same(start, diagnosis.CurrentStep);
+    }
+}
