@@ -130,6 +130,23 @@ public sealed class DesignDocumentViewTests : IDisposable
     }
 
     [AvaloniaFact]
+    public void TheRedlineListKeepsAComponentCommentBesideItsProposedChange()
+    {
+        Item pump = _document.Design!.Items.Single(i => i.Name == "Pump");
+        _document.RedLines!.AddNewProposedValue(_document.HierData!, eXpressCommentEntityType.Component, null!, "Check the seal", pump.ID);
+        SelectComponents("Pump");
+        _document.SelectedAttributeRow = Assert.Single(_document.AttributeItems);
+        _document.AttributeValueText = "Acme";
+        var list = new RedlineListViewModel { ContextSelectedIndex = 0 };
+
+        list.SetData(_document, null);
+
+        RedlineTreeNode node = Assert.Single(list.TreeNodes.Single(n => n.Text == "COMPONENTS").Children);
+        Assert.Equal("Check the seal", node.Redline!.CommentText);
+        Assert.Equal("Acme", Assert.Single(node.Children).Redline!.ProposedValue.NewValue);
+    }
+
+    [AvaloniaFact]
     public void GridViewListsARowForEachSelectedComponent()
     {
         SelectComponents("Pump", "Valve");
