@@ -80,4 +80,44 @@ public class EmfImageTests
         using SKBitmap bitmap = Draw(Metafile(records));
         Assert.Equal(SKColors.Red, bitmap.GetPixel(30, 25));
     }
+
+    [Fact]
+    public void WindowAndViewportOriginsPlaceTheDrawing()
+    {
+        // Anisotropic mapping at twice the size: device = (logical - window origin 5) * 2 + viewport origin 4,
+        // so the rectangle (10,10)-(25,20) lands on (14,14)-(44,34).
+        byte[][] records =
+        {
+            Record(17, 8),                                    // EMR_SETMAPMODE MM_ANISOTROPIC
+            Record(9, 100, 100),                              // EMR_SETWINDOWEXTEX
+            Record(11, 200, 200),                             // EMR_SETVIEWPORTEXTEX
+            Record(10, 5, 5),                                 // EMR_SETWINDOWORGEX
+            Record(12, 4, 4),                                 // EMR_SETVIEWPORTORGEX
+            RedRectangle[0], RedRectangle[1], RedRectangle[2],
+            Record(43, 10, 10, 25, 20),                       // EMR_RECTANGLE
+        };
+
+        using SKBitmap bitmap = Draw(Metafile(records));
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(42, 30));
+        Assert.Equal(SKColors.White, bitmap.GetPixel(12, 20));
+    }
+
+    [Fact]
+    public void CopyClipRegionLimitsTheDrawingOnAMovedCanvas()
+    {
+        // EMR_EXTSELECTCLIPRGN, RGN_COPY, one rectangle (10,10)-(30,40) in metafile device units.
+        byte[][] records = { Record(75, 48, 5, 32, 1, 1, 16, 10, 10, 30, 40, 10, 10, 30, 40), RedRectangle[0], RedRectangle[1], RedRectangle[2], RedRectangle[3] };
+        using var image = new EMFImage(new MemoryStream(Metafile(records)));
+        using var bitmap = new SKBitmap(64, 64);
+        using var canvas = new SKCanvas(bitmap);
+        canvas.Clear(SKColors.White);
+        // Drawn at half size from (32,32), as a symbol placed on a diagram.
+        canvas.Translate(32, 32);
+        canvas.Scale(0.5f);
+
+        image.Paint(canvas);
+
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(42, 45));
+        Assert.Equal(SKColors.White, bitmap.GetPixel(52, 45));
+    }
 }
