@@ -14,6 +14,7 @@ namespace EVRALIX.Draw.Shapes
         {
             if (path == null)
                 path = new SKPath();
+            path.Reset();
             path.AddRect(this.shapeBounds, SKPathDirection.Clockwise);
         }
 
