@@ -16,10 +16,9 @@ namespace DesignViewer.Tests.DataConverters;
 
 public class DASHConverter2Tests
 {
-    [Fact]
-    public void DesignIsConvertedToLinkedNodeLists()
+    /// <summary>A design with one primary procedure whose detection step runs the test.</summary>
+    private static ProjectData DesignWithDetectionTest(Test test)
     {
-        var test = new Test(true) { ID = 5, Name = "Pressure test" };
         DiagnosticStep step = DiagnosticStep.CreateTestStep(1, "Check pressure", test);
         step.IsDetectionTest = true;
         var procedure = new DiagnosticProcedure();
@@ -28,16 +27,28 @@ public class DASHConverter2Tests
         strategy.PrimaryProcedures.Add(procedure);
         var design = new ProjectData();
         design.DiagnosticStrategies.Add(strategy);
+        return design;
+    }
+
+    /// <summary>Converts the design for the diagnostic "Hydraulic Check" and returns the written XML.</summary>
+    private static XElement ConvertToXml(ProjectData design)
+    {
         var diagnostic = new WorkbenchDiagnostic { Name = "Hydraulic Check" };
         diagnostic.Design = design;
-
         var converter = new DASHConverter2(diagnostic, design);
         converter.ParseDesignTODASHShapes();
         var xml = new StringBuilder();
         using (XmlWriter writer = XmlWriter.Create(xml))
             converter.WriteXml(writer);
+        return XDocument.Parse(xml.ToString()).Root!;
+    }
+    [Fact]
+    public void DesignIsConvertedToLinkedNodeLists()
+    {
+        var test = new Test(true) { ID = 5, Name = "Pressure test" };
+        ProjectData design = DesignWithDetectionTest(test);
 
-        XElement root = XDocument.Parse(xml.ToString()).Root!;
+        XElement root = ConvertToXml(design);
         Assert.Equal("Hydraulic Check", (string?)root.Attribute("Name"));
         List<XElement> lists = root.Element("LocalSubfunctions")!.Elements("node_list").ToList();
         // The procedure's sequence calls the subfunction made for its detection test.
@@ -81,28 +92,13 @@ public class DASHConverter2Tests
     public void AfterTestActionDoesNotLeadBackToItself()
     {
         var test = new Test(true) { ID = 5, Name = "Pressure test" };
-        DiagnosticStep step = DiagnosticStep.CreateTestStep(1, "Check pressure", test);
-        step.IsDetectionTest = true;
-        var procedure = new DiagnosticProcedure();
-        procedure.DetectionSteps.Add(step);
-        var strategy = new DiagnosticStrategy();
-        strategy.PrimaryProcedures.Add(procedure);
-        var design = new ProjectData();
-        design.DiagnosticStrategies.Add(strategy);
+        ProjectData design = DesignWithDetectionTest(test);
         var details = new CustomDetails();
         details.DASHShapes.Add(new CommitActionsNode());
         design.TestActions.Add(new TestAction { ID = 1, Details = details });
         test.Procedure!.Implementation.TriggeredActions.Add(new TriggeredAction { ID = 1, ActionID = "A1", Triggered = TriggeredType.AfterTest });
-        var diagnostic = new WorkbenchDiagnostic { Name = "Hydraulic Check" };
-        diagnostic.Design = design;
 
-        var converter = new DASHConverter2(diagnostic, design);
-        converter.ParseDesignTODASHShapes();
-        var xml = new StringBuilder();
-        using (XmlWriter writer = XmlWriter.Create(xml))
-            converter.WriteXml(writer);
-
-        XElement root = XDocument.Parse(xml.ToString()).Root!;
+        XElement root = ConvertToXml(design);
         List<XElement> nodes = root.Element("LocalSubfunctions")!.Descendants("node").ToList();
         Assert.Contains(nodes, n => (string?)n.Attribute("type") == "CommitActionsShape");
         Assert.DoesNotContain(nodes, n => n.Elements("path").Any(p => p.Value == (string?)n.Attribute("name")));
