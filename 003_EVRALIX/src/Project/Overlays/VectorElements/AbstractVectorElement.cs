@@ -239,7 +239,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
         // Combines the view scale and the offset into one matrix, so the path is mapped in a
         // single pass.
         SKMatrix matrix = SKMatrix.CreateScale(scale.XScale, scale.YScale);
-        matrix = SKMatrix.Concat(matrix, SKMatrix.CreateTranslation((float)offset.X, (float)offset.Y));
+        matrix = SKMatrix.Concat(SKMatrix.CreateTranslation((float)offset.X, (float)offset.Y), matrix);
         path.Transform(matrix);
         using (var paint = new SKPaint() { Style = SKPaintStyle.Stroke, Color = SKColors.Black, StrokeWidth = 1 * ImageViewLayout.XRatio })
         {
