@@ -349,8 +349,14 @@ namespace EVRALIX.Project.Overlays.VectorElements
 		}
     public override AbstractVectorElement Clone()
     {
-      // The copy starts empty; no group, layout or rectangle is carried over.
-      return new GroupScalingRectangle();
+      // The copy carries the rectangle and shares the same group and layout.
+      return new GroupScalingRectangle
+      {
+        rectangle = rectangle,
+        Group = Group,
+        Layout = Layout,
+        OriginalScalingRectangle = OriginalScalingRectangle
+      };
     }
 
     public override SKRect GetBounds()
