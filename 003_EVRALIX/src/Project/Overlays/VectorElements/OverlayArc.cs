@@ -1,5 +1,6 @@
 using System;
 using System.Data.Common;
+using System.Globalization;
 using SkiaSharp;
 using Avalonia;
 using Avalonia.Media;
@@ -61,12 +62,12 @@ public sealed partial class OverlayArc : AbstractVectorElement, IDSISerializer {
 			if (reader.IsStartElement()) {
 				if (reader.LocalName == EndNode) {
 					try {
-						float.TryParse(reader.GetAttribute("X"), out x);
-						float.TryParse(reader.GetAttribute("Y"), out y);
-						float.TryParse(reader.GetAttribute("Width"), out width);
-						float.TryParse(reader.GetAttribute("Height"), out height);
-						float.TryParse(reader.GetAttribute("StartAngle"), out startAngle);
-						float.TryParse(reader.GetAttribute("SweepAngle"), out sweepAngle);
+						x = ReadFloat(reader, "X");
+						y = ReadFloat(reader, "Y");
+						width = ReadFloat(reader, "Width");
+						height = ReadFloat(reader, "Height");
+						startAngle = ReadFloat(reader, "StartAngle");
+						sweepAngle = ReadFloat(reader, "SweepAngle");
 					}
 					catch (Exception) { }
 				}
@@ -86,14 +87,23 @@ public sealed partial class OverlayArc : AbstractVectorElement, IDSISerializer {
 		rectangle = SKRect.Create(x, y, width, height);
 	}
 
+	/// <summary>
+	/// WriteXml writes in the invariant culture; files saved before that hold the saving machine's
+	/// culture, so the current culture is tried first, then the invariant one.
+	/// </summary>
+	private static float ReadFloat(MlReader reader, string name) {
+		string text = reader.GetAttribute(name);
+		return float.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out float value) || float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : 0;
+	}
+
 	public override void WriteXml(XmlWriter writer) {
 		writer.WriteStartElement("Arc");
-		writer.WriteAttributeString("X", rectangle.Left.ToString());
-		writer.WriteAttributeString("Y", rectangle.Top.ToString());
-		writer.WriteAttributeString("Width", rectangle.Width.ToString());
-		writer.WriteAttributeString("Height", rectangle.Height.ToString());
-		writer.WriteAttributeString("StartAngle", startAngle.ToString());
-		writer.WriteAttributeString("SweepAngle", sweepAngle.ToString());
+		writer.WriteAttributeString("X", rectangle.Left.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("Y", rectangle.Top.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("Width", rectangle.Width.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("Height", rectangle.Height.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("StartAngle", startAngle.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("SweepAngle", sweepAngle.ToString(CultureInfo.InvariantCulture));
 		writer.WriteEndElement();
 	}
 
