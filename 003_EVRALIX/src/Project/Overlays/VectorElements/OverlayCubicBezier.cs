@@ -185,13 +185,13 @@ public sealed class OverlayCubicBezier : AbstractVectorElement, IXmlReader {
 	}
 
 	/// <summary>
-	/// dragx and dragy are ignored here, so a group drag moves the other elements but not this one.
+	/// Scales the points about scalePoint, then offsets them by dragx and dragy.
 	/// </summary>
 	internal override void GroupDragScale(SKPoint scalePoint, float xscale, float yscale, float dragx, float dragy) {
-		point1 = new SKPoint(scalePoint.X + ((point1.X - scalePoint.X) * xscale), scalePoint.Y + ((point1.Y - scalePoint.Y) * yscale));
-		point2 = new SKPoint(scalePoint.X + ((point2.X - scalePoint.X) * xscale), scalePoint.Y + ((point2.Y - scalePoint.Y) * yscale));
-		point3 = new SKPoint(scalePoint.X + ((point3.X - scalePoint.X) * xscale), scalePoint.Y + ((point3.Y - scalePoint.Y) * yscale));
-		point4 = new SKPoint(scalePoint.X + ((point4.X - scalePoint.X) * xscale), scalePoint.Y + ((point4.Y - scalePoint.Y) * yscale));
+		point1 = new SKPoint(scalePoint.X + ((point1.X - scalePoint.X) * xscale) + dragx, scalePoint.Y + ((point1.Y - scalePoint.Y) * yscale) + dragy);
+		point2 = new SKPoint(scalePoint.X + ((point2.X - scalePoint.X) * xscale) + dragx, scalePoint.Y + ((point2.Y - scalePoint.Y) * yscale) + dragy);
+		point3 = new SKPoint(scalePoint.X + ((point3.X - scalePoint.X) * xscale) + dragx, scalePoint.Y + ((point3.Y - scalePoint.Y) * yscale) + dragy);
+		point4 = new SKPoint(scalePoint.X + ((point4.X - scalePoint.X) * xscale) + dragx, scalePoint.Y + ((point4.Y - scalePoint.Y) * yscale) + dragy);
 		UpdateRequired = true;
 	}
 
