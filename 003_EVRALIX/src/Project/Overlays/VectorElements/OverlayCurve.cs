@@ -194,14 +194,14 @@ public sealed partial class OverlayCurve : AbstractVectorElement, IXmlReader {
 	}
 
 	/// <summary>
-	/// dragx and dragy are not applied; only scaling about scalePoint happens.
+	/// Scales about scalePoint, then offsets by dragx and dragy.
 	/// </summary>
 	internal override void GroupDragScale(SKPoint scalePoint, float xscale, float yscale, float dragx, float dragy) {
 		int i = points.Count;
 		while (--i >= 0) {
 			SKPoint p = points[i];
-			p.X = scalePoint.X + ((p.X - scalePoint.X) * xscale);
-			p.Y = scalePoint.Y + ((p.Y - scalePoint.Y) * yscale);
+			p.X = scalePoint.X + ((p.X - scalePoint.X) * xscale) + dragx;
+			p.Y = scalePoint.Y + ((p.Y - scalePoint.Y) * yscale) + dragy;
 			points[i] = p;
 		}
 		UpdateRequired = true;
