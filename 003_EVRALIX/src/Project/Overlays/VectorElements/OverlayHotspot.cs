@@ -313,17 +313,16 @@ namespace EVRALIX.Project.Overlays.VectorElements
 
             // Takes out the view position so the centre can be scaled about scalePoint in view
             // space, then puts it back; the width and height are kept.
-            rect.Left -= layout.ViewPosition.X;
-            rect.Top -= layout.ViewPosition.Y;
+            rect.Offset(-layout.ViewPosition.X, -layout.ViewPosition.Y);
 
             // The centre is mapped, not the corner, so the spot grows with the group drag but
             // keeps its size. Example: centre 100, pointx 0, xs 2, no drag gives a new centre of
             // 200.
-            rect.Left = (dragx * xscale) + pointx + ((rect.Left + (rect.Width / 2.0f)) - pointx) * xs - (rect.Width / 2.0f);
-            rect.Top = (dragy * yscale) + pointy + ((rect.Top + (rect.Height / 2.0f)) - pointy) * ys - (rect.Height / 2.0f);
+            rect.Location = new SKPoint(
+                (dragx * xscale) + pointx + ((rect.Left + (rect.Width / 2.0f)) - pointx) * xs - (rect.Width / 2.0f),
+                (dragy * yscale) + pointy + ((rect.Top + (rect.Height / 2.0f)) - pointy) * ys - (rect.Height / 2.0f));
 
-            rect.Left += layout.ViewPosition.X;
-            rect.Top += layout.ViewPosition.Y;
+            rect.Offset(layout.ViewPosition.X, layout.ViewPosition.Y);
 
             using (var path = new SKPath())
             {
