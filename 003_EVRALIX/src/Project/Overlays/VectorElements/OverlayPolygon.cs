@@ -650,6 +650,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
 				{
 					points.RemoveAt(0);
 				}
+				lastPointTemp = false;
 			}
 
 			if (points.Count < 2 || points[0].Equals(points[points.Count - 1]))
