@@ -130,7 +130,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
 				{
 					if (!IsTempPoint)
 					{
-						this.editPoint = temppoint;
+						this.editPoint = GetEditAnchor(temppoint);
 						awaitingFirstPoint = false;
 					}
 				}
@@ -177,9 +177,30 @@ namespace EVRALIX.Project.Overlays.VectorElements
 			Invalidate();
 		}
 
+		private SKPoint GetEditAnchor(SKPoint clicked)
+		{
+			switch (EditType)
+			{
+				case EditType.TopLeft:
+				case EditType.Left:
+				case EditType.Top:
+					return new SKPoint(rectangle.Right, rectangle.Bottom);
+				case EditType.TopRight:
+				case EditType.Right:
+					return new SKPoint(rectangle.Left, rectangle.Bottom);
+				case EditType.BottomLeft:
+				case EditType.Bottom:
+					return new SKPoint(rectangle.Right, rectangle.Top);
+				case EditType.BottomRight:
+					return new SKPoint(rectangle.Left, rectangle.Top);
+				default:
+					return clicked;
+			}
+		}
+
 		/// <summary>
-		/// All corner moves use the anchor stored by the first editing click as the fixed opposite
-		/// corner, which assumes that click was on the opposite corner.
+		/// All corner moves use the anchor set at the first editing click, the corner opposite
+		/// the grabbed one, as the fixed corner.
 		/// </summary>
 		public void MoveTopLeftPoint(SKPoint point)
 		{
