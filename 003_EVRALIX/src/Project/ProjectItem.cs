@@ -393,6 +393,7 @@ namespace EVRALIX.Project
                 item.SetLevel();
             }
             item.version.Date = DateTime.Now;
+            item.version.UpdateStateChanged += item.Version_UpdateStateChanged;
             item.ParentProject = parentProject;
             return item;
         }
@@ -603,6 +604,7 @@ namespace EVRALIX.Project
                 description = description,
             };
             item.version.UpdateValuesFrom(version);
+            item.version.UpdateStateChanged += item.Version_UpdateStateChanged;
             item.thumbnailImage = thumbnailImage;
             item.displayThumbnail = displayThumbnail;
             item.diagnosticFile = diagnosticFile;
@@ -644,6 +646,8 @@ namespace EVRALIX.Project
             subDirectory = reader.ReadString();
             description = reader.ReadString();
             reader.ReadClassData(version);
+            version.UpdateStateChanged -= Version_UpdateStateChanged;
+            version.UpdateStateChanged += Version_UpdateStateChanged;
             thumbnailImage = reader.ReadString();
             displayThumbnail = reader.ReadBoolean();
             useTopAsThumbnail = reader.ReadBoolean();
