@@ -343,6 +343,10 @@ public sealed class ProjectItemCollection : IDSISerializer, IDisposable, IEnumer
             // Each item's sub-item block follows it directly in the stream, the same order Write
             // uses. If ReadObject returns null, no sub-item block is read for it.
             item?.SubItems.Read(reader);
+            if (item != null)
+            {
+                Add(item, false);
+            }
         }
     }
 
