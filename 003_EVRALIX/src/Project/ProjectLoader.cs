@@ -495,7 +495,7 @@ namespace EVRALIX.Project
                 itemcount++;
                 if (id == null)
                 {
-                    // The item is added to ItemIDs only here, when Item_ID creates it.
+                    // The item is added to ItemIDs when the first of its ID elements creates it.
                     id = new IDExt(reader.ReadTextNodeValue(NodeName) ?? "", string.Empty);
                     ItemIDs.Add(id);
                 }
@@ -513,6 +513,7 @@ namespace EVRALIX.Project
                     // Every hyphen in the stored Ext_ID is replaced by a colon. The hierarchy key
                     // below is taken from the unchanged value.
                     id = new IDExt(string.Empty, value.Replace("-", ":"));
+                    ItemIDs.Add(id);
                 }
                 else
                 {
