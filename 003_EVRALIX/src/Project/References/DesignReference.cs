@@ -248,6 +248,7 @@ namespace EVRALIX.Project.References {
 										return;
 								}
 							}
+							ReferencedObject = null;
 							break;
 						case ReferenceObject.Design:
 							ReferencedObject = design;
@@ -470,10 +471,10 @@ namespace EVRALIX.Project.References {
 						writer.Write(express_Object_ID);
 						dataLength					+= writer.WriteString(referenceName);
 						dataLength					+= writer.WriteString(pageTopic);
-						// The total is 2 for the version + 4 + 4 for the two ints + what
-						// WriteString reports. For example, strings reporting 10, 6 and 1 bytes
-						// give 27.
-						return 2 + dataLength + 4 + 4;
+						// The total is 2 for the version + 1 for the type + 4 + 4 for the two ints
+						// + what WriteString reports. For example, strings reporting 10, 6 and 1
+						// bytes give 28.
+						return 2 + 1 + dataLength + 4 + 4;
 				}
 
 				#endregion
