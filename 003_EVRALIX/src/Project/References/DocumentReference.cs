@@ -217,6 +217,7 @@ namespace EVRALIX.Project.References
 				if (obj != null)
 				{
 					obj.DocumentReference = this;
+					obj.UpdateStateChanged += Item_UpdateStateChanged;
 					obj.DesignReferenceChanged += NewReference_DesignReferenceChanged;
 					list.Add(obj);
 				}
@@ -232,15 +233,16 @@ namespace EVRALIX.Project.References
 			count += writer.WriteString(name);
 			count += writer.WriteString(doctype);
 			int listLength = list.Count;
+			writer.Write(listLength);
 
 			for (int i = 0; i < listLength; ++i)
 			{
-				count += list[i].Write(writer);
+				count += writer.WriteObject(list[i]);
 			}
 
-			// Adds 3 for the directly written short version (2) and bool (1) to the lengths
-			// returned by the string and child writes.
-			return 3 + count;
+			// Adds 7 for the directly written short version (2), bool (1) and int count (4) to the
+			// lengths returned by the string and child writes.
+			return 7 + count;
 		}
 
 		public void InitializeReader(MlReader reader)
@@ -273,6 +275,7 @@ namespace EVRALIX.Project.References
 			else if (NodeName.Equals("DesignReference"))
 			{
 				var obj = reader.ReadClassData<DesignReference>(NodeName);
+				obj.UpdateStateChanged += Item_UpdateStateChanged;
 				obj.DesignReferenceChanged += NewReference_DesignReferenceChanged;
 				obj.DocumentReference = this;
 				list.Add(obj);
