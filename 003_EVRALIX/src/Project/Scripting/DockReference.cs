@@ -148,7 +148,11 @@ namespace EVRALIX.Project.Scripting
         public virtual bool Import(MlReader reader, string NodeName)
         {
             if (NodeName.Equals("DockReference"))
+            {
                 this._innerDock = reader.ReadClassData<DockReference>(NodeName);
+                if (this._innerDock != null)
+                    this._innerDock.UpdateStateChanged += new EventHandler(InnerDock_UpdateStateChanged);
+            }
             else if (NodeName.Equals("DockProportion"))
                 this._dockProportion = reader.ReadDoubleNodeValue(NodeName);
             else if (NodeName.Equals("DockType"))
@@ -189,6 +193,8 @@ namespace EVRALIX.Project.Scripting
             int fileVer = reader.ReadInt16();
             // Fields must be read in the same order and with the same widths that Write uses.
             this._innerDock = reader.ReadObject<DockReference>();
+            if (this._innerDock != null)
+                this._innerDock.UpdateStateChanged += new EventHandler(InnerDock_UpdateStateChanged);
             this._dockProportion = reader.ReadDouble();
 			// DockType is stored as one byte, so its values must fit in 0 to 255.
 			this._dockType = (DockType)reader.ReadByte();
