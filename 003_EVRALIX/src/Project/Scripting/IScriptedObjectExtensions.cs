@@ -67,14 +67,14 @@ namespace EVRALIX.Project.Scripting
 
             if (scriptedObject is AbstractStep)
             {
+                AbstractStep searchingStep = scriptedObject as AbstractStep;
+
                 // Walks back along PriorStep and stops at the first earlier step that yields a
                 // match. A nearer step therefore wins over a more distant one.
                 for (AbstractStep step = (scriptedObject as AbstractStep)?.PriorStep;
                      foundAction == null && step != null;
                      step = step.PriorStep)
                 {
-
-                    AbstractStep searchingStep = step;
 
                     // The loop does not break on a match, so within one step the last matching
                     // script in Scripts decides the result.
@@ -124,6 +124,8 @@ namespace EVRALIX.Project.Scripting
                                 break;
                         }
                     }
+
+                    searchingStep = step;
                 }
             }
 
