@@ -489,7 +489,7 @@ namespace EVRALIX.Project.Scripting
                             if (!proc.Scripts.Add(script))
                             {
                                 objectScripts.RemoveAt(i);
-                                continue;
+                                break;
                             }
 
                             // add this procedure to the script's reference
