@@ -252,28 +252,38 @@ namespace EVRALIX.Project.Scripting
 
         public void Remove(ObjectScript objectScript)
         {
-            int min = IDScriptLists.Count;
-            int search = objectScript.ID;
-            if (min == 0) return;
-            int first = 0;
-            int middle;
-            int max = min;
-            while (first < max)
+            bool collectionChanged = false;
+            foreach (IScriptedObject so in objectScript.ScriptObjects)
             {
-                middle = first + ((max - first) / 2);
-                if (IDScriptLists[middle].ScriptedObject.ID < search)
-                    first = middle + 1;
-                else
-                    max = middle;
-            }
+                int min = IDScriptLists.Count;
+                int search = so.ID;
+                if (min == 0) break;
+                int first = 0;
+                int middle;
+                int max = min;
+                while (first < max)
+                {
+                    middle = first + ((max - first) / 2);
+                    if (IDScriptLists[middle].ScriptedObject.ID < search)
+                        first = middle + 1;
+                    else
+                        max = middle;
+                }
 
-            // Removes the whole list whose ScriptedObject.ID equals the script's ID, together with
-            // every script in it.
-            if (first < min && IDScriptLists[first].ScriptedObject.ID == search)
-            {
-                IDScriptLists.RemoveAt(first);
-                OnCollectionChanged(EventArgs.Empty);
+                // Removes the script from the list of each object it is attached to, and drops a
+                // list that is left empty.
+                if (first < min && IDScriptLists[first].ScriptedObject.ID == search)
+                {
+                    IDScriptList list = IDScriptLists[first];
+                    list.Remove(objectScript);
+                    if (list.Count == 0)
+                    {
+                        IDScriptLists.RemoveAt(first);
+                        collectionChanged = true;
+                    }
+                }
             }
+            if (collectionChanged) OnCollectionChanged(EventArgs.Empty);
         }
 
         public int Count { get { return IDScriptLists.Count; } }
