@@ -169,8 +169,8 @@ namespace EVRALIX.Project.Scripting
         {
             // do this backwards because we may be removing scripts in the loop
             int i = StepScripts.Count;
-            // The step, test and object passes all walk StepScripts; only the fault-group pass
-            // walks EquivalentStepScripts. StepScripts.RemoveAt goes through Remove, so each
+            // The step pass walks StepScripts, the test pass TestScripts, the object pass ObjectScripts
+            // and the fault-group pass EquivalentStepScripts. StepScripts.RemoveAt goes through Remove, so each
             // removal raises CollectionChanged and sets UpdateRequired.
             while (--i >= 0)
             {
@@ -258,18 +258,18 @@ namespace EVRALIX.Project.Scripting
             }
 
             {
-                // Every surviving StepScripts entry is also tried against tests and design objects
-                // with the same ID list. IDs that match nothing are skipped, and the script is
+                // TestScripts entries are tried against tests and ObjectScripts entries against
+                // design objects. IDs that match nothing are skipped, and the script is
                 // kept.
-                i = StepScripts.Count;
+                i = TestScripts.Count;
                 while ((--i) >= 0)
                 {
-                    ObjectScript script = StepScripts[i];
+                    ObjectScript script = TestScripts[i];
                     // skip bad scripts
                     // NOTE: Empty scripts are ok, it just makes no effect, no reason to protect against that
                     if (script.ScriptAction == null || script.ScriptObjectIDs.Count == 0)
                     {
-                        StepScripts.RemoveAt(i);
+                        TestScripts.RemoveAt(i);
                         continue;
                     }
 
@@ -287,15 +287,15 @@ namespace EVRALIX.Project.Scripting
                     }
                 }
 
-                i = StepScripts.Count;
+                i = ObjectScripts.Count;
                 while ((--i) >= 0)
                 {
-                    ObjectScript script = StepScripts[i];
+                    ObjectScript script = ObjectScripts[i];
                     // skip bad scripts
                     // NOTE: Empty scripts are ok, it just makes no effect, no reason to protect against that
                     if (script.ScriptAction == null || script.ScriptObjectIDs.Count == 0)
                     {
-                        StepScripts.RemoveAt(i);
+                        ObjectScripts.RemoveAt(i);
                         continue;
                     }
 
