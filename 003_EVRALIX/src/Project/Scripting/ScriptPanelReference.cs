@@ -118,7 +118,7 @@ public class ScriptPanelReference : ScriptAction
         total += writer.WriteObject(dockReference);
         writer.Write((byte)action);
 
-        return 3 + total;
+        return 4 + total;
     }
 
     private static readonly short FILEVER = 100;
