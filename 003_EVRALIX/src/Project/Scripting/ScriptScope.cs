@@ -114,7 +114,6 @@ namespace EVRALIX.Project.Scripting
 			// UpdateRequired. Layout is a short version, one rule byte, then the IDs.
 			rule = (ScriptScopeRule)reader.ReadByte();
 			reader.ReadClassData<SortedIntList>(IDs);
-			IDs.Read(reader);
 		}
 
 		/// @details Writes reference data to the specified Writer.
