@@ -207,6 +207,7 @@ namespace EVRALIX.Project.Scripting
 			}
 			// A rejected duplicate returns before this point, leaving the list unchanged and
 			// raising no events.
+			objectScript.UpdateStateChanged += Item_UpdateStateChanged;
 			OnCollectionChanged(EventArgs.Empty);
 			if (notify)
 				UpdateRequired = true;
