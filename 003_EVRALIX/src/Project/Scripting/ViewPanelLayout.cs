@@ -85,11 +85,16 @@ public class ViewPanelLayout : IDSISerializer, IXmlReader, IDisposable, INameCha
             var count = layoutType.ToCount();
             while (ViewConfigurations.Count > count)
             {
+                var config = ViewConfigurations[^1];
                 ViewConfigurations.RemoveAt(ViewConfigurations.Count - 1);
+                config.UpdateStateChanged -= Config_UpdateStateChanged;
+                config.Dispose();
             }
             while (ViewConfigurations.Count < count)
             {
-                ViewConfigurations.Add(new ViewPanelConfiguration(ViewConfigurations.Count + 1));
+                var config = new ViewPanelConfiguration(ViewConfigurations.Count + 1);
+                config.UpdateStateChanged += Config_UpdateStateChanged;
+                ViewConfigurations.Add(config);
             }
 
             UpdateRequired = true;
