@@ -591,6 +591,38 @@ namespace EVRALIX.Project.Subsets
                                     break;
                             }
                         }
+                        else
+                        {
+                            ItemObject o = design.FindItemOrObjectByID(itemid) as ItemObject;
+                            if (o != null)
+                            {
+                                switch (rootFailureType)
+                                {
+                                    case SubsetRootFailureType.Function:
+                                        foreach (int funcId in o.FunctionIDs) rootFailures.Remove(funcId);
+                                        foreach (int fmId in o.FailureModeIDs)
+                                        {
+                                            FailureMode fm = design.FailureModes.Find(fmId);
+                                            if (fm != null)
+                                            {
+                                                foreach (int id in fm.Function_IDs) rootFailures.Remove(id);
+                                            }
+                                        }
+                                        break;
+                                    case SubsetRootFailureType.FailureMode:
+                                        foreach (int funcId in o.FunctionIDs)
+                                        {
+                                            Function func = design.Functions.Find(funcId);
+                                            if (func != null)
+                                            {
+                                                foreach (int id in func.FailureMode_IDs) rootFailures.Remove(id);
+                                            }
+                                        }
+                                        foreach (int fmId in o.FailureModeIDs) rootFailures.Remove(fmId);
+                                        break;
+                                }
+                            }
+                        }
                     }
                     break;
                 case SelectionSetItemType.Function:
