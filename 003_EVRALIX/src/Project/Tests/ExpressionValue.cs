@@ -387,8 +387,8 @@ namespace EVRALIX.Project.Tests
                     return v1 - v2 <= val1 && v1 + v2 >= val1;
                 case ExpressionOperator.NOM_PER:
                     // DLimit2 is a fraction, not a percent. With nominal 10 and 0.1, the band is 9
-                    // to 11. A negative nominal inverts the bounds, so nothing passes.
-                    double v3 = v1 * v2;
+                    // to 11. A negative nominal uses the same band width as its magnitude.
+                    double v3 = Math.Abs(v1 * v2);
                     return (v1 - v3 <= val1 && v1 + v3 >= val1);
                 case ExpressionOperator.EXISTS:
                     // Reached only for non-blank input, so EXISTS always passes here.
