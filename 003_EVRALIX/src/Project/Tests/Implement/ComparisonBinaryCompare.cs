@@ -192,10 +192,9 @@ namespace EVRALIX.Project.Tests.Implement
 			if (!string.IsNullOrWhiteSpace(StringMask) && (MaskType != MaskType.Unspecified))
 			{
 				writer.WriteStartElement("Mask");
-				// The attribute written here is named masktype_type and holds the comparison type
-				// string, while Import reads mask_type, so the mask type does not round-trip
-				// through XML.
-				writer.WriteAttributeString("masktype_type", Comparison.ToXmlString());
+				// The attribute is named mask_type and holds the mask type string, matching what
+				// Import reads.
+				writer.WriteAttributeString("mask_type", MaskType.ToXmlString());
 				writer.WriteValue(StringMask);
 				writer.WriteEndElement();
 			}
@@ -393,9 +392,9 @@ namespace EVRALIX.Project.Tests.Implement
 
 			#region Match any, the position of mask does matter
 
-			// The loop tests bit values 1, 2, 4, 8 and 16 and stops before reaching 29, so only
-			// the low five bits are checked in this match-any path.
-			UInt32 mask = 29;
+			// The loop tests every bit value from 1 up to and including the top bit, so all
+			// 32 bits are checked in this match-any path.
+			UInt32 mask = 0x80000000;
 			UInt32 bit = 1;
 			do
 			{
@@ -423,7 +422,7 @@ namespace EVRALIX.Project.Tests.Implement
 
 				bit *= 2;
 
-			} while (bit < mask);
+			} while (bit <= mask);
 
 			return false;
 
