@@ -112,6 +112,13 @@ namespace EVRALIX.Project.Tests.Implement
                 this.PlusMinusType = PlusMinusType.Percentage;
                 this.PlusMinus = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
             }
+            else if (NodeName.Equals("Inclusive"))
+            {
+                if (Boolean.TryParse(reader.ReadTextNodeValue(NodeName), out Boolean inc))
+                {
+                    this.Inclusive = inc;
+                }
+            }
             else if (NodeName.Equals("SignificantDigits"))
             {
                 this.SignificantDigits = reader.ReadIntNodeValue(NodeName);
@@ -199,12 +206,13 @@ namespace EVRALIX.Project.Tests.Implement
                     ErrorMessages.ErrorMessage($"The measured compare value with ID = [{this.MeasurementIntID}] does not exist.", "Measure Error");
                     return false;
                 }
-                // On a parse failure only a message is shown; CV is then 0 and evaluation goes on.
+                // On a parse failure a message is shown and the result is reported as unknown.
                 if (!Double.TryParse(Measurement.MeasuredValue, out CV))
                 {
 #pragma warning disable CA1863 // Use 'CompositeFormat'
                     ErrorMessages.ErrorMessage($"The measured compare value [{Measurement.Label}={Measurement.MeasuredValue}] cannot be parsed.", "Measurement Parse Error");
 #pragma warning restore CA1863 // Use 'CompositeFormat'
+                    return false;
                 }
             }
             else
@@ -220,11 +228,11 @@ namespace EVRALIX.Project.Tests.Implement
             // 4.996 into 5.00.
             double SV = Math.Round(CV, this.SignificantDigits);
             UKV = Math.Round(UKV, this.SignificantDigits);
-            // On a parse failure dpm is 0, so the check collapses to an equality test against the
-            // reference.
+            // On a parse failure a message is shown and the result is reported as unknown.
             if(!Double.TryParse(this.PlusMinus, out double dpm))
             {
                 ErrorMessages.ErrorMessage($"The [{this.PlusMinusType.ToDisplayValue()}={this.PlusMinus}] cannot be parsed.", "The Tolerance Type Parse Error");
+                return false;
             }
             double pm = dpm;
             unknown = false;
@@ -242,10 +250,9 @@ namespace EVRALIX.Project.Tests.Implement
                           && UKV < (SV + pm);
                     }
                 case PlusMinusType.Percentage:
-                    // The band scales with the reference: SV 5.0 and pm 0.1 give 4.5 to 5.5. A
-                    // negative SV makes dpct negative and the lower bound rises above the upper,
-                    // so nothing passes.
-                    double dpct = SV * pm;
+                    // The band scales with the reference: SV 5.0 and pm 0.1 give 4.5 to 5.5. The
+                    // magnitude of SV is used so a negative reference gets the same band width.
+                    double dpct = Math.Abs(SV) * pm;
                     if (Inclusive)
                     {
                         return UKV >= (SV - dpct)
