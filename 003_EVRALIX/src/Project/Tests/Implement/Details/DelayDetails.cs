@@ -40,7 +40,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
         /// </summary>
         public override void ScanAttributes(string name, string value)
         {
-            if (name.Equals("delay_time"))
+            if (name.Equals("delay_time") || name.Equals("deley_time"))
             {
                 float v = 0.0F;
                 if (float.TryParse(value, out v))
