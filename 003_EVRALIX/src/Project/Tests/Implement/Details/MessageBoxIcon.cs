@@ -55,12 +55,11 @@ namespace EVRALIX.Project.Tests.Implement.Details
         #endregion
 
         /// <summary>
-        /// The element name is derived from NodeName, so "Icon" becomes "Icon_Text". The type value
-        /// is written in lower case.
+        /// The element is named NodeName. The type value is written in lower case.
         /// </summary>
         public void WriteXml(XmlWriter writer, string NodeName)
         {
-            writer.WriteStartElement(String.Format("{0}_Text", NodeName));
+            writer.WriteStartElement(NodeName);
 
             writer.WriteAttributeString("type", this.Icon.ToXmlString().ToLower());
             writer.WriteAttributeString("size", this.Size.ToXmlString());

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using Avalonia;
 using Avalonia.Media;
@@ -45,9 +46,8 @@ namespace EVRALIX.Project.Tests.Implement.Details
             uint u;
             if (name.Equals("bkgnd_color"))
             {
-                // uint.TryParse does not accept the "0x" prefix that WriteXml emits, so a color
-                // written by this class is not read back here and the default remains.
-                if (uint.TryParse(value, out u))
+                // Accepts a plain number or the "0x"-prefixed hex that WriteXml emits.
+                if (TryParseColor(value, out u))
                 {
                     // Forces full opacity, so a stored value without alpha (for example 0x6495ED)
                     // becomes opaque 0xFF6495ED.
@@ -95,7 +95,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
                         else if (an.Equals("color"))
                         {
                             uint u;
-                            if (uint.TryParse(av, out u))
+                            if (TryParseColor(av, out u))
                             {
                                 u |= 0xff000000;
                                 this.TextColor = Color.FromUInt32(u);
@@ -132,10 +132,17 @@ namespace EVRALIX.Project.Tests.Implement.Details
             writer.WriteAttributeString("size", this.FontSize.ToString());
             writer.WriteAttributeString("color", string.Format("0x{0:X}", this.TextColor.ToUInt32()));
             writer.WriteValue(this.Text);
-            // The icon is written inside the text element, after the text value.
-            this.Icon?.WriteXml(writer, NodeName);
             writer.WriteEndElement();
+            // The icon is written after the text element as "<NodeName>_Icon", the name Import reads.
+            this.Icon?.WriteXml(writer, $"{NodeName}_Icon");
             writer.WriteEndElement();
+        }
+
+        private static bool TryParseColor(string s, out uint u)
+        {
+            if (uint.TryParse(s, out u)) return true;
+            return s != null && s.StartsWith("0x", StringComparison.OrdinalIgnoreCase)
+                && uint.TryParse(s.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out u);
         }
 
         /// <summary>
