@@ -35,8 +35,8 @@ namespace EVRALIX.Project.Tests.Implement.Details
 
         public override void ScanAttributes(string name, string value)
         {
-            // The attribute name "<Ref>" is matched literally and holds the interface type.
-            if (name.Equals("<Ref>"))
+            // The attribute name "<Ref>", literal or XML-encoded, holds the interface type.
+            if (name.Equals("<Ref>") || name.Equals(XmlConvert.EncodeLocalName("<Ref>")))
             {
                 this.InterfaceType = InterfaceTypeClass.ParseString(value);
             }
@@ -75,8 +75,8 @@ namespace EVRALIX.Project.Tests.Implement.Details
         {
             writer.WriteStartElement("Message_Details");
             // XmlWriter rejects "<Ref>" as an attribute name, because '<' is not a valid name
-            // character.
-            writer.WriteAttributeString("<Ref>", this.InterfaceType.ToXmlString());
+            // character, so the name is written XML-encoded.
+            writer.WriteAttributeString(XmlConvert.EncodeLocalName("<Ref>"), this.InterfaceType.ToXmlString());
             writer.WriteAttributeString("width", Width.ToString());
             Caption.WriteXml(writer, "Caption");
             Message.WriteXml(writer, "Message");
