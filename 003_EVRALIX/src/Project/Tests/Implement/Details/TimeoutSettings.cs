@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using EVRALIX.Project.Tests.Implement.Details;
 using EVRALIX.Serialization;
@@ -31,7 +32,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
             if (name.Equals("timeout_time"))
             {
                 float f = 0f;
-                if (float.TryParse(value, out f))
+                if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out f) || float.TryParse(value, out f))
                 {
                     this.TimeoutTime = f;
                 }
@@ -62,9 +63,8 @@ namespace EVRALIX.Project.Tests.Implement.Details
         public void WriteXml(XmlWriter writer)
         {
             writer.WriteStartElement("Timeout_Settings");
-            // ToString uses the current culture, so a comma-decimal locale can write "1,5", which
-            // is then parsed with that same culture.
-            writer.WriteAttributeString("timeout_time", this.TimeoutTime.ToString());
+            // The invariant culture keeps the decimal separator the same in every locale.
+            writer.WriteAttributeString("timeout_time", this.TimeoutTime.ToString(CultureInfo.InvariantCulture));
             writer.WriteAttributeString("units", this.Units.ToXmlString());
             writer.WriteAttributeString("progress_bar", this.ProgressBar.ToString());
             writer.WriteEndElement();
