@@ -51,7 +51,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
             }
             else if (name.Equals("interface_type"))
             {
-                // The reader expects "interface_type", but WriteXml writes the attribute "<Ref>".
+                // WriteXml writes this attribute as "interface_type".
                 this.InterfaceType = InterfaceTypeClass.ParseString(value);
             }
         }
@@ -88,11 +88,11 @@ namespace EVRALIX.Project.Tests.Implement.Details
 
         public override void WriteXml(XmlWriter writer)
         {
-            // The element is named "Delay_Details" and not "Timer_Details".
-            writer.WriteStartElement("Delay_Details");
+            // TestAction imports timer details from "Timer_Details".
+            writer.WriteStartElement("Timer_Details");
             writer.WriteAttributeString("stop_by_user", StopByUser.ToString());
             writer.WriteAttributeString("timeout", Timeout.ToString());
-            writer.WriteAttributeString("<Ref>", InterfaceType.ToXmlString());
+            writer.WriteAttributeString("interface_type", InterfaceType.ToXmlString());
             TimeoutSettings.WriteXml(writer);
             writer.WriteStartElement("Pre_Message");
             writer.WriteAttributeString("message_id", PreMessageID.ToString());
