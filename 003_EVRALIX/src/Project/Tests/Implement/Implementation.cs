@@ -119,11 +119,15 @@ namespace EVRALIX.Project.Tests.Implement
             {
                 m.WriteXml(writer);
             }
-            // Triggered actions are not written to XML even though Import accepts
+            // Triggered actions are written after operations; Import accepts
             // Triggered_Action.
             foreach (var op in this.Operations)
             {
                 op.WriteXml(writer);
+            }
+            foreach (TriggeredAction tra in this.TriggeredActions)
+            {
+                tra.WriteXml(writer);
             }
 
             writer.WriteEndElement();

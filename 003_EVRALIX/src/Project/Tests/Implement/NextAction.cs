@@ -56,6 +56,17 @@ namespace EVRALIX.Project.Tests.Implement
             // Returning true claims every child node, so none is reported as unhandled.
             return true; // we have nothing to do here
         }
+
+        /// <summary>
+        /// Writes the step_type and step_id attributes that ScanAttributes reads.
+        /// </summary>
+        public void WriteXml(System.Xml.XmlWriter writer, string NodeName)
+        {
+            writer.WriteStartElement(NodeName);
+            writer.WriteAttributeString("step_type", StepType.ToXmlString());
+            writer.WriteAttributeString("step_id", StepID);
+            writer.WriteEndElement();
+        }
         #endregion
 
         private static readonly Int16 FILEVER = 100;

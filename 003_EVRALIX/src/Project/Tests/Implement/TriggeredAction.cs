@@ -72,6 +72,22 @@ namespace EVRALIX.Project.Tests.Implement
             return true;
         }
 
+        /// <summary>
+        /// Writes the elements that Import reads, under Triggered_Action.
+        /// </summary>
+        public void WriteXml(System.Xml.XmlWriter writer)
+        {
+            writer.WriteStartElement("Triggered_Action");
+            writer.WriteElementString("Action_ID", ActionID);
+            writer.WriteElementString("Triggered", Triggered.ToXmlString());
+            writer.WriteElementString("Outcome_ID", OutcomeID.ToString());
+            writer.WriteElementString("Operation_ID", OperationID);
+            On_Next?.WriteXml(writer, "On_Next");
+            On_YesPass?.WriteXml(writer, "On_YesPass");
+            On_NoFail?.WriteXml(writer, "On_NoFail");
+            writer.WriteEndElement();
+        }
+
         #endregion
 
         #region IDSIReader Members
