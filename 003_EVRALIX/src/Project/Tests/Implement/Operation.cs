@@ -88,7 +88,7 @@ namespace EVRALIX.Project.Tests.Implement
         bool IXmlReader.Import(MlReader reader, string NodeName)
         {
 
-            if (NodeName.Equals("Operation_ID"))
+            if (NodeName.Equals("Operation_ID") || NodeName.Equals("Opeartion_ID"))
                 Opeartion_ID = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
             else if (NodeName.Equals("Label"))
                 Label = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
@@ -127,6 +127,11 @@ namespace EVRALIX.Project.Tests.Implement
                 if (ProjectLoader.MainLoader != null)
                 {
                     ResourceIntIDs.Add(ProjectLoader.MainLoader.SortedMeasurementIDs.FindorAddID(resource, null));
+                }
+                else
+                {
+                    // Keep both lists the same length so Write can pair them by index.
+                    ResourceIntIDs.Add(default(int));
                 }
             }
             else if (NodeName.Equals("Prompt"))
