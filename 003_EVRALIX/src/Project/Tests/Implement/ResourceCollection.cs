@@ -99,7 +99,7 @@ namespace EVRALIX.Project.Tests.Implement
             writer.Write(FILEVER);
             int count = _list.Count;
             writer.Write(count);
-            int byteCount = 0;
+            int byteCount = sizeof(short) + sizeof(int);
             for (int i = 0; i < count; i++)
             {
                 byteCount += writer.WriteObject(_list[i]);
