@@ -75,7 +75,10 @@ namespace EVRALIX.Project.Tests.Implement
             // The four strings are written left to right, which matches the order Read uses.
             int byteCount = writer.WriteString(Action_ID) + writer.WriteString(Action_Ext_ID) + writer.WriteString(Label) + writer.WriteString(Description);
             writer.Write((byte)ActionType);
-            byteCount += writer.WriteObject(Details);
+            // Details are written only for the types that Read reads details for.
+            if (ActionType == TestActionType.Message || ActionType == TestActionType.Prompt || ActionType == TestActionType.Delay
+                || ActionType == TestActionType.Timer || ActionType == TestActionType.Custom)
+                byteCount += writer.WriteObject(Details);
             
             // 7 is the 2-byte version, the 4-byte ID and the 1-byte action type.
             return byteCount + 7;
