@@ -188,6 +188,11 @@ namespace EVRALIX.Project.Tests.Results
             writer.WriteElementString("CodeDescription", _codeDescription);
             writer.WriteElementString("ButtonText", _buttonText);
             writer.WriteElementString("FormTitle", _formTitle);
+            if (SecondaryAssignment != null)
+            {
+                writer.WriteElementString("AllProcedures", SecondaryAssignment.AllSecondaryProcedures.ToString());
+                writer.WriteElementString("AssignedProcedure", SecondaryAssignment.AssignedSecondaryProcedure.ToString());
+            }
         }
     }
 }
