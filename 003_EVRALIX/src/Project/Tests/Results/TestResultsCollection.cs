@@ -388,7 +388,7 @@ namespace EVRALIX.Project.Tests.Results
 
             if (clearPrior)
             {
-                HistoryResults.Add(AllResults);
+                HistoryResults.Add(new List<TestResults>(AllResults));
                 // Handlers come off the set-aside series so that switching them no longer
                 // recompiles this collection.
                 foreach (TestResults r in AllResults) r.IsAppliedChanged -= Results_IsAppliedChanged;
@@ -485,7 +485,7 @@ namespace EVRALIX.Project.Tests.Results
                     }
                 }
                 else if ((clearGuidedResults && testResults.ResultBy == ResultBy.Guided) ||
-                         (clearManualResults && testResults.ResultBy == ResultBy.Guided))
+                         (clearGuidedResults && testResults.ResultBy == ResultBy.Guided))
                 {
                     AllResults.RemoveAt(index);
                     if (results.ResultBy != ResultBy.Guided) OnGuidedResultsChanged(EventArgs.Empty);
