@@ -248,6 +248,8 @@ namespace EVRALIX.Project.Tests.Results
             writer.WriteStartElement("TestResultsConfiguration");
             writer.WriteElementString("RequireProjectModelMatch", requireProjectModelMatch.ToString());
             writer.WriteElementString("RequireProjectVersionMatch", requireProjectVersionMatch.ToString());
+            writer.WriteElementString("MonitorModeLoadLastResults", monitorModeLoadLastResults.ToString());
+            writer.WriteElementString("MonitorModeAlwaysPrompt", monitorModeAlwaysPrompt.ToString());
             writer.WriteElementString("RequireMultiFileModelMatch", requireMultiFileModelMatch.ToString());
             writer.WriteElementString("RequireMultiFileVersionMatch", requireMultiFileVersionMatch.ToString());
             writer.WriteElementString("RequireMultiFileSerialNumberMatch", requireMultiFileSerialNumberMatch.ToString());
