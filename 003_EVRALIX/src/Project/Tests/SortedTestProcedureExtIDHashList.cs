@@ -53,7 +53,7 @@ namespace EVRALIX.Project.Tests
             idx = lo - 1;
             // Entries with the same hash are grouped next to lo, so the duplicate scans walk that
             // group.
-            int head = lo - 1;
+            int head = lo + 1;
             while (idx >= 0 && _list[idx].Ext_ID_Hash == hash)
             {
                 if (_list[idx].String_Ext_ID == testProcedure.String_Ext_ID)
@@ -62,7 +62,7 @@ namespace EVRALIX.Project.Tests
                 idx--;
             }
 
-            // This scan starts one before lo and moves upward through the equal-hash entries.
+            // This scan starts one after lo and moves upward through the equal-hash entries.
             while (head >= 0 && head < _list.Count && _list[head].Ext_ID_Hash == hash)
             {
                 if (_list[head].String_Ext_ID == testProcedure.String_Ext_ID)
