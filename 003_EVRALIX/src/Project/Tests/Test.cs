@@ -492,14 +492,20 @@ namespace EVRALIX.Project.Tests
             {
                 ID = TestProcedure_ID,
                 String_Ext_ID = reader.ReadString()!,
-                Context = reader.ReadString()!,
+                Context = string.Empty,
                 Name = (Name = reader.ReadString()!),
                 Description = reader.ReadString()!,
                 ExecutionEnvironment = reader.ReadString()!,
                 Locator = reader.ReadString()!,
             };
             reader.ReadEmbeddedClassData(Attributes);
-            reader.ReadEmbeddedList(Procedure.Parameters); // reads in the dummy data to compare to for embedded format.
+            // Parameters come framed like an embedded object with their own version, as
+            // WriteTestParameters writes them.
+            if (reader.ReadBoolean())
+            {
+                reader.ReadInt16();
+                reader.ReadEmbeddedList(Procedure.Parameters); // reads in the dummy data to compare to for embedded format.
+            }
             reader.ReadEmbeddedClassData(Procedure.Outcomes);
             TestGroup_ID = reader.ReadInt32();
             if (ver >= 101)
