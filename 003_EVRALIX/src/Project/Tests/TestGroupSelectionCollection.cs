@@ -291,10 +291,14 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
             else if (i >= _list.Count)
             {
                 _list.Add(selection.Clone());
+                _list[i].SelectedChanged += TestGroupSelection_SelectedChanged;
+                UpdateRequired = true;
             }
             else
             {
                 _list.Insert(i, selection.Clone());
+                _list[i].SelectedChanged += TestGroupSelection_SelectedChanged;
+                UpdateRequired = true;
             }
         }
     }
@@ -342,6 +346,7 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
             if (testGroupSelection != null)
             {
                 _list.Add(testGroupSelection);
+                testGroupSelection.SelectedChanged += TestGroupSelection_SelectedChanged;
             }
         }
     }
@@ -370,7 +375,7 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
             TestGroupSelection testGroupSelection = reader.ReadClassData<TestGroupSelection>(NodeName);
             if (testGroupSelection != null)
             {
-                _list.Add(testGroupSelection);
+                InsertSorted(testGroupSelection);
             }
         }
         else
@@ -379,6 +384,35 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
         }
 
         return true;
+    }
+
+    private void InsertSorted(TestGroupSelection testGroupSelection)
+    {
+        int testGroupID = testGroupSelection.TestGroupID;
+        int i = 0;
+        int num;
+        int count = _list.Count;
+        while (i < count)
+        {
+            num = i + (count - i) / 2;
+            if (_list[num].TestGroupID < testGroupID)
+            {
+                i = num + 1;
+            }
+            else
+            {
+                count = num;
+            }
+        }
+
+        if (i < _list.Count && _list[i].TestGroupID == testGroupID)
+        {
+            _list[i].Selected = testGroupSelection.Selected;
+            return;
+        }
+
+        _list.Insert(i, testGroupSelection);
+        testGroupSelection.SelectedChanged += TestGroupSelection_SelectedChanged;
     }
 
     public void WriteXml(XmlWriter writer)
