@@ -59,7 +59,11 @@ namespace EVRALIX.Project.Text
 		{
 			return new DescriptionSource(_sourceDefinitionID, _textSource, _streamType,
 				_textReference, _documentReferenceID, _infoDesignName,
-				_specifedText, EmbeddedLinks, parent, page);
+				_specifedText, EmbeddedLinks, parent, page)
+			{
+				_useTestConfiguration = this._useTestConfiguration,
+				Definition = this.Definition
+			};
 		}
 
 		/// <summary>
@@ -373,9 +377,10 @@ namespace EVRALIX.Project.Text
 					return false;
 
 				case TextSourceType.File:
-					// A file counts only if the reference is a valid URI and the file exists at
-					// that exact path. It is not resolved against the design root.
-					if (TextReference.IsValidURI() && System.IO.File.Exists(TextReference))
+					// A file counts only if the reference, resolved against the design root, is a
+					// valid URI and the file exists at that path.
+					string resolvedFile = diagnostic.ResolvedFilename(TextReference);
+					if (resolvedFile.IsValidURI() && System.IO.File.Exists(resolvedFile))
 						return false;
 					return true;
 
@@ -753,6 +758,7 @@ namespace EVRALIX.Project.Text
 			/* Replace the source if there is an associated file we couldn't find */
 			if (currentStep != null && TextSource == TextSourceType.File && !System.IO.File.Exists(diagnostic.ResolvedFilename(TextReference)))
 			{
+				bool isRTF = false;
 				switch (currentStep.Execution.ExecutionType)
 				{
 					case ExecutionType.Test:
@@ -760,13 +766,13 @@ namespace EVRALIX.Project.Text
 						if (test != null)
 						{
 							sourceText = test.TestDetails?.Description ?? string.Empty;
-							_streamType = StreamType.PlainText;
+							isRTF = false;
 						}
 						if (string.IsNullOrWhiteSpace(sourceText))
 						{
 							sourceText = defaults?.TestDefaults?.GetDefaultTestDescription(design, test) ?? string.Empty;
 							if (!string.IsNullOrWhiteSpace(sourceText))
-								_streamType = StreamType.RichTextFormat;
+								isRTF = true;
 						}
 						break;
 
@@ -775,13 +781,13 @@ namespace EVRALIX.Project.Text
 						if (test != null)
 						{
 							sourceText = test.TestDetails?.Description ?? string.Empty;
-							_streamType = StreamType.PlainText;
+							isRTF = false;
 						}
 						if (string.IsNullOrWhiteSpace(sourceText))
 						{
 							sourceText = defaults?.TestDefaults?.GetDefaultTestDescription(design, test) ?? string.Empty;
 							if (!string.IsNullOrWhiteSpace(sourceText))
-								_streamType = StreamType.RichTextFormat;
+								isRTF = true;
 						}
 						break;
 
@@ -790,20 +796,20 @@ namespace EVRALIX.Project.Text
 						if (fg != null)
 						{
 							sourceText = fg.Description;
-							_streamType = StreamType.PlainText;
+							isRTF = false;
 						}
 						if (string.IsNullOrWhiteSpace(sourceText))
 						{
 							sourceText = defaults?.FaultGroupDefaults?.GetDefaultFaultGroupDescription(design, fg) ?? string.Empty;
 							if (!string.IsNullOrWhiteSpace(sourceText))
-								_streamType = StreamType.RichTextFormat;
+								isRTF = true;
 						}
 						break;
 				}
 
-				// This goes through the property, so it raises UpdateRequired and the source stays
-				// Default after this call.
-				this.TextSource = TextSourceType.Default;
+				// The fallback is shown in place of the missing file; the source itself is left as it is.
+				textControl.SetSource(diagnostic, null, sourceText, isRTF);
+				return;
 			}
 
 			// Get workbench strategies
