@@ -295,7 +295,7 @@ namespace EVRALIX.Project.Text
 
 			DescriptionSource source=reader.ReadClassData<DescriptionSource>(NodeName);
 			if (source!=null)
-				_list.Add(source);
+				Add(source,false);
 
 			return true;
 		}
