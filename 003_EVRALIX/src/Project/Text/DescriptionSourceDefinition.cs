@@ -305,8 +305,8 @@ namespace EVRALIX.Project.Text
 					writer.WriteElementString("InfoDesignName",_infoDesignName);
 				}
 				// AttributeName is written only for attribute types. ReferenceDocumentID is
-				// written only for reference document types and only when it is 1000 or more; for
-				// example, 999 is dropped and reads back as 0.
+				// written only for reference document types and only when it is positive; an
+				// omitted value reads back as 0.
 				switch(SourceType)
 				{
 					case DescriptionSourceType.Attribute:
@@ -318,7 +318,7 @@ namespace EVRALIX.Project.Text
 						break;
 					case DescriptionSourceType.ReferenceDocument:
 					case DescriptionSourceType.DetectionReferenceDocument:
-						if (ReferenceDocumentID>=1000)
+						if (ReferenceDocumentID>0)
 						{
 							writer.WriteElementString("ReferenceDocumentID",_referenceDocumentID.ToString());
 						}
