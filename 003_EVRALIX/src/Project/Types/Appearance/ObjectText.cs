@@ -56,9 +56,9 @@ namespace EVRALIX.Project.Types.Appearance
             if(ver >= 0x65) TextRotate = reader.ReadInt32();
             // Older files leave VAlignment unchanged, normally the Middle default.
             if (ver >= 0x66) VAlignment = (VAlignment)reader.ReadByte();
-            // Binary data does not record whether the colour was customised, so after a binary
-            // load the XML writer omits TextColor.
-            IsDefaultColor = true;
+            // Binary data does not record whether the colour was customised, so any non-black
+            // colour is treated as custom and the XML writer emits TextColor.
+            IsDefaultColor = TextColor == SKColors.Black;
         }
 
         public int Write(ProjectWriter writer)
@@ -91,7 +91,7 @@ namespace EVRALIX.Project.Types.Appearance
             YAnchor = reader.ReadInt32();
             TextRotate = reader.ReadInt32();
             VAlignment = (VAlignment)reader.ReadByte();
-            IsDefaultColor = true;
+            IsDefaultColor = TextColor == SKColors.Black;
         }
 
         public int WriteEmbeddedFormat(ProjectWriter writer)
@@ -172,7 +172,7 @@ namespace EVRALIX.Project.Types.Appearance
             writer.WriteStartElement(localName);
             writer.WriteElementString("FontType", FontType);
             writer.WriteElementString("FontSize", FontSize.ToString());
-            // The colour is written only when it was loaded from XML as custom; otherwise readers
+            // The colour is written only when it is custom; otherwise readers
             // keep their black default.
             if (!IsDefaultColor)
             {
