@@ -97,7 +97,10 @@ namespace EVRALIX.Project.Types
             writer.WriteElementString("ProgID", ProgID);
             if (SerialData.Length > 0)
             {
-                string dataString = BitConverter.ToString(SerialData);
+                string dataString = BitConverter.ToString(SerialData).Replace("-", "");
+                writer.WriteStartElement("SerialData");
+                writer.WriteCData(dataString);
+                writer.WriteEndElement();
             }
             writer.WriteEndElement();
         }
