@@ -15,7 +15,7 @@ namespace EVRALIX.Project.Types.DistributionCurves
         {
             get
             {
-                return DistributionType.Normal;
+                return DistributionType.Weibull;
             }
         }
 
