@@ -521,6 +521,7 @@ namespace EVRALIX.Project.Types
         {
             // Child element names must match those accepted by Import.
             writer.WriteStartElement(localName);
+            writer.WriteAttributeString("in_background", XmlConvert.ToString(InBackground));
             Symbol!.WriteXml(writer, "Symbol");
             Placement!.WriteXml(writer, "Placement");
             TextFormat!.WriteXml(writer, "TextFormat");
@@ -529,7 +530,7 @@ namespace EVRALIX.Project.Types
 
         public SKRectI GetCurrentBounds(int left, int top, int xoff, int yoff, double zoom)
         {
-            return new SKRectI((int)((Placement!.X - xoff) * zoom) + left,
+            return SKRectI.Create((int)((Placement!.X - xoff) * zoom) + left,
             (int)((Placement.Y - yoff) * zoom) + top,
             (int)(Symbol!.Width * zoom), (int)(Symbol.Height * zoom));
 
