@@ -97,9 +97,10 @@ namespace EVRALIX.Project.Types
             IsPass = (reader.ReadByte() == 1 ? true : false);
             PrimitiveValue val = new PrimitiveValue(PrimType.String);
             // Only the first string is read into Value. Write stores Name and then Description, so
-            // the Description string stays unread by this method.
+            // the Description string is read after it.
             val.Values[0].Value = reader.ReadString();
             Value = val;
+            Description = reader.ReadString();
             }
 
         public Int32 WriteEmbeddedFormat(ProjectWriter writer)
