@@ -250,9 +250,9 @@ namespace EVRALIX.Project.Types
                 {
                 length += writer.WriteEmbeddedObject(_list[i]);
                 }
-            // length already starts at 6 for the version and count, so the value returned is 6
-            // bytes larger than the bytes counted inside this method.
-            return (2 + 4 + length);
+            // length already starts at 6 for the version and count, so the value returned is the
+            // bytes counted inside this method.
+            return length;
             }
 
         /// <summary>
