@@ -380,7 +380,7 @@ namespace EVRALIX.Project
             assignLength += writer.WriteString(_cancelButtonText);
             writer.Write(_hideCancelButton);
             writer.Write(_dialogProportions);
-            return (13 + assignLength);
+            return (21 + assignLength);
         }
         #endregion
 
