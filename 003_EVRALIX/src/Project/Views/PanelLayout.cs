@@ -456,6 +456,7 @@ namespace EVRALIX.Project.Views
             writer.WriteElementString(CLASS_PROPORTION, proportion.ToString());
             writer.WriteElementString(CLASS_CANCLOSE, canClose.ToString());
             writer.WriteElementString(CLASS_AUTOHIDE, autoHide.ToString());
+            writer.WriteElementString(CLASS_AVAILABLEMODES, ((int)availableModes).ToString());
             writer.WriteEndElement();
         }
 
