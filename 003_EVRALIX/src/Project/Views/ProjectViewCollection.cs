@@ -395,12 +395,15 @@ namespace EVRALIX.Project.Views
 
             var subCollection = GetSubList(view.Parent);
 
-            // SortPosition is used as an index into the sibling list, so siblings must hold
-            // positions 0..n-1 in order. Example: moving position 2 up makes the sibling at 1
+            // The view's index in the sibling list locates the previous sibling, and the two
+            // positions are swapped. Example: moving position 2 up makes the sibling at 1
             // become 2 and this view become 1.
-            var subPos = view.SortPosition;
-            subCollection[subPos - 1].SortPosition++;
-            subCollection[subPos].SortPosition--;
+            var subPos = subCollection.IndexOf(view);
+            if (subPos <= 0) {
+                return;
+            }
+            var previous = subCollection[subPos - 1];
+            (previous.SortPosition, view.SortPosition) = (view.SortPosition, previous.SortPosition);
 
             // The full list is re-sorted so the swapped positions take effect.
             Sort();
@@ -445,7 +448,9 @@ namespace EVRALIX.Project.Views
             var subCollection = GetSubList(parent);
 
             // maintain proper sortPosition
-            subCollection[index].UpdateStateChanged -= View_UpdateStateChanged;
+            var view = subCollection[index];
+            view.UpdateStateChanged -= View_UpdateStateChanged;
+            projectViews.Remove(view);
             subCollection.RemoveAt(index);
 
             // Closes the gap in sibling positions. Example: removing index 1 of 4 renumbers the
@@ -456,8 +461,8 @@ namespace EVRALIX.Project.Views
             }
 
             // update indicators
-            subCollection.OnCollectionChanged(EventArgs.Empty);
-            subCollection.UpdateRequired = true;
+            OnCollectionChanged(EventArgs.Empty);
+            UpdateRequired = true;
         }
 
         #endregion
