@@ -133,14 +133,14 @@ namespace EVRALIX.Redlining
             else if (valueType == RedlineValueType.ObjectSize)
             {
                 // Appearance-based fields leave OldValue unset when the item has no appearance.
-                if (item.Appearance != null)
+                if (item.Appearance?.Symbol != null)
                 {
                     OldValue = $"Width: {item.Appearance.Symbol.Width};Height {item.Appearance.Symbol.Height}";
                 }
             }
             else if (valueType == RedlineValueType.ObjectColor )
             {
-                if (item.Appearance != null)
+                if (item.Appearance?.Symbol != null)
                 {
                     OldValue = ((uint)item.Appearance.Symbol.Color).ToString();
                 }
@@ -355,8 +355,9 @@ namespace EVRALIX.Redlining
         }
         #endregion
         /// <summary>
-        /// Appends this redline as an XML element, indented by level spaces. Values are written
-        /// unescaped, and EntityName, ChildName and OldValue are not written at all.
+        /// Appends this redline as an XML element, indented by level spaces. NewValue and Comment
+        /// are XML-escaped, other values are written unescaped, and EntityName, ChildName and
+        /// OldValue are not written at all.
         /// </summary>
         public void WriteXml( StringBuilder Xml, int level)
         {
@@ -378,7 +379,7 @@ namespace EVRALIX.Redlining
                 Xml.Append($" <ChildID>{ChildID}</ChildID>");
             }
             Xml.Append(new String(' ', level));
-            Xml.Append($" <NewValue>{NewValue}</NewValue>");
+            Xml.Append($" <NewValue>{System.Security.SecurityElement.Escape(NewValue)}</NewValue>");
             Xml.Append(new String(' ', level));
             Xml.Append($" <TechID>{TechID}</TechID>");
             Xml.Append(new String(' ', level));
@@ -387,7 +388,7 @@ namespace EVRALIX.Redlining
             if (!String.IsNullOrWhiteSpace(Comment))
             {
                 Xml.Append(new String(' ', level));
-                Xml.Append($" <Comment>{Comment}</Comment>");
+                Xml.Append($" <Comment>{System.Security.SecurityElement.Escape(Comment)}</Comment>");
             }
             Xml.Append(new String(' ', level));
             Xml.Append($"</RedlineItem>\r\n");
