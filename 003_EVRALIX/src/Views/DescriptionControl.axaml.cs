@@ -129,9 +129,6 @@ namespace EVRALIX.Views
 
             this.RootPath = diagnostic?.RootPath ?? string.Empty;
 
-            if (_diagnostic == null || this.source == null)
-                return;
-
             // Decide whether the viewer must be emptied. It is cleared unless the newly resolved
             // path equals _filename, the file already loaded. FillText then reloads only when
             // _filename differs, so the same file is not read twice.
