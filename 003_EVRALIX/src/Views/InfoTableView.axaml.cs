@@ -354,6 +354,11 @@ namespace EVRALIX.Views
 
             foreach (InfoDescription description in _infoPanel.InfoDesign.InfoList)
             {
+                if (description == null)
+                {
+                    continue;
+                }
+
                 description.PropertyChanged -= Description_PropertyChanged;
             }
         }
