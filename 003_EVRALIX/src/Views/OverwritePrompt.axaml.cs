@@ -12,10 +12,9 @@ public partial class OverwritePrompt : Window
         No,
     }
     /// <summary>
-    /// Closing the window without a button leaves the default, All, because it is the first enum
-    /// value.
+    /// Closing the window without a button leaves the default, No, so nothing is overwritten.
     /// </summary>
-    public Overwrite Results { get; private set; }
+    public Overwrite Results { get; private set; } = Overwrite.No;
     public string FilePath { get; set; } = string.Empty;
 
 
