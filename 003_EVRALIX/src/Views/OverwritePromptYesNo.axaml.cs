@@ -51,7 +51,7 @@ namespace EVRALIX.Views
         /// <summary>
         /// Gets an enumerated value indicating the response to the overwrite check.
         /// </summary>
-        public OverwritePromptYesNo.Overwrite Results { get; private set; }
+        public OverwritePromptYesNo.Overwrite Results { get; private set; } = OverwritePromptYesNo.Overwrite.No;
 
         /// <summary>
         /// Gets or sets name of file.
@@ -88,7 +88,7 @@ namespace EVRALIX.Views
         public enum Overwrite
         {
             /// <summary>
-            /// Yes comes first, so it is the default value Results holds until a button sets it.
+            /// Yes comes first; Results holds No until a button sets it.
             /// </summary>
             Yes,
             No
