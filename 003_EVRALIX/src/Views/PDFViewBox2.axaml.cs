@@ -53,6 +53,10 @@ namespace EVRALIX.Views
         /// order starts from it.
         /// </summary>
         private int _searchStartPage;
+        /// <summary>
+        /// Render DPI in effect when the highlight rects in _searchMatches were computed.
+        /// </summary>
+        private int _searchDpi;
         private string _pdfFilePath;
         private readonly List<SearchMatch> _searchMatches = new List<SearchMatch>();
         /// <summary>
@@ -186,6 +190,7 @@ namespace EVRALIX.Views
             _pdfBytes = null;
             _pdfFilePath = null;
             ClearSearch();
+            PageCount = 0;
 
             if (_source == null)
                 return;
@@ -308,6 +313,7 @@ namespace EVRALIX.Views
         private void BuildSearchIndex(string searchText)
         {
             _searchMatches.Clear();
+            _searchDpi = CalculateRenderDpi();
             if (_pdfBytes == null || _pageCount == 0) return;
 
             try
@@ -447,6 +453,8 @@ namespace EVRALIX.Views
             ClearSelection();
             _cachedPageLetters.Clear();
             _cachedLettersPage = -1;
+            if (_currentSearchText != null && _searchDpi != CalculateRenderDpi())
+                BuildSearchIndex(_currentSearchText);
             RenderCurrentPage();
             CanvasView.InvalidateVisual();
         }
@@ -885,6 +893,30 @@ namespace EVRALIX.Views
             {
                 _currentBitmap.Dispose();
                 _currentBitmap = null;
+            }
+        }
+
+        protected override void OnLoaded(RoutedEventArgs e)
+        {
+            base.OnLoaded(e);
+            // Handlers are removed first so they are never attached twice.
+            CanvasView.PointerPressed -= OnCanvasPointerPressed;
+            CanvasView.PointerMoved -= OnCanvasPointerMoved;
+            CanvasView.PointerReleased -= OnCanvasPointerReleased;
+            CanvasView.KeyDown -= OnCanvasKeyDown;
+            CanvasView.PointerPressed += OnCanvasPointerPressed;
+            CanvasView.PointerMoved += OnCanvasPointerMoved;
+            CanvasView.PointerReleased += OnCanvasPointerReleased;
+            CanvasView.KeyDown += OnCanvasKeyDown;
+            if (_source != null && _pdfBytes == null)
+            {
+                DescriptionSource source = _source;
+                int page = _currentPage;
+                _source = null;
+                SetSource(_diagnostic, source);
+                // Back to the page shown before unloading, which DescriptionControl still shows.
+                if (page > 0 && page <= _pageCount)
+                    CurrentPage = page;
             }
         }
 
