@@ -162,6 +162,7 @@ namespace EVRALIX.Workbench.Configuration
                 if (urid != null)
                 {
                     urid.UpdateStateChanged += Right_UpdateStateChanged;
+                    urid.SecurityRightValueChanged += UserRights_SecurityRightValueChanged;
                     _list.Add(urid);
                 }
             }
@@ -507,7 +508,8 @@ namespace EVRALIX.Workbench.Configuration
         public void ApplyAdminRights()
         {
             var AdminUser = UserRights.GetAdminRights();
-            AdminPassword = "wbadmin";
+            if (string.IsNullOrEmpty(AdminPassword))
+                AdminPassword = "wbadmin";
             foreach (var right in AdminUser.Rights) 
             { 
                 CurrentUser?.Rights.Add(right, false, true, true);
@@ -550,6 +552,8 @@ namespace EVRALIX.Workbench.Configuration
 
         public async void Save(Window? owner, bool overwritePrompt, bool saveBackup)
         {
+            try
+            {
             if (!FileUtil.IsValidWindowsPath(Filename))
             {
                 ErrorMessages.ErrorMessage("Unable to save configuration. Invalid file path " + Filename, "Error - Invalid File Path");
@@ -626,6 +630,11 @@ namespace EVRALIX.Workbench.Configuration
 
                 UpdateRequired = false;
 
+            }
+            }
+            catch (Exception ex)
+            {
+                ErrorMessages.ErrorMessage(ex, "Error - File Save Error for Workbench Configuration");
             }
         }
 
