@@ -33,14 +33,21 @@ namespace EVRALIX.Workbench.Customer
         }
 
         /// <summary>
-        /// NameDetails is assigned by reference, so the clone and its source share one
-        /// ContactNameDetails object; the string fields are copied.
+        /// NameDetails is copied into a new ContactNameDetails object, so the clone and its
+        /// source do not share one; the string fields are copied.
         /// </summary>
         public Contact Clone()
         {
             return new Contact()
             {
-                NameDetails = NameDetails,
+                NameDetails = new ContactNameDetails()
+                {
+                    Title = NameDetails.Title,
+                    First = NameDetails.First,
+                    Middle = NameDetails.Middle,
+                    Last = NameDetails.Last,
+                    Suffix = NameDetails.Suffix
+                },
                 IsPrimaryContact = IsPrimaryContact,
                 EmailAddress = EmailAddress,
                 PhoneNumber = PhoneNumber,
@@ -293,7 +300,7 @@ namespace EVRALIX.Workbench.Customer
                     First = part;
                     FirstValueFound = true;
                 }
-                else if (!MiddleFound && (part.Length - 1) > 1)
+                else if (!MiddleFound && (part.Length - 1) > 1 && (LastValueFound || iPart + 1 < parts.Length))
                 {
                     Middle = part;
                     MiddleFound = true;
