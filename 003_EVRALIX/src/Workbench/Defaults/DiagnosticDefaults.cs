@@ -255,6 +255,10 @@ namespace EVRALIX.Workbench.Defaults {
 								if(attrs != null) {
 									var attr = attrs.FindAttibuteByName(name);
 									if(attr != null) {
+										if(stringBuf.Length > 0) {
+											ret.Add(stringBuf.ToString());
+											stringBuf.Clear();
+										}
 										foreach(var o in GetObjectListForAttribute(attr))
 											ret.Add(o);
 									}
@@ -296,7 +300,7 @@ namespace EVRALIX.Workbench.Defaults {
 					int end = formatString.IndexOf('}', start);
 					if(end >= 0) {
 						if(x < start)
-							result.Append(formatString.Substring(x, start - x));
+							result.Append(formatString.Substring(x, start - x).Replace("{", "{{").Replace("}", "}}"));
 						int nameLen = end - start;
 						if(nameLen > 1) {
 							var name = formatString.Substring(start + 1, end - start - 1);
@@ -324,12 +328,12 @@ namespace EVRALIX.Workbench.Defaults {
 						x = end;
 					}
 					else {
-						result.Append(formatString.Substring(x));
+						result.Append(formatString.Substring(x).Replace("{", "{{").Replace("}", "}}"));
 						break;
 					}
 				}
 				else {
-					result.Append(formatString.Substring(x));
+					result.Append(formatString.Substring(x).Replace("{", "{{").Replace("}", "}}"));
 					break;
 				}
 			}
