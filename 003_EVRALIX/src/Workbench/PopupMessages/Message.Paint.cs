@@ -138,10 +138,10 @@ public partial class Message
         float iconVertPad = 0f;
         // Text shorter than the icon is centred against it. For example, icon 24 and text 14 give
         // a pad of 5 above the text, and the block becomes 24 high.
-        if (_messageIcon != MessageIcon.None && textHeight < iconH)
+        if (_messageIcon != MessageIcon.None && textHeight < iconW)
         {
-            iconVertPad = (iconH - textHeight) / 2f;
-            textHeight = iconH;
+            iconVertPad = (iconW - textHeight) / 2f;
+            textHeight = iconW;
         }
 
         float messageAreaHeight = textHeight + 6 * scale;
