@@ -86,14 +86,14 @@ public partial class Message
         writer.WriteElementString("CaptionBackgroundColor", ColorToArgb(_captionBackgroundColor).ToString());
         writer.WriteElementString("CaptionJustification", _captionJustification.ToXmlString());
         writer.WriteElementString("CaptionFontName", _captionFontName);
-        writer.WriteElementString("CaptionFontSize", _captionFontSize.ToString());
+        writer.WriteElementString("CaptionFontSize", XmlConvert.ToString(_captionFontSize));
 
         writer.WriteElementString("MessageText", _messageText);
         writer.WriteElementString("MessageTextColor", ColorToArgb(_messageTextColor).ToString());
         writer.WriteElementString("MessageBackgroundColor", ColorToArgb(_messageBackgroundColor).ToString());
         writer.WriteElementString("MessageJustification", _messageJustification.ToXmlString());
         writer.WriteElementString("MessageFontName", _messageFontName);
-        writer.WriteElementString("MessageFontSize", _messageFontSize.ToString());
+        writer.WriteElementString("MessageFontSize", XmlConvert.ToString(_messageFontSize));
 
         writer.WriteElementString("Icon", _messageIcon.ToXmlString());
         writer.WriteElementString("IconFile", _iconFile);
