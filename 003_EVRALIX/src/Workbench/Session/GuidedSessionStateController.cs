@@ -24,6 +24,7 @@ namespace EVRALIX.Workbench.Session
                 if (_sessionState == value) return;
 
                 _sessionState = value;
+                OnSessionStateChanged(EventArgs.Empty);
             }
         }
     }
