@@ -31,7 +31,7 @@ public enum SessionReportTestResults
     /// Value indicating that all tests results are to be included
     /// in the session report.
     /// </summary>
-    [StringValue("DisplayNone"), DisplayValue("Display All Test Results")]
+    [StringValue("DisplayAll"), DisplayValue("Display All Test Results")]
     DisplayAll
 }
 #endif
