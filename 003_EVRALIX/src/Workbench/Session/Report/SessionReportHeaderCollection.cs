@@ -114,6 +114,11 @@ namespace EVRALIX.Workbench.Session.Report
         /// </summary>
         public void FillWithDefaultHeaders()
         {
+            foreach (var e in _list)
+            {
+                e.UpdateStateChanged -= Header_UpdateStateChanged;
+                e.Dispose();
+            }
             _list.Clear();
             _list.Add(new SessionHeaderOption("UUTModel", true, "Part Number", "Design", ""));
             _list.Add(new SessionHeaderOption("UUTVersion", true, "Version", "Design", ""));
@@ -126,6 +131,10 @@ namespace EVRALIX.Workbench.Session.Report
             _list.Add(new SessionHeaderOption("Custom1", false, "Custom1", "Design", ""));
             _list.Add(new SessionHeaderOption("Custom2", false, "Custom2", "Design", ""));
             _list.Add(new SessionHeaderOption("Custom3", false, "Custom3", "Design", ""));
+            foreach (var e in _list)
+            {
+                e.UpdateStateChanged += Header_UpdateStateChanged;
+            }
         }
 
         public void Add(SessionHeaderOption header)
@@ -199,7 +208,7 @@ namespace EVRALIX.Workbench.Session.Report
         {
             if (NodeName.Equals("Header"))
             {
-                _list.Add(reader.ReadClassData<SessionHeaderOption>(NodeName));
+                Add(reader.ReadClassData<SessionHeaderOption>(NodeName));
             }
             else
             {
