@@ -355,6 +355,11 @@ namespace EVRALIX.Workbench
             writer.WriteStartElement("Procedure");
             writer.WriteElementString("ID", ID.ToString());
             writer.WriteElementString("Name", Name);
+            writer.WriteStartElement("FaultGroups");
+            foreach (FaultGroup faultGroup in FaultGroups)
+                faultGroup.WriteXml(writer);
+            writer.WriteEndElement();
+            ObjectScripts.WriteXml(writer);
             // bool.ToString writes "True" or "False".
             writer.WriteElementString("UseStrategyDefaults", _useStrategyDefaults.ToString());
             Defaults.WriteXml(writer);
