@@ -206,11 +206,10 @@ namespace EVRALIX.Project.Overlays.VectorElements
 
         internal override void GroupDragScale(SKPoint scalePoint, float xscale, float yscale, float dragx, float dragy)
         {
-            // Unlike the other shapes, the drag offsets are not added here.
-            point1 = new SKPoint((scalePoint.X + (point1.X - scalePoint.X) * xscale),
-                    (scalePoint.Y + (point1.Y - scalePoint.Y) * yscale) );
-            point2 = new SKPoint((scalePoint.X + (point2.X - scalePoint.X) * xscale),
-                    (scalePoint.Y + (point2.Y - scalePoint.Y) * yscale)  );
+            point1 = new SKPoint((dragx + scalePoint.X + (point1.X - scalePoint.X) * xscale),
+                    (dragy + scalePoint.Y + (point1.Y - scalePoint.Y) * yscale) );
+            point2 = new SKPoint((dragx + scalePoint.X + (point2.X - scalePoint.X) * xscale),
+                    (dragy + scalePoint.Y + (point2.Y - scalePoint.Y) * yscale)  );
             UpdateRequired = true;
         }
 
