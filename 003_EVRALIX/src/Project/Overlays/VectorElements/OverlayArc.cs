@@ -117,11 +117,11 @@ public sealed partial class OverlayArc : AbstractVectorElement, IDSISerializer {
 
 	/// <summary>
 	/// Scales the rectangle's top-left about scalePoint. For example, scalePoint (10,10), Left 20
-	/// and xscale 2 give left 10+(20-10)*2 = 30. The dragx and dragy values are not applied here.
+	/// and xscale 2 give left 10+(20-10)*2 = 30, then dragx and dragy are added.
 	/// </summary>
 	public override void AddScaledVectorToPath(SKPath path, SKPoint scalePoint, float xscale, float yscale, float dragx, float dragy) {
-		float left = scalePoint.X + ((rectangle.Left - scalePoint.X) * xscale);
-		float top = scalePoint.Y + ((rectangle.Top - scalePoint.Y) * yscale);
+		float left = dragx + scalePoint.X + ((rectangle.Left - scalePoint.X) * xscale);
+		float top = dragy + scalePoint.Y + ((rectangle.Top - scalePoint.Y) * yscale);
 		float width = rectangle.Width * xscale;
 		float height = rectangle.Height * yscale;
 		path.ArcTo(SKRect.Create(left, top, width, height), startAngle, sweepAngle, false);
