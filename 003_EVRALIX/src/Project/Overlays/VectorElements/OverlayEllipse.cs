@@ -136,13 +136,13 @@ namespace EVRALIX.Project.Overlays.VectorElements
             else
             if (IsEditing)
             {
-                // When editing, the first committed point becomes the fixed reference for the
-                // chosen handle or drag.
+                // When editing, the first committed point sets the fixed reference: the corner
+                // opposite the chosen handle, or the point itself for a drag.
                 if (awaitingFirstPoint)
                 {
                     if (!IsTempPoint)
                     {
-                        editPoint = spoint;
+                        editPoint = GetEditAnchor(spoint);
                         awaitingFirstPoint = false;
                     }
                 }
@@ -218,6 +218,27 @@ namespace EVRALIX.Project.Overlays.VectorElements
 
             // Invalidate runs for every point, including ignored temporary ones.
             Invalidate();
+        }
+
+        private SKPoint GetEditAnchor(SKPoint clicked)
+        {
+            switch (EditType)
+            {
+                case EditType.TopLeft:
+                case EditType.Left:
+                case EditType.Top:
+                    return new SKPoint(rectangle.Right, rectangle.Bottom);
+                case EditType.TopRight:
+                case EditType.Right:
+                    return new SKPoint(rectangle.Left, rectangle.Bottom);
+                case EditType.BottomLeft:
+                case EditType.Bottom:
+                    return new SKPoint(rectangle.Right, rectangle.Top);
+                case EditType.BottomRight:
+                    return new SKPoint(rectangle.Left, rectangle.Top);
+                default:
+                    return clicked;
+            }
         }
 
         /// <summary>
