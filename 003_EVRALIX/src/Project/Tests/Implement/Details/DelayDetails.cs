@@ -64,7 +64,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
             {
                 ShowTime = ShowTimeTypeClass.ParseString(value);
             }
-            else if (name.Equals("<Ref>"))
+            else if (name.Equals("<Ref>") || name.Equals(XmlConvert.EncodeLocalName("<Ref>")))
             {
                 InterfaceType = InterfaceTypeClass.ParseString(value);
             }
@@ -110,7 +110,8 @@ namespace EVRALIX.Project.Tests.Implement.Details
             writer.WriteAttributeString("units", UnitsTypeClass.ToXmlString(Units));
             writer.WriteAttributeString("progress_bar", ProgressBar.ToString());
             writer.WriteAttributeString("show_time", ShowTimeTypeClass.ToXmlString(ShowTime));
-            writer.WriteAttributeString("<Ref>", InterfaceTypeClass.ToXmlString(this.InterfaceType));
+            // XmlWriter rejects "<Ref>" as an attribute name, so the name is written XML-encoded.
+            writer.WriteAttributeString(XmlConvert.EncodeLocalName("<Ref>"), InterfaceTypeClass.ToXmlString(this.InterfaceType));
 
             writer.WriteStartElement("Pre_Message");
             writer.WriteAttributeString("message_id", PreMessageID);
