@@ -1,3 +1,4 @@
+using System.Globalization;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using System.Xml;
@@ -35,15 +36,14 @@ namespace EVRALIX.Project.Tests.Implement.Details
         #region IXmlReaderScanAttributes Members
 
         /// <summary>
-        /// Attributes that fail to parse leave the current value unchanged. float.TryParse uses the
-        /// current culture, so the decimal separator depends on the machine.
+        /// Attributes that fail to parse leave the current value unchanged.
         /// </summary>
         public override void ScanAttributes(string name, string value)
         {
             if (name.Equals("delay_time") || name.Equals("deley_time"))
             {
                 float v = 0.0F;
-                if (float.TryParse(value, out v))
+                if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) || float.TryParse(value, out v))
                 {
                     DelayTime = v;
                 }
@@ -106,7 +106,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
         {
             // <Delay_Details deley_time="0" units="seconds" progress_bar="true" show_time="elapsed"/>
             writer.WriteStartElement("Delay_Details");
-            writer.WriteAttributeString("deley_time", DelayTime.ToString());
+            writer.WriteAttributeString("deley_time", DelayTime.ToString(CultureInfo.InvariantCulture));
             writer.WriteAttributeString("units", UnitsTypeClass.ToXmlString(Units));
             writer.WriteAttributeString("progress_bar", ProgressBar.ToString());
             writer.WriteAttributeString("show_time", ShowTimeTypeClass.ToXmlString(ShowTime));
