@@ -87,7 +87,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
                         else if (an.Equals("size"))
                         {
                             float fSize = 0f;
-                            if (float.TryParse(av, out fSize))
+                            if (float.TryParse(av, NumberStyles.Float, CultureInfo.InvariantCulture, out fSize) || float.TryParse(av, out fSize))
                             {
                                 this.FontSize = fSize;
                             }
@@ -129,7 +129,7 @@ namespace EVRALIX.Project.Tests.Implement.Details
             writer.WriteAttributeString("justification", this.Justification.ToXmlString());
             writer.WriteStartElement($"{NodeName}_Text");
             writer.WriteAttributeString("font", this.FontName);
-            writer.WriteAttributeString("size", this.FontSize.ToString());
+            writer.WriteAttributeString("size", this.FontSize.ToString(CultureInfo.InvariantCulture));
             writer.WriteAttributeString("color", string.Format("0x{0:X}", this.TextColor.ToUInt32()));
             writer.WriteValue(this.Text);
             writer.WriteEndElement();
