@@ -79,7 +79,7 @@ namespace EVRALIX.Project.Tests.Implement
                 ConditionMatch cm = new ConditionMatch(ct, reader.ReadIntNodeValue(NodeName));
                 this.ConditionIDs.Add(cm);
             }
-            else if (NodeName.Equals("Operation"))
+            else if (NodeName.Equals("Operation") || NodeName.Equals("Opeartion"))
             {
                 Operation? op = reader.ReadClassData<Operation>(NodeName);
                 if (op != null) this.Operations.Add(op);
