@@ -428,7 +428,7 @@ namespace EVRALIX.Project
                 if (_isDynamicProcedure == value)
                     return;
 
-                _isDynamicProcedure = true;
+                _isDynamicProcedure = value;
                 UpdateRequired = true;
             }
         }
@@ -2765,6 +2765,7 @@ namespace EVRALIX.Project
         /// </summary>
         public void ReadEmbeddedFormat(ProjectReader reader)
         {
+            object callerContext = reader.Context;
             reader.Context = this;
 
             // Version
@@ -2800,7 +2801,7 @@ namespace EVRALIX.Project
             ReadEmbeddedSortedIIDListFormat(reader, FailureModes);
             AggregateFailRate = reader.ReadDouble();
             UpdateFailureReferences();
-            WorkbenchDiagnostic diagnostic = reader.Context as WorkbenchDiagnostic ?? throw new Exception("Embedded format reader context is not WorkbenchDiagnostic.");
+            WorkbenchDiagnostic diagnostic = callerContext as WorkbenchDiagnostic ?? throw new Exception("Embedded format reader context is not WorkbenchDiagnostic.");
             reader.ReadEmbeddedClassData(diagnostic.FaultGroups);
             reader.ReadEmbeddedClassData(Tests);
             reader.ReadEmbeddedClassData(TestGroups);
@@ -3478,7 +3479,7 @@ namespace EVRALIX.Project
             }
             if (ColorLabels != null && ColorLabels.HasData)
             {
-                ColorLabels.WriteXml(writer, "ColorLables");
+                ColorLabels.WriteXml(writer, "ColorLabels");
             }
             foreach (Item item in Items)
             {
@@ -4776,7 +4777,7 @@ namespace EVRALIX.Project
         }
         public void SaveEmbeddedFormat(Uri uri, bool overwritePrompt, bool saveBackup, WorkbenchDiagnostic diagnostic, Window owner = null)
         {
-            EmbeddedFilename = uri.AbsoluteUri;
+            EmbeddedFilename = uri.LocalPath;
             SaveEmbeddedFormat(overwritePrompt, saveBackup, diagnostic, owner);
         }
         /// <summary>
@@ -5086,7 +5087,7 @@ namespace EVRALIX.Project
         #region Serialized Load
         public static ProjectData Load(Uri uri)
         {
-            return Load(uri.AbsoluteUri);
+            return Load(uri.LocalPath);
         }
 
         /// <summary>
