@@ -423,15 +423,14 @@ namespace EVRALIX.Project.Views
 
             var subCollection = GetSubList(view.Parent);
 
-            // The last sibling cannot move down. Example: with 3 siblings, position 2 returns
+            // The last sibling cannot move down. Example: with 3 siblings, index 2 returns
             // here.
-            if (view.SortPosition == subCollection.Count - 1) {
+            var subPos = subCollection.IndexOf(view);
+            if (subPos < 0 || subPos == subCollection.Count - 1) {
                 return;
             }
-
-            var subPos = view.SortPosition;
-            subCollection[subPos + 1].SortPosition--;
-            subCollection[subPos].SortPosition++;
+            var next = subCollection[subPos + 1];
+            (next.SortPosition, view.SortPosition) = (view.SortPosition, next.SortPosition);
 
             Sort();
             OnCollectionChanged(EventArgs.Empty);
