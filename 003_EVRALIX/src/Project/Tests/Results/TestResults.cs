@@ -536,6 +536,7 @@ public class TestResults : IXmlReader, IEnumerable<TestResult>,
                     test_results.RemoveAt(index);
                 }
             }
+            test_results.SortByTestID();
         }
         return test_results;
 }
