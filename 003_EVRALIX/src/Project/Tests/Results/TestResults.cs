@@ -451,7 +451,7 @@ public class TestResults : IXmlReader, IEnumerable<TestResult>,
     //
     public static TestResults? LoadXML(ProjectData design, Uri URI)
     {
-        return LoadXML(design, URI.AbsolutePath);
+        return LoadXML(design, URI.LocalPath);
     }
     public static TestResults? LoadXML(ProjectData design, string filename)
     {
