@@ -412,7 +412,7 @@ namespace EVRALIX.Workbench.Session
                                     continue;
                                 }
                                 double testProb = 0;
-                                bestStep?.GetStepProbability(results, _design, ref testProb);
+                                cStep.GetStepProbability(results, _design, ref testProb);
                                 if (testProb > bestProbability)
                                 {
                                     bestDiagnosis = p;
@@ -1757,7 +1757,7 @@ namespace EVRALIX.Workbench.Session
         {
             if (URI != null && URI.IsFile && System.IO.File.Exists(URI.LocalPath))
             {
-                string rootPath = System.IO.Path.GetDirectoryName(URI.AbsolutePath) ?? string.Empty;
+                string rootPath = System.IO.Path.GetDirectoryName(URI.LocalPath) ?? string.Empty;
                 return LoadXML(diagnostic, URI.LocalPath, TopLevelOnly, rootPath, true);
             }
             return null;
@@ -1796,6 +1796,11 @@ namespace EVRALIX.Workbench.Session
             // parse. Creating it with the diagnostic sets Design, which Import requires before any
             // TestResults node.
             WorkbenchSession? Session = new WorkbenchSession(diagnostic, null, true);
+            if (onlyGuid)
+            {
+                // In only-Guid mode the Guid must come from the file, so it starts empty.
+                Session.WorkbenchGuid = Guid.Empty;
+            }
             try
             {
                 if (System.IO.File.Exists(filename))
@@ -1933,8 +1938,8 @@ namespace EVRALIX.Workbench.Session
             this.RootPath = reader.Parameters[2]?.ToString() ?? string.Empty;
 
             // new Guid throws on a null or malformed value. The catch then leaves WorkbenchGuid at
-            // whatever it held before reading; in LoadXML that is the diagnostic's Guid set by the
-            // Diagnostic setter.
+            // whatever it held before reading; in LoadXML that is empty in only-Guid mode, and
+            // otherwise the diagnostic's Guid set by the Diagnostic setter.
             try
             {
                 string? val = reader.GetAttribute("Guid");
@@ -4009,7 +4014,8 @@ namespace EVRALIX.Workbench.Session
             // stop the view from updating.
             try
             {
-                allSuspectedFailures = diagnosis.SuspectedFailures;
+                // This local shadows the field so the session's aggregate is left untouched.
+                SuspectedFailures allSuspectedFailures = diagnosis.SuspectedFailures;
                 _ = allSuspectedFailures.RepairItems;
                 foreach (RootFailure rFail in allSuspectedFailures.SuspectedFailureModes)
                 {
