@@ -54,7 +54,7 @@ namespace EVRALIX.Workbench
 		private DiagMLVersion _version;
 		private bool _updateRequired;
 		private bool _useMatchingUutInResults;
-		private int _defaultTcpPort;
+		private int _defaultTcpPort = 17650;
 
 		private ProjectData design;
 		private ProjectItem parentItem;
@@ -74,7 +74,7 @@ namespace EVRALIX.Workbench
 		private readonly EmbeddedDiagnosticConfiguration _embeddedConfiguration = new EmbeddedDiagnosticConfiguration();
 		private string _dynamicReasonerFile = string.Empty;
 		private readonly SessionOptions _sessionOptions = new SessionOptions();
-		private string _defaultIPAddress = string.Empty;
+		private string _defaultIPAddress = "localhost";
 		private WorkbenchConfiguration configuration = new WorkbenchConfiguration();
 
 		#region Events
@@ -458,7 +458,7 @@ namespace EVRALIX.Workbench
 			{
 				diagnosticDirectory = value;
 				if (parentItem != null)
-					parentItem.SubDirectory = value.Replace(RootPath, "");
+					parentItem.SubDirectory = string.IsNullOrEmpty(RootPath) ? value : value.Replace(RootPath, "");
 			}
 		}
 
@@ -1122,7 +1122,7 @@ namespace EVRALIX.Workbench
 		{
 			if (URI != null && URI.IsFile && File.Exists(URI.LocalPath))
 			{
-				string rootPath = Path.GetDirectoryName(URI.AbsolutePath) ?? string.Empty;
+				string rootPath = Path.GetDirectoryName(URI.LocalPath) ?? string.Empty;
 				return LoadXML(URI.LocalPath, TopLevelOnly, rootPath, product, version);
 			}
 
@@ -1265,7 +1265,7 @@ namespace EVRALIX.Workbench
 		/// </summary>
 		private static void AdjustRecentFileList(string Filename)
 		{
-			int lostPosition = 0;
+			int lostPosition = RecentFileCount;
 			for (int i = 1; i <= RecentFileCount; i++)
 			{
 				string filename = AppSettings.ReadWorkbenchKey("RecentFiles", string.Format("DiagnosticFile{0}", i), "");
