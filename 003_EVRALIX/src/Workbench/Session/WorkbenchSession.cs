@@ -1856,9 +1856,9 @@ namespace EVRALIX.Workbench.Session
         /// <param name="filename">The session filename</param>
         private static void AdjustRecentFileList(string filename)
         {
-            int FileIndex = 0;
-            // FileIndex is the 1-based slot already holding this file, or 0 if none of the four
-            // slots holds it.
+            int FileIndex = RecentFileCount;
+            // FileIndex is the 1-based slot already holding this file, or the last slot if none of
+            // the four slots holds it, so the others all move down.
             for (int i = 1; i <= RecentFileCount; i++)
             {
                 if (AppSettings.ReadWorkbenchKey("RecentFiles",
