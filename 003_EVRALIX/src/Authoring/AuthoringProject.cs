@@ -453,9 +453,9 @@ public sealed class AuthoringProject : IDSISerializer, IXmlReader, IXmlReaderPre
             return;
         }
 
-        // A value of 0 means the file is not in the list. Entries are DiagnosticFile1 to
-        // DiagnosticFile4, with 1 the most recent.
-        int matchingRow = 0;
+        // The last row means the file is not in the list, so every other entry moves down.
+        // Entries are DiagnosticFile1 to DiagnosticFile4, with 1 the most recent.
+        int matchingRow = RecentFileCount;
         for (int i = 1; i <= RecentFileCount; i++)
         {
             if (EVRALIX.Settings.AppSettings.ReadWorkbenchKey("RecentFiles", string.Format("DiagnosticFile{0}", i), "") == Filename)
