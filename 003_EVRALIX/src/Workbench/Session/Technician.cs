@@ -43,12 +43,19 @@ public class Technician : IXmlReader, IDSISerializer
     /// </summary>
     public Technician Clone()
     {
-        // NameDetails is assigned by reference, so the clone and the original share one
-        // ContactNameDetails object.
+        // NameDetails is copied into a new ContactNameDetails object, so the clone and the
+        // original do not share one.
         return new Technician
         {
             ID = this.ID,
-            NameDetails = this.NameDetails,
+            NameDetails = new ContactNameDetails()
+            {
+                Title = this.NameDetails.Title,
+                First = this.NameDetails.First,
+                Middle = this.NameDetails.Middle,
+                Last = this.NameDetails.Last,
+                Suffix = this.NameDetails.Suffix
+            },
             Position = this.Position,
         };
     }
@@ -71,8 +78,7 @@ public class Technician : IXmlReader, IDSISerializer
         }
         else if (NodeName.Equals("ContactNameDetails"))
         {
-            // Fills the existing NameDetails in place, keeping any reference held by a clone in
-            // step.
+            // Fills the existing NameDetails in place.
             reader.ReadObjectData<ContactNameDetails>(this.NameDetails, NodeName);
         }
         else if (NodeName.Equals("Position"))
