@@ -451,7 +451,7 @@ public sealed class ProjectBanner : IDSISerializer, IDisposable, IXmlReaderPrePr
             if (_description.Trim().Length > 0)
             {
                 writer.WriteElementString("Description", _description);
-                writer.WriteElementString("FontSize", _fontSize.ToString());
+                writer.WriteElementString("FontSize", XmlConvert.ToString(_fontSize));
             }
             if (!string.IsNullOrEmpty(_imageFilename))
             {
