@@ -164,8 +164,8 @@ namespace EVRALIX.Project.Scripting
         public ObjectScript this[int index] => objectScripts[index];
 
         /// <summary>
-        /// A change in any subscribed script marks the whole collection as needing an update. Only
-        /// scripts passed to Insert are subscribed here.
+        /// A change in any subscribed script marks the whole collection as needing an update. Scripts
+        /// passed to Add, Insert and Import are subscribed here.
         /// </summary>
         private void Item_UpdateStateChanged(object sender, EventArgs e)
         {
@@ -181,7 +181,10 @@ namespace EVRALIX.Project.Scripting
             // XML order with no sorting and no duplicate check.
             if (NodeName.Equals("ObjectScript"))
             {
-                objectScripts.Add(reader.ReadClassData<ObjectScript>(NodeName));
+                ObjectScript objectScript = reader.ReadClassData<ObjectScript>(NodeName);
+                objectScripts.Add(objectScript);
+                if (objectScript != null)
+                    objectScript.UpdateStateChanged += new EventHandler(Item_UpdateStateChanged);
             }
             else
             {
@@ -271,6 +274,7 @@ namespace EVRALIX.Project.Scripting
                 objectScripts.Insert(bottom, objectScript);
                 ScriptedObjects.Add(objectScript);
             }
+            objectScript.UpdateStateChanged += new EventHandler(Item_UpdateStateChanged);
 
             OnCollectionChanged(EventArgs.Empty);
 
@@ -341,7 +345,7 @@ namespace EVRALIX.Project.Scripting
         }
 
         /// <summary>
-        /// Puts the script at the given index without checking ID order. Unlike Add, it subscribes
+        /// Puts the script at the given index without checking ID order. Like Add, it subscribes
         /// to the script's updates.
         /// </summary>
         public void Insert(int index, ObjectScript objectScript)
