@@ -835,6 +835,8 @@ namespace EVRALIX.Project
                 await dialog.ShowDialog(owner);
             }
 
+            try
+            {
             if (confirmed && !string.IsNullOrWhiteSpace(Filename))
             {
                 // Backup file
@@ -875,6 +877,11 @@ namespace EVRALIX.Project
                     writer.WriteObject(this);
                     fs.Close();
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                ErrorMessages.ErrorMessage(ex, "Error - File Save Error for Diagnostic Project");
             }
         }
         public async Task<bool> SaveAsXML(Window owner)
