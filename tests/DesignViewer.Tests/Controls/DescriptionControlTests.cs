@@ -27,4 +27,17 @@ public class DescriptionControlTests
         Assert.Equal("Replace the pump fuse.", control.FindControl<TextControlViewer>("textControlViewer")!.Text);
         Assert.True(FrameProbe.CountNonWhite(frame, new PixelRect(0, 0, 300, 40)) > 50);
     }
+
+    [AvaloniaFact]
+    public void Without_a_description_source_the_default_text_replaces_the_old_one()
+    {
+        DescriptionControl control = new DescriptionControl();
+        Window window = new Window { Width = 400, Height = 200, Content = control };
+        window.Show();
+        control.SetText("Old procedure text.");
+
+        control.SetSource(null, null, "Check the valve seal.", false);
+
+        Assert.Equal("Check the valve seal.", control.FindControl<TextControlViewer>("textControlViewer")!.Text);
+    }
 }
