@@ -6,7 +6,9 @@ using EVRALIX.Project.Design.ports;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Tests.Implement;
 using EVRALIX.Project.Tests.Implement.Details;
+using EVRALIX.Project.Types;
 using EVRALIX.Xml;
+using SkiaSharp;
 using Xunit;
 
 namespace DesignViewer.Tests.Project;
@@ -128,6 +130,17 @@ public class ProjectDataTests
 
         Assert.Equal(PortType.Output, Assert.Single(back.Items.Find(1001).Ports).PortType);
         Assert.Equal(PortType.Input, Assert.Single(back.Items.Find(1002).Ports).PortType);
+    }
+
+    [Fact]
+    public void ExportedXmlKeepsTheColorLabels()
+    {
+        ProjectData design = LoadSample();
+        design.ColorLabels.Net_Labels.Add(new ColorLabel(SKColors.Blue, "Water", ColorLabelType.Standard));
+
+        ProjectData back = ExportAndLoad(design);
+
+        Assert.Contains(back.ColorLabels.Net_Labels, l => l.Label == "Water");
     }
 
     [Theory]

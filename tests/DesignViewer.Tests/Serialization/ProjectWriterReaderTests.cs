@@ -1,5 +1,7 @@
 using System.Text;
+using EVRALIX.Project;
 using EVRALIX.Project.Info;
+using EVRALIX.Project.References;
 using EVRALIX.Project.Types;
 using EVRALIX.Serialization;
 using SkiaSharp;
@@ -81,5 +83,44 @@ public class ProjectWriterReaderTests
 
         var truncated = new MemoryStream(stream.ToArray()[..^3]);
         Assert.Throws<EndOfStreamException>(() => new ProjectReader(truncated).ReadObject<ColorLabel>());
+    }
+
+    [Fact]
+    public void ProjectItemsAndTheirSubItemsReadBack()
+    {
+        var items = new ProjectItemCollection();
+        ProjectItem pump = ProjectItem.NewProjectItem(1, "Pump", null, null);
+        items.Add(pump);
+        pump.SubItems.Add(ProjectItem.NewProjectItem(2, "Valve", pump, null));
+        var stream = new MemoryStream();
+        var writer = new ProjectWriter(stream, Encoding.UTF8);
+        items.Write(writer);
+        writer.Flush();
+
+        stream.Position = 0;
+        var back = new ProjectItemCollection();
+        back.Read(new ProjectReader(stream));
+
+        Assert.Equal("Pump", Assert.Single(back.Cast<ProjectItem>()).Name);
+        Assert.Equal("Valve", Assert.Single(back[0].SubItems.Cast<ProjectItem>()).Name);
+    }
+
+    [Fact]
+    public void DocumentReferenceReadsBackWithItsDesignLinks()
+    {
+        var document = new DocumentReference(1, false, "manual.pdf", "Manual", "pdf");
+        document.AddDesignReference(null, "Intro", "3", false);
+        var stream = new MemoryStream();
+        var writer = new ProjectWriter(stream, Encoding.UTF8);
+        writer.WriteObject(document);
+        writer.Flush();
+
+        stream.Position = 0;
+        DocumentReference back = new ProjectReader(stream).ReadObject<DocumentReference>();
+
+        Assert.Equal("Manual", back.Name);
+        DesignReference link = Assert.Single(back.Cast<DesignReference>());
+        Assert.Equal(("Intro", "3"), (link.ReferenceName, link.PageTopic));
+        Assert.Equal(stream.Length, stream.Position);
     }
 }
