@@ -4647,8 +4647,8 @@ namespace EVRALIX.Project
         }
         /// <summary>
         /// This is async void, so control returns to the caller at the first await. When the
-        /// overwrite prompt is shown, the file is written only after the dialog closes, and
-        /// exceptions thrown here do not reach the caller.
+        /// overwrite prompt is shown, the file is written only after the dialog closes. A file
+        /// error is reported here, since exceptions thrown here would not reach the caller.
         /// </summary>
         public async void Save(bool overwritePrompt, bool saveBackup, Window owner = null)
         {
@@ -4702,6 +4702,8 @@ namespace EVRALIX.Project
                 await dialog.ShowDialog(owner);
             }
 
+            try
+            {
             if (confirmed && !string.IsNullOrWhiteSpace(Filename))
             {
                 if (File.Exists(Filename))
@@ -4769,6 +4771,11 @@ namespace EVRALIX.Project
 
                 }
             }
+            }
+            catch (Exception ex)
+            {
+                ErrorMessages.ErrorMessage(ex, "Error - File Save Error");
+            }
         }
         public void SaveEmbeddedFormat(string filename, bool overwritePrompt, bool saveBackup, WorkbenchDiagnostic diagnostic, Window owner = null)
         {
@@ -4835,6 +4842,8 @@ namespace EVRALIX.Project
                 await dialog.ShowDialog(owner);
             }
 
+            try
+            {
             if (confirmed && !string.IsNullOrWhiteSpace(EmbeddedFilename))
             {
                 if (File.Exists(EmbeddedFilename))
@@ -4900,6 +4909,11 @@ namespace EVRALIX.Project
                 {
 
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                ErrorMessages.ErrorMessage(ex, "Error - File Save Error");
             }
         }
         #endregion
