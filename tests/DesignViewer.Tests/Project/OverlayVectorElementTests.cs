@@ -1,0 +1,91 @@
+using System.Globalization;
+using System.Xml;
+using Avalonia.Headless.XUnit;
+using EVRALIX.Draw;
+using EVRALIX.Project.Design;
+using EVRALIX.Project.Overlays;
+using EVRALIX.Project.Overlays.VectorElements;
+using EVRALIX.Xml;
+using SkiaSharp;
+using Xunit;
+
+namespace DesignViewer.Tests.Project;
+
+public class OverlayVectorElementTests
+{
+    [AvaloniaFact]
+    public void GroupDragMovesBezierCurveAndLine()
+    {
+        AbstractVectorElement[] elements =
+        [
+            new OverlayCubicBezier(new SKPoint(0, 0), new SKPoint(10, 20), new SKPoint(20, 20), new SKPoint(30, 0)),
+            new OverlayCurve([new SKPoint(0, 0), new SKPoint(10, 20), new SKPoint(30, 0)], 0.5f),
+            new OverlayLine(new SKPoint(0, 0), new SKPoint(30, 10)),
+        ];
+        foreach (var element in elements)
+        {
+            var vector = new OverlayVector();
+            vector.AddElement(element, false);
+            vector.UpdatePath();
+            SKRect before = vector.Path.Bounds;
+
+            vector.GroupDragScale(new SKPoint(0, 0), 1, 1, 100, 50);
+
+            Assert.Equal(before.Left + 100, vector.Path.Bounds.Left, 3);
+            Assert.Equal(before.Top + 50, vector.Path.Bounds.Top, 3);
+        }
+    }
+
+    [AvaloniaFact]
+    public void PolygonGoesOnAfterCloseWithOnePoint()
+    {
+        var scale = new Scale(1, 1);
+        var polygon = new OverlayPolygon();
+        polygon.BeginCreating();
+        polygon.AddPoint(new SKPoint(10, 10), false, scale);
+        polygon.AddPoint(new SKPoint(20, 20), true, scale);
+        polygon.Close(SegmentType.Line);
+
+        polygon.AddPoint(new SKPoint(30, 10), false, scale);
+        polygon.AddPoint(new SKPoint(20, 30), false, scale);
+
+        Assert.Equal([new SKPoint(10, 10), new SKPoint(30, 10), new SKPoint(20, 30)], polygon.Points);
+    }
+
+    [AvaloniaFact]
+    public void PathIsScaledThenMovedByTheOffset()
+    {
+        using var bitmap = new SKBitmap(100, 100);
+        using (var canvas = new SKCanvas(bitmap))
+        {
+            canvas.Clear(SKColors.White);
+            new OverlayRectangle(SKRect.Create(5, 5, 10, 10)).PaintPath(canvas, new Scale(2, 2), new Avalonia.Point(10, 10));
+        }
+
+        // 5 * 2 + 10: the outline's left edge is at 20, not at (5 + 10) * 2 = 30.
+        int left = Enumerable.Range(0, 100).First(x => bitmap.GetPixel(x, 30) != SKColors.White);
+        Assert.InRange(left, 17, 22);
+    }
+
+    [AvaloniaTheory]
+    [InlineData("1.5", "10.25")]
+    [InlineData("1,5", "10,25")]
+    public void ArcReadsDecimalPointAndOwnCultureUnderDecimalComma(string x, string width)
+    {
+        CultureInfo saved = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            string xml = $"<Arc X=\"{x}\" Y=\"2\" Width=\"{width}\" Height=\"4\" StartAngle=\"0\" SweepAngle=\"90\" />";
+            using var reader = new MlReader(XmlReader.Create(new StringReader(xml)));
+
+            var arc = new OverlayArc(reader, "Arc");
+
+            Assert.Equal(SKRect.Create(1.5f, 2, 10.25f, 4), arc.Rectangle);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = saved;
+        }
+    }
+}
