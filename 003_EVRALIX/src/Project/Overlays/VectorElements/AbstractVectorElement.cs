@@ -363,6 +363,30 @@ namespace EVRALIX.Project.Overlays.VectorElements
 			}
 			return false;
     }
+    /// <summary>
+    /// The fixed corner for an edit of the chosen handle: the corner opposite it, or the clicked
+    /// point for a drag.
+    /// </summary>
+    protected SKPoint GetEditAnchorForRectangle(SKRect rectangle, SKPoint clicked)
+		{
+			switch (EditType)
+			{
+				case EditType.TopLeft:
+				case EditType.Left:
+				case EditType.Top:
+					return new SKPoint(rectangle.Right, rectangle.Bottom);
+				case EditType.TopRight:
+				case EditType.Right:
+					return new SKPoint(rectangle.Left, rectangle.Bottom);
+				case EditType.BottomLeft:
+				case EditType.Bottom:
+					return new SKPoint(rectangle.Right, rectangle.Top);
+				case EditType.BottomRight:
+					return new SKPoint(rectangle.Left, rectangle.Top);
+				default:
+					return clicked;
+			}
+    }
     protected void SetEditTypeForRectangleByPoint(SKRect rectangle, SKPoint p, Scale scale)
 		{
 			// While dragging, the handle is kept and only the pointer position is recorded, in

@@ -142,7 +142,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
                 {
                     if (!IsTempPoint)
                     {
-                        editPoint = GetEditAnchor(spoint);
+                        editPoint = GetEditAnchorForRectangle(rectangle, spoint);
                         awaitingFirstPoint = false;
                     }
                 }
@@ -218,27 +218,6 @@ namespace EVRALIX.Project.Overlays.VectorElements
 
             // Invalidate runs for every point, including ignored temporary ones.
             Invalidate();
-        }
-
-        private SKPoint GetEditAnchor(SKPoint clicked)
-        {
-            switch (EditType)
-            {
-                case EditType.TopLeft:
-                case EditType.Left:
-                case EditType.Top:
-                    return new SKPoint(rectangle.Right, rectangle.Bottom);
-                case EditType.TopRight:
-                case EditType.Right:
-                    return new SKPoint(rectangle.Left, rectangle.Bottom);
-                case EditType.BottomLeft:
-                case EditType.Bottom:
-                    return new SKPoint(rectangle.Right, rectangle.Top);
-                case EditType.BottomRight:
-                    return new SKPoint(rectangle.Left, rectangle.Top);
-                default:
-                    return clicked;
-            }
         }
 
         /// <summary>

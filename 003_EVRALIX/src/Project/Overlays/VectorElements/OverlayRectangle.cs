@@ -130,7 +130,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
 				{
 					if (!IsTempPoint)
 					{
-						this.editPoint = GetEditAnchor(temppoint);
+						this.editPoint = GetEditAnchorForRectangle(rectangle, temppoint);
 						awaitingFirstPoint = false;
 					}
 				}
@@ -175,27 +175,6 @@ namespace EVRALIX.Project.Overlays.VectorElements
 				}
 			}
 			Invalidate();
-		}
-
-		private SKPoint GetEditAnchor(SKPoint clicked)
-		{
-			switch (EditType)
-			{
-				case EditType.TopLeft:
-				case EditType.Left:
-				case EditType.Top:
-					return new SKPoint(rectangle.Right, rectangle.Bottom);
-				case EditType.TopRight:
-				case EditType.Right:
-					return new SKPoint(rectangle.Left, rectangle.Bottom);
-				case EditType.BottomLeft:
-				case EditType.Bottom:
-					return new SKPoint(rectangle.Right, rectangle.Top);
-				case EditType.BottomRight:
-					return new SKPoint(rectangle.Left, rectangle.Top);
-				default:
-					return clicked;
-			}
 		}
 
 		/// <summary>
