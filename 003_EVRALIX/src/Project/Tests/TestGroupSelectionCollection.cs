@@ -375,7 +375,7 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
             TestGroupSelection testGroupSelection = reader.ReadClassData<TestGroupSelection>(NodeName);
             if (testGroupSelection != null)
             {
-                InsertSorted(testGroupSelection);
+                Add(testGroupSelection);
             }
         }
         else
@@ -384,35 +384,6 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
         }
 
         return true;
-    }
-
-    private void InsertSorted(TestGroupSelection testGroupSelection)
-    {
-        int testGroupID = testGroupSelection.TestGroupID;
-        int i = 0;
-        int num;
-        int count = _list.Count;
-        while (i < count)
-        {
-            num = i + (count - i) / 2;
-            if (_list[num].TestGroupID < testGroupID)
-            {
-                i = num + 1;
-            }
-            else
-            {
-                count = num;
-            }
-        }
-
-        if (i < _list.Count && _list[i].TestGroupID == testGroupID)
-        {
-            _list[i].Selected = testGroupSelection.Selected;
-            return;
-        }
-
-        _list.Insert(i, testGroupSelection);
-        testGroupSelection.SelectedChanged += TestGroupSelection_SelectedChanged;
     }
 
     public void WriteXml(XmlWriter writer)

@@ -40,14 +40,7 @@ namespace EVRALIX.Workbench.Customer
         {
             return new Contact()
             {
-                NameDetails = new ContactNameDetails()
-                {
-                    Title = NameDetails.Title,
-                    First = NameDetails.First,
-                    Middle = NameDetails.Middle,
-                    Last = NameDetails.Last,
-                    Suffix = NameDetails.Suffix
-                },
+                NameDetails = NameDetails.Clone(),
                 IsPrimaryContact = IsPrimaryContact,
                 EmailAddress = EmailAddress,
                 PhoneNumber = PhoneNumber,
@@ -133,6 +126,13 @@ namespace EVRALIX.Workbench.Customer
             Middle = string.Empty;
             Last = string.Empty;
             Suffix = string.Empty;
+        }
+        /// <summary>
+        /// A new ContactNameDetails holding the same name parts, so the copy is not shared.
+        /// </summary>
+        public ContactNameDetails Clone()
+        {
+            return (ContactNameDetails)MemberwiseClone();
         }
         /// <summary>
         /// Joins the non-empty parts with single spaces and skips empty ones, e.g. "Dr.", "A", "",

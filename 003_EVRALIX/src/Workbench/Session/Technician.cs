@@ -48,14 +48,7 @@ public class Technician : IXmlReader, IDSISerializer
         return new Technician
         {
             ID = this.ID,
-            NameDetails = new ContactNameDetails()
-            {
-                Title = this.NameDetails.Title,
-                First = this.NameDetails.First,
-                Middle = this.NameDetails.Middle,
-                Last = this.NameDetails.Last,
-                Suffix = this.NameDetails.Suffix
-            },
+            NameDetails = this.NameDetails.Clone(),
             Position = this.Position,
         };
     }
