@@ -1,57 +1,28 @@
-using System;
 using EVRALIX.Enums;
 
 namespace EVRALIX.Project.Banners
 {
-    public static class ImageScalingExtensions
+    /// <summary>
+    /// Identifies the scaling of the image to select.
+    /// </summary>
+    public enum ImageScaling : byte
     {
         /// <summary>
-        /// Text stored in saved files; empty when the member has no StringValue attribute.
+        /// None is 0 and is the default. The two scaling modes keep the aspect ratio and fit to a
+        /// set height, and ZoomToFit also crops.
         /// </summary>
-        public static string ToXmlString(this ImageScaling val) {
+        [StringValue("None")]
+        [Description("None")]
+        None,
 
+        /// <summary> Scale the image keeping its aspect ratio to the specified height. </summary>
+        [StringValue("ScaleToFit")]
+        [Description("Scale To Fit")]
+        ScaleToFit,
 
-            System.Reflection.FieldInfo fieldInfo = val.GetType().GetField(val.ToString());
-
-            if (fieldInfo == null) return string.Empty;
-
-            StringValueAttribute[] attributes = (StringValueAttribute[])fieldInfo.GetCustomAttributes(typeof(StringValueAttribute), false);
-
-            if (attributes.Length == 0) return string.Empty;
-
-            return attributes[0].StringValue;
-        }
-
-        /// <summary>
-        /// Description attribute text for display only; it plays no part in parsing.
-        /// </summary>
-        public static string ToDescription(this ImageScaling val) {
-            System.Reflection.FieldInfo fieldInfo = val.GetType().GetField(val.ToString());
-
-            if (fieldInfo == null) return string.Empty;
-
-            DescriptionAttribute[] attributes = (DescriptionAttribute[])fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
-
-            if (attributes.Length == 0) return string.Empty;
-
-            return attributes[0].Description;
-        }
-
-    }
-    public class ImageScalingClass
-    {
-        /// <summary>
-        /// Exact match only; unknown or missing text gives None, so saved files with bad text still
-        /// load.
-        /// </summary>
-        public static ImageScaling ParseString(string val) {
-            
-            foreach (ImageScaling vl in Enum.GetValues(typeof(ImageScaling))) {
-
-                if (vl.ToXmlString().Equals(val)) return vl;
-
-            }
-            return ImageScaling.None;
-        }
+        /// <summary> Scale and crop the image keeping its aspect ratio to the specified height. </summary>
+        [StringValue("ZoomToFit")]
+        [Description("Zoom To Fit")]
+        ZoomToFit
     }
 }

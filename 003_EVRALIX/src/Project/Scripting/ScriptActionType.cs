@@ -1,70 +1,46 @@
-using System.Reflection;
+using System;
+using System.ComponentModel;
+
 using EVRALIX.Enums;
 
-namespace EVRALIX.Project.Scripting;
-
-public static class ScriptActionTypeExtensions
+namespace EVRALIX.Project.Scripting
 {
-    public static string ToXmlString(this ScriptActionType val)
-    {
-        // Undeclared numeric values have no field, so they map to an empty string.
-        FieldInfo? customAttributes = val.GetType().GetField(val.ToString());
-
-        if (customAttributes == null)
-            return string.Empty;
-
-        var attributes = (StringValueAttribute[])customAttributes.GetCustomAttributes(typeof(StringValueAttribute), false);
-        return attributes.Length == 0 ? "" : attributes[0].StringValue;
-    }
-
-    public static string ToDisplayString(this ScriptActionType val)
-    {
-        FieldInfo? customAttributes = val.GetType().GetField(val.ToString());
-
-        if (customAttributes == null)
-            return string.Empty;
-
-        var attributes = (DisplayValueAttribute[])customAttributes.GetCustomAttributes(typeof(DisplayValueAttribute), false);
-        return attributes.Length == 0 ? "" : attributes[0].DisplayValue;
-    }
-
-    public static bool IsSingleType(this ScriptActionType val)
-    {
-        // Only these two description kinds count as single; every other action type, including
-        // Unknown, returns false.
-        return val == ScriptActionType.TestDescriptionType || val == ScriptActionType.FaultGroupDescriptionType;
-    }
-}
-
-public class ScriptActionTypeClass
-{
-    public static ScriptActionType ParseXMLString(string val)
-    {
-        foreach (var tmp in Enum.GetValues(typeof(ScriptActionType)).Cast<ScriptActionType>())
-        {
-            if (tmp.ToXmlString().Equals(val))
-            {
-                return tmp;
-            }
-        }
-        // An unmatched string yields Unknown; since members lacking the attribute map to an empty
-        // string, parsing "" may return such a member first.
-        return ScriptActionType.Unknown;
-    }
-
     /// <summary>
-    /// Matches by exact, case-sensitive display text, returning the first enum member in
-    /// declaration order.
+    /// Unknown is 0, so a default value reads as Unknown. The stored keys TestDescriptionType and
+    /// FaultGroupDescriptionType name the targets listed in DescriptionReferenceType.
     /// </summary>
-    public static ScriptActionType ParseDisplayString(string val)
+    public enum ScriptActionType : int
     {
-        foreach (var tmp in Enum.GetValues(typeof(ScriptActionType)).Cast<ScriptActionType>())
-        {
-            if (tmp.ToDisplayString().Equals(val))
-            {
-                return tmp;
-            }
-        }
-        return ScriptActionType.Unknown;
+        [StringValue("Unknown")]
+        [DisplayValue("Unknown")]
+        Unknown = 0,
+        [StringValue("TestDescriptionType")]
+        [DisplayValue("Guided Troubleshouting Test Description Type")]
+        TestDescriptionType = 1,
+        [StringValue("FaultGroupDescriptionType")]
+        [DisplayValue("Guided Troubleshouting Fault Group Description Type")]
+        FaultGroupDescriptionType = 2,
+        [StringValue("Panel")]
+        [DisplayValue("Panel Reference")]
+        Panel = 3,
+        /// <summary>
+        /// The member name ViewList differs from its label, "View Layout"; the key stays
+        /// "ViewList".
+        /// </summary>
+        [StringValue("ViewList")]
+        [DisplayValue("View Layout")]
+        ViewList = 4,
+        [StringValue("ViewRule")]
+        [DisplayValue("View Rule")]
+        ViewRule = 5,
+        [StringValue("Lock")]
+        [DisplayValue("Lock Reference")]
+        Lock = 6,
+        [StringValue("Document")]
+        [DisplayValue("Document Reference")]
+        Document = 7,
+        [StringValue("Method")]
+        [DisplayValue("Method Reference")]
+        Method = 8,
     }
 }

@@ -1,96 +1,68 @@
+using System;
+
 using EVRALIX.Enums;
-using System.Reflection;
-/*
- * ExpressionOperator.cs 
- * 
- * Description:
- *      This class is used to encapsulate a set of related expressions and the 
- *      ability to evaluate values against these expressions.   This allows 
- *      for multiple values against a range, and multiple values against a set
- *      of enumerations.
- * 
-*/
+
 namespace EVRALIX.Project.Tests
 {
-
     /// <summary>
-    /// Extension methods for ExpressionOperator
+    /// NotSpecified is 0, so a default value means no operator. EVALUATE and PASS_FAIL share the
+    /// same display label, so a list built from the labels shows two identical entries; they can
+    /// only be told apart by StringValue or by their numbers.
     /// </summary>
-    public static class ExpressionOperatorClass
+    public enum ExpressionOperator : int
     {
+        [StringValue("NotSpecified")]
+        [DisplayValue("Not Specified")]
+        NotSpecified = 0,
+        [StringValue("EQ")]
+        [DisplayValue("equal")]
+        EQ = 1,
+        [StringValue("LT")]
+        [DisplayValue("less than")]
+        LT = 2,
+        [StringValue("GT")]
+        [DisplayValue("greater than")]
+        GT = 3,
+        [StringValue("LE")]
+        [DisplayValue("less than or equal to")]
+        LE = 4,
+        [StringValue("GE")]
+        [DisplayValue("greater than or equal to")]
+        GE = 5,
+        [StringValue("NE")]
+        [DisplayValue("not equal")]
+        NE = 6,
         /// <summary>
-        /// Parses an operator from its Xml string (case insensitive).
+        /// The label states that for EXISTS the value is ignored, and only the presence of the
+        /// field is checked.
         /// </summary>
-        /// <param name="svalue">string input</param>
-        /// <param name="value">parsed operator</param>
-        /// <returns>true - an operator was found</returns>
-        public static bool TryParse(string svalue, ref ExpressionOperator value)
-        {
-            // Upper-casing makes the match case insensitive, but it only succeeds where the
-            // StringValue attribute text is itself upper case.
-            string uval = svalue.ToUpper();
-            // Values are tried in declaration order and the first whose Xml string matches wins; a
-            // null svalue throws here.
-            foreach (ExpressionOperator eo in Enum.GetValues(typeof(ExpressionOperator)))
-            {
-                string name = ToXmlString(eo);
-                // An operator with no StringValue attribute maps to an empty string, so it can
-                // never match a non-empty input.
-                if (uval.Equals(name))
-                {
-                    value = eo;
-                    return true;
-                }
-            }
-            return false;
-        }
-
+        [StringValue("EXISTS")]
+        [DisplayValue("field value exists (value is ignored)")]
+        EXISTS = 7,
+        [StringValue("EVALUATE")]
+        [DisplayValue("Seperately evaluate the values of an array")]
+        EVALUATE = 8,
+        [StringValue("RANGE")]
+        [DisplayValue("Values are within specified range.")]
+        RANGE = 9,
         /// <summary>
-        /// Returns the value of the String value attribute or the string value
-        /// of the Enum value.
+        /// NOM_TOL compares against an absolute tolerance, while NOM_PER, which follows, compares
+        /// against a percentage tolerance.
         /// </summary>
-        /// <param name="value">enum value</param>
-        /// <returns>string value</returns>
-        public static string ToXmlString(this ExpressionOperator value)
-        {
-            // Gets the Attribute Instance
-            FieldInfo fieldInfo = value.GetType().GetField(value.ToString());
-            // GetField returns null for a value that is not a declared member, such as a cast
-            // integer; that case yields an empty string.
-            if (fieldInfo == null)
-                return string.Empty;
-
-            // Gets the StringValue Attributes
-            StringValueAttribute[] attribs 
-                = (StringValueAttribute[])fieldInfo.GetCustomAttributes(
-                typeof(StringValueAttribute), false);
-
-            // Return the first if there was a match.
-            return attribs.Length > 0 ? attribs[0].StringValue : "";
-
-        }
-
-        /// <summary>
-        /// This method returns the Display string for the option.
-        /// </summary>
-        /// <param name="value">enum value</param>
-        /// <returns>display value</returns>
-        public static string ToDisplayValue(this ExpressionOperator value)
-        {
-            //Get Field Info for the give Enumeration value
-            FieldInfo fieldInfo = value.GetType().GetField(value.ToString());
-            // Undeclared values and members without a DisplayValue attribute both produce an empty
-            // display string.
-            if (fieldInfo == null)
-                return string.Empty;
-
-            // Gets the Attribute Instance
-            DisplayValueAttribute[] attribs
-                = (DisplayValueAttribute[])fieldInfo.GetCustomAttributes(
-                typeof(DisplayValueAttribute), false);
-
-            // Return the first if there was a match.
-            return attribs.Length > 0 ? attribs[0].DisplayValue : "";
-        }
+        [StringValue("NOM_TOL")]
+        [DisplayValue("Values are within specified tolerance.")]
+        NOM_TOL = 10,
+        [StringValue("NOM_PER")]
+        [DisplayValue("Values are with specified percent tolerance.")]
+        NOM_PER = 11,
+        [StringValue("BIN_COMP")]
+        [DisplayValue("Binary compare")]
+        BIN_COMP = 12,
+        [StringValue("STRING_COMP")]
+        [DisplayValue("String compare")]
+        STRING_COMP = 13,
+        [StringValue("PASS_FAIL")]
+        [DisplayValue("Seperately evaluate the values of an array")]
+        PASS_FAIL = 14,
     }
 }

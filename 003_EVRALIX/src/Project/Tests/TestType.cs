@@ -1,49 +1,40 @@
 using EVRALIX.Enums;
-using System.Reflection;
 
 namespace EVRALIX.Project.Tests
 {
-    #region TestType Types  Values represent Schema enumeration
-
-    public static class TestTypeExtensions
+    /// <summary>
+    /// The stored key "User-Initiated" contains a hyphen, so it cannot be parsed straight back to
+    /// the member name UserInitiated. BIT is 9.
+    /// </summary>
+    public enum TestType : byte
     {
-        public static string ToXmlString(this TestType val)
-        {
-            FieldInfo? fi = val.GetType().GetField(val.ToString());
-            if (fi == null)
-                return string.Empty;
-
-            StringValueAttribute[]? attributes =
-                (StringValueAttribute[]?)fi.GetCustomAttributes(typeof(StringValueAttribute),
-                                                                false);
-
-            if (attributes?.Length == 0)
-                return string.Empty;
-
-
-            return attributes![0].StringValue;
-        }
+        [StringValue("Unspecified")]
+        Unspecified = 0,
+        [StringValue("Operational")]
+        Operational = 1,
+        [StringValue("User-Initiated")]
+        UserInitiated = 2,
+        [StringValue("Probe")]
+        Probe = 3,
+        [StringValue("Signature")]
+        Signature = 4,
+        [StringValue("Inspection")]
+        Inspection = 5,
+        [StringValue("Hierarchical")]
+        Hierarchical = 6,
+        [StringValue("Group")]
+        Group = 7,
+        [StringValue("Effect")]
+        Effect = 8,
+        [StringValue("BIT")]
+        BIT = 9,
+        [StringValue("TemplateBased")]
+        TemplateBased = 10,
+        [StringValue("DiagnosticProc")]
+        DiagnosticProc = 11,
+        [StringValue("MultipleOutcome")]
+        MultipleOutcome = 12,
+        [StringValue("FaultTest")]
+        FaultTest = 13,
     }
-
-    public class TestTypeClass
-    {
-        /// <summary>
-        /// Returns the first member whose token matches and falls back to Unspecified. The empty
-        /// string also maps to Unspecified.
-        /// </summary>
-        public static TestType ParseString(string val)
-        {
-            // Hack to make sure that pre-schema version files are mapped back properly
-            if (val.Equals("MaintenanceProc"))
-                return TestType.TemplateBased;
-
-            foreach (TestType tt in Enum.GetValues(typeof(TestType)))
-            {
-                if (tt.ToXmlString().Equals(val))
-                    return tt;
-            }
-            return TestType.Unspecified;
-        }
-    }
-    #endregion
 }

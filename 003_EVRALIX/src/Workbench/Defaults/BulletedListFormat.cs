@@ -3,59 +3,66 @@ using System;
 
 namespace EVRALIX.Workbench.Defaults
 {
-    public static class BulletedListFormatExtensions
+    /// <summary>
+    /// Format of bulleted list items.
+    /// </summary>
+    [Flags]
+    public enum BulletedListFormat
     {
-        public static string ToXmlString(this BulletedListFormat val)
-        {
-            // A value with no named member, such as a cast integer or combined flags, has no
-            // field, so it gets an empty string.
-            var fieldInfo = val.GetType().GetField(val.ToString());
-            if (fieldInfo == null)
-            {
-                return string.Empty;
-            }
+        /// <summary>
+        /// Display nothing.
+        /// </summary>
+        [DisplayValue("DisplayNothing")]
+        [StringValue("None")]
+        None = 0x0000000,
 
-            StringValueAttribute[] attributes = (StringValueAttribute[])fieldInfo.GetCustomAttributes(typeof(StringValueAttribute), false);
-            if (attributes.Length == 0)
-            {
-                return "";
-            }
-            // Only the first StringValueAttribute is read; a member without one maps to an empty
-            // string, which ParseString can then never tell apart from another unmarked member.
-            return attributes[0].StringValue;
-        }
+        /// <summary>
+        /// Display only repair items.
+        /// </summary>
+        [DisplayValue("Display only repair items.")]
+        [StringValue("RepairItems")]
+        RepairItems = 0x0000001,
 
-        public static string ToDisplayString(this BulletedListFormat val)
-        {
-            var fieldInfo = val.GetType().GetField(val.ToString());
-            if (fieldInfo == null)
-            {
-                return string.Empty;
-            }
+        /// <summary>
+        /// Display only root failures.
+        /// </summary>
+        [DisplayValue("Display only root failures.")]
+        [StringValue("RootFailures")]
+        RootFailures = 0x0000002,
 
-            DisplayValueAttribute[] attributes = (DisplayValueAttribute[])fieldInfo.GetCustomAttributes(typeof(DisplayValueAttribute), false);
-            if (attributes.Length == 0)
-            {
-                return "";
-            }
-            return attributes[0].DisplayValue;
-        }
-    }
+        /// <summary>
+        /// Dislay only repair objects.
+        /// </summary>
+        [DisplayValue("Display only repair objects.")]
+        [StringValue("RepairObjects")]
+        RepairObjects = 0x0000004,
 
-    public class BulletedListFormatClass
-    {
-        public static BulletedListFormat ParseString(string val)
-        {
-            // Members are tried in declared order, so on duplicate stored strings the first one
-            // wins; unmatched or null input falls back to None.
-            foreach (BulletedListFormat format in Enum.GetValues(typeof(BulletedListFormat)))
-            {
-                if (format.ToXmlString().Equals(val))
-                {
-                    return format;
-                }
-            }
-            return BulletedListFormat.None;
-        }
+        /// <summary>
+        /// Display repair items and root failures.
+        /// </summary>
+        [DisplayValue("Display only repair items and root failures.")]
+        [StringValue("ItemsAndFailures")]
+        ItemsAndFailures = RepairItems | RootFailures,
+
+        /// <summary>
+        /// Display root failures and repair objects.
+        /// </summary>
+        [DisplayValue("Display only repair objects and root failures.")]
+        [StringValue("ObjectsAndFailures")]
+        ObjectsAndFailures = RepairObjects | RootFailures,
+
+        /// <summary>
+        /// Display repair items and repair objects.
+        /// </summary>
+        [DisplayValue("Display only repair items and repair objects.")]
+        [StringValue("ItemsAndObjects")]
+        ItemsAndObjects = RepairItems | RepairObjects,
+
+        /// <summary>
+        /// Display repair items, repair objects, and root failures.
+        /// </summary>
+        [DisplayValue("Display all repair details.")]
+        [StringValue("All")]
+        All = RepairItems | RepairObjects | RootFailures,
     }
 }

@@ -1,91 +1,66 @@
 using EVRALIX.Enums;
-using System;
-using System.Reflection;
 
 namespace EVRALIX.Workbench.PopupMessages
 {
-    public static class IconSizeExtensions
+    /// <summary>
+    /// Supported icon size.
+    /// </summary>
+    public enum IconSize
     {
         /// <summary>
-        /// Returns the StringValue attribute text for settings files. It is empty when the value
-        /// has no named member or no attribute.
+        /// 16 X 16 icon image.
         /// </summary>
-        public static string ToXmlString(this IconSize val)
-        {
-            FieldInfo? fi = val.GetType().GetField(val.ToString());
-            if (fi == null)
-            {
-                return String.Empty;
-            }
-
-            StringValueAttribute[] attributes = (StringValueAttribute[])fi.GetCustomAttributes(typeof(StringValueAttribute), false);
-            if (attributes.Length == 0)
-            {
-                return "";
-            }
-
-            return attributes[0].StringValue;
-        }
+        [DisplayValue("Very Small")]
+        [StringValue("Size16X16")]
+        Size16X16 = 16,
 
         /// <summary>
-        /// Text shown to users comes from DisplayValue. This can differ from the stored text, so
-        /// each direction needs its own lookup.
+        /// 20 X 20 icon image.
         /// </summary>
-        public static string ToDisplayValue(this IconSize val)
-        {
-            FieldInfo? fi = val.GetType().GetField(val.ToString());
-            if (fi == null)
-            {
-                return String.Empty;
-            }
-
-            DisplayValueAttribute[] attributes = (DisplayValueAttribute[])fi.GetCustomAttributes(typeof(DisplayValueAttribute), false);
-            if (attributes.Length == 0)
-            {
-                return "";
-            }
-
-            return attributes[0].DisplayValue;
-        }
-    }
-
-    public class IconSizeClass
-    {
-        /// <summary>
-        /// Unmatched input quietly becomes Size24X24. Use TryParseString to find out whether the
-        /// text was recognised.
-        /// </summary>
-        public static IconSize ParseString(string val)
-        {
-            foreach (Enum theValue in Enum.GetValues(typeof(IconSize)))
-            {
-                if (((IconSize)theValue).ToXmlString().Equals(val))
-                {
-                    return (IconSize)theValue;
-                }
-            }
-            return IconSize.Size24X24;
-        }
+        [DisplayValue("Small")]
+        [StringValue("Size20X20")]
+        Size20X20 = 20,
 
         /// <summary>
-        /// Returns false when nothing matches, but result is still set to Size24X24, the same
-        /// default that ParseString uses.
+        /// 24 X 24 icon image.
         /// </summary>
-        public static bool TryParseString(string s, out IconSize result)
-        {
-            // Comparison is exact and case-sensitive. The first member whose stored text matches
-            // wins.
-            foreach (Enum enumVal in Enum.GetValues(typeof(IconSize)))
-            {
-                if (((IconSize)enumVal).ToXmlString().Equals(s))
-                {
-                    result = (IconSize)enumVal;
-                    return true;
-                }
-            }
+        [DisplayValue("Medium Small")]
+        [StringValue("Size24X24")]
+        Size24X24 = 24,
 
-            result = IconSize.Size24X24;
-            return false;
-        }
+        /// <summary>
+        /// 32 X 32 icon image.
+        /// </summary>
+        [DisplayValue("Medium")]
+        [StringValue("Size32X32")]
+        Size32X32 = 32,
+
+        /// <summary>
+        /// 48 X 48 icon image.
+        /// </summary>
+        [DisplayValue("Medium Large")]
+        [StringValue("Size48X48")]
+        Size48X48 = 48,
+
+        /// <summary>
+        /// 64 X 64 icon image.
+        /// </summary>
+        [DisplayValue("Large")]
+        [StringValue("Size64X64")]
+        Size64X64 = 64,
+
+        /// <summary>
+        /// 92 X 92 icon image.
+        /// </summary>
+        [DisplayValue("Very Large")]
+        [StringValue("Size92X92")]
+        Size92X92 = 92,
+
+        /// <summary>
+        /// Icon image defined size.
+        /// </summary>
+        [DisplayValue("Image Size")]
+        [StringValue("ImageSize")]
+        ImageSize = 1
     }
 }

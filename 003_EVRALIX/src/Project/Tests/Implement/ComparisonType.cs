@@ -1,54 +1,39 @@
 using System;
-using System.Xml;
-using EVRALIX.Xml;
+
 using EVRALIX.Enums;
-using EVRALIX.Serialization;
-using System.Security.AccessControl;
-using MsBox.Avalonia.Enums;
 
 namespace EVRALIX.Project.Tests.Implement
 {
-    public static class ComparisonTypeClass
+    /// <summary>
+    /// Unspecified is 0, and each DisplayValue states the pass condition for its comparison kind.
+    /// BinaryCompare checks the measured value together with a mask against the specified value and
+    /// mask, and Exists passes when the return value is not null.
+    /// </summary>
+    public enum ComparisonType : byte
     {
-        public static String ToXmlString(this ComparisonType val)
-        {
-            // Values outside the declared members have no field and map to an empty string.
-            var fieldInfo = val.GetType().GetField(val.ToString());
-
-            if (fieldInfo == null) return String.Empty;
-            var attributes = (StringValueAttribute[])fieldInfo.GetCustomAttributes(typeof(StringValueAttribute), false);
-
-            if (attributes.Length == 0) return "";
-            return attributes[0].StringValue;
-        }
-
-        public static String ToDisplayValue(this ComparisonType val)
-        {
-            var fieldInfo = val.GetType().GetField(val.ToString());
-
-            if (fieldInfo == null) return String.Empty;
-            var attributes = (DisplayValueAttribute[])fieldInfo.GetCustomAttributes(typeof(DisplayValueAttribute), false);
-
-            if (attributes.Length == 0) return "";
-            return attributes[0].DisplayValue;
-        }
-
-        /// <summary>
-        /// Exact, case-sensitive match on the XML token; Unspecified has no token, so it is never
-        /// matched.
-        /// </summary>
-        public static Boolean TryParseString(String val, out ComparisonType comparisonType)
-        {
-            foreach (ComparisonType rstemp in Enum.GetValues(typeof(ComparisonType)))
-            {
-                if (rstemp.ToXmlString().Equals(val))
-                {
-                    comparisonType = rstemp;
-                    return true;
-                }
-            }
-            comparisonType = ComparisonType.Unspecified;
-            return false;
-        }
+        [StringValue("Unspecified")]
+        [DisplayValue("<Unspecified>")]
+        Unspecified = 0,
+        [StringValue("Arithmetic")]
+        [DisplayValue("The measure value must conform to the specified arthmetic expression.")]
+        Arithmetic = 1,
+        [StringValue("Range")]
+        [DisplayValue("The measured value must be between an upper and lower limit.")]
+        Range = 2,
+        [StringValue("PlusMinus")]
+        [DisplayValue("The measured value must equal the specified value within a tolerance.")]
+        PlusMinus = 3,
+        [StringValue("BinaryCompare")]
+        [DisplayValue("The measured and a mask must equal the specified value and mask.")]
+        BinaryCompare = 4,
+        [StringValue("StringCompare")]
+        [DisplayValue("The measured value must equal the specified string value.")]
+        StringCompare = 5,
+        [StringValue("Expression")]
+        [DisplayValue("The return value is tool express.")]
+        Expression = 6,
+        [StringValue("Exists")]
+        [DisplayValue("The return value exists (not null).")]
+        Exists = 7,
     }
 }

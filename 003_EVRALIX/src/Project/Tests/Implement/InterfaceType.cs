@@ -1,64 +1,23 @@
-using System;
-using EVRALIX.Xml;
 using EVRALIX.Enums;
-using EVRALIX.Serialization;
-using System.Security.AccessControl;
-using MsBox.Avalonia.Enums;
 
 namespace EVRALIX.Project.Tests.Implement
 {
-
-    public static class InterfaceTypeClass
+    /// <summary>
+    /// The stored key for PopUp is "pop-up", with a hyphen, and all the keys are lowercase.
+    /// </summary>
+    public enum InterfaceType : byte
     {
-        public static String ToXmlString(this InterfaceType val)
-        {
-            var fieldInfo = val.GetType().GetField(val.ToString());
-
-            if (fieldInfo == null) return String.Empty;
-            var attributes = (StringValueAttribute[])fieldInfo.GetCustomAttributes(typeof(StringValueAttribute), false);
-
-            if (attributes.Length == 0) return "";
-            return attributes[0].StringValue;
-        }
-
-        public static String ToDisplayValue(this InterfaceType val)
-        {
-            var fieldInfo = val.GetType().GetField(val.ToString());
-
-            if (fieldInfo == null) return String.Empty;
-            var attributes = (DisplayValueAttribute[])fieldInfo.GetCustomAttributes(typeof(DisplayValueAttribute), false);
-
-            if (attributes.Length == 0) return "";
-            return attributes[0].DisplayValue;
-        }
-
-        /// <summary>
-        /// Unknown or null text quietly gives None; use TryParseString to tell a miss from a real
-        /// None.
-        /// </summary>
-        public static InterfaceType ParseString(String val)
-        {
-            foreach (var rstemp in Enum.GetValues(typeof(InterfaceType)))
-            {
-                if (((InterfaceType)rstemp).ToXmlString().Equals(val))
-                {
-                    return (InterfaceType)rstemp;
-                }
-            }
-            return InterfaceType.None;
-        }
-        public static Boolean TryParseString(String val, out InterfaceType InterfaceType)
-        {
-            foreach (var rstemp in Enum.GetValues(typeof(InterfaceType)))
-            {
-                if (((InterfaceType)rstemp).ToXmlString().Equals(val))
-                {
-                    InterfaceType = (InterfaceType)rstemp;
-                    return true;
-                }
-            }
-            InterfaceType = InterfaceType.None;
-            return false;
-        }
+        [StringValue("none")]
+        [DisplayValue("None")]
+        None = 0,
+        [StringValue("overlay")]
+        [DisplayValue("Overlay")]
+        Overlay = 1,
+        [StringValue("pop-up")]
+        [DisplayValue("Pop-Up")]
+        PopUp = 2,
+        [StringValue("query")]
+        [DisplayValue("Query")]
+        Query = 3,
     }
 }

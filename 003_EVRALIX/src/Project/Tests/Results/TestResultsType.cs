@@ -1,97 +1,39 @@
 using EVRALIX.Enums;
-using System.Reflection;
 
 namespace EVRALIX.Project.Tests.Results
 {
+    /// <summary>
+    /// The format of a results source, each of which maps to an ITestResultsType. The Description
+    /// gives the IEEE standard for ATML and PDEL. Unknown (0) is the default.
+    /// </summary>
+    public enum TestResultsType : byte
+    {
+        [StringValue("Unknown")]
+        [Description("Unknown")]
+        Unknown = 0,
 
-	/// <summary>
-	/// Extensions for the TestResultsType Enum
-	/// </summary>
-	public static class TestResultsTypeExtensions
-	{
-		/// <summary>
-		///	Gets the XML string value from the stringValue attribute for the specified enum.
-		/// </summary>
-		/// <param name="val">The enum.</param>
-		/// <returns>The string attribute or String.Empty</returns>
-		public static string ToXmlString(this TestResultsType val)
-		{
-			// Enum fields and their attributes are found by reflection on the member name, so
-			// renaming a member changes nothing here but moving an attribute does.
-			FieldInfo? fieldInfo = val.GetType().GetField(val.ToString());
+        [StringValue("EVRALIX")]
+        [Description("EVRALIX Test Results")]
+        EVRALIX = 1,
 
-			if (fieldInfo == null) return string.Empty;
+        [StringValue("FaultCodes")]
+        [Description("Fault Codes")]
+        FaultCodes = 2,
 
-			StringValueAttribute[] attributes = (StringValueAttribute[])fieldInfo.GetCustomAttributes(typeof(StringValueAttribute), false);
+        [StringValue("ATML")]
+        [Description("ATML Test Results (IEEE 1636.1-2013)")]
+        Atml = 3,
 
-			// An entry without a StringValue attribute yields an empty string, so ParseString can
-			// never return it by match.
-			if (attributes.Length == 0) return "";
+        [StringValue("PDEL")]
+        [Description("PDEL Test Results (IEEE 1545-1999)")]
+        Pdel = 4,
 
-			return attributes[0].StringValue;
-		}
+        [StringValue("ProcedureEntry")]
+        [Description("Procedure Entry Point using Fault Codes")]
+        ProcedureEntry = 5,
 
-		/// <summary>
-		///	Gets the display value from the DescriptionAttribute for the specified enum, which is a string for UI.
-		/// </summary>
-		/// <param name="value">The value to get for.</param>
-		/// <returns></returns>
-		public static string ToDescription(this TestResultsType val)
-		{
-			FieldInfo? fieldInfo = val.GetType().GetField(val.ToString());
-
-			if (fieldInfo == null) return string.Empty;
-
-			DescriptionAttribute[] attributes = (DescriptionAttribute[])fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
-
-			// An entry without a Description yields an empty string, so ParseDisplayString matches
-			// it only against an empty input.
-			if (attributes.Length == 0) return "";
-
-			return attributes[0].Description;
-		}
-	}
-
-	/// <summary>
-	/// Static class of helper methods to parse TestResultsType from strings  
-	/// </summary>
-	public class TestResultsTypeClass
-	{
-
-		/// <summary>
-		/// Test Results Type Parse XML string
-		/// </summary>
-		/// <param name="val"></param>
-		/// <returns></returns>
-		public static TestResultsType ParseString(string val)
-		{
-			// Matching is ordinal and case-sensitive; the first member whose XML string equals the
-			// input wins.
-			foreach (TestResultsType t in Enum.GetValues(typeof(TestResultsType)))
-			{
-				if (t.ToXmlString().Equals(val))
-					return t;
-			}
-			// Unknown or null input falls back to the first member rather than failing, so a bad
-			// XML value is silently read as EVRALIX.
-			return TestResultsType.EVRALIX;
-		}
-
-		/// <summary>
-		/// Test Results Type Parse via display string
-		/// </summary>
-		/// <param name="val"></param>
-		/// <returns></returns>
-		public static TestResultsType ParseDisplayString(string val)
-		{
-			foreach (TestResultsType t in Enum.GetValues(typeof(TestResultsType)))
-			{
-				if (t.ToDescription().Equals(val))
-					return t;
-			}
-			// Same fallback as ParseString: an unrecognised display string maps to EVRALIX.
-			return TestResultsType.EVRALIX;
-		}
-	}
-
+        [StringValue("DataPacket")]
+        [Description("Predefined Data Packet")]
+        DataPacket = 6,
+    }
 }
