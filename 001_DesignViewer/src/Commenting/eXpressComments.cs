@@ -347,7 +347,7 @@ namespace DesignViewer.Commenting
         public eXpressEntityComments FindByElementID(int elementID)
         {
             // perform the binary search
-            var hash = Convert.ToInt32(elementID);
+            var hash = elementID;
             // The element ID is compared straight against HashCode, so a list is found only when
             // its HashCode equals that ID.
             int lower = 0;
@@ -376,7 +376,7 @@ namespace DesignViewer.Commenting
         public eXpressComment FindByElementIDandFieldName(int elementID, string fieldName)
         {
             // perform the binary search
-            var hash = Convert.ToInt32(elementID);
+            var hash = elementID;
             int lower = 0;
             int entry, upper = _list.Count;
             int range = upper;
@@ -403,7 +403,7 @@ namespace DesignViewer.Commenting
         public List<eXpressComment> FindAllByElementID(int elementID)
         {
             // perform the binary search
-            var hash = Convert.ToInt32(elementID);
+            var hash = elementID;
             int lower = 0;
             int entry, upper = _list.Count;
             int range = upper;
@@ -422,8 +422,7 @@ namespace DesignViewer.Commenting
             }
             if (lower < range && _list[lower].HashCode == hash)
             {
-                var result = _list[lower].FindAll(elementID);
-                return result;
+                return _list[lower].FindAll(elementID);
             }
             return new List<eXpressComment>();
         }

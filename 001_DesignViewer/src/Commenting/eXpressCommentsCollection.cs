@@ -615,7 +615,7 @@ namespace DesignViewer.Commenting
                 eXpressComment? comment = reader.ReadClassData<eXpressComment>(NodeName);
                 if (comment != null)
                 {
-                    AddComment((eXpressComment)comment);
+                    AddComment(comment);
                 }
             }
             else
