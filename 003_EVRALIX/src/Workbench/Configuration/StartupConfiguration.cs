@@ -32,7 +32,7 @@ namespace EVRALIX.Workbench.Configuration
     {
       if (this.UpdateStateChanged == null)
         return;
-      this.UpdateStateChanged((object) this, e);
+      this.UpdateStateChanged(this, e);
     }
 
     /// <summary>
@@ -234,7 +234,7 @@ namespace EVRALIX.Workbench.Configuration
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
     }
 
     /// <summary>

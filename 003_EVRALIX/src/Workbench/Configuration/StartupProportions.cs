@@ -32,7 +32,7 @@ namespace EVRALIX.Workbench.Configuration
     {
       if (this.UpdateStateChanged == null)
         return;
-      this.UpdateStateChanged((object) this, e);
+      this.UpdateStateChanged(this, e);
     }
 
     public int TopLeft
@@ -187,7 +187,7 @@ namespace EVRALIX.Workbench.Configuration
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
     }
 
     /// <summary>

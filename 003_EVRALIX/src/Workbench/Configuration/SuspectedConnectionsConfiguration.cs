@@ -17,7 +17,7 @@ namespace EVRALIX.Workbench.Configuration
     /// list type and the list-type button. Read uses the stored number to decide whether they are
     /// present.
     /// </summary>
-    private static readonly short FILEVER = (short) 101;
+    private static readonly short FILEVER = 101;
     private bool _displayExternalConnections;
     private bool _displayInternalConnections;
     private bool _displayUpstreamConnections;
@@ -36,7 +36,7 @@ namespace EVRALIX.Workbench.Configuration
     {
       if (this.UpdateStateChanged == null)
         return;
-      this.UpdateStateChanged((object) this, e);
+      this.UpdateStateChanged(this, e);
     }
 
     public bool HideConnectionsButtons
@@ -204,7 +204,7 @@ namespace EVRALIX.Workbench.Configuration
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
     }
 
     /// <summary>
@@ -224,7 +224,7 @@ namespace EVRALIX.Workbench.Configuration
     /// </summary>
     public void Read(ProjectReader reader)
     {
-      int version = (int) reader.ReadInt16();
+      int version = reader.ReadInt16();
       this._displayExternalConnections = reader.ReadBoolean();
       this._displayInternalConnections = reader.ReadBoolean();
       this._displayUpstreamConnections = reader.ReadBoolean();
