@@ -126,7 +126,7 @@ namespace EVRALIX.Reports
             EVRALIX.TXTextControl.Table table = textControl.Tables.Add(Rows.Count + 1, Columns.Count);
 
             // Get remaining width of the page
-            double remainingPageWidth = (double)(textControl.PageSize.Width - textControl.PageMargins.Left - textControl.PageMargins.Right) / 100d;
+            double remainingPageWidth = (textControl.PageSize.Width - textControl.PageMargins.Left - textControl.PageMargins.Right) / 100d;
 
             // calculate total column width
             double totalColumnWidth = 0;
@@ -145,7 +145,7 @@ namespace EVRALIX.Reports
 
             // If the fixed columns are wider than the page, this goes negative and the fill
             // columns get negative widths.
-            double remainderWidth = remainingPageWidth - ((double)totalFixedWidth/100);
+            double remainderWidth = remainingPageWidth - (totalFixedWidth/100);
 
             // Set column widths and captions
             for (int i = 0; i < Columns.Count; i++)
