@@ -43,12 +43,12 @@ namespace EVRALIX.TXTextControl
         }
 
         /// <summary>
-        /// Allocates iPosition zeroed tab positions. TabTypes stays empty, so the two lengths can
+        /// Allocates tabCount zeroed tab positions. TabTypes stays empty, so the two lengths can
         /// differ.
         /// </summary>
-        internal ParagraphFormat(int iPosition)
+        internal ParagraphFormat(int tabCount)
         {
-            TabPositions = new int[iPosition];
+            TabPositions = new int[tabCount];
         }
 
         /// <summary>

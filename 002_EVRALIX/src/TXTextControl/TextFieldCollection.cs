@@ -49,9 +49,9 @@ namespace EVRALIX.TXTextControl
  return fields[index];
  }
 
- public void AddRange(IEnumerable<TextField> columns)
+ public void AddRange(IEnumerable<TextField> textFields)
  {
- foreach (TextField textField in columns)
+ foreach (TextField textField in textFields)
  {
  Add(textField);
  }
