@@ -391,19 +391,19 @@ namespace EVRALIX.Project.Tests
 			// Correct only while the list is sorted by ID; after SortByName this lookup may miss
 			// groups that exist.
 			int lo = 0;
-			int num;
+			int mid;
 			int count = this._list.Count;
 			int hi = count;
 			while (lo < hi)
 			{
-				num = lo + (hi - lo) / 2;
-				if (this._list[num].ID < ID)
+				mid = lo + (hi - lo) / 2;
+				if (this._list[mid].ID < ID)
 				{
-					lo = num + 1;
+					lo = mid + 1;
 				}
 				else
 				{
-					hi = num;
+					hi = mid;
 				}
 			}
 			if (lo < count && this._list[lo].ID == ID)

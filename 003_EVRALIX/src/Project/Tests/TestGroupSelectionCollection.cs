@@ -30,8 +30,7 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
     /// </summary>
     private void OnUpdateStateChanged(EventArgs e)
     {
-        EventHandler updateStateChanged = this.UpdateStateChanged;
-        updateStateChanged?.Invoke(this, e);
+        this.UpdateStateChanged?.Invoke(this, e);
     }
 
     public bool UpdateRequired
@@ -66,32 +65,32 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
         {
             // The zero check comes before the all check, so an empty list reads " within no test
             // sets." With 3 of 5 selected, the result is " within 3 test sets."
-            int num = 0;
-            int num2 = _list.Count;
-            while (--num2 >= 0)
+            int selectedCount = 0;
+            int index = _list.Count;
+            while (--index >= 0)
             {
-                if (_list[num2].Selected)
+                if (_list[index].Selected)
                 {
-                    num++;
+                    selectedCount++;
                 }
             }
 
-            if (num == 0)
+            if (selectedCount == 0)
             {
                 return " within no test sets.";
             }
 
-            if (num == _list.Count)
+            if (selectedCount == _list.Count)
             {
                 return " within all test sets.";
             }
 
-            if (num == 1)
+            if (selectedCount == 1)
             {
                 return " within 1 test set";
             }
 
-            return $" within {num} test sets.";
+            return $" within {selectedCount} test sets.";
         }
     }
 
@@ -111,18 +110,18 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
         // check for a match.
         int testGroupID = testGroupSelection.TestGroupID;
         int i = 0;
-        int num;
+        int mid;
         int count = _list.Count;
         while (i < count)
         {
-            num = i + (count - i) / 2;
-            if (_list[num].TestGroupID < testGroupID)
+            mid = i + (count - i) / 2;
+            if (_list[mid].TestGroupID < testGroupID)
             {
-                i = num + 1;
+                i = mid + 1;
             }
             else
             {
-                count = num;
+                count = mid;
             }
         }
 
@@ -172,30 +171,30 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
             return;
         }
 
-        int iD = testGroup.ID;
+        int testGroupID = testGroup.ID;
         int i = 0;
-        int num;
+        int mid;
         int count = _list.Count;
         while (i < count)
         {
-            num = i + (count - i) / 2;
-            if (_list[num].TestGroupID < iD)
+            mid = i + (count - i) / 2;
+            if (_list[mid].TestGroupID < testGroupID)
             {
-                i = num + 1;
+                i = mid + 1;
             }
             else
             {
-                count = num;
+                count = mid;
             }
         }
 
-        if (i < _list.Count && _list[i].TestGroupID == iD)
+        if (i < _list.Count && _list[i].TestGroupID == testGroupID)
         {
             _list[i].Found = true;
             return;
         }
 
-        TestGroupSelection testGroupSelection = new TestGroupSelection(iD);
+        TestGroupSelection testGroupSelection = new TestGroupSelection(testGroupID);
         testGroupSelection.Found = true;
         if (i >= _list.Count)
         {
@@ -231,18 +230,18 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
     public bool TestGroupSelected(int testGroupID)
     {
         int i = 0;
-        int num;
+        int mid;
         int count = _list.Count;
         while (i < count)
         {
-            num = i + (count - i) / 2;
-            if (_list[num].TestGroupID < testGroupID)
+            mid = i + (count - i) / 2;
+            if (_list[mid].TestGroupID < testGroupID)
             {
-                i = num + 1;
+                i = mid + 1;
             }
             else
             {
-                count = num;
+                count = mid;
             }
         }
 
@@ -269,18 +268,18 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
         {
             int testGroupID = selection.TestGroupID;
             int i = 0;
-            int num;
+            int mid;
             int count = _list.Count;
             while (i < count)
             {
-                num = i + (count - i) / 2;
-                if (_list[num].TestGroupID < testGroupID)
+                mid = i + (count - i) / 2;
+                if (_list[mid].TestGroupID < testGroupID)
                 {
-                    i = num + 1;
+                    i = mid + 1;
                 }
                 else
                 {
-                    count = num;
+                    count = mid;
                 }
             }
 
@@ -309,18 +308,18 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
     public TestGroupSelection Find(int testGroupID)
     {
         int i = 0;
-        int num;
+        int mid;
         int count = _list.Count;
         while (i < count)
         {
-            num = i + (count - i) / 2;
-            if (_list[num].TestGroupID < testGroupID)
+            mid = i + (count - i) / 2;
+            if (_list[mid].TestGroupID < testGroupID)
             {
-                i = num + 1;
+                i = mid + 1;
             }
             else
             {
-                count = num;
+                count = mid;
             }
         }
 
@@ -339,8 +338,8 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
     public void Read(ProjectReader reader)
     {
         reader.ReadInt16();
-        int num = reader.ReadInt32();
-        for (int i = 0; i < num; i++)
+        int count = reader.ReadInt32();
+        for (int i = 0; i < count; i++)
         {
             TestGroupSelection testGroupSelection = reader.ReadObject<TestGroupSelection>();
             if (testGroupSelection != null)
@@ -354,17 +353,17 @@ public class TestGroupSelectionCollection : IDSISerializer, IXmlReader, IDisposa
     public int Write(ProjectWriter writer)
     {
         writer.Write(FILEVER);
-        int num = 0;
+        int size = 0;
         int count = _list.Count;
         writer.Write(count);
         for (int i = 0; i < count; i++)
         {
-            num += writer.WriteObject(_list[i]);
+            size += writer.WriteObject(_list[i]);
         }
 
         // The 6 is the 2-byte version plus the 4-byte count, added to the sizes reported for each
         // object.
-        return 6 + num;
+        return 6 + size;
     }
 
     public bool Import(MlReader reader, string NodeName)
