@@ -169,8 +169,8 @@ namespace EVRALIX.Project.Tests
             doc.FontTable.Add(new RtfFont("Wingdings"));
             StringBuilder LocationString = new StringBuilder();
 
-            RtfParagraphFormatting rftParagraphFormatting = new RtfParagraphFormatting(10.25f, RtfTextAlign.Justified);
-            RtfParagraphFormatting rftParagraphFormattingList = new RtfParagraphFormatting(10.25f, RtfTextAlign.Left);
+            RtfParagraphFormatting rtfParagraphFormatting = new RtfParagraphFormatting(10.25f, RtfTextAlign.Justified);
+            RtfParagraphFormatting rtfParagraphFormattingList = new RtfParagraphFormatting(10.25f, RtfTextAlign.Left);
 
             if (Procedure.Description.Length > 0)
             {
@@ -185,7 +185,7 @@ namespace EVRALIX.Project.Tests
                 }
                 foreach (string line in lines)
                 {
-                    RtfFormattedParagraph paragraph = new RtfFormattedParagraph(rftParagraphFormatting);
+                    RtfFormattedParagraph paragraph = new RtfFormattedParagraph(rtfParagraphFormatting);
                     RtfFormattedText rtfLocationsText = new RtfFormattedText(line, RtfCharacterFormatting.Plain);
                     paragraph.Contents.Add(rtfLocationsText);
                     doc.Contents.Add(paragraph);
@@ -212,7 +212,7 @@ namespace EVRALIX.Project.Tests
                 {
                     case TestType.Signature:
                         {
-                            RtfFormattedParagraph paragraph = new RtfFormattedParagraph(rftParagraphFormattingList);
+                            RtfFormattedParagraph paragraph = new RtfFormattedParagraph(rtfParagraphFormattingList);
                             paragraph.Contents.Add(new RtfFormattedText("Check:"));
                             doc.Contents.Add(paragraph);
                             AddRtfCoverage(doc, design);
@@ -230,7 +230,7 @@ namespace EVRALIX.Project.Tests
 
                     case TestType.Inspection:
                         {
-                            RtfFormattedParagraph paragraph = new RtfFormattedParagraph(rftParagraphFormattingList);
+                            RtfFormattedParagraph paragraph = new RtfFormattedParagraph(rtfParagraphFormattingList);
                             paragraph.Contents.Add(new RtfFormattedText("Inspect:"));
                             doc.Contents.Add(paragraph);
                             AddRtfCoverage(doc, design);
@@ -240,9 +240,7 @@ namespace EVRALIX.Project.Tests
             }
 
             RtfWriter rtfWriter = new RtfWriter();
-            string result = rtfWriter.ToText(doc);
-
-            return result;
+            return rtfWriter.ToText(doc);
         }
 
         /// <summary>
@@ -309,7 +307,7 @@ namespace EVRALIX.Project.Tests
         private void AddRtfCoverage(RtfDocument document, ProjectData design)
         {
             RtfFormattedParagraph paragraph;
-            RtfParagraphFormatting rftParagraphFormattingList = new RtfParagraphFormatting(10.25f, RtfTextAlign.Left);
+            RtfParagraphFormatting rtfParagraphFormattingList = new RtfParagraphFormatting(10.25f, RtfTextAlign.Left);
 
             foreach (Coverage coverage in Coverages)
             {
@@ -321,7 +319,7 @@ namespace EVRALIX.Project.Tests
                         Function? pFunction = design.Functions.Find(fcnID);
                         if (!pFunction.IsNull())
                         {
-                            paragraph = new RtfFormattedParagraph(rftParagraphFormattingList);
+                            paragraph = new RtfFormattedParagraph(rtfParagraphFormattingList);
 
                             // Wording depends on the owner: none, an Item, or an ItemObject whose
                             // parent item may be missing and then shows "<Unknown>".
@@ -360,7 +358,7 @@ namespace EVRALIX.Project.Tests
                         FailureMode? pFailureMode = design.FailureModes.Find(fcnID);
                         if (!pFailureMode.IsNull())
                         {
-                            paragraph = new RtfFormattedParagraph(rftParagraphFormattingList); ;
+                            paragraph = new RtfFormattedParagraph(rtfParagraphFormattingList); ;
 
                             if (pFailureMode!.ParentItemObject == null)
                             {
@@ -698,11 +696,11 @@ namespace EVRALIX.Project.Tests
         {
             if (NodeName.Equals("Test_ID"))
             {
-                ID = ProjectLoader.MainLoader?.SortedTestIDs.FindorAddID((string)reader.ReadTextNodeValue(NodeName) ?? string.Empty) ?? 0;
+                ID = ProjectLoader.MainLoader?.SortedTestIDs.FindorAddID(reader.ReadTextNodeValue(NodeName) ?? string.Empty) ?? 0;
             }
             else if (NodeName.Equals("TestProcedure_ID"))
             {
-                TestProcedure_ID = ProjectLoader.MainLoader?.SortedTestProcedureIDs.FindorAddID((string)reader.ReadTextNodeValue(NodeName) ?? string.Empty) ?? 0;
+                TestProcedure_ID = ProjectLoader.MainLoader?.SortedTestProcedureIDs.FindorAddID(reader.ReadTextNodeValue(NodeName) ?? string.Empty) ?? 0;
             }
             else if (NodeName.Equals("TestProgram"))
             {
@@ -722,7 +720,7 @@ namespace EVRALIX.Project.Tests
             }
             else if (NodeName.Equals("TestGroup_ID"))
             {
-                TestGroup_ID = ProjectLoader.MainLoader?.GetTestGroupID((string)reader.ReadTextNodeValue(NodeName) ?? string.Empty) ?? 0; // to be replaced with the Sorted ID's at the end.
+                TestGroup_ID = ProjectLoader.MainLoader?.GetTestGroupID(reader.ReadTextNodeValue(NodeName) ?? string.Empty) ?? 0; // to be replaced with the Sorted ID's at the end.
             }
             else if (NodeName.Equals("Appearance"))
             {
