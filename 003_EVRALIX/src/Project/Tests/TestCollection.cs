@@ -51,13 +51,13 @@ namespace EVRALIX.Project.Tests
         {
             writer.Write(FILEVER);
             int count = this.Count;
-            int SeriseTextCount = 0;
+            int writtenCount = 0;
             // DiagnosticProcedureTest entries are never persisted, so the stored count must
             // exclude them to match the objects written below.
             foreach (var item in this)
-                if (!(item is DiagnosticProcedureTest)) SeriseTextCount++;
+                if (!(item is DiagnosticProcedureTest)) writtenCount++;
 
-            writer.Write(SeriseTextCount);
+            writer.Write(writtenCount);
             // Starts at 6 bytes: the 2-byte version plus the 4-byte count, with each object's size
             // added on top.
             int size = 6;
@@ -86,11 +86,11 @@ namespace EVRALIX.Project.Tests
         {
             writer.Write(EmbededFILEVER);
             int count = this.Count;
-            int SeriseTextCount = 0;
+            int writtenCount = 0;
             foreach (var item in this)
-                if (!(item is DiagnosticProcedureTest)) SeriseTextCount++;
+                if (!(item is DiagnosticProcedureTest)) writtenCount++;
 
-            writer.Write(SeriseTextCount);
+            writer.Write(writtenCount);
             int size = 6;
             for (int i = 0; i < count; i++)
             {
