@@ -403,11 +403,11 @@ namespace EVRALIX.Project.Tests
                     }
                     // Convert.ToInt32 rounds to nearest even and throws when a limit is outside
                     // the int range.
-                    int v11 = Convert.ToInt32(DLimit1);
-                    int v22 = Convert.ToInt32(DLimit2);
+                    int limitBits = Convert.ToInt32(DLimit1);
+                    int maskBits = Convert.ToInt32(DLimit2);
                     // Bits set in DLimit2 are ignored on both sides. With limit 4 and mask 1, an
                     // input of 5 passes.
-                    return (bitv | v22) == (v11 | v22);
+                    return (bitv | maskBits) == (limitBits | maskBits);
                 case ExpressionOperator.STRING_COMP:
                     // return true if the values are equal.
                     return SLimit1 == value;

@@ -229,12 +229,11 @@ namespace EVRALIX.Project.Tests.Implement
             double SV = Math.Round(CV, this.SignificantDigits);
             UKV = Math.Round(UKV, this.SignificantDigits);
             // On a parse failure a message is shown and the result is reported as unknown.
-            if(!Double.TryParse(this.PlusMinus, out double dpm))
+            if(!Double.TryParse(this.PlusMinus, out double pm))
             {
                 ErrorMessages.ErrorMessage($"The [{this.PlusMinusType.ToDisplayValue()}={this.PlusMinus}] cannot be parsed.", "The Tolerance Type Parse Error");
                 return false;
             }
-            double pm = dpm;
             unknown = false;
             switch (this.PlusMinusType)
             {

@@ -74,7 +74,7 @@ namespace EVRALIX.Project.Tests.Results
                 value = defaultValue;
                 caption = defaultCaption;
             }
-            return new EVRALIX.Reports.ListRecord(caption, (object)value, true, "");
+            return new EVRALIX.Reports.ListRecord(caption, value, true, "");
         }
     }
 }
