@@ -308,17 +308,17 @@ namespace EVRALIX.Draw.Shapes
 					var top = -3;
 					var bottom = top + ShapeBounds.Height - 3;
 
-					canvas.DrawOval(left, top, left + 7, top + 7, edgePaint);
-					canvas.DrawOval(left, top, left + 7, top + 7, midPaint);
+					canvas.DrawOval(left, top, left + GlyphSize, top + GlyphSize, edgePaint);
+					canvas.DrawOval(left, top, left + GlyphSize, top + GlyphSize, midPaint);
 
-					canvas.DrawOval(right, top, right + 7, top + 7, edgePaint);
-					canvas.DrawOval(right, top, right + 7, top + 7, midPaint);
+					canvas.DrawOval(right, top, right + GlyphSize, top + GlyphSize, edgePaint);
+					canvas.DrawOval(right, top, right + GlyphSize, top + GlyphSize, midPaint);
 
-					canvas.DrawOval(right, bottom, right + 7, bottom + 7, edgePaint);
-					canvas.DrawOval(right, bottom, right + 7, bottom + 7, midPaint);
+					canvas.DrawOval(right, bottom, right + GlyphSize, bottom + GlyphSize, edgePaint);
+					canvas.DrawOval(right, bottom, right + GlyphSize, bottom + GlyphSize, midPaint);
 
-					canvas.DrawOval(left, bottom, left + 7, bottom + 7, edgePaint);
-					canvas.DrawOval(left, bottom, left + 7, bottom + 7, midPaint);
+					canvas.DrawOval(left, bottom, left + GlyphSize, bottom + GlyphSize, edgePaint);
+					canvas.DrawOval(left, bottom, left + GlyphSize, bottom + GlyphSize, midPaint);
 				}
 
 				// Select the mid-point glyph fill attributes
@@ -338,17 +338,17 @@ namespace EVRALIX.Draw.Shapes
 					var yMid = top + ShapeBounds.Height / 2 - 3;
 					var bottom = top + ShapeBounds.Height - 3;
 
-					canvas.DrawRect(new SKRect(xMid, top, xMid + 7, top + 7), fillPaint);
-					canvas.DrawRect(new SKRect(xMid, top, xMid + 7, top + 7), midPaint);
+					canvas.DrawRect(new SKRect(xMid, top, xMid + GlyphSize, top + GlyphSize), fillPaint);
+					canvas.DrawRect(new SKRect(xMid, top, xMid + GlyphSize, top + GlyphSize), midPaint);
 
-					canvas.DrawRect(new SKRect(right, yMid, right + 7, yMid + 7), fillPaint);
-					canvas.DrawRect(new SKRect(right, yMid, right + 7, yMid + 7), midPaint);
+					canvas.DrawRect(new SKRect(right, yMid, right + GlyphSize, yMid + GlyphSize), fillPaint);
+					canvas.DrawRect(new SKRect(right, yMid, right + GlyphSize, yMid + GlyphSize), midPaint);
 
-					canvas.DrawRect(new SKRect(xMid, bottom, xMid + 7, bottom + 7), fillPaint);
-					canvas.DrawRect(new SKRect(xMid, bottom, xMid + 7, bottom + 7), midPaint);
+					canvas.DrawRect(new SKRect(xMid, bottom, xMid + GlyphSize, bottom + GlyphSize), fillPaint);
+					canvas.DrawRect(new SKRect(xMid, bottom, xMid + GlyphSize, bottom + GlyphSize), midPaint);
 
-					canvas.DrawRect(new SKRect(left, yMid, left + 7, yMid + 7), fillPaint);
-					canvas.DrawRect(new SKRect(left, yMid, left + 7, yMid + 7), midPaint);
+					canvas.DrawRect(new SKRect(left, yMid, left + GlyphSize, yMid + GlyphSize), fillPaint);
+					canvas.DrawRect(new SKRect(left, yMid, left + GlyphSize, yMid + GlyphSize), midPaint);
 				}
 			}
 
