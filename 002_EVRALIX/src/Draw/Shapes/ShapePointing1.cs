@@ -69,27 +69,27 @@ namespace EVRALIX.Draw.Shapes
             if (this.AdjustmentPoints.Length > 0 && this.AdjustmentPoints[0].X > 0)
             {
                 float x = this.AdjustmentPoints[0].X;
-                float v = this.shapeBounds.Width;
+                float width = this.shapeBounds.Width;
                 // Clamping X to the width lets the head span the whole shape, which turns the
                 // outline into a triangle.
-                if (x > v)
+                if (x > width)
                 {
-                    x = v;
+                    x = width;
                 }
                 float y = (this.shapeBounds.Height / 2);
-                float v2 = this.shapeBounds.Height;
+                float height = this.shapeBounds.Height;
                 this.path.MoveTo(0, y);
                 this.path.LineTo(x, 0);
                 // The extra corners are only added when the head is shorter than the shape, which
                 // avoids zero-length edges.
-                if (x < v)
+                if (x < width)
                 {
-                    this.path.LineTo(v, 0);
+                    this.path.LineTo(width, 0);
                 }
-                this.path.LineTo(v, v2);
-                if (x < v)
+                this.path.LineTo(width, height);
+                if (x < width)
                 {
-                    this.path.LineTo(x, v2);
+                    this.path.LineTo(x, height);
                 }
                 this.path.Close();
                 return;
@@ -114,23 +114,23 @@ namespace EVRALIX.Draw.Shapes
             if (this.AdjustmentPoints.Length > 0 && this.AdjustmentPoints[0].X < this.shapeBounds.Width)
             {
                 float x = this.AdjustmentPoints[0].X;
-                float v = this.shapeBounds.Width;
+                float width = this.shapeBounds.Width;
                 if (x < 0)
                 {
                     x = 0;
                 }
                 float y = (this.shapeBounds.Height / 2);
-                float v2 = this.shapeBounds.Height;
-                this.path.MoveTo(v, y);
+                float height = this.shapeBounds.Height;
+                this.path.MoveTo(width, y);
                 this.path.LineTo(x, 0);
                 if (x > 0)
                 {
                     this.path.LineTo(0, 0);
                 }
-                this.path.LineTo(0, v2);
+                this.path.LineTo(0, height);
                 if (x > 0)
                 {
-                    this.path.LineTo(x, v2);
+                    this.path.LineTo(x, height);
                 }
                 this.path.Close();
                 return;
@@ -153,23 +153,23 @@ namespace EVRALIX.Draw.Shapes
             if (this.AdjustmentPoints.Length > 0 && this.AdjustmentPoints[0].Y > 0)
             {
                 float x = (this.shapeBounds.Width / 2);
-                float v = this.shapeBounds.Width;
+                float width = this.shapeBounds.Width;
                 float y = this.AdjustmentPoints[0].Y;
-                float v2 = this.shapeBounds.Height;
+                float height = this.shapeBounds.Height;
                 if (y < 0)
                 {
                     y = 0;
                 }
                 this.path.MoveTo(x, 0);
-                this.path.LineTo(v, y);
+                this.path.LineTo(width, y);
                 // The straight body is only drawn below Y; when Y reaches the height, only a
                 // triangle remains.
-                if (y < v2)
+                if (y < height)
                 {
-                    this.path.LineTo(v, v2);
+                    this.path.LineTo(width, height);
                 }
-                this.path.LineTo(0, v2);
-                if (y < v2)
+                this.path.LineTo(0, height);
+                if (y < height)
                 {
                     this.path.LineTo(0, y);
                 }
@@ -194,23 +194,23 @@ namespace EVRALIX.Draw.Shapes
             if (this.AdjustmentPoints.Length > 0 && this.AdjustmentPoints[0].Y < this.shapeBounds.Height)
             {
                 float x = (this.shapeBounds.Width / 2);
-                float v = this.shapeBounds.Width;
+                float width = this.shapeBounds.Width;
                 float y = this.AdjustmentPoints[0].Y;
-                float v2 = this.shapeBounds.Height;
-                if (y > v2)
+                float height = this.shapeBounds.Height;
+                if (y > height)
                 {
-                    y = v2;
+                    y = height;
                 }
-                this.path.MoveTo(x, v2);
+                this.path.MoveTo(x, height);
                 this.path.LineTo(0, y);
                 if (y > 0)
                 {
                     this.path.LineTo(0, 0);
                 }
-                this.path.LineTo(v, 0);
+                this.path.LineTo(width, 0);
                 if (y > 0)
                 {
-                    this.path.LineTo(v, y);
+                    this.path.LineTo(width, y);
                 }
                 this.path.Close();
                 return;
@@ -239,9 +239,9 @@ namespace EVRALIX.Draw.Shapes
             this.AdjustmentPoints[0] = new SKPoint(Math.Abs(adj.X - this.bounds.Width), adj.Y);
             // The shape box is moved to its mirror position within the outer bounds, and its size
             // is kept.
-            float num = (float)(this.bounds.Width - (this.shapeBounds.Left + this.shapeBounds.Width));
+            float left = (float)(this.bounds.Width - (this.shapeBounds.Left + this.shapeBounds.Width));
             float y = (float)this.shapeBounds.Top;
-            this.ShapeBounds = new SKRectI((int)num, (int)y, (int)(num + this.shapeBounds.Width), (int)(y + this.shapeBounds.Height));
+            this.ShapeBounds = new SKRectI((int)left, (int)y, (int)(left + this.shapeBounds.Width), (int)(y + this.shapeBounds.Height));
         }
 
         public override void FlipVertical()

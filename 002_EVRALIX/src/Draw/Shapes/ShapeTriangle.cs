@@ -62,12 +62,12 @@ namespace EVRALIX.Draw.Shapes
             }
 
             // Apex is at the middle of the left edge, and the base runs along the right edge.
-            int l1 = shapeBounds.Width;
-            int l2 = (this.shapeBounds.Height / 2);
-            int l3 = this.shapeBounds.Height;
-            this.path.MoveTo(0, l2);
-            this.path.LineTo(l1, 0);
-            this.path.LineTo(l1, l3);
+            int width = shapeBounds.Width;
+            int midY = (this.shapeBounds.Height / 2);
+            int height = this.shapeBounds.Height;
+            this.path.MoveTo(0, midY);
+            this.path.LineTo(width, 0);
+            this.path.LineTo(width, height);
             this.path.Close();
         }
 
@@ -77,12 +77,12 @@ namespace EVRALIX.Draw.Shapes
             {
                 this.path = new SKPath();
             }
-            int l1 = shapeBounds.Width;
-            int l2 = (this.shapeBounds.Height / 2);
-            int l3 = this.shapeBounds.Height;
-            this.path.MoveTo(l1, l2);
+            int width = shapeBounds.Width;
+            int midY = (this.shapeBounds.Height / 2);
+            int height = this.shapeBounds.Height;
+            this.path.MoveTo(width, midY);
             this.path.LineTo(0, 0);
-            this.path.LineTo(0, l3);
+            this.path.LineTo(0, height);
             this.path.Close();
         }
 
@@ -94,12 +94,12 @@ namespace EVRALIX.Draw.Shapes
             }
 
             // Apex is at the top centre, and the base lies on the bottom edge.
-            int l1 = (this.shapeBounds.Width / 2);
-            int l2 = this.shapeBounds.Width;
-            int l3 = this.shapeBounds.Height;
-            this.path.MoveTo(l1, 0);
-            this.path.LineTo(l2, l3);
-            this.path.LineTo(0, l3);
+            int midX = (this.shapeBounds.Width / 2);
+            int width = this.shapeBounds.Width;
+            int height = this.shapeBounds.Height;
+            this.path.MoveTo(midX, 0);
+            this.path.LineTo(width, height);
+            this.path.LineTo(0, height);
             this.path.Close();
         }
 
@@ -111,12 +111,12 @@ namespace EVRALIX.Draw.Shapes
             }
 
             // Apex is at the bottom centre, and the base lies on the top edge.
-            int l1 = (this.shapeBounds.Width / 2);
-            int l2 = this.shapeBounds.Width;
-            int l3 = this.shapeBounds.Height;
-            this.path.MoveTo(l1, l3);
+            int midX = (this.shapeBounds.Width / 2);
+            int width = this.shapeBounds.Width;
+            int height = this.shapeBounds.Height;
+            this.path.MoveTo(midX, height);
             this.path.LineTo(0, 0);
-            this.path.LineTo(l2, 0);
+            this.path.LineTo(width, 0);
             this.path.Close();
         }
 
@@ -124,12 +124,12 @@ namespace EVRALIX.Draw.Shapes
         {
             // Text area covers 66% of the width from 17% in and 66% of the height from 34% down,
             // e.g. 100×100 gives (17,34)-(83,100).
-            float v1 = shapeBounds.Width * 0.17f;
-            float v2 = shapeBounds.Height * 0.34f;
-            float v3 = shapeBounds.Width * 0.66f;
-            float v4 = shapeBounds.Height * 0.66f;
+            float left = shapeBounds.Width * 0.17f;
+            float top = shapeBounds.Height * 0.34f;
+            float width = shapeBounds.Width * 0.66f;
+            float height = shapeBounds.Height * 0.66f;
 
-            TextBox = new SKRect(v1, v2, v1 + v3, v2 + v4);
+            TextBox = new SKRect(left, top, left + width, top + height);
         }
 
         /// <summary>

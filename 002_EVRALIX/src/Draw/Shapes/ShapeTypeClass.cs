@@ -34,11 +34,11 @@ namespace EVRALIX.Draw.Shapes
         /// </summary>
         public static ShapeType ParseString(string val)
         {
-            foreach (ShapeType foo in Enum.GetValues(typeof(ShapeType)))
+            foreach (ShapeType shapeType in Enum.GetValues(typeof(ShapeType)))
             {
-                if (ShapeTypeExtensions.ToXmlString(foo) == val)
+                if (ShapeTypeExtensions.ToXmlString(shapeType) == val)
                 {
-                    return foo;
+                    return shapeType;
                 }
             }
             return ShapeType.Rectangle;
