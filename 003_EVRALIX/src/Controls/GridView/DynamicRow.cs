@@ -8,7 +8,7 @@ public class DynamicRow : INotifyPropertyChanged
 {
     private readonly object[] _values;
     private readonly Dictionary<string, int> _columnMap;
-    private readonly Dictionary<int, string> _columnMap2;
+    private readonly Dictionary<int, string> _columnNames;
 
     public object OriginalData { get; set; } // Optional reference to the original data object
 
@@ -20,11 +20,11 @@ public class DynamicRow : INotifyPropertyChanged
     /// <summary>
     /// The arrays and maps are kept by reference, not copied.
     /// </summary>
-    public DynamicRow(object[] values, Dictionary<string, int> columnMap, Dictionary<int, string> columnMap2, object originalData)
+    public DynamicRow(object[] values, Dictionary<string, int> columnMap, Dictionary<int, string> columnNames, object originalData)
     {
         _values = values;
         _columnMap = columnMap;
-        _columnMap2 = columnMap2;
+        _columnNames = columnNames;
         OriginalData = originalData;
     }
 

@@ -101,19 +101,19 @@ namespace EVRALIX.Controls.GridView.ViewSettings
         public static void PostFillAndSelect(DataGrid gridView, List<object[]> rows, List<object> rowObjects, GridContextItem item, int selectedIndex, List<bool[]> cellFlags = null)
         {
             Dictionary<string, int> columnMap = new Dictionary<string, int>();
-            Dictionary<int, string> columnMap2 = new Dictionary<int, string>();
+            Dictionary<int, string> columnNames = new Dictionary<int, string>();
             for (int c = 0; c < gridView.Columns.Count; c++)
             {
                 string name = (gridView.Columns[c].Tag as GridContextItem)?.ColumnName ?? gridView.Columns[c].Header?.ToString() ?? string.Empty;
                 columnMap.TryAdd(name, c);
-                columnMap2[c] = name;
+                columnNames[c] = name;
             }
 
             List<DynamicRow> gridRows = new List<DynamicRow>(rows.Count);
             for (int i = 0; i < rows.Count; i++)
             {
                 object[] values = rows[i];
-                DynamicRow row = new DynamicRow(values.Skip(1).ToArray(), columnMap, columnMap2, i < rowObjects.Count ? rowObjects[i] : values[0]);
+                DynamicRow row = new DynamicRow(values.Skip(1).ToArray(), columnMap, columnNames, i < rowObjects.Count ? rowObjects[i] : values[0]);
                 if (cellFlags != null && i < cellFlags.Count && cellFlags[i] != null)
                     _cellFlags.AddOrUpdate(row, cellFlags[i]);
                 gridRows.Add(row);
@@ -130,8 +130,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
         private static void GridView_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
         {
             // Grid column c shows selected column c - 1; the name column has no flag.
-            int flag = e.Column.DisplayIndex - 1;
-            if (e.Row.DataContext is DynamicRow row && _cellFlags.TryGetValue(row, out bool[] flags) && flag >= 0 && flag < flags.Length && flags[flag])
+            int column = e.Column.DisplayIndex - 1;
+            if (e.Row.DataContext is DynamicRow row && _cellFlags.TryGetValue(row, out bool[] flags) && column >= 0 && column < flags.Length && flags[column])
                 e.Cancel = true;
         }
 
