@@ -47,9 +47,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
         /// </summary>
         static RepairItemGroupViewSettings()
         {
-            SKColor sKColor = Colors.Repair.ToSKColor(); 
-            SKColor sKColor1 = Colors.Category.ToSKColor(); 
-            RepairItemGroupViewSettings._faultGroupsDetails = [new GridContextItem("Default Name", GridDataType.Boolean, ContextItemType.ItemDetails, false, sKColor1, new ComboBoxGridItem[] { new ComboBoxGridItem("True", true, sKColor1), new ComboBoxGridItem("False", false, Colors.Method.ToSKColor()) }, typeof(bool)), new GridContextItem("Description", GridDataType.String, ContextItemType.ItemDetails, false), new GridContextItem("Button Text", GridDataType.String, ContextItemType.ItemDetails, false), new GridContextItem("Fault Group Behavior", GridDataType.Enum, ContextItemType.ItemDetails, false, Colors.Category.ToSKColor(), new ComboBoxGridItem[] { new ComboBoxGridItem("Prompt And Retest", Project.Maintenance.FaultGroupBehavior.PromptAndRetest, Colors.UseToday.ToSKColor()), new ComboBoxGridItem("Retest Only", Project.Maintenance.FaultGroupBehavior.RetestOnly, Colors.Status.ToSKColor()) }, typeof(Project.Maintenance.FaultGroupBehavior)), new GridContextItem("Maintenance Type", GridDataType.Enum, ContextItemType.ItemDetails, false, Colors.Category.ToSKColor(), new ComboBoxGridItem[] { new ComboBoxGridItem("Replace", Project.Maintenance.MainType.Replace, sKColor), new ComboBoxGridItem("Repair", Project.Maintenance.MainType.Repair, sKColor), new ComboBoxGridItem("Inspect", Project.Maintenance.MainType.Inspect, sKColor), new ComboBoxGridItem("Adjust", Project.Maintenance.MainType.Adjust, sKColor) }, typeof(Project.Maintenance.MainType)), new GridContextItem("Screen Layout", GridDataType.Enum, ContextItemType.ItemDetails, false, sKColor)];
+            SKColor repairColor = Colors.Repair.ToSKColor(); 
+            SKColor categoryColor = Colors.Category.ToSKColor(); 
+            RepairItemGroupViewSettings._faultGroupsDetails = [new GridContextItem("Default Name", GridDataType.Boolean, ContextItemType.ItemDetails, false, categoryColor, new ComboBoxGridItem[] { new ComboBoxGridItem("True", true, categoryColor), new ComboBoxGridItem("False", false, Colors.Method.ToSKColor()) }, typeof(bool)), new GridContextItem("Description", GridDataType.String, ContextItemType.ItemDetails, false), new GridContextItem("Button Text", GridDataType.String, ContextItemType.ItemDetails, false), new GridContextItem("Fault Group Behavior", GridDataType.Enum, ContextItemType.ItemDetails, false, Colors.Category.ToSKColor(), new ComboBoxGridItem[] { new ComboBoxGridItem("Prompt And Retest", Project.Maintenance.FaultGroupBehavior.PromptAndRetest, Colors.UseToday.ToSKColor()), new ComboBoxGridItem("Retest Only", Project.Maintenance.FaultGroupBehavior.RetestOnly, Colors.Status.ToSKColor()) }, typeof(Project.Maintenance.FaultGroupBehavior)), new GridContextItem("Maintenance Type", GridDataType.Enum, ContextItemType.ItemDetails, false, Colors.Category.ToSKColor(), new ComboBoxGridItem[] { new ComboBoxGridItem("Replace", Project.Maintenance.MainType.Replace, repairColor), new ComboBoxGridItem("Repair", Project.Maintenance.MainType.Repair, repairColor), new ComboBoxGridItem("Inspect", Project.Maintenance.MainType.Inspect, repairColor), new ComboBoxGridItem("Adjust", Project.Maintenance.MainType.Adjust, repairColor) }, typeof(Project.Maintenance.MainType)), new GridContextItem("Screen Layout", GridDataType.Enum, ContextItemType.ItemDetails, false, repairColor)];
             // The first delegate turns a stored enum into the text shown in the filter and cells.
             // The second parses that text back into the row, and input it does not recognise
             // leaves the cell unchanged.
@@ -148,22 +148,22 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             };
             rootList.Add(item);
             AbstractViewSettings.UpdateNode(item, RepairItemGroupViewSettings._faultGroupsDetails);
-            GridViewTreeNode gridViewTreeNode = new GridViewTreeNode
+            GridViewTreeNode relationshipsNode = new GridViewTreeNode
             {
                 Name = "Repair Item Group Relationships"
             };
-            rootList.Add(gridViewTreeNode);
-            AbstractViewSettings.UpdateNode(gridViewTreeNode, RepairItemGroupViewSettings._faultGroupRelationships);
+            rootList.Add(relationshipsNode);
+            AbstractViewSettings.UpdateNode(relationshipsNode, RepairItemGroupViewSettings._faultGroupRelationships);
             // The attributes node is added only when the design defines maintenance attributes, so
             // an empty design shows just the two fixed groups.
             if (design != null && design.MaintenanceAttributes.Count > 0)
             {
-                GridViewTreeNode gridViewTreeNode1 = new GridViewTreeNode
+                GridViewTreeNode attributesNode = new GridViewTreeNode
                 {
                     Name = "Repair Item Group Attributes"
                 };
-                rootList.Add(gridViewTreeNode1);
-                AbstractViewSettings.UpdateAttributesNode(gridViewTreeNode1, design.MaintenanceAttributes);
+                rootList.Add(attributesNode);
+                AbstractViewSettings.UpdateAttributesNode(attributesNode, design.MaintenanceAttributes);
             }
         }
 
@@ -201,12 +201,12 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         {
                             // The design's maintenance attributes are offered as children of the
                             // attributes node.
-                            List<Project.Types.ValueTemplate> valueTemplates1 = new List<Project.Types.ValueTemplate>();
+                            List<Project.Types.ValueTemplate> valueTemplates = new List<Project.Types.ValueTemplate>();
                             foreach (Project.Types.ValueTemplate attribute in design.MaintenanceAttributes)
                             {
-                                valueTemplates1.Add(attribute);
+                                valueTemplates.Add(attribute);
                             }
-                            AddAttributeChildren(node, valueTemplates1, design);
+                            AddAttributeChildren(node, valueTemplates, design);
                             break;
                         }
                     default:
@@ -245,7 +245,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             }
             // PreFill supplies the filter column and a value that is handed back unchanged to
             // PostFillAndSelect after the rows are built.
-            AbstractViewSettings.PreFill(gridView, out var num, out var gridContextItem);
+            AbstractViewSettings.PreFill(gridView, out var selectedIndex, out var gridContextItem);
             Collections.SelectedObjects.SelectedRepairItemGroupCollection faultGroup = selectedObjects.RepairItemFaultGroups;
             int count = faultGroup.Count;
             // With no selected groups the grid is left as PreFill prepared it, and
@@ -254,11 +254,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             {
                 return;
             }
-            int num1 = base.SelectedColumns.Count;
+            int columnCount = base.SelectedColumns.Count;
             List<object[]> objArrays = new List<object[]>(count);
             List<bool[]> flags = new List<bool[]>(count);
             List<object> objs = new List<object>(count);
-            for (int i = 0; i < num1; i++)
+            for (int i = 0; i < columnCount; i++)
             {
                 GridContextItem item = base.SelectedColumns[i];
                 if (item.ColumnName.Equals("Screen Layout"))
@@ -288,17 +288,16 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     object[] objArray = new object[base.SelectedColumns.Count + 2];
                     // The flags run parallel to the selected columns, not to the object array, so
                     // they are indexed by k without the offset of two.
-                    bool[] flags1 = new bool[base.SelectedColumns.Count];
+                    bool[] rowFlags = new bool[base.SelectedColumns.Count];
                     objArray[0] = faultGroupRepairItemHashList;
                     objArray[1] = faultGroupRepairItemHashList.Name;
-                    for (int k = 0; k < num1; k++)
+                    for (int k = 0; k < columnCount; k++)
                     {
                         // The header is read from the grid column at k + 1 because InitializeGrid
                         // adds the fixed name column first. This lookup assumes the grid columns
                         // were built in the same order as SelectedColumns.
-                        string str = gridView.Columns[k + 1].Header?.ToString() ?? string.Empty;
-                        int num2 = k;
-                        ContextItemType itemType = base.SelectedColumns[num2].ItemType;
+                        string header = gridView.Columns[k + 1].Header?.ToString() ?? string.Empty;
+                        ContextItemType itemType = base.SelectedColumns[k].ItemType;
                         if (itemType != ContextItemType.ItemDetails)
                         {
                             if (itemType != ContextItemType.Attribute)
@@ -309,46 +308,46 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             // Attribute columns are matched to the group's attributes by header
                             // text. A group that lacks the attribute keeps a null cell, and its
                             // flag stays at the default false.
-                            Project.Types.Attr attr = faultGroupRepairItemHashList.Attributes.FindAttibuteByName(str);
+                            Project.Types.Attr attr = faultGroupRepairItemHashList.Attributes.FindAttibuteByName(header);
                             if (attr == null)
                             {
                                 continue;
                             }
-                            objArray[num2 + 2] = attr.Value?.AttrValue;
-                            flags1[k] = false;
+                            objArray[k + 2] = attr.Value?.AttrValue;
+                            rowFlags[k] = false;
                         }
                         else
                         {
-                            switch (str)
+                            switch (header)
                             {
                                 case "Default Name":
                                     {
-                                        objArray[num2 + 2] = faultGroupRepairItemHashList.DefaultName;
-                                        flags1[k] = true;
+                                        objArray[k + 2] = faultGroupRepairItemHashList.DefaultName;
+                                        rowFlags[k] = true;
                                         continue;
                                     }
                                 case "Description":
                                     {
-                                        objArray[num2 + 2] = faultGroupRepairItemHashList.Description;
-                                        flags1[k] = false;
+                                        objArray[k + 2] = faultGroupRepairItemHashList.Description;
+                                        rowFlags[k] = false;
                                         continue;
                                     }
                                 case "Button Text":
                                     {
-                                        objArray[num2 + 2] = faultGroupRepairItemHashList.ButtonText;
-                                        flags1[k] = false;
+                                        objArray[k + 2] = faultGroupRepairItemHashList.ButtonText;
+                                        rowFlags[k] = false;
                                         continue;
                                     }
                                 case "Fault Group Behavior":
                                     {
-                                        objArray[num2 + 2] = faultGroupRepairItemHashList.FaultGroupBehavior;
-                                        flags1[k] = true;
+                                        objArray[k + 2] = faultGroupRepairItemHashList.FaultGroupBehavior;
+                                        rowFlags[k] = true;
                                         continue;
                                     }
                                 case "Maintenance Type":
                                     {
-                                        objArray[num2 + 2] = faultGroupRepairItemHashList.MaintenanceType;
-                                        flags1[k] = true;
+                                        objArray[k + 2] = faultGroupRepairItemHashList.MaintenanceType;
+                                        rowFlags[k] = true;
                                         continue;
                                     }
                                 case "Screen Layout":
@@ -356,15 +355,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                         // FindByID can return no layout for an unset or stale ID.
                                         // The cell then holds whatever that lookup yields rather
                                         // than a layout name.
-                                        Project.Scripting.ViewPanelLayout viewPanelLayout1 = layouts.FindByID(faultGroupRepairItemHashList.ScreenLayoutID);
-                                        objArray[num2 + 2] = viewPanelLayout1;
-                                        flags1[k] = true;
+                                        Project.Scripting.ViewPanelLayout screenLayout = layouts.FindByID(faultGroupRepairItemHashList.ScreenLayoutID);
+                                        objArray[k + 2] = screenLayout;
+                                        rowFlags[k] = true;
                                         continue;
                                     }
                                 case "Repair Items":
                                     {
-                                        objArray[num2 + 2] = RepairItemGroupViewSettings.GetRepairItemsString(design, faultGroupRepairItemHashList);
-                                        flags1[k] = true;
+                                        objArray[k + 2] = RepairItemGroupViewSettings.GetRepairItemsString(design, faultGroupRepairItemHashList);
+                                        rowFlags[k] = true;
                                         continue;
                                     }
                                 case "Messages":
@@ -372,8 +371,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                         // Messages are not rendered inline. The cell only shows a
                                         // prompt, and its flag is set like the other non-text
                                         // columns.
-                                        objArray[num2 + 2] = "Select to Edit";
-                                        flags1[k] = true;
+                                        objArray[k + 2] = "Select to Edit";
+                                        rowFlags[k] = true;
                                         continue;
                                     }
                                 default:
@@ -384,10 +383,10 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         }
                     }
                     objArrays.Add(objArray);
-                    flags.Add(flags1);
+                    flags.Add(rowFlags);
                 }
             }
-            AbstractViewSettings.PostFillAndSelect(gridView, objArrays, objs, gridContextItem, num, flags);
+            AbstractViewSettings.PostFillAndSelect(gridView, objArrays, objs, gridContextItem, selectedIndex, flags);
         }
 
         /// <summary>
@@ -402,7 +401,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 return string.Empty;
             }
             // The capacity is only a hint. The result can hold fewer names than there are IDs.
-            List<string> strs = new List<string>(faultGroup.RepairItems.Count);
+            List<string> names = new List<string>(faultGroup.RepairItems.Count);
             foreach (int repairItem in faultGroup.RepairItems)
             {
                 if (design == null)
@@ -414,11 +413,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     continue;
                 }
-                strs.Add(item.Name);
+                names.Add(item.Name);
             }
-            strs.Sort(StringUtil.PartialCompare);
+            names.Sort(StringUtil.PartialCompare);
             StringBuilder stringBuilder = new StringBuilder(250);
-            foreach (string str in strs)
+            foreach (string str in names)
             {
                 if (stringBuilder.Length > 0)
                 {
@@ -458,7 +457,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             // lowercasing does not change which rows match.
             string lower = filter.ToLower();
             string columnName = item.ColumnName;
-            if (!(rowobject is Project.Maintenance.FaultGroupRepairItemHashList pointers))
+            if (!(rowobject is Project.Maintenance.FaultGroupRepairItemHashList repairItemGroup))
             {
                 return true;
             }
@@ -471,7 +470,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 }
                 else
                 {
-                    Project.Types.Attr attr = pointers.Attributes.FindAttibuteByName(item.ColumnName);
+                    Project.Types.Attr attr = repairItemGroup.Attributes.FindAttibuteByName(item.ColumnName);
                     if (attr != null)
                     {
                         string str = attr.Value?.AttrValue?.ToString() ?? string.Empty;
@@ -491,23 +490,23 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         {
                             // DefaultName is compared through its bool text, so the filter "true"
                             // or "false" selects by value.
-                            return pointers.DefaultName.ToString().Contains(lower, StringComparison.CurrentCultureIgnoreCase);
+                            return repairItemGroup.DefaultName.ToString().Contains(lower, StringComparison.CurrentCultureIgnoreCase);
                         }
                     case "Description":
                         {
-                            if (string.IsNullOrWhiteSpace(pointers.Description))
+                            if (string.IsNullOrWhiteSpace(repairItemGroup.Description))
                             {
                                 return true;
                             }
-                            return pointers.Description.Contains(lower, StringComparison.CurrentCultureIgnoreCase);
+                            return repairItemGroup.Description.Contains(lower, StringComparison.CurrentCultureIgnoreCase);
                         }
                     case "Button Text":
                         {
-                            if (string.IsNullOrWhiteSpace(pointers.ButtonText))
+                            if (string.IsNullOrWhiteSpace(repairItemGroup.ButtonText))
                             {
                                 return true;
                             }
-                            return pointers.ButtonText.Contains(lower, StringComparison.CurrentCultureIgnoreCase);
+                            return repairItemGroup.ButtonText.Contains(lower, StringComparison.CurrentCultureIgnoreCase);
                         }
                     case "Fault Group Behavior":
                         {
@@ -518,7 +517,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             // The filter uses the same display text as the cells, through the
                             // delegate set up in the static constructor. Filtering can only match
                             // what the user sees.
-                            return (item.ValueToString(pointers.FaultGroupBehavior) ?? string.Empty).Contains(lower, StringComparison.CurrentCultureIgnoreCase);
+                            return (item.ValueToString(repairItemGroup.FaultGroupBehavior) ?? string.Empty).Contains(lower, StringComparison.CurrentCultureIgnoreCase);
                         }
                     case "Maintenance Type":
                         {
@@ -526,21 +525,21 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             {
                                 return true;
                             }
-                            return (item.ValueToString(pointers.MaintenanceType) ?? string.Empty).Contains(lower, StringComparison.CurrentCultureIgnoreCase);
+                            return (item.ValueToString(repairItemGroup.MaintenanceType) ?? string.Empty).Contains(lower, StringComparison.CurrentCultureIgnoreCase);
                         }
                     case "Screen Layout":
                         {
                             // A group whose layout ID does not resolve is kept rather than hidden.
-                            Project.Scripting.ViewPanelLayout item1 = layouts.FindByID(pointers.ScreenLayoutID);
-                            if (item1 == null)
+                            Project.Scripting.ViewPanelLayout layout = layouts.FindByID(repairItemGroup.ScreenLayoutID);
+                            if (layout == null)
                             {
                                 return true;
                             }
-                            return item1.Name.Contains(lower, StringComparison.CurrentCultureIgnoreCase);
+                            return layout.Name.Contains(lower, StringComparison.CurrentCultureIgnoreCase);
                         }
                     case "Repair Items":
                         {
-                            string repairItemsString = RepairItemGroupViewSettings.GetRepairItemsString(design, pointers);
+                            string repairItemsString = RepairItemGroupViewSettings.GetRepairItemsString(design, repairItemGroup);
                             return repairItemsString.Contains(lower, StringComparison.CurrentCultureIgnoreCase);
                         }
                 }
@@ -568,7 +567,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             {
                 return;
             }
-            if (!(selectedObject is Project.Maintenance.FaultGroupRepairItemHashList selectedObject1))
+            if (!(selectedObject is Project.Maintenance.FaultGroupRepairItemHashList repairItemGroup))
             {
                 return;
             }
@@ -580,37 +579,37 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     return;
                 }
-                AbstractViewSettings.UpdateAttribute(contextItem, selectedObject1.Attributes, value, design);
+                AbstractViewSettings.UpdateAttribute(contextItem, repairItemGroup.Attributes, value, design);
                 return;
             }
             else
             {
-                string str;
-                bool flag;
-                string str1;
-                bool flag1;
-                string str2;
+                string name;
+                bool defaultName;
+                string defaultNameText;
+                bool parsedDefaultName;
+                string buttonText;
                 Project.Maintenance.FaultGroupBehavior faultGroupBehavior;
-                string str3;
-                Project.Maintenance.FaultGroupBehavior faultGroupBehavior1;
+                string behaviorText;
+                Project.Maintenance.FaultGroupBehavior parsedBehavior;
                 Project.Maintenance.MainType mainType;
-                string str4;
-                Project.Maintenance.MainType mainType1;
+                string mainTypeText;
+                Project.Maintenance.MainType parsedMainType;
                 if (columnName.Equals("Repair Item Group Name"))
                 {
-                    str = value as string;
-                    if (str == null)
+                    name = value as string;
+                    if (name == null)
                     {
                         return;
                     }
-                    selectedObject1.Name = str;
+                    repairItemGroup.Name = name;
                     return;
                 }
                 else if (columnName.Equals("Description"))
                 {
                     if (value is string description)
                     {
-                        selectedObject1.Description = description;
+                        repairItemGroup.Description = description;
                     }
                     return;
                 }
@@ -618,26 +617,26 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     if (value is bool)
                     {
-                        flag = (bool)value;
-                        selectedObject1.DefaultName = flag;
+                        defaultName = (bool)value;
+                        repairItemGroup.DefaultName = defaultName;
                         return;
                     }
-                    str1 = value as string;
-                    if (str1 == null || !bool.TryParse(str1, out flag1))
+                    defaultNameText = value as string;
+                    if (defaultNameText == null || !bool.TryParse(defaultNameText, out parsedDefaultName))
                     {
                         return;
                     }
-                    selectedObject1.DefaultName = flag1;
+                    repairItemGroup.DefaultName = parsedDefaultName;
                     return;
                 }
                 else if (columnName.Equals("Button Text"))
                 {
-                    str2 = value as string;
-                    if (str2 == null)
+                    buttonText = value as string;
+                    if (buttonText == null)
                     {
                         return;
                     }
-                    selectedObject1.ButtonText = str2;
+                    repairItemGroup.ButtonText = buttonText;
                     return;
                 }
                 else if (columnName.Equals("Fault Group Behavior"))
@@ -645,15 +644,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     if (value is Project.Maintenance.FaultGroupBehavior)
                     {
                         faultGroupBehavior = (Project.Maintenance.FaultGroupBehavior)value;
-                        selectedObject1.FaultGroupBehavior = faultGroupBehavior;
+                        repairItemGroup.FaultGroupBehavior = faultGroupBehavior;
                         return;
                     }
-                    str3 = value as string;
-                    if (str3 == null || !Project.Maintenance.FaultGroupBehaviorClass.TryParseDisplayString(str3, out faultGroupBehavior1))
+                    behaviorText = value as string;
+                    if (behaviorText == null || !Project.Maintenance.FaultGroupBehaviorClass.TryParseDisplayString(behaviorText, out parsedBehavior))
                     {
                         return;
                     }
-                    selectedObject1.FaultGroupBehavior = faultGroupBehavior1;
+                    repairItemGroup.FaultGroupBehavior = parsedBehavior;
                     return;
                 }
                 else if (columnName.Equals("Maintenance Type"))
@@ -661,15 +660,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     if (value is Project.Maintenance.MainType)
                     {
                         mainType = (Project.Maintenance.MainType)value;
-                        selectedObject1.MaintenanceType = mainType;
+                        repairItemGroup.MaintenanceType = mainType;
                         return;
                     }
-                    str4 = value as string;
-                    if (str4 == null || !Project.Maintenance.MainTypeClass.TryParseDisplayString(str4, out mainType1))
+                    mainTypeText = value as string;
+                    if (mainTypeText == null || !Project.Maintenance.MainTypeClass.TryParseDisplayString(mainTypeText, out parsedMainType))
                     {
                         return;
                     }
-                    selectedObject1.MaintenanceType = mainType1;
+                    repairItemGroup.MaintenanceType = parsedMainType;
                     return;
                 }
                 else if (!columnName.Equals("Screen Layout"))
@@ -682,12 +681,12 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     // storing -1.
                     if (!(value is Project.Scripting.ViewPanelLayout))
                     {
-                        selectedObject1.ScreenLayoutID = -1;
+                        repairItemGroup.ScreenLayoutID = -1;
                         return;
                     }
                     else
                     {
-                        selectedObject1.ScreenLayoutID = (value as Project.Scripting.ViewPanelLayout).ID;
+                        repairItemGroup.ScreenLayoutID = (value as Project.Scripting.ViewPanelLayout).ID;
                         return;
                     }
                 }
@@ -713,7 +712,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             {
                 return;
             }
-            if (!(selectedObject is Project.Maintenance.FaultGroupRepairItemHashList selectedObject1))
+            if (!(selectedObject is Project.Maintenance.FaultGroupRepairItemHashList repairItemGroup))
             {
                 return;
             }
@@ -726,8 +725,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     return;
                 }
-                AbstractViewSettings.UpdateAttribute(contextItem, selectedObject1.Attributes, value, design);
-                attr = selectedObject1.Attributes.FindAttibuteByName(contextItem.ColumnName);
+                AbstractViewSettings.UpdateAttribute(contextItem, repairItemGroup.Attributes, value, design);
+                attr = repairItemGroup.Attributes.FindAttibuteByName(contextItem.ColumnName);
                 if (attr != null)
                 {
                     dynamicRow.UpdateValue(contextItem.ColumnName, attr.Value?.AttrValue);
@@ -736,25 +735,25 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             }
             else
             {
-                string str;
-                bool flag;
-                string str1;
-                bool flag1;
-                string str2;
+                string name;
+                bool defaultName;
+                string defaultNameText;
+                bool parsedDefaultName;
+                string buttonText;
                 Project.Maintenance.FaultGroupBehavior faultGroupBehavior;
-                string str3;
-                Project.Maintenance.FaultGroupBehavior faultGroupBehavior1;
+                string behaviorText;
+                Project.Maintenance.FaultGroupBehavior parsedBehavior;
                 Project.Maintenance.MainType mainType;
-                string str4;
-                Project.Maintenance.MainType mainType1;
+                string mainTypeText;
+                Project.Maintenance.MainType parsedMainType;
                 if (columnName.Equals("Repair Item Group Name"))
                 {
-                    str = value as string;
-                    if (str == null)
+                    name = value as string;
+                    if (name == null)
                     {
                         return;
                     }
-                    dynamicRow.UpdateValue(columnName, str);
+                    dynamicRow.UpdateValue(columnName, name);
                     return;
                 }
                 else if (columnName.Equals("Description"))
@@ -769,26 +768,26 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     if (value is bool)
                     {
-                        flag = (bool)value;
-                        dynamicRow.UpdateValue(columnName, flag);
+                        defaultName = (bool)value;
+                        dynamicRow.UpdateValue(columnName, defaultName);
                         return;
                     }
-                    str1 = value as string;
-                    if (str1 == null || !bool.TryParse(str1, out flag1))
+                    defaultNameText = value as string;
+                    if (defaultNameText == null || !bool.TryParse(defaultNameText, out parsedDefaultName))
                     {
                         return;
                     }
-                    dynamicRow.UpdateValue(columnName, flag1);
+                    dynamicRow.UpdateValue(columnName, parsedDefaultName);
                     return;
                 }
                 else if (columnName.Equals("Button Text"))
                 {
-                    str2 = value as string;
-                    if (str2 == null)
+                    buttonText = value as string;
+                    if (buttonText == null)
                     {
                         return;
                     }
-                    dynamicRow.UpdateValue(columnName, str2);
+                    dynamicRow.UpdateValue(columnName, buttonText);
                     return;
                 }
                 else if (columnName.Equals("Fault Group Behavior"))
@@ -799,12 +798,12 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         dynamicRow.UpdateValue(columnName, faultGroupBehavior);
                         return;
                     }
-                    str3 = value as string;
-                    if (str3 == null || !Project.Maintenance.FaultGroupBehaviorClass.TryParseDisplayString(str3, out faultGroupBehavior1))
+                    behaviorText = value as string;
+                    if (behaviorText == null || !Project.Maintenance.FaultGroupBehaviorClass.TryParseDisplayString(behaviorText, out parsedBehavior))
                     {
                         return;
                     }
-                    dynamicRow.UpdateValue(columnName, faultGroupBehavior1);
+                    dynamicRow.UpdateValue(columnName, parsedBehavior);
                     return;
                 }
                 else if (columnName.Equals("Maintenance Type"))
@@ -815,12 +814,12 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         dynamicRow.UpdateValue(columnName, mainType);
                         return;
                     }
-                    str4 = value as string;
-                    if (str4 == null || !Project.Maintenance.MainTypeClass.TryParseDisplayString(str4, out mainType1))
+                    mainTypeText = value as string;
+                    if (mainTypeText == null || !Project.Maintenance.MainTypeClass.TryParseDisplayString(mainTypeText, out parsedMainType))
                     {
                         return;
                     }
-                    dynamicRow.UpdateValue(columnName, mainType1);
+                    dynamicRow.UpdateValue(columnName, parsedMainType);
                     return;
                 }
                 else if (!columnName.Equals("Screen Layout"))
