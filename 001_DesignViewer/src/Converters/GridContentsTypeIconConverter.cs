@@ -44,8 +44,7 @@ namespace DesignViewer.Converters
 
             if (!string.IsNullOrEmpty(iconName))
             {
-                var uri = $"avares://DesignViewer/SvgImages/{iconName}";
-                return uri;
+                return $"avares://DesignViewer/SvgImages/{iconName}";
             }
 
             return null;

@@ -217,7 +217,7 @@ public partial class DiagnosticWindow : Window
         // execution ID matches the fault group ends the search.
         foreach (DiagnosticProcedure proc in strategy.DiagnosticProcedures)
         {
-            foreach (AbstractStep step in ((ITroubleshootingProcedure)proc).DiagnosticSteps)
+            foreach (AbstractStep step in proc.DiagnosticSteps)
             {
                 if (step.Execution.ExecutionType != ExecutionType.MaintenanceProcedure) continue;
                 if (step.Execution.ID != fg.ID) continue;
@@ -329,14 +329,14 @@ public partial class DiagnosticWindow : Window
             {
                 _flowControl.AddNodesFromNode(startItems);
             }
-            else if (((ITroubleshootingProcedure)dp).FirstStep != null)
+            else if (dp.FirstStep != null)
             {
-                _flowControl.AddNodesFromNode(new StepOutcomeID(((ITroubleshootingProcedure)dp).FirstStep, 1));
+                _flowControl.AddNodesFromNode(new StepOutcomeID(dp.FirstStep, 1));
             }
         }
         else if (procedure is IndependentProcedure ip)
         {
-            AbstractStep? firstStep = ((ITroubleshootingProcedure)ip).FirstStep;
+            AbstractStep? firstStep = ip.FirstStep;
             if (firstStep != null)
                 _flowControl.AddNodesFromNode(new StepOutcomeID(firstStep, 1));
         }
