@@ -349,7 +349,7 @@ public class DesignCommentsTabViewModel : ObservableObject
 
     if (RedLines != null && HierData != null)
     {
-      string newLabel = fieldName switch
+      string revertedValue = fieldName switch
       {
         "Title" => _designComments.Title ?? string.Empty,
         "Revision" => _designComments.Revision ?? string.Empty,
@@ -374,8 +374,8 @@ public class DesignCommentsTabViewModel : ObservableObject
       // TitleHasRedline true.
       RedLines.AddNewProposedValue(HierData,
         eXpressCommentEntityType.Design,
-        new ProposedValue(newLabel, newLabel, FieldType.Property, fieldTag, fieldName),
-        newLabel, _designComments.ID, 0, eXpressCommentEntityType.Component);
+        new ProposedValue(revertedValue, revertedValue, FieldType.Property, fieldTag, fieldName),
+        revertedValue, _designComments.ID, 0, eXpressCommentEntityType.Component);
     }
   }
 }

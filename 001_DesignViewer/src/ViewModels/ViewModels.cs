@@ -321,9 +321,9 @@ public class SuspectNode : ObservableObject
         }
         else if (suspects.RepairItems.Count > 0)
         {
-            foreach (RootFailure screen in ctx.RepairItems)
+            foreach (RootFailure rootFailure in ctx.RepairItems)
             {
-                Item item = ctx.Design.Items.Find(screen.SuspectID);
+                Item item = ctx.Design.Items.Find(rootFailure.SuspectID);
                 if (item != null && item.RepairItemVisibility == RepairItemVisibility.RepairItem)
                 {
                     var itemList = GetItemRootList(ctx, null, item);
@@ -363,9 +363,9 @@ public class SuspectNode : ObservableObject
             {
                 var item = childItemList.Item;
                 double isolatedProb = 0;
-                foreach (RootFailure screen in ctx.RepairItems)
+                foreach (RootFailure rootFailure in ctx.RepairItems)
                 {
-                    if (screen.SuspectID == item.ID && screen is RepairItem ri)
+                    if (rootFailure.SuspectID == item.ID && rootFailure is RepairItem ri)
                     {
                         isolatedProb = ri.IsolatedFailProb;
                         break;
@@ -414,9 +414,9 @@ public class SuspectNode : ObservableObject
         if (ctx.Suspects.IsRepairItem(nextHigher.ID))
         {
             double isolatedProb = 0;
-            foreach (RootFailure screen in ctx.RepairItems)
+            foreach (RootFailure rootFailure in ctx.RepairItems)
             {
-                if (screen.SuspectID == nextHigher.ID && screen is RepairItem ri)
+                if (rootFailure.SuspectID == nextHigher.ID && rootFailure is RepairItem ri)
                 {
                     isolatedProb = ri.IsolatedFailProb;
                     break;
@@ -759,8 +759,8 @@ public class SuspectNode : ObservableObject
                     ? "avares://DesignViewer/SvgImages/ExternalConnection.svg"
                     : "avares://DesignViewer/SvgImages/InternalConnection.svg";
 
-                PortReference? porta = design.PortReferences.FindByPortID(con.PortID);
-                string text = porta != null ? porta.IItemObject.Name + ":" + porta.Port.Name : $"Port {con.PortID}";
+                PortReference? portReference = design.PortReferences.FindByPortID(con.PortID);
+                string text = portReference != null ? portReference.IItemObject.Name + ":" + portReference.Port.Name : $"Port {con.PortID}";
 
                 downstreamFolder.Children.Add(new ConnectionNode(text, iconPath));
             }
@@ -776,8 +776,8 @@ public class SuspectNode : ObservableObject
                     ? "avares://DesignViewer/SvgImages/ExternalConnection.svg"
                     : "avares://DesignViewer/SvgImages/InternalConnection.svg";
 
-                PortReference? porta = design.PortReferences.FindByPortID(con.PortID);
-                string text = porta != null ? porta.IItemObject.Name + ":" + porta.Port.Name : $"Port {con.PortID}";
+                PortReference? portReference = design.PortReferences.FindByPortID(con.PortID);
+                string text = portReference != null ? portReference.IItemObject.Name + ":" + portReference.Port.Name : $"Port {con.PortID}";
 
                 upstreamFolder.Children.Add(new ConnectionNode(text, iconPath));
             }
