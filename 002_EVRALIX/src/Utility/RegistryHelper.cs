@@ -17,25 +17,25 @@ public class RegistryHelper
     [System.Runtime.Versioning.SupportedOSPlatform("windows")]
     public static void WriteAuthoringKey(string Subkey, string ValueName, string Value)
     {
-        RegistryKey authoringRegKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
-        RegistryKey runTimeAuthoringRegKey = authoringRegKey.CreateSubKey("Run-Time Authoring");
+        RegistryKey companyKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
+        RegistryKey runTimeAuthoringRegKey = companyKey.CreateSubKey("Run-Time Authoring");
         RegistryKey key = runTimeAuthoringRegKey.CreateSubKey(Subkey);
         key.SetValue(ValueName, Value, RegistryValueKind.String);
         key.Close();
         runTimeAuthoringRegKey.Close();
-        authoringRegKey.Close();
+        companyKey.Close();
     }
 
     [System.Runtime.Versioning.SupportedOSPlatform("windows")]
     public static void WriteEDVKey(string Subkey, string ValueName, string Value)
     {
-        RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
-        RegistryKey rk1 = rk.CreateSubKey(@"eXpress Design Viewer");
-        RegistryKey key = rk1.CreateSubKey(Subkey);
+        RegistryKey companyKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
+        RegistryKey areaKey = companyKey.CreateSubKey(@"eXpress Design Viewer");
+        RegistryKey key = areaKey.CreateSubKey(Subkey);
         key.SetValue(ValueName, Value, RegistryValueKind.String);
         key.Close();
-        rk1.Close();
-        rk.Close();
+        areaKey.Close();
+        companyKey.Close();
     }
     /// <summary>
     /// A null Value removes the value instead of writing it. If the name is absent, nothing
@@ -44,9 +44,9 @@ public class RegistryHelper
     [System.Runtime.Versioning.SupportedOSPlatform("windows")]
     public static void WriteWorkbenchKey(string Subkey, string ValueName, string Value)
     {
-        RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
-        RegistryKey rk1 = rk.CreateSubKey(@"Workbench");
-        RegistryKey key = rk1.CreateSubKey(Subkey);
+        RegistryKey companyKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
+        RegistryKey areaKey = companyKey.CreateSubKey(@"Workbench");
+        RegistryKey key = areaKey.CreateSubKey(Subkey);
         if (Value == null)
         {
             // DeleteValue(name) throws when the value does not exist, so its presence is checked
@@ -62,8 +62,8 @@ public class RegistryHelper
             key.SetValue(ValueName, Value, RegistryValueKind.String);
             key.Close();
         }
-        rk1.Close();
-        rk.Close();
+        areaKey.Close();
+        companyKey.Close();
     }
 
     /// <summary>
@@ -93,21 +93,21 @@ public class RegistryHelper
     {
         string rt = null;
 
-        RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
-        RegistryKey rk1 = rk.CreateSubKey("Run-Time Authoring");
-        RegistryKey rk2 = rk1.CreateSubKey(Subkey);
-        object o = rk2.GetValue(ValueName);
+        RegistryKey companyKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
+        RegistryKey areaKey = companyKey.CreateSubKey("Run-Time Authoring");
+        RegistryKey key = areaKey.CreateSubKey(Subkey);
+        object o = key.GetValue(ValueName);
         if (o == null)
         {
             o = DefaultValue;
             if (CreateDefault)
             {
-                rk2.SetValue(ValueName, DefaultValue);
+                key.SetValue(ValueName, DefaultValue);
             }
         }
-        rk2.Close();
-        rk1.Close();
-        rk.Close();
+        key.Close();
+        areaKey.Close();
+        companyKey.Close();
         rt = o != null ? o.ToString() : null;
         // Never returns null. A null default with nothing stored comes back as "".
         rt ??= string.Empty;
@@ -134,21 +134,21 @@ public class RegistryHelper
     {
         string rt = null;
 
-        RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
-        RegistryKey rk1 = rk.CreateSubKey(@"eXpress Design Viewer");
-        RegistryKey rk2 = rk1.CreateSubKey(Subkey);
-        object o = rk2.GetValue(ValueName);
+        RegistryKey companyKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
+        RegistryKey areaKey = companyKey.CreateSubKey(@"eXpress Design Viewer");
+        RegistryKey key = areaKey.CreateSubKey(Subkey);
+        object o = key.GetValue(ValueName);
         if (o == null)
         {
             o = DefaultValue;
             if (CreateDefault)
             {
-                rk2.SetValue(ValueName, DefaultValue);
+                key.SetValue(ValueName, DefaultValue);
             }
         }
-        rk2.Close();
-        rk1.Close();
-        rk.Close();
+        key.Close();
+        areaKey.Close();
+        companyKey.Close();
         rt = o != null ? o.ToString() : null;
         rt ??= string.Empty;
         return rt;
@@ -162,13 +162,13 @@ public class RegistryHelper
     {
         string rt = null;
 
-        RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
-        RegistryKey rk1 = rk.CreateSubKey(@"eXpress");
-        RegistryKey rk2 = rk1.CreateSubKey(Subkey);
-        object o = rk2.GetValue(ValueName) ?? string.Empty;
-        rk2.Close();
-        rk1.Close();
-        rk.Close();
+        RegistryKey companyKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
+        RegistryKey areaKey = companyKey.CreateSubKey(@"eXpress");
+        RegistryKey key = areaKey.CreateSubKey(Subkey);
+        object o = key.GetValue(ValueName) ?? string.Empty;
+        key.Close();
+        areaKey.Close();
+        companyKey.Close();
         rt = o != null ? o.ToString() : null;
         rt ??= string.Empty;
         return rt;
@@ -248,21 +248,21 @@ public class RegistryHelper
     {
         string rt = null;
 
-        RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
-        RegistryKey rk1 = rk.CreateSubKey("Workbench");
-        RegistryKey rk2 = rk1.CreateSubKey(Subkey);
-        object o = rk2.GetValue(ValueName);
+        RegistryKey companyKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\EVRALIX International");
+        RegistryKey areaKey = companyKey.CreateSubKey("Workbench");
+        RegistryKey key = areaKey.CreateSubKey(Subkey);
+        object o = key.GetValue(ValueName);
         if (o == null)
         {
             o = DefaultValue;
             if (CreateDefault)
             {
-                rk2.SetValue(ValueName, DefaultValue);
+                key.SetValue(ValueName, DefaultValue);
             }
         }
-        rk2.Close();
-        rk1.Close();
-        rk.Close();
+        key.Close();
+        areaKey.Close();
+        companyKey.Close();
         rt = o != null ? o.ToString() : null;
         rt ??= string.Empty;
         return rt;
