@@ -101,8 +101,8 @@ namespace EVRALIX.Draw.EMF
 
             // Converts the frame from 0.01 mm units into reference-device pixels, e.g. 2000 units
             // on a 1920 px / 320 mm device gives 120 px.
-            float adjustX = (float)(Frame.Width * 0.01f * DevicePixelSize.Width / DeviceMillimeters.Width);
-            float adjustY = (float)(Frame.Height * 0.01f * DevicePixelSize.Height / DeviceMillimeters.Height);
+            float adjustX = Frame.Width * 0.01f * DevicePixelSize.Width / DeviceMillimeters.Width;
+            float adjustY = Frame.Height * 0.01f * DevicePixelSize.Height / DeviceMillimeters.Height;
             AdjustedSize = new SKSize(adjustX, adjustY);
             // read EMRI_METAFILE extension 1 & 2
             int headerSize = 88;

@@ -38,10 +38,10 @@ namespace EVRALIX.Draw.EMF.GDI
 
                 // The current position becomes the first vertex, so three record points give four
                 // path points and three drawn segments plus the lead-in segment.
-                linePoints[0] = new SKPointI(Convert.ToInt32(emf.CurrentPosition.X), Convert.ToInt32(emf.CurrentPosition.Y));
+                linePoints[0] = new SKPointI(emf.CurrentPosition.X, emf.CurrentPosition.Y);
                 for (int i = 0; i < this.Points.Length; i++)
                 {
-                    linePoints[i+1] = new SKPointI(Convert.ToInt32(this.Points[i].X), Convert.ToInt32(this.Points[i].Y));
+                    linePoints[i+1] = new SKPointI(this.Points[i].X, this.Points[i].Y);
                 }
             }
             else
@@ -52,7 +52,7 @@ namespace EVRALIX.Draw.EMF.GDI
                 linePoints = new SKPointI[pointCount];
                 for (int i = 0; i < pointCount; i++)
                 {
-                    linePoints[i] = new SKPointI(Convert.ToInt32(this.Points[i].X), Convert.ToInt32(this.Points[i].Y));
+                    linePoints[i] = new SKPointI(this.Points[i].X, this.Points[i].Y);
                 }
             }
             // The stroke is drawn even while a path bracket is open, and the same points are also
@@ -104,9 +104,7 @@ namespace EVRALIX.Draw.EMF.GDI
 
         public override string ToString()
         {
-            String strReturn = "Draw/Create PolyLine Path = " + Points.Length.ToString() + " Points";
-           
-            return strReturn;
+            return "Draw/Create PolyLine Path = " + Points.Length.ToString() + " Points";
         } // ToString
 
         #endregion EMFRecord Overides

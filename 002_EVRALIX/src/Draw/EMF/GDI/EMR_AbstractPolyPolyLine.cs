@@ -58,9 +58,7 @@ namespace EVRALIX.Draw.EMF.GDI
 
         public override string ToString()
         {
-            string strReturn = string.Format("Draw {0} PolyLine", Points.Length);
-            
-            return strReturn;
+            return string.Format("Draw {0} PolyLine", Points.Length);
         } // ToString
 
         #endregion EMFRecord Overrides

@@ -58,7 +58,7 @@ namespace EVRALIX.Draw.EMF.GDI
         public override void Render(EMFImage emf)
         {
             // Convert the endpoint
-            SKPointI tempEnd = new SKPointI(Convert.ToInt32(EndPoint.X), Convert.ToInt32(EndPoint.Y));
+            SKPointI tempEnd = new SKPointI(EndPoint.X, EndPoint.Y);
 
             // While a path is open, the line goes into the path instead of being drawn.
             if (emf.Path != null)

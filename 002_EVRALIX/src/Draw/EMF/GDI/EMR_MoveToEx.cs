@@ -56,7 +56,7 @@ namespace EVRALIX.Draw.EMF.GDI
         public override void Render(EMFImage emf)
         {
             // Get the Current point
-            SKPointI ptCurrent = new SKPointI(Convert.ToInt32(Offset.X), Convert.ToInt32(Offset.Y));
+            SKPointI ptCurrent = new SKPointI(Offset.X, Offset.Y);
 
             // Inside an open path this starts a new contour. Outside a path, only the current
             // position changes.
