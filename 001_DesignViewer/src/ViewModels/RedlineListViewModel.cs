@@ -379,7 +379,7 @@ public partial class RedlineListViewModel : ObservableObject
                 _design.FindItemOrObjectByID((int)elementId)?.GetContextName() ?? string.Empty,
 
             eXpressCommentEntityType.IOFlag =>
-                ((DesignObject?)_design.IoObjects.Find(Convert.ToInt32(elementId)))?.Name ?? string.Empty,
+                _design.IoObjects.Find(Convert.ToInt32(elementId))?.Name ?? string.Empty,
 
             eXpressCommentEntityType.Port =>
                 _design.PortReferences.FindByPortID(Convert.ToInt32(elementId))?.Port?.Name ?? string.Empty,
@@ -388,7 +388,7 @@ public partial class RedlineListViewModel : ObservableObject
                 _design.Nets.Find(Convert.ToInt32(elementId))?.Name ?? string.Empty,
 
             eXpressCommentEntityType.Function =>
-                (_design.Functions.Find(Convert.ToInt32(elementId)) as FailureItem)?.Name ?? string.Empty,
+                _design.Functions.Find(Convert.ToInt32(elementId))?.Name ?? string.Empty,
 
             eXpressCommentEntityType.ObjectState =>
                 _design.ObjectStates.Find(Convert.ToInt32(elementId))?.Name ?? string.Empty,
@@ -397,10 +397,10 @@ public partial class RedlineListViewModel : ObservableObject
                 _design.DesignStates.Find((long)Convert.ToInt32(elementId))?.Name ?? string.Empty,
 
             eXpressCommentEntityType.FailureMode =>
-                (_design.FailureModes.Find(Convert.ToInt32(elementId)) as FailureItem)?.Name ?? string.Empty,
+                _design.FailureModes.Find(Convert.ToInt32(elementId))?.Name ?? string.Empty,
 
             eXpressCommentEntityType.Annotation =>
-                ((DesignObject?)_design.AnnoObjects.Find(Convert.ToInt32(elementId)))?.Name ?? string.Empty,
+                _design.AnnoObjects.Find(Convert.ToInt32(elementId))?.Name ?? string.Empty,
 
             eXpressCommentEntityType.TestSet =>
                 _design.TestGroups.FindByID(Convert.ToInt32(elementId))?.Name ?? string.Empty,
@@ -718,7 +718,7 @@ public partial class RedlineListViewModel : ObservableObject
                 // Split the packed id. For 0x0000000300000009, id is 9 and parentId is 3.
                 int id = Convert.ToInt32(elementId & 0xFFFFFFFF);
                 int parentId = Convert.ToInt32(elementId >> 32 & 0xFFFFFFFF);
-                return ((DesignObject)itemObject).ID == id && ((DesignObject)itemObject.ParentItem).ID == parentId;
+                return itemObject.ID == id && itemObject.ParentItem.ID == parentId;
             }
             return designObject.ID == elementId;
         }
@@ -746,17 +746,17 @@ public partial class RedlineListViewModel : ObservableObject
             }
             // A port redline matches only when the secondary element names the port's owning
             // object. Port ids on their own are not enough to tell ports apart.
-            return ((DesignObject)port.ParentObject).ID == redline.SecondaryElement.ElementID;
+            return port.ParentObject.ID == redline.SecondaryElement.ElementID;
         }
         if (_selectedObject is FailureMode fm)
         {
-            if (((FailureItem)fm).ID != redline.PrimaryElement!.ElementID)
+            if (fm.ID != redline.PrimaryElement!.ElementID)
             {
                 return false;
             }
             // A failure mode matches by id. When both a secondary element and a parent object
             // exist, the owning object must match as well.
-            if (redline.SecondaryElement != null && ((FailureItem)fm).ParentItemObject != null && ((FailureItem)fm).ParentItemObject.ID != redline.SecondaryElement.ElementID)
+            if (redline.SecondaryElement != null && fm.ParentItemObject != null && fm.ParentItemObject.ID != redline.SecondaryElement.ElementID)
             {
                 return false;
             }
@@ -812,7 +812,7 @@ public partial class RedlineListViewModel : ObservableObject
                         FlagType.Bidirectional => "avares://DesignViewer/SvgImages/BidirectionalFlag.svg",
                         _ => "avares://DesignViewer/SvgImages/InputFlag.svg",
                     };
-                    node = AddNode(_ioFlagsNode!.Children, ((DesignObject)io).Name, io, redline, icon);
+                    node = AddNode(_ioFlagsNode!.Children, io.Name, io, redline, icon);
                 }
                 break;
             }
@@ -860,7 +860,7 @@ public partial class RedlineListViewModel : ObservableObject
                 AnnoObject? anno = _design.AnnoObjects.Find(id);
                 if (anno != null)
                 {
-                    node = AddNode(_annotationsNode!.Children, ((DesignObject)anno).Name, anno, redline, "avares://DesignViewer/SvgImages/Annotations.svg");
+                    node = AddNode(_annotationsNode!.Children, anno.Name, anno, redline, "avares://DesignViewer/SvgImages/Annotations.svg");
                 }
                 break;
             }
@@ -945,7 +945,7 @@ public partial class RedlineListViewModel : ObservableObject
         {
             return null;
         }
-        var port = ((FunctionalObject)parentItem).Ports.Contains(portID) ? ((FunctionalObject)parentItem).Ports.Find(portID) : null;
+        var port = parentItem.Ports.Contains(portID) ? parentItem.Ports.Find(portID) : null;
         if (port == null)
         {
             return null;
@@ -989,7 +989,7 @@ public partial class RedlineListViewModel : ObservableObject
             ?? AddNode(parent.Children, "Functions", null, null, "avares://DesignViewer/SvgImages/FolderClosed16.svg");
 
         // Function nodes are matched by the full element id. The lookup uses only the low 32 bits.
-        RedlineTreeNode? fnNode = functionsNode.Children.FirstOrDefault(c => c.Entity is Function f && ((FailureItem)f).ID == redline.PrimaryElement!.ElementID);
+        RedlineTreeNode? fnNode = functionsNode.Children.FirstOrDefault(c => c.Entity is Function f && f.ID == redline.PrimaryElement!.ElementID);
         if (fnNode == null)
         {
             int id = Convert.ToInt32(redline.PrimaryElement!.ElementID & 0xFFFFFFFF);
@@ -999,7 +999,7 @@ public partial class RedlineListViewModel : ObservableObject
                 return null;
             }
             eXpressComment? fnNodeRedline = redline.ProposedValue == null ? redline : null;
-            fnNode = AddNode(functionsNode.Children, ((FailureItem)fn).Name, fn, fnNodeRedline, "avares://DesignViewer/SvgImages/Function.svg");
+            fnNode = AddNode(functionsNode.Children, fn.Name, fn, fnNodeRedline, "avares://DesignViewer/SvgImages/Function.svg");
         }
 
         if (redline.ProposedValue != null)
@@ -1023,7 +1023,7 @@ public partial class RedlineListViewModel : ObservableObject
         RedlineTreeNode fmNode = parent.Children.FirstOrDefault(c => c.Text == "Failure Modes")
             ?? AddNode(parent.Children, "Failure Modes", null, null, "avares://DesignViewer/SvgImages/FolderClosed16.svg");
 
-        RedlineTreeNode? node = fmNode.Children.FirstOrDefault(c => c.Entity is FailureMode f && ((FailureItem)f).ID == redline.PrimaryElement!.ElementID);
+        RedlineTreeNode? node = fmNode.Children.FirstOrDefault(c => c.Entity is FailureMode f && f.ID == redline.PrimaryElement!.ElementID);
         if (node == null)
         {
             int id = Convert.ToInt32(redline.PrimaryElement!.ElementID & 0xFFFFFFFF);
@@ -1033,7 +1033,7 @@ public partial class RedlineListViewModel : ObservableObject
                 return null;
             }
             eXpressComment? fnNodeRedline = redline.ProposedValue == null ? redline : null;
-            node = AddNode(fmNode.Children, ((FailureItem)fm).Name, fm, fnNodeRedline, "avares://DesignViewer/SvgImages/FailureMode.svg");
+            node = AddNode(fmNode.Children, fm.Name, fm, fnNodeRedline, "avares://DesignViewer/SvgImages/FailureMode.svg");
         }
 
         if (redline.ProposedValue != null)
@@ -1094,7 +1094,7 @@ public partial class RedlineListViewModel : ObservableObject
                 ItemObject? itemObject = item.Objects.Find(os.Object_ID);
                 // The label reads "Item-Object:State", or "Item:State" when the object is not
                 // found.
-                string text  = itemObject != null ? $"{((DesignObject)item).Name}-{((DesignObject)itemObject).Name}:{os.Name}" : $"{((DesignObject)item).Name}:{os.Name}";
+                string text  = itemObject != null ? $"{item.Name}-{itemObject.Name}:{os.Name}" : $"{item.Name}:{os.Name}";
                 objectStateNode = AddNode(_objectStatesNode!.Children, text, os, redline, "avares://DesignViewer/SvgImages/DesignState.svg");
                 _objectStateNodes.Add(os.ID, objectStateNode);
             }
@@ -1158,7 +1158,7 @@ public partial class RedlineListViewModel : ObservableObject
             // and not on the item.
             eXpressComment? itemNodeRedline = itemObjectNode == null && redline.PrimaryElement!.ElementType == eXpressCommentEntityType.Component ? redline : null;
             eXpressComment? itemRedline = itemNodeRedline?.ProposedValue == null ? itemNodeRedline : null;
-            itemNode = AddNode(_componentsNode!.Children, ((DesignObject)item).Name, item, itemRedline, "avares://DesignViewer/SvgImages/Component16.svg");
+            itemNode = AddNode(_componentsNode!.Children, item.Name, item, itemRedline, "avares://DesignViewer/SvgImages/Component16.svg");
             _itemNodes.Add(elementId, itemNode);
             if (itemObjectNode != null)
             {
@@ -1177,7 +1177,7 @@ public partial class RedlineListViewModel : ObservableObject
                 }
                 eXpressComment? itemChildNodeRedline = redline.PrimaryElement!.ElementType == eXpressCommentEntityType.Component ? redline : null;
                 eXpressComment? itemObjectRedline = itemChildNodeRedline?.ProposedValue == null ? itemChildNodeRedline : null;
-                itemObjectNode = AddNode(itemNode.Children, ((DesignObject)itemObject).Name, itemObject, itemObjectRedline, "avares://DesignViewer/SvgImages/Component16.svg");
+                itemObjectNode = AddNode(itemNode.Children, itemObject.Name, itemObject, itemObjectRedline, "avares://DesignViewer/SvgImages/Component16.svg");
                 _itemObjectNodes.Add(elementId, itemObjectNode);
                 return itemObjectNode;
             }
