@@ -20,7 +20,7 @@ public class MlReader : IDisposable
     public delegate Boolean Import(MlReader reader, String NodeName);
 
     /// <summary>Handles one child element and reports success through succeeded.</summary>
-    public delegate Boolean Import2(MlReader reader, String NodeName, ref Boolean succeeded);
+    public delegate Boolean ImportWithSuccess(MlReader reader, String NodeName, ref Boolean succeeded);
 
     /// <summary>The element path being read, with a value (such as a name) per level, for error messages.</summary>
     private static readonly List<KeyValuePair<string, string>> nodesAndValues = new();
@@ -252,7 +252,7 @@ public class MlReader : IDisposable
     }
 
     /// <summary>Starts as failed; the handlers set succeeded once they find what they need.</summary>
-    public bool ReadIdDataFalse(Import2 import, string EndNode, string ErrorMessage)
+    public bool ReadIdDataFalse(ImportWithSuccess import, string EndNode, string ErrorMessage)
     {
         bool succeeded = false;
         return ReadIdData(name => import(this, name, ref succeeded), EndNode, ErrorMessage) && succeeded;

@@ -419,35 +419,35 @@ namespace EVRALIX.Project
                 // The current item is cleared at each Item element, so the fields read in
                 // ImportItemIDs belong to that one item.
                 id = null;
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportItemIDs), NodeName, Error_ItemIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportItemIDs), NodeName, Error_ItemIDs);
             }
             else if (NodeName.Equals("IoObject"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportIoObjectIDs), NodeName, Error_IoObjectIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportIoObjectIDs), NodeName, Error_IoObjectIDs);
             }
             else if (NodeName.Equals("AnnoObject"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportAnnoObjectIDs), NodeName, Error_AnnoObjectIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportAnnoObjectIDs), NodeName, Error_AnnoObjectIDs);
             }
             else if (NodeName.Equals("Function"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportFunctionIDs), NodeName, Error_FunctionIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportFunctionIDs), NodeName, Error_FunctionIDs);
             }
             else if (NodeName.Equals("FailureMode"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportFailureModeIDs), NodeName, Error_FailureModeIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportFailureModeIDs), NodeName, Error_FailureModeIDs);
             }
             else if (NodeName.Equals("Net"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportNetIDs), NodeName, Error_NetIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportNetIDs), NodeName, Error_NetIDs);
             }
             else if (NodeName.Equals("Symbol"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportSymbolIDs), NodeName, Error_SymbolIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportSymbolIDs), NodeName, Error_SymbolIDs);
             }
             else if (NodeName.Equals("DocumentView"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportDocumentViewIDs), NodeName, Error_DocumentViewIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportDocumentViewIDs), NodeName, Error_DocumentViewIDs);
             }
             else
             {
@@ -529,13 +529,13 @@ namespace EVRALIX.Project
             else if (NodeName.Equals("Port"))
             {
                 MlReader.SetNodesAndValues(NodeName, string.Empty);
-                succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportPortIDs), NodeName, Error_PortIDs);
+                succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportPortIDs), NodeName, Error_PortIDs);
                 MlReader.ClearOneLevel();
             }
             else if (NodeName.Equals("Object"))
             {
                 MlReader.SetNodesAndValues(NodeName, string.Empty);
-                succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportObjectIDs), NodeName, Error_ObjectIDs);
+                succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportObjectIDs), NodeName, Error_ObjectIDs);
                 MlReader.ClearOneLevel();
             }
             else
@@ -601,7 +601,7 @@ namespace EVRALIX.Project
             {
                 // A Port nested inside an Object is recorded in the same port table as a Port
                 // placed directly under an Item.
-                succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportPortIDs), NodeName, Error_PortIDs);
+                succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportPortIDs), NodeName, Error_PortIDs);
             }
             else
             {
@@ -745,7 +745,7 @@ namespace EVRALIX.Project
             MlReader.SetNodesAndValues(NodeName, string.Empty);
             if (NodeName.Equals("MaintenanceProcedure"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportMaintenanceProcedureIDs), NodeName, Error_MaintenanceProcedureIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportMaintenanceProcedureIDs), NodeName, Error_MaintenanceProcedureIDs);
             }
             else
             {
@@ -794,11 +794,11 @@ namespace EVRALIX.Project
             MlReader.SetNodesAndValues(NodeName, string.Empty);
             if (NodeName.Equals("TestProcedure"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportTestProcedureIDs), NodeName, Error_TestProcedureIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportTestProcedureIDs), NodeName, Error_TestProcedureIDs);
             }
             else if (NodeName.Equals("Test"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportTestIDs), NodeName, Error_TestIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportTestIDs), NodeName, Error_TestIDs);
             }
             else if (NodeName.Equals("Interpretations"))
             {
@@ -806,7 +806,7 @@ namespace EVRALIX.Project
             }
             else if (NodeName.Equals("TestGroup"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportTestGroupIDs), NodeName, Error_TestGroupIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportTestGroupIDs), NodeName, Error_TestGroupIDs);
             }
             else if (NodeName.Equals("Implementation"))
             {
@@ -829,7 +829,7 @@ namespace EVRALIX.Project
             }
             else if (NodeName.Equals("Outcome"))
             {
-                // Outcomes are read with the underlying XmlReader, not with MlReader. The Import2
+                // Outcomes are read with the underlying XmlReader, not with MlReader. The ImportWithSuccess
                 // result of the procedure is left unchanged here.
                 ParseTestOutcomeIDs(reader.Reader, NodeName);
             }
@@ -919,7 +919,7 @@ namespace EVRALIX.Project
             Boolean Succeeded = true;
             if (NodeName.Equals("Interpretation"))
             {
-                Succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportInterpretationID), NodeName, Error_TestIDs);
+                Succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportInterpretationID), NodeName, Error_TestIDs);
             }
             else
             {
@@ -964,23 +964,23 @@ namespace EVRALIX.Project
         {
             if (NodeName.Equals("Measurement"))
             {
-                succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportMeasurementIDs), NodeName, Error_Measurement_IDs);
+                succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportMeasurementIDs), NodeName, Error_Measurement_IDs);
             }
             else if (NodeName.Equals("Stimulus"))
             {
-                succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportStimulis_IDs), NodeName, Error_Stimulus_IDs);
+                succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportStimulis_IDs), NodeName, Error_Stimulus_IDs);
             }
             else if (NodeName.Equals("Resource"))
             {
-                succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportResource_IDs), NodeName, Error_ResourceIDs);
+                succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportResource_IDs), NodeName, Error_ResourceIDs);
             }
             else if (NodeName.Equals("Condition"))
             {
-                succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportCondition_IDs), NodeName, Error_ConditionIDs);
+                succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportCondition_IDs), NodeName, Error_ConditionIDs);
             }
             else if (NodeName.Equals("Action"))
             {
-                succeeded &= reader.ReadIdDataFalse(new MlReader.Import2(ImportActionIDs), NodeName, Error_ActionIDs);
+                succeeded &= reader.ReadIdDataFalse(new MlReader.ImportWithSuccess(ImportActionIDs), NodeName, Error_ActionIDs);
             }
             else
             {
