@@ -449,162 +449,160 @@ public abstract class DASH_Shape : IXmlReaderScanAttributes, IDSISerializer
         {
             case DASHShapeType.AddFaultFilters:
                 {
-                    // The cast through object makes a wrong subtype fail at run time with
-                    // InvalidCastException rather than at compile time.
-                    newShape = ((AddFaultFiltersNode)(object)shape).Clone();
+                    newShape = ((AddFaultFiltersNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.AddFaultCodes:
                 {
-                    newShape = ((AddFaultCodesNode)(object)shape).Clone();
+                    newShape = ((AddFaultCodesNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.AddFaultShape:
                 {
                     // AddFaultShape is cast to AddFaultCodesNode, so the shape must actually be of
                     // that class or the cast throws.
-                    newShape = ((AddFaultCodesNode)(object)shape).Clone();
+                    newShape = ((AddFaultCodesNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.AddMaintenanceLink:
                 {
-                    newShape = ((AddMaintenanceLinkNode)(object)shape).Clone();
+                    newShape = ((AddMaintenanceLinkNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.AlertShape:
                 {
-                    newShape = ((AlertNode)(object)shape).Clone();
+                    newShape = ((AlertNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.ClearFaultFilters:
                 {
-                    newShape = ((ClearFaultFiltersNode)(object)shape).Clone();
+                    newShape = ((ClearFaultFiltersNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.ClearFaultsShape:
                 {
-                    newShape = ((ClearFaultCodesNode)(object)shape).Clone();
+                    newShape = ((ClearFaultCodesNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.Comment:
                 {
-                    newShape = ((CommentNode)(object)shape).Clone();
+                    newShape = ((CommentNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.CommitActionsShape:
                 {
-                    newShape = ((CommitActionsNode)(object)shape).Clone();
+                    newShape = ((CommitActionsNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.DataDecisionShape:
                 {
-                    newShape = ((DataDecisionNode)(object)shape).Clone();
+                    newShape = ((DataDecisionNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.DecisionSwitchShape:
                 {
-                    newShape = ((DecisionSwitchNode)(object)shape).Clone();
+                    newShape = ((DecisionSwitchNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.FITRestartShape:
                 {
-                    newShape = ((FITRestartNode)(object)shape).Clone();
+                    newShape = ((FITRestartNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.IBITDecisionShape:
                 {
-                    newShape = ((IBITDecisionNode)(object)shape).Clone();
+                    newShape = ((IBITDecisionNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.InformationalStatementShape:
                 {
-                    newShape = ((InfoStatementNode)(object)shape).Clone();
+                    newShape = ((InfoStatementNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.MaintenanceModeShape:
                 {
-                    newShape = ((MaintenanceModeNode)(object)shape).Clone();
+                    newShape = ((MaintenanceModeNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.ModifyFaultDetailsShape:
                 {
-                    newShape = ((ModifyFaultDetailsNode)(object)shape).Clone();
+                    newShape = ((ModifyFaultDetailsNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.RemoveAmbiguityShape:
                 {
-                    newShape = ((RemoveAmbiguityNode)(object)shape).Clone();
+                    newShape = ((RemoveAmbiguityNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.RestrictFaultsShape:
                 {
-                    newShape = ((RestrictFaultsNode)(object)shape).Clone();
+                    newShape = ((RestrictFaultsNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.ReturnShape:
                 {
-                    newShape = ((ReturnNode)(object)shape).Clone();
+                    newShape = ((ReturnNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.RuntimeDataRequestShape:
                 {
-                    newShape = ((RuntimeDataRequestNode)(object)shape).Clone();
+                    newShape = ((RuntimeDataRequestNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.ScriptDecisionShape:
                 {
                     // The ScriptDecisionShape and SetAmbiguityShape cases both cast to
                     // RestrictFaultsNode.
-                    newShape = ((RestrictFaultsNode)(object)shape).Clone();
+                    newShape = ((RestrictFaultsNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.SetAmbiguityShape:
                 {
-                    newShape = ((RestrictFaultsNode)(object)shape).Clone();
+                    newShape = ((RestrictFaultsNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.SetVariablesShape:
                 {
-                    newShape = ((SetVariablesNode)(object)shape).Clone();
+                    newShape = ((SetVariablesNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.StartShape:
                 {
-                    newShape = ((StartNode)(object)shape).Clone();
+                    newShape = ((StartNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.SubFunctionShape:
                 {
-                    newShape = ((SubfunctionNode)(object)shape).Clone();
+                    newShape = ((SubfunctionNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.TestInstruction:
                 {
-                    newShape = ((TestInstructionNode)(object)shape).Clone();
+                    newShape = ((TestInstructionNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.UserDecisionShape:
                 {
-                    newShape = ((UserDecisionNode)(object)shape).Clone();
+                    newShape = ((UserDecisionNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.WaitFor:
                 {
-                    newShape = ((WaitForNode)(object)shape).Clone();
+                    newShape = ((WaitForNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.Wait:
                 {
-                    newShape = ((WaitNode)(object)shape).Clone();
+                    newShape = ((WaitNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.WordN:
                 {
-                    newShape = ((WordNNode)(object)shape).Clone();
+                    newShape = ((WordNNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.InputVariables:
-                newShape = ((InputVariablesNode)(object)shape).Clone();
+                newShape = ((InputVariablesNode)shape).Clone();
                 break;
         }
         // A shape type with no case here leaves newShape null, and the caller gets null.
