@@ -284,7 +284,7 @@ namespace EVRALIX.DataConverters.ATEasyCDN
 
             // Open the Save File Picker 
 
-            IStorageFolder suggestedStartLocation = await topLevel.StorageProvider.TryGetFolderFromPathAsync(initialDirectory) as IStorageFolder;
+            IStorageFolder suggestedStartLocation = await topLevel.StorageProvider.TryGetFolderFromPathAsync(initialDirectory);
             if (suggestedStartLocation == null)
             {
                 suggestedStartLocation = await topLevel.StorageProvider.TryGetWellKnownFolderAsync(WellKnownFolder.Documents);
@@ -347,7 +347,7 @@ namespace EVRALIX.DataConverters.ATEasyCDN
 
             // Open the Save File Picker 
 
-            IStorageFolder suggestedStartLocation = await topLevel.StorageProvider.TryGetFolderFromPathAsync(initialDirectory) as IStorageFolder;
+            IStorageFolder suggestedStartLocation = await topLevel.StorageProvider.TryGetFolderFromPathAsync(initialDirectory);
             if (suggestedStartLocation == null)
             {
                 suggestedStartLocation = await topLevel.StorageProvider.TryGetWellKnownFolderAsync(WellKnownFolder.Documents);

@@ -420,12 +420,12 @@ namespace EVRALIX.DataConverters.MSWordReports
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)_NameList.GetEnumerator();
+            return _NameList.GetEnumerator();
         }
 
         IEnumerator<DataField> IEnumerable<DataField>.GetEnumerator()
         {
-            return (IEnumerator<DataField>)_NameList.GetEnumerator();
+            return _NameList.GetEnumerator();
         }
         #endregion
 

@@ -244,12 +244,12 @@ namespace EVRALIX.DataConverters.MSWordReports
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)_list.GetEnumerator();
+            return _list.GetEnumerator();
         }
 
         IEnumerator<TRDDefinition> IEnumerable<TRDDefinition>.GetEnumerator()
         {
-            return (IEnumerator<TRDDefinition>)_list.GetEnumerator();
+            return _list.GetEnumerator();
         }
         #endregion
 

@@ -1184,7 +1184,7 @@ namespace EVRALIX.DataConverters.RALNERELDiagSheet
                 Row mainRow = CreateRow(pfRow, CreateCell("A", pfRow, "", StyleLightGreenBorder), CreateCell("B", pfRow, "", StyleLightGreenBorder), CreateCell("C", pfRow, "", StyleLightGreenBorder), CreateCell("D", pfRow, "", StyleLightGreenBorder), CreateCell("E", pfRow, "", StyleLightGreenBorder), CreateCell("F", pfRow, "", StyleLightGreenBorder), CreateCell("G", pfRow, "", StyleLightGreenBorder));
                 sheetData.Append(mainRow);
             }
-            uint mergeTop = (uint)r;
+            uint mergeTop = r;
             uint mergeBottom = (uint)(rownumber + pfCount);
             if( pfCount > 0)
             {

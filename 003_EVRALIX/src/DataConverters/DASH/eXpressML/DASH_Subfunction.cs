@@ -623,7 +623,7 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
                     det_step, faultCode, retVal, retVal.Shapes, ref lastPath);
                 if (subfx != null)
                 {
-                    SubfunctionNode node = new SubfunctionNode(subfx.FunctionName, string.Empty, retVal.GetNextID(), det_step as AbstractStep);
+                    SubfunctionNode node = new SubfunctionNode(subfx.FunctionName, string.Empty, retVal.GetNextID(), det_step);
                     retVal.Shapes.Add(node);
                     lastPath = node.AddPathNode(PathType.Next);
                     // The return is attached right after the detection call, and lastPath is left

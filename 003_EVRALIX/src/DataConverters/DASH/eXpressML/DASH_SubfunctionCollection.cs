@@ -299,7 +299,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         {
             // The converter is taken from the first reader parameter; any other parameter shape
             // leaves Converter null, and FindOrAdd then returns null.
-            Converter = (reader.Parameters as object[])?[0] as DASHConverter2;
+            Converter = reader.Parameters?[0] as DASHConverter2;
         }
 
         #endregion IXmlReader Members

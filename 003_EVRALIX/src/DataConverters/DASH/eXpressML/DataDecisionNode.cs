@@ -173,9 +173,9 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         protected override void ReadChildFields(ProjectReader reader)
         {
             // This is needed for this version only because another class declares a different size
-            _ = ((BinaryReader)reader).ReadInt16();
+            _ = reader.ReadInt16();
 
-            int count = ((BinaryReader)reader).ReadInt32();
+            int count = reader.ReadInt32();
 
             for (int i = 0; i < count; i++)
             {
@@ -187,13 +187,13 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                 }
             }
 
-            FaultMacro = ((BinaryReader)reader).ReadString();
+            FaultMacro = reader.ReadString();
 
-            MacroResult = ((BinaryReader)reader).ReadBoolean();
+            MacroResult = reader.ReadBoolean();
 
 
 
-            count = ((BinaryReader)reader).ReadInt32();
+            count = reader.ReadInt32();
 
             for (int i = 0; i < count; i++)
             {
@@ -205,20 +205,20 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                 }
             }
 
-            OriginalFaultMacro = ((BinaryReader)reader).ReadString();
+            OriginalFaultMacro = reader.ReadString();
 
-            OriginalMacroResult = ((BinaryReader)reader).ReadBoolean();
+            OriginalMacroResult = reader.ReadBoolean();
 
             return;
         }
 
         protected override int WriteChildFields(ProjectWriter writer)
         {
-            ((BinaryWriter)writer).Write(FILEVER);
+            writer.Write(FILEVER);
 
             int count = Conditions.Count;
 
-            ((BinaryWriter)writer).Write(count);
+            writer.Write(count);
 
             int size = 0;
 
@@ -229,7 +229,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
             size += writer.WriteString(FaultMacro);
 
-            ((BinaryWriter)writer).Write(MacroResult);
+            writer.Write(MacroResult);
 
 
 
@@ -237,7 +237,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
             count = OriginalConditions.Count;
 
-            ((BinaryWriter)writer).Write(count);
+            writer.Write(count);
 
             for (int i = 0; i < count; i++)
             {
@@ -246,7 +246,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
             size += writer.WriteString(OriginalFaultMacro);
 
-            ((BinaryWriter)writer).Write(OriginalMacroResult);
+            writer.Write(OriginalMacroResult);
 
             // The 12 counts the bytes written directly: the 2-byte version, two 4-byte counts, and
             // the two 1-byte booleans; object sizes are returned by the helpers.
