@@ -269,7 +269,7 @@ namespace EVRALIX.Workbench
 
         public IEnumerator<WorkbenchProcedure> GetEnumerator()
         {
-            return (IEnumerator<WorkbenchProcedure>)_list.GetEnumerator();
+            return _list.GetEnumerator();
         }
 
         IEnumerator System.Collections.IEnumerable.GetEnumerator()

@@ -214,7 +214,7 @@ namespace EVRALIX.Workbench.Configuration
 				{
 					// The invocation list is copied first, so removing handlers does not change
 					// the list being looped over.
-					Delegate[] temp = UpdateStateChanged.GetInvocationList().Cast<Delegate>().ToArray();
+					Delegate[] temp = UpdateStateChanged.GetInvocationList();
 					foreach (EventHandler del in temp)
 					{
 						UpdateStateChanged -= del;

@@ -185,7 +185,7 @@ namespace EVRALIX.Workbench.Configuration
 				{
 					// The list is copied before handlers are removed, so the loop is not affected
 					// by the removals.
-					Delegate[] temp = UpdateStateChanged.GetInvocationList().Cast<Delegate>().ToArray();
+					Delegate[] temp = UpdateStateChanged.GetInvocationList();
 					foreach (EventHandler del in temp)
 					{
 						UpdateStateChanged -= del;

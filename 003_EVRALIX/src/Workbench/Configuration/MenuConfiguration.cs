@@ -430,7 +430,7 @@ namespace EVRALIX.Workbench.Configuration
 				{
 					// The invocation list is copied first, so unsubscribing inside the loop does
 					// not alter what is being iterated.
-					Delegate[] temp = UpdateStateChanged.GetInvocationList().Cast<Delegate>().ToArray();
+					Delegate[] temp = UpdateStateChanged.GetInvocationList();
 					foreach (EventHandler del in temp)
 					{
 						UpdateStateChanged -= del;

@@ -166,7 +166,7 @@ namespace EVRALIX.Workbench.Configuration
                 // This compares references, not contents. Assigning a different list with the same
                 // IDs still flags an update. Adding to or removing from the existing list in place
                 // flags nothing.
-                if ((object)_attributeIDs == (object)value)
+                if (_attributeIDs == value)
                     return;
                 _attributeIDs = value;
                 UpdateRequired = true;

@@ -73,8 +73,7 @@ namespace EVRALIX.Workbench.Configuration
         {
             if (value is bool)
             {
-                bool bVal = (bool)value;
-                _allowed = bVal;
+                _allowed = (bool)value;
                 if (notifyFirstLevel)
                     OnSecurityRightValueChanged(new Project.Events.SecurityRightValueChangedArgs(notify));
                 if (updateRequired)
