@@ -431,10 +431,10 @@ namespace EVRALIX.Workbench.Configuration
         public int Write(ProjectWriter writer)
         {
             writer.Write(FILEVER);
-            int recordSize = _list.Count;
-            writer.Write(recordSize);
+            int recordCount = _list.Count;
+            writer.Write(recordCount);
             int size = 0;
-            for (int i = 0; i < recordSize; i++)
+            for (int i = 0; i < recordCount; i++)
                 size += writer.WriteObject(_list[i]);
             // The total is the size of every right plus 2 bytes of version and 4 bytes of count.
             return size + 2 + 4;
