@@ -10,11 +10,11 @@ namespace EVRALIX.Project.Tests
         {
             // Reads the DisplayValueAttribute on the enum field; a value with no named field, such
             // as a cast int, gives an empty string.
-            var attributes = val.GetType().GetField(val.ToString());
-            if (attributes is null)
+            var fieldInfo = val.GetType().GetField(val.ToString());
+            if (fieldInfo is null)
                 return string.Empty;
 
-            DisplayValueAttribute[] DisplayAttributes = (DisplayValueAttribute[])attributes.GetCustomAttributes(typeof(DisplayValueAttribute), false);
+            DisplayValueAttribute[] DisplayAttributes = (DisplayValueAttribute[])fieldInfo.GetCustomAttributes(typeof(DisplayValueAttribute), false);
             if (DisplayAttributes.Length == 0) return "";
             return DisplayAttributes[0].DisplayValue;
         }
@@ -24,11 +24,11 @@ namespace EVRALIX.Project.Tests
         /// </summary>
         public static string ToDiagMLString(this TestGroupUsage val)
         {
-            var attributes = val.GetType().GetField(val.ToString());
-            if (attributes is null)
+            var fieldInfo = val.GetType().GetField(val.ToString());
+            if (fieldInfo is null)
                 return string.Empty;
 
-            DisplayValueAttribute[] DisplayAttributes = (DisplayValueAttribute[])attributes.GetCustomAttributes(typeof(DisplayValueAttribute), false);
+            DisplayValueAttribute[] DisplayAttributes = (DisplayValueAttribute[])fieldInfo.GetCustomAttributes(typeof(DisplayValueAttribute), false);
             if (DisplayAttributes.Length == 0) return "";
             return DisplayAttributes[0].DisplayValue;
         }

@@ -15,13 +15,13 @@ namespace EVRALIX.Project.Tests
         {
             // Returns the StringValueAttribute text, or empty when the field or attribute is
             // missing.
-            var attributes = val.GetType().GetField(val.ToString());
-            if (attributes is null)
+            var fieldInfo = val.GetType().GetField(val.ToString());
+            if (fieldInfo is null)
                 return string.Empty;
 
-            StringValueAttribute[] DisplayAttributes = (StringValueAttribute[])attributes.GetCustomAttributes(typeof(StringValueAttribute), false);
-            if (DisplayAttributes.Length == 0) return "";
-            return DisplayAttributes[0].StringValue;
+            StringValueAttribute[] StringAttributes = (StringValueAttribute[])fieldInfo.GetCustomAttributes(typeof(StringValueAttribute), false);
+            if (StringAttributes.Length == 0) return "";
+            return StringAttributes[0].StringValue;
         }
 
         /// <summary>
@@ -29,11 +29,11 @@ namespace EVRALIX.Project.Tests
         /// </summary>
         public static string ToDisplayValue(this TestParameterBehavior value)
         {
-            var attributes = value.GetType().GetField(value.ToString());
-            if (attributes is null)
+            var fieldInfo = value.GetType().GetField(value.ToString());
+            if (fieldInfo is null)
                 return string.Empty;
 
-            DisplayValueAttribute[] attr = (DisplayValueAttribute[])attributes.GetCustomAttributes(typeof(DisplayValueAttribute), false);
+            DisplayValueAttribute[] attr = (DisplayValueAttribute[])fieldInfo.GetCustomAttributes(typeof(DisplayValueAttribute), false);
             if (attr.Length <= 0)
                 return "";
 
