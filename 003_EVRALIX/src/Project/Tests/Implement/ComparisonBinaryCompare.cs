@@ -149,23 +149,23 @@ namespace EVRALIX.Project.Tests.Implement
 				}
 				this.StringMask = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
 				m = StringMask;
-				uint num = 0;
+				uint parsedMask = 0;
 				try
 				{
 					if (mtype == MaskType.Binary)
 					{
 						// Convert.ToUInt32 in base 2 takes up to 32 digits, for example "1010"
 						// gives 10.
-						num = Convert.ToUInt32(m, 2);
+						parsedMask = Convert.ToUInt32(m, 2);
 					}
 					else
 					{
-						num = Convert.ToUInt32(m, 16);
+						parsedMask = Convert.ToUInt32(m, 16);
 					}
 
 				}
 				catch { }
-				this.Mask = num;
+				this.Mask = parsedMask;
 			}
 			else if (NodeName.Equals("MatchAll"))
 			{

@@ -81,7 +81,7 @@ namespace EVRALIX.Project.Tests.Implement
 
         public void Read(ProjectReader reader)
         {
-            Int16 temp16 = reader.ReadInt16();
+            Int16 ver = reader.ReadInt16();
 
             this.ConditionID = reader.ReadInt32();
 

@@ -59,21 +59,21 @@ namespace EVRALIX.Project.Tests.Implement
         public void Read(ProjectReader reader)
         {
             Int16 _ver = reader.ReadInt16();
-            Int32 _it = reader.ReadInt32();
-            for (int i = 0; i < _it; i++)
+            Int32 count = reader.ReadInt32();
+            for (int i = 0; i < count; i++)
             {
-                if (reader.ReadObject<ConditionMatch>() is ConditionMatch limitComp) this._list.Add(limitComp);
+                if (reader.ReadObject<ConditionMatch>() is ConditionMatch conditionMatch) this._list.Add(conditionMatch);
             }
         }
         public Int32 Write(ProjectWriter writer)
         {
             writer.Write(FILEVER);
-            Int32 itt = _list.Count;
-            writer.Write(itt);
+            Int32 count = _list.Count;
+            writer.Write(count);
             // Starts at 6 to count the 2-byte version and 4-byte count, unlike
             // SystemConditionCollection.
             Int32 size = 6;
-                for (Int32 i = 0; i < itt; i++)
+                for (Int32 i = 0; i < count; i++)
                 {
                     size += writer.WriteObject(_list[i]);
                 }

@@ -121,7 +121,7 @@ namespace EVRALIX.Project.Tests.Implement
         {
             writer.Write(FILEVER);
             int cnt = _list.Count;
-            writer.Write((Int32)cnt);
+            writer.Write(cnt);
             // Starts at 0, so the 6 bytes of version and count are not included, unlike the other
             // collections.
             Int32 len = 0;

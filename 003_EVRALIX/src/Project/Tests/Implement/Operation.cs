@@ -38,7 +38,7 @@ namespace EVRALIX.Project.Tests.Implement
         {
             // This is the format version written by Write. It is read here only to keep the stream
             // aligned, so no older layout is handled.
-            short byteCount = reader.ReadInt16();
+            short ver = reader.ReadInt16();
 
             // Fields must be read in exactly the order Write emits them, or every later value is
             // read from the wrong offset.

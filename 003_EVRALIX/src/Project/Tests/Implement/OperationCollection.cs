@@ -26,9 +26,9 @@ namespace EVRALIX.Project.Tests.Implement
         }
 
         //Add an operation to the collection
-        public void Add(Operation Substep)
+        public void Add(Operation operation)
         {
-            _list.Add(Substep);
+            _list.Add(operation);
         }
 
         //
@@ -50,7 +50,7 @@ namespace EVRALIX.Project.Tests.Implement
         public void Read(ProjectReader reader)
         {
             // The version is read only so the count that follows can be found.
-            short byteCount = reader.ReadInt16();
+            short ver = reader.ReadInt16();
             int count = reader.ReadInt32();
             for (int i = 0; i < count; i++)
             {

@@ -31,7 +31,7 @@ namespace EVRALIX.Project.Tests.Implement
         public void Read(ProjectReader reader)
         {
             // This is the version written by Write. It is read only to advance past it.
-            short byteCount = reader.ReadInt16();
+            short ver = reader.ReadInt16();
             // ID comes straight after the version, matching the order in Write.
             ID = reader.ReadInt32();
             Resource_ID = reader.ReadString();

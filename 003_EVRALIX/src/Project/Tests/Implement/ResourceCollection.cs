@@ -80,7 +80,7 @@ namespace EVRALIX.Project.Tests.Implement
         }
         public void Read(ProjectReader reader)
         {
-            short byteCount = reader.ReadInt16();
+            short ver = reader.ReadInt16();
             int count = reader.ReadInt32();
             for (int i = 0; i < count; i++)
             {

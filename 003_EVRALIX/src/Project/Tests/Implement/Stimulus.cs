@@ -31,7 +31,7 @@ namespace EVRALIX.Project.Tests.Implement
         public void Read(ProjectReader reader)
         {
             // The version is read only to advance past it. Fields then follow in Write order.
-            short byteCount = reader.ReadInt16();
+            short ver = reader.ReadInt16();
             ID = reader.ReadInt32();
             Stimulus_ID = reader.ReadString();
             Stimulus_Ext_ID = reader.ReadString();

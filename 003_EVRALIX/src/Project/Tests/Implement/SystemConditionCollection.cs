@@ -35,8 +35,8 @@ namespace EVRALIX.Project.Tests.Implement
         public void Read(ProjectReader reader)
         {
             Int16 _ver = reader.ReadInt16();
-            Int32 _it = reader.ReadInt32();
-            for (int i = 0; i < _it; i++)
+            Int32 count = reader.ReadInt32();
+            for (int i = 0; i < count; i++)
             {
                 SystemCondition? sc= reader.ReadObject<SystemCondition>();
                 if (sc != null) _list.Add(sc);
@@ -45,10 +45,10 @@ namespace EVRALIX.Project.Tests.Implement
         public Int32 Write(ProjectWriter writer)
         {
             writer.Write(FILEVER);
-            Int32 itt = _list.Count;
-            writer.Write(itt);
+            Int32 count = _list.Count;
+            writer.Write(count);
             Int32 size = 0;
-            for (Int32 i = 0; i < itt; i++)
+            for (Int32 i = 0; i < count; i++)
             {
                 size += writer.WriteObject(_list[i]);
             }

@@ -33,7 +33,7 @@ namespace EVRALIX.Project.Tests.Implement
         //
         public void Read(ProjectReader reader)
         {
-            short byteCount = reader.ReadInt16();
+            short ver = reader.ReadInt16();
             ID = reader.ReadInt32();
             Action_ID = reader.ReadString();
             Action_Ext_ID = reader.ReadString();

@@ -28,18 +28,18 @@ namespace EVRALIX.Project.Tests.Implement
         /// </summary>
         public TestAction? Find(int ID)
         {
-            int searchIndex = 0, upperIndex;
+            int searchIndex = 0, mid;
             int collLen = this.Count;
             int collUpper = collLen;
             while (searchIndex < collUpper)
             {
                 // Computed as an offset from the lower bound, so the sum cannot overflow on large
                 // counts.
-                upperIndex = (searchIndex + (collUpper - searchIndex) / 2);
-                if (this[upperIndex].ID < ID)
-                    searchIndex = upperIndex + 1;
+                mid = (searchIndex + (collUpper - searchIndex) / 2);
+                if (this[mid].ID < ID)
+                    searchIndex = mid + 1;
                 else
-                    collUpper = upperIndex;
+                    collUpper = mid;
             }
 
             // When the ID exceeds every entry, searchIndex ends at collLen and must not be used as

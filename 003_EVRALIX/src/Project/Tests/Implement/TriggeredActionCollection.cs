@@ -27,16 +27,16 @@ namespace EVRALIX.Project.Tests.Implement
         /// </summary>
         public TriggeredAction? Find(int ID)
         {
-            int searchIndex = 0, upperIndex;
+            int searchIndex = 0, mid;
             int collLen = this.Count;
             int collUpper = collLen;
             while (searchIndex < collUpper)
             {
-                upperIndex = (searchIndex + (collUpper - searchIndex) / 2);
-                if (this[upperIndex].ID < ID)
-                    searchIndex = upperIndex + 1;
+                mid = (searchIndex + (collUpper - searchIndex) / 2);
+                if (this[mid].ID < ID)
+                    searchIndex = mid + 1;
                 else
-                    collUpper = upperIndex;
+                    collUpper = mid;
             }
 
             // When the ID exceeds every entry, searchIndex equals collLen and must not be used as
