@@ -46,9 +46,9 @@ namespace EVRALIX.Project.Tests.Implement
 		/// Attempts to parse the XML string.
 		/// </summary>
 		/// <param name="val"></param>
-		/// <param name="comparisonType"></param>
+		/// <param name="comparisonOperator"></param>
 		/// <returns></returns>
-		public static bool TryParseString(string val, out ComparisonOperator comparisonType)
+		public static bool TryParseString(string val, out ComparisonOperator comparisonOperator)
         {
             foreach (ComparisonOperator t in Enum.GetValues(typeof(ComparisonOperator)))
             {
@@ -56,13 +56,13 @@ namespace EVRALIX.Project.Tests.Implement
                 // StringValue, which is LT.
                 if (ToXmlString(t).Equals(val))
                 {
-                    comparisonType = t;
+                    comparisonOperator = t;
                     return true;
                 }
             }
 
             // On failure the out value is Unspecified and the caller keeps its existing operator.
-            comparisonType = ComparisonOperator.Unspecified;
+            comparisonOperator = ComparisonOperator.Unspecified;
             return false;
         }
 

@@ -39,11 +39,11 @@ namespace EVRALIX.Project.Tests.Implement
         /// </summary>
         public static Boolean TryParseString(String val, out ComparisonType comparisonType)
         {
-            foreach (ComparisonType rstemp in Enum.GetValues(typeof(ComparisonType)))
+            foreach (ComparisonType value in Enum.GetValues(typeof(ComparisonType)))
             {
-                if (rstemp.ToXmlString().Equals(val))
+                if (value.ToXmlString().Equals(val))
                 {
-                    comparisonType = rstemp;
+                    comparisonType = value;
                     return true;
                 }
             }

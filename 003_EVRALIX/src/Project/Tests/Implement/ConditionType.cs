@@ -52,17 +52,17 @@ namespace EVRALIX.Project.Tests.Implement
         /// <summary>
         /// On no match the result is Precondition, which matches the ConditionMatch default.
         /// </summary>
-        public static Boolean TryParseString(String val, out ConditionType comparisonType)
+        public static Boolean TryParseString(String val, out ConditionType conditionType)
         {
-            foreach (ConditionType rstemp in Enum.GetValues(typeof(ConditionType)))
+            foreach (ConditionType value in Enum.GetValues(typeof(ConditionType)))
             {
-                if (rstemp.ToXmlString().Equals(val))
+                if (value.ToXmlString().Equals(val))
                 {
-                    comparisonType = rstemp;
+                    conditionType = value;
                     return true;
                 }
             }
-            comparisonType = ConditionType.Precondition;
+            conditionType = ConditionType.Precondition;
             return false;
         }
     }

@@ -38,22 +38,22 @@ namespace EVRALIX.Project.Tests.Implement
         /// </summary>
         public static InterfaceType ParseString(String val)
         {
-            foreach (var rstemp in Enum.GetValues(typeof(InterfaceType)))
+            foreach (var value in Enum.GetValues(typeof(InterfaceType)))
             {
-                if (((InterfaceType)rstemp).ToXmlString().Equals(val))
+                if (((InterfaceType)value).ToXmlString().Equals(val))
                 {
-                    return (InterfaceType)rstemp;
+                    return (InterfaceType)value;
                 }
             }
             return InterfaceType.None;
         }
         public static Boolean TryParseString(String val, out InterfaceType InterfaceType)
         {
-            foreach (var rstemp in Enum.GetValues(typeof(InterfaceType)))
+            foreach (var value in Enum.GetValues(typeof(InterfaceType)))
             {
-                if (((InterfaceType)rstemp).ToXmlString().Equals(val))
+                if (((InterfaceType)value).ToXmlString().Equals(val))
                 {
-                    InterfaceType = (InterfaceType)rstemp;
+                    InterfaceType = (InterfaceType)value;
                     return true;
                 }
             }

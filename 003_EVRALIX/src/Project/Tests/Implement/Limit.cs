@@ -304,9 +304,9 @@ namespace EVRALIX.Project.Tests.Implement
         /// A Trivial converter to convert the persisted string value back to the enumeration
         /// </summary>
         /// <param name="val">The input string to convert</param>
-        /// <param name="comparisonType">The limit Combine version of the input string</param>
+        /// <param name="limitCombine">The limit Combine version of the input string</param>
         /// <returns>True if the comparison type was found in the enumeration</returns>
-        public static bool TryParseString(string val, out LimitCombine comparisonType)
+        public static bool TryParseString(string val, out LimitCombine limitCombine)
         {
             // Matching is exact and case-sensitive on the XML string. Members without a
             // StringValue attribute match only an empty input.
@@ -314,11 +314,11 @@ namespace EVRALIX.Project.Tests.Implement
             {
                 if (cType.ToXmlString().Equals(val))
                 {
-                    comparisonType = cType;
+                    limitCombine = cType;
                     return true;
                 }
             }
-            comparisonType = LimitCombine.Unspecified;
+            limitCombine = LimitCombine.Unspecified;
             return false;
         }
     }

@@ -34,17 +34,17 @@ namespace EVRALIX.Project.Tests.Implement
         /// <summary>
         /// Falls back to Unspecified and returns false when no member's XML string matches exactly.
         /// </summary>
-        public static bool TryParseString(string val, out MaskType comparisonType)
+        public static bool TryParseString(string val, out MaskType maskType)
         {
             foreach (MaskType cType in Enum.GetValues(typeof(MaskType)))
             {
                 if (cType.ToXmlString().Equals(val))
                 {
-                    comparisonType = cType;
+                    maskType = cType;
                     return true;
                 }
             }
-            comparisonType = MaskType.Unspecified;
+            maskType = MaskType.Unspecified;
             return false;
         }
     }

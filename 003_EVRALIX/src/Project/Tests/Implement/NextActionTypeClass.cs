@@ -27,17 +27,17 @@ namespace EVRALIX.Project.Tests.Implement
             return attributes[0].DisplayValue;
         }
 
-        public static bool TryParseString(string val, out NextActionType comparisonType)
+        public static bool TryParseString(string val, out NextActionType nextActionType)
         {
             foreach (NextActionType cType in Enum.GetValues(typeof(NextActionType)))
             {
                 if (cType.ToXmlString().Equals(val))
                 {
-                    comparisonType = cType;
+                    nextActionType = cType;
                     return true;
                 }
             }
-            comparisonType = NextActionType.Unspecified;
+            nextActionType = NextActionType.Unspecified;
             return false;
         }
 

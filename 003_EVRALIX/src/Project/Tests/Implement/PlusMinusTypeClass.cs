@@ -36,17 +36,17 @@ namespace EVRALIX.Project.Tests.Implement
         }
 
         //Setting enum value by string value - suppose you have value="On" and your enum contains "On" - binded to DisplayValue and contains value "On"
-        public static bool TryParseString(string val, out PlusMinusType comparisonType)
+        public static bool TryParseString(string val, out PlusMinusType plusMinusType)
         {
             // The comparison is exact and case-sensitive, and the first match in declaration order
             // wins. An unknown string gives Unspecified and false.
             foreach (PlusMinusType type in Enum.GetValues(typeof(PlusMinusType)))
                 if (ToXmlString(type).Equals(val))
                 {
-                    comparisonType = type;
+                    plusMinusType = type;
                     return true;
                 }
-            comparisonType = PlusMinusType.Unspecified;
+            plusMinusType = PlusMinusType.Unspecified;
             return false;
         }
     }

@@ -36,17 +36,17 @@ namespace EVRALIX.Project.Tests.Implement
         }
 
         //Setting enum value by string value - suppose you have value="On" and your enum contains "On" - binded to DisplayValue and contains value "On"
-        public static bool TryParseString(string val, out RangeType comparisonType)
+        public static bool TryParseString(string val, out RangeType rangeType)
         {
             // The comparison is exact and case-sensitive, and the first match in declaration order
             // wins. An unknown string gives Unspecified and false.
             foreach (RangeType type in Enum.GetValues(typeof(RangeType)))
                 if (ToXmlString(type).Equals(val))
                 {
-                    comparisonType = type;
+                    rangeType = type;
                     return true;
                 }
-            comparisonType = RangeType.Unspecified;
+            rangeType = RangeType.Unspecified;
             return false;
         }
     }
