@@ -101,7 +101,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 }
                 // Leaf nodes carry their GridContextItem in Item, and a node without one changes
                 // nothing.
-                GridContextItem? item = (GridContextItem?)node.Item;
+                GridContextItem? item = node.Item;
                 if (item != null)
                 {
                     if (node.IsChecked)
@@ -146,7 +146,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             ProjectData? design = diagnostic.Design; 
             if (design == null) { return; }
 
-            PreFill(gridView, out int columnCount, out GridContextItem? item);
+            PreFill(gridView, out int selectedIndex, out GridContextItem? filterColumn);
 
             // Ports are added straight into the selection's own port collection. Every add below
             // checks Contains first, so a port reached through several selections appears once.
@@ -155,15 +155,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             // current hierarchy object's ParentID contributes all of its ports.
             if (selectedObjects.HierDataIsSelected)
             {
-                foreach (Project.Design.Item item1 in design.Items)
+                foreach (Project.Design.Item designItem in design.Items)
                 {
-                    if (item1.HierID == selectedObjects.CurrentHierDataObject?.ParentID)
+                    if (designItem.HierID == selectedObjects.CurrentHierDataObject?.ParentID)
                     {
                         // An item holding more than one object lists the ports of each object.
                         // Otherwise the item's own Ports collection is used.
-                        if (item1.Objects.Count > 1)
+                        if (designItem.Objects.Count > 1)
                         {
-                            foreach (ItemObject itemObject in item1.Objects)
+                            foreach (ItemObject itemObject in designItem.Objects)
                             {
                                 foreach (Port port in itemObject.Ports)
                                 {
@@ -176,11 +176,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         }
                         else
                         {
-                            foreach (Project.Design.Port item2 in item1.Ports)
+                            foreach (Project.Design.Port port in designItem.Ports)
                             {
-                                if (!ports.Contains(item2))
+                                if (!ports.Contains(port))
                                 {
-                                    ports.Add(item2);
+                                    ports.Add(port);
                                 }
                             }
                         }
@@ -207,14 +207,14 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             // under the current hierarchy parent.
             if (selectedObjects.AllComponents || selectedObjects.AllAssemblies)
             {
-                foreach (Project.Design.Item item3 in design.Items)
+                foreach (Project.Design.Item designItem in design.Items)
                 {
-                    if (item3.HierID != selectedObjects.CurrentHierDataObject?.ParentID)
+                    if (designItem.HierID != selectedObjects.CurrentHierDataObject?.ParentID)
                     {
                         continue;
                     }
 
-                    if (item3.IsAssembly)
+                    if (designItem.IsAssembly)
                     {
                         if (!selectedObjects.AllAssemblies)
                         {
@@ -226,9 +226,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         continue;
                     }
 
-                    if (item3.Objects.Count > 1)
+                    if (designItem.Objects.Count > 1)
                     {
-                        foreach (ItemObject obj in item3.Objects)
+                        foreach (ItemObject obj in designItem.Objects)
                         {
                             foreach (Project.Design.Port port in obj.Ports)
                             {
@@ -241,11 +241,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     }
                     else
                     {
-                        foreach (Project.Design.Port item4 in item3.Ports)
+                        foreach (Project.Design.Port port in designItem.Ports)
                         {
-                            if (!ports.Contains(item4))
+                            if (!ports.Contains(port))
                             {
-                                ports.Add(item4);
+                                ports.Add(port);
                             }
                         }
                     }
@@ -272,14 +272,14 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             // component and assembly switches.
             if (selectedObjects.AllIoObjects)
             {
-                foreach (IoObject ioObject2 in design.IoObjects)
+                foreach (IoObject ioObject in design.IoObjects)
                 {
-                    if (ioObject2.HierID != selectedObjects.CurrentHierDataObject?.ParentID)
+                    if (ioObject.HierID != selectedObjects.CurrentHierDataObject?.ParentID)
                     {
                         continue;
                     }
 
-                    foreach (Port port in ioObject2.Ports)
+                    foreach (Port port in ioObject.Ports)
                     {
                         if (!ports.Contains(port))
                         {
@@ -331,25 +331,25 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 }
             }
 
-            int num = ports.Count;
-            int num2 = SelectedColumns.Count;
-            List<object[]> list = new(num);
-            List<object> rowMap = new(num);
-            for (int y = 0; y < num; y++)
+            int portCount = ports.Count;
+            int columnCount = SelectedColumns.Count;
+            List<object[]> list = new(portCount);
+            List<object> rowMap = new(portCount);
+            for (int y = 0; y < portCount; y++)
             {
-                Project.Design.Port port2 = ports[y];
+                Project.Design.Port port = ports[y];
 
                 // Rows that fail the filter are left out of both list and rowMap, so the two stay
                 // the same length and entry i of rowMap is the port behind row i.
-                if (RowIsNotFiltered(port2, filter, item, diagnostic))
+                if (RowIsNotFiltered(port, filter, filterColumn, diagnostic))
                 {
-                    rowMap.Add(port2);
+                    rowMap.Add(port);
                     // Row layout is [port, port name, one value per selected column]. Example:
                     // with 3 selected columns the array has 5 slots.
                     object[] array = new object[SelectedColumns.Count+2];
-                    array[0] = port2;
-                    array[1] = port2.Name;
-                    for (int x = 0; x < num2; x++)
+                    array[0] = port;
+                    array[1] = port.Name;
+                    for (int x = 0; x < columnCount; x++)
                     {
                         // Column 0 of the grid is always the "Port Name" column that
                         // InitializeGrid adds first, so selected column x sits at grid column x+1.
@@ -360,16 +360,16 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             case "Object":
                                 // A port without a parent object shows "<Unknown Object>" rather
                                 // than an empty cell.
-                                array[x+2] = port2.ParentObject != null ? port2.ParentObject.Name : "<Unknown Object>";
+                                array[x+2] = port.ParentObject != null ? port.ParentObject.Name : "<Unknown Object>";
                                 break;
                             case "Object Context":
-                                if (port2.ParentObject is Project.Design.IItemObject itemObject7)
+                                if (port.ParentObject is Project.Design.IItemObject itemObject)
                                 {
-                                    array[x+2] = itemObject7.GetContext();
+                                    array[x+2] = itemObject.GetContext();
                                 }
-                                else if (port2.ParentObject is Project.Design.IoObject ioObject5)
+                                else if (port.ParentObject is Project.Design.IoObject ioObject)
                                 {
-                                    array[x+2] = ioObject5.Context;
+                                    array[x+2] = ioObject.Context;
                                 }
                                 else
                                 {
@@ -379,15 +379,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                 }
                                 break;
                             case "Object Type":
-                                if (port2.ParentObject is Project.Design.IItemObject)
+                                if (port.ParentObject is Project.Design.IItemObject)
                                 {
                                     array[x+2] = ObjectType.Component;
                                 }
-                                else if (port2.ParentObject is Project.Design.ItemObject)
+                                else if (port.ParentObject is Project.Design.ItemObject)
                                 {
                                     array[x+2] = ObjectType.Component;
                                 }
-                                else if (port2.ParentObject is Project.Design.IoObject)
+                                else if (port.ParentObject is Project.Design.IoObject)
                                 {
                                     array[x+2] = ObjectType.IOFlag;
                                 }
@@ -397,14 +397,14 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                 }
                                 break;
                             case "Flow Direction":
-                                array[x+2] = port2.PortType;
+                                array[x+2] = port.PortType;
                                 break;
                             case "Net":
                                 // A port whose NetID matches no net in the design shows "<Unknown
                                 // Net>".
                                 if (design != null)
                                 {
-                                    Net? net = design.Nets.Find(port2.NetID);
+                                    Net? net = design.Nets.Find(port.NetID);
                                     if (net != null)
                                     {
                                         array[x+2] = net.Name;
@@ -425,7 +425,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 }
             }
 
-            PostFillAndSelect(gridView, list, rowMap, item, columnCount);
+            PostFillAndSelect(gridView, list, rowMap, filterColumn, selectedIndex);
         }
 
         /// <summary>
@@ -444,35 +444,35 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
             string columnName = item.ColumnName;
 
-            if (rowobject is not Port port2) { return true; }
+            if (rowobject is not Port port) { return true; }
 
             switch (columnName)
             {
                 case "Port Name":
-                    return port2.Name.Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
+                    return port.Name.Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
                 case "Object":
                     // When the port has no parent, the filter is tested against the same "<Unknown
                     // Object>" text that FillGrid shows in the cell.
-                    return port2.ParentObject?.Name?.Contains(filterStr, StringComparison.CurrentCultureIgnoreCase) ?? "<Unknown Object>".Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
+                    return port.ParentObject?.Name?.Contains(filterStr, StringComparison.CurrentCultureIgnoreCase) ?? "<Unknown Object>".Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
                 case "Object Context":
-                    if (port2.ParentObject is Project.Design.IItemObject itemObject7)
+                    if (port.ParentObject is Project.Design.IItemObject itemObject)
                     {
-                        return itemObject7.GetContext().Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
+                        return itemObject.GetContext().Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
                     }
-                    if (port2.ParentObject is Project.Design.IoObject ioObject5)
+                    if (port.ParentObject is Project.Design.IoObject ioObject)
                     {
-                        return ioObject5.Context.Contains(filterStr, StringComparison.InvariantCultureIgnoreCase);
+                        return ioObject.Context.Contains(filterStr, StringComparison.InvariantCultureIgnoreCase);
                     }
                     // A parent that is neither an item object nor an IO object is never filtered
                     // out on context.
                     return true;
                 case "Object Type":
                     ObjectType type = ObjectType.Unknown;
-                    if (port2.ParentObject is Project.Design.ItemObject)
+                    if (port.ParentObject is Project.Design.ItemObject)
                     {
                         type = ObjectType.Component;
                     }
-                    else if (port2.ParentObject is Project.Design.IoObject)
+                    else if (port.ParentObject is Project.Design.IoObject)
                     {
                         type = ObjectType.IOFlag;
                     }
@@ -481,13 +481,13 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     // converter the row is always shown.
                     if (item.ValueToString != null)
                     {
-                        return item.ValueToString((object)type)?.ToLower().Contains(filterStr, StringComparison.CurrentCultureIgnoreCase) ?? true;
+                        return item.ValueToString(type)?.ToLower().Contains(filterStr, StringComparison.CurrentCultureIgnoreCase) ?? true;
                     }
                     return true;
                 case "Flow Direction":
                     if (item.ValueToString != null)
                     {
-                        if (item.ValueToString((object)port2.PortType) is string en)
+                        if (item.ValueToString(port.PortType) is string en)
                         {
                             return en.ToLower().Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
                         }
@@ -497,7 +497,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 case "Net":
                     if (design != null)
                     {
-                        Net? net = design.Nets.Find(port2.NetID);
+                        Net? net = design.Nets.Find(port.NetID);
                         if (net != null)
                         {
                             return net.Name.Contains(filterStr, StringComparison.CurrentCultureIgnoreCase);
