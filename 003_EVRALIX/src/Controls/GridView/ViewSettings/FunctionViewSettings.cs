@@ -236,9 +236,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 return;
             }
 
-            // PreFill returns the column count and the first column; the first column is the one
+            // PreFill returns the selected row index and the first column; the first column is the one
             // the filter is tested against for every row.
-            PreFill(gridView, out int columns, out GridContextItem firstColumn);
+            PreFill(gridView, out int selectedIndex, out GridContextItem firstColumn);
 
             // Every gathering step below adds to the selection's own Functions collection and
             // checks Contains first, so a function reached through several objects, ports or
@@ -488,7 +488,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             {
                 int columnCount = SelectedColumns.Count;
                 List<object[]> cellValues = new(count);
-                List<bool[]> add = new(count);
+                List<bool[]> cellFlags = new(count);
                 List<object> objectList = new(count);
 
                 for (int i = 0; i < count; ++i)
@@ -505,16 +505,16 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         // so selected column c is written at c + 2; the array is two longer than
                         // SelectedColumns.
                         object[] values = new object[SelectedColumns.Count + 2];
-                        // mustAdd is never put into the add list, so add stays empty when it
+                        // rowFlags is never put into the cellFlags list, so cellFlags stays empty when it
                         // reaches PostFillAndSelect.
-                        bool[] mustAdd = new bool[SelectedColumns.Count];
+                        bool[] rowFlags = new bool[SelectedColumns.Count];
 
                         values[0] = function;
                         values[1] = function.Name;
 
                         for (int c = 0; c < columnCount; ++c)
                         {
-                            mustAdd[c] = true;
+                            rowFlags[c] = true;
 
                             // Grid column 0 is the abbreviation column added in InitializeGrid, so
                             // selected column c is read from grid column c + 1. The header text
@@ -752,7 +752,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
                 // Rows and objects are handed over only when something was gathered. With no
                 // functions, PostFillAndSelect is not called at all.
-                PostFillAndSelect(gridView, cellValues, objectList, firstColumn, columns, add);
+                PostFillAndSelect(gridView, cellValues, objectList, firstColumn, selectedIndex, cellFlags);
             }
         }
 
@@ -810,9 +810,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         {
                             if (function.ParentItemObject != null)
                             {
-                                if (function.ParentItemObject.Name is string functionName && !string.IsNullOrWhiteSpace(functionName))
+                                if (function.ParentItemObject.Name is string objectName && !string.IsNullOrWhiteSpace(objectName))
                                 {
-                                    return functionName.Contains(currentStr, StringComparison.CurrentCultureIgnoreCase);
+                                    return objectName.Contains(currentStr, StringComparison.CurrentCultureIgnoreCase);
                                 }
                             }
 
@@ -861,9 +861,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             // Matches the default ToString of the double, not the twelve-decimal
                             // grid format, so a filter can differ from what is shown, for example
                             // on exponent notation.
-                            string? id = function.RelativeFailProb.ToString();
+                            string? probability = function.RelativeFailProb.ToString();
 
-                            return !string.IsNullOrWhiteSpace(id) && id.Contains(currentStr, StringComparison.CurrentCultureIgnoreCase);
+                            return !string.IsNullOrWhiteSpace(probability) && probability.Contains(currentStr, StringComparison.CurrentCultureIgnoreCase);
                         }
 
                         case "Aspects":
