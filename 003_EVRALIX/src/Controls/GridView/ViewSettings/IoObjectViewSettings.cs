@@ -348,7 +348,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
             // PreFill runs before the empty-selection check. An empty selection therefore still
             // gets the pre-fill step but never reaches PostFillAndSelect.
-            PreFill(gridView, out int num, out GridContextItem? abbr);
+            PreFill(gridView, out int selectedIndex, out GridContextItem? abbr);
             // The selection is indexed directly, so its order sets the row order.
             var sobjs = selectedObjects.Objects;
             int nVals = sobjs.Count;
@@ -406,9 +406,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                     case "Context":
                                         // Only IItemObject rows have a context. Other rows show an
                                         // empty, locked cell.
-                                        if (dobj is IItemObject text)
+                                        if (dobj is IItemObject itemObject)
                                         {
-                                            values[jj + 2] = text.GetContext();
+                                            values[jj + 2] = itemObject.GetContext();
                                             break;
                                         }
                                         values[jj + 2] = string.Empty;
@@ -737,8 +737,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                         if (dobj.Appearance is not null && dobj.Appearance.TextFormat is not null)
                                         {
                                             var format = dobj.Appearance.TextFormat;
-                                            string str = ToPointString(format.XAnchor, format.YAnchor);
-                                            values[jj + 2] = str;
+                                            values[jj + 2] = ToPointString(format.XAnchor, format.YAnchor);
                                             ro[jj] = false;
                                         }
                                         else
@@ -823,7 +822,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 readOnly.Add(ro);
             }
 
-            PostFillAndSelect(gridView, rows, rowObjs, abbr!, num, readOnly);
+            PostFillAndSelect(gridView, rows, rowObjs, abbr!, selectedIndex, readOnly);
         }
 
         /// <summary>
@@ -877,9 +876,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         case "In Scope": return obj.InScope.ToString().ToLower().Contains(fltr, StringComparison.CurrentCultureIgnoreCase);
                         case "Failure Rate":
                             {
-                                if (obj is Item item1)
+                                if (obj is Item designItem)
                                 {
-                                    double rate = item1.FailureRate;
+                                    double rate = designItem.FailureRate;
                                     // The rate is turned into text with the current culture's
                                     // default double format. A filter such as "0.5" will only
                                     // match where the decimal separator is a period.
@@ -900,9 +899,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             }
                         case "Relative Failure Rate":
                             {
-                                if (obj is Item item1)
+                                if (obj is Item designItem)
                                 {
-                                    double rate = item1.RelativeFailProb;
+                                    double rate = designItem.RelativeFailProb;
                                     return rate.ToString().ToLower().Contains(fltr, StringComparison.CurrentCultureIgnoreCase);
                                 }
                                 if (obj is ItemObject itm)
@@ -1007,10 +1006,10 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     // without the attribute, or whose value is blank, are hidden.
                     if (obj is IItemObject bio)
                     {
-                        var value = bio.Attributes.FindAttibuteByName(item.ColumnName);
-                        if (value is not null)
+                        var attr = bio.Attributes.FindAttibuteByName(item.ColumnName);
+                        if (attr is not null)
                         {
-                            string? val = value.Value?.AttrValue?.ToString();
+                            string? val = attr.Value?.AttrValue?.ToString();
                             if (string.IsNullOrWhiteSpace(val) == false)
                             {
                                 return val.ToLower().Contains(fltr, StringComparison.CurrentCultureIgnoreCase);
