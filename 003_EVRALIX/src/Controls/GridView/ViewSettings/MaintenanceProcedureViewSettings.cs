@@ -123,7 +123,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             ProjectData project = diagnostic.Design;
             if (project == null) { return; }
 
-            PreFill(gridView, out int firstColumnIndex, out GridContextItem? filteredContextItem);
+            PreFill(gridView, out int selectedIndex, out GridContextItem? filteredContextItem);
             // Without a filter column no rows are built and the grid is left as PreFill set it.
             if (filteredContextItem == null) { return; }
 
@@ -185,8 +185,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                             // its own line inside one cell; actions whose design
                                             // item is not found add no line at all.
                                             if (sb.Length > 0) { sb.Append("\r\n"); }
-                                            string s = item.GetContextName();
-                                            sb.Append(s);
+                                            sb.Append(item.GetContextName());
                                         }
                                     }
                                 }
@@ -230,7 +229,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 }
             }
 
-            PostFillAndSelect(gridView, data, validRows, filteredContextItem, firstColumnIndex, null);
+            PostFillAndSelect(gridView, data, validRows, filteredContextItem, selectedIndex, null);
         }
 
         /// <summary>
