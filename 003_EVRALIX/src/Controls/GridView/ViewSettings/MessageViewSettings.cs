@@ -485,11 +485,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				return;
 		
 			int selectedIndex;
-			GridContextItem sortItem;
+			GridContextItem filterColumn;
 
 			// PreFill runs before the empty-selection check. When there are no messages, the
 			// method returns after PreFill and never calls PostFillAndSelect.
-			PreFill(gridView, out selectedIndex, out sortItem);
+			PreFill(gridView, out selectedIndex, out filterColumn);
 
 
 			SelectedMessageCollection list = selectedObjects.Messages;
@@ -541,7 +541,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
 				// Only rows that pass the filter are added. rowObjects and rows grow together, so
 				// index k in one matches index k in the other.
-				if (RowIsNotFiltered(message, filter, sortItem, diagnostic))
+				if (RowIsNotFiltered(message, filter, filterColumn, diagnostic))
 					{
 					rowObjects.Add(message);
 
@@ -643,17 +643,17 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 					}
 				}
 
-			// Rows, their source objects, the sort item and the previous selection index from
-			// PreFill are all passed on, so sorting and selection can be restored after the rows
+			// Rows, their source objects, the filter column and the previous selection index from
+			// PreFill are all passed on, so the selection can be restored after the rows
 			// are replaced.
-			PostFillAndSelect(gridView, rows, rowObjects, sortItem, selectedIndex, null);
+			PostFillAndSelect(gridView, rows, rowObjects, filterColumn, selectedIndex, null);
 			}
 
 
 
 
 		/// <summary>
-		/// Returns true to keep a row. A missing diagnostic, a missing sort item, a blank or
+		/// Returns true to keep a row. A missing diagnostic, a missing filter column, a blank or
 		/// whitespace filter, or a row object that is not a Message all keep the row.
 		/// </summary>
 		public override bool RowIsNotFiltered(object rowobject, string filter, GridContextItem item, WorkbenchDiagnostic diagnostic)
@@ -681,7 +681,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
 			string text = null;
 
-			// The switch is keyed on the sort item's column name, so only the sorted column is
+			// The switch is keyed on the filter column's name, so only that column is
 			// tested. Column names not listed here, such as the color columns, fall through and
 			// keep every row.
 			switch (columnName)
@@ -839,15 +839,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				// the parser.
 				if (value is MessageDisplayStyle)
 					{
-					MessageDisplayStyle color = (MessageDisplayStyle)value;
-					message.DisplayStyle = color;
+					MessageDisplayStyle style = (MessageDisplayStyle)value;
+					message.DisplayStyle = style;
 					}
 
 				else
 					{
 					string text = value as string;
-					if (text != null && MessageDisplayStyleClass.TryParseString(text, out var newColor))
-						message.DisplayStyle = newColor;
+					if (text != null && MessageDisplayStyleClass.TryParseString(text, out var newStyle))
+						message.DisplayStyle = newStyle;
 					}
 				}
 
@@ -904,8 +904,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				{
 				if (value is TextJustification)
 					{
-					TextJustification fontStyle = (TextJustification)value;
-					message.CaptionJustification = fontStyle;
+					TextJustification justification = (TextJustification)value;
+					message.CaptionJustification = justification;
 					}
 
 				else
@@ -913,9 +913,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 					string text = value as string;
 					// TryParseString takes the result by ref, so the local must be initialised
 					// before the call. The message is only assigned when parsing succeeds.
-					TextJustification newFontStyle = default;
-					if (text != null && TextJustificationClass.TryParseString(text, ref newFontStyle))
-						message.CaptionJustification = newFontStyle;
+					TextJustification newJustification = default;
+					if (text != null && TextJustificationClass.TryParseString(text, ref newJustification))
+						message.CaptionJustification = newJustification;
 					}
 				}
 
@@ -1007,16 +1007,16 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				{
 				if (value is TextJustification)
 					{
-					TextJustification fontStyle = (TextJustification)value;
-					message.MessageJustification = fontStyle;
+					TextJustification justification = (TextJustification)value;
+					message.MessageJustification = justification;
 					}
 
 				else
 					{
 					string text = value as string;
-					TextJustification newFontStyle = default;
-					if (text != null && TextJustificationClass.TryParseString(text, ref newFontStyle))
-						message.MessageJustification = newFontStyle;
+					TextJustification newJustification = default;
+					if (text != null && TextJustificationClass.TryParseString(text, ref newJustification))
+						message.MessageJustification = newJustification;
 					}
 				}
 
@@ -1094,15 +1094,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				// parse leaves the icon unchanged.
 				if (value is EVRALIX.Workbench.PopupMessages.MessageIcon)
 					{
-					EVRALIX.Workbench.PopupMessages.MessageIcon color = (EVRALIX.Workbench.PopupMessages.MessageIcon)value;
-					message.Icon = color;
+					EVRALIX.Workbench.PopupMessages.MessageIcon icon = (EVRALIX.Workbench.PopupMessages.MessageIcon)value;
+					message.Icon = icon;
 					}
 
 				else
 					{
 					string text = value as string;
-					if (text != null && MessageIconClass.TryParseString(text, out var newColor))
-						message.Icon = newColor;
+					if (text != null && MessageIconClass.TryParseString(text, out var newIcon))
+						message.Icon = newIcon;
 					}
 				}
 
@@ -1120,15 +1120,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				// The same typed-or-text rule applies to icon sizes.
 				if (value is IconSize)
 					{
-					IconSize color = (IconSize)value;
-					message.IconSize = color;
+					IconSize size = (IconSize)value;
+					message.IconSize = size;
 					}
 
 				else
 					{
 					string text = value as string;
-					if (text != null && IconSizeClass.TryParseString(text, out var newColor))
-						message.IconSize = newColor;
+					if (text != null && IconSizeClass.TryParseString(text, out var newSize))
+						message.IconSize = newSize;
 					}
 				}
 			}
@@ -1166,15 +1166,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				{
 				if (value is MessageDisplayStyle)
 					{
-					MessageDisplayStyle color = (MessageDisplayStyle)value;
-					dynamicRow.UpdateValue(columnName, color);
+					MessageDisplayStyle style = (MessageDisplayStyle)value;
+					dynamicRow.UpdateValue(columnName, style);
 					}
 
 				else
 					{
 					string text = value as string;
-					if (text != null && MessageDisplayStyleClass.TryParseString(text, out var newColor))
-						dynamicRow.UpdateValue(columnName, newColor);
+					if (text != null && MessageDisplayStyleClass.TryParseString(text, out var newStyle))
+						dynamicRow.UpdateValue(columnName, newStyle);
 					}
 				}
 
@@ -1227,16 +1227,16 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				{
 				if (value is TextJustification)
 					{
-					TextJustification fontStyle = (TextJustification)value;
-					dynamicRow.UpdateValue(columnName, fontStyle);
+					TextJustification justification = (TextJustification)value;
+					dynamicRow.UpdateValue(columnName, justification);
 					}
 
 				else
 					{
 					string text = value as string;
-					TextJustification newFontStyle = default;
-					if (text != null && TextJustificationClass.TryParseString(text, ref newFontStyle))
-						dynamicRow.UpdateValue(columnName, newFontStyle);
+					TextJustification newJustification = default;
+					if (text != null && TextJustificationClass.TryParseString(text, ref newJustification))
+						dynamicRow.UpdateValue(columnName, newJustification);
 					}
 				}
 
@@ -1320,16 +1320,16 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				{
 				if (value is TextJustification)
 					{
-					TextJustification fontStyle = (TextJustification)value;
-					dynamicRow.UpdateValue(columnName, fontStyle);
+					TextJustification justification = (TextJustification)value;
+					dynamicRow.UpdateValue(columnName, justification);
 					}
 
 				else
 					{
 					string text = value as string;
-					TextJustification newFontStyle = default;
-					if (text != null && TextJustificationClass.TryParseString(text, ref newFontStyle))
-						dynamicRow.UpdateValue(columnName, newFontStyle);
+					TextJustification newJustification = default;
+					if (text != null && TextJustificationClass.TryParseString(text, ref newJustification))
+						dynamicRow.UpdateValue(columnName, newJustification);
 					}
 				}
 
@@ -1397,15 +1397,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				{
 				if (value is EVRALIX.Workbench.PopupMessages.MessageIcon)
 					{
-					EVRALIX.Workbench.PopupMessages.MessageIcon color = (EVRALIX.Workbench.PopupMessages.MessageIcon)value;
-					dynamicRow.UpdateValue(columnName, color);
+					EVRALIX.Workbench.PopupMessages.MessageIcon icon = (EVRALIX.Workbench.PopupMessages.MessageIcon)value;
+					dynamicRow.UpdateValue(columnName, icon);
 					}
 
 				else
 					{
 					string text = value as string;
-					if (text != null && MessageIconClass.TryParseString(text, out var newColor))
-						dynamicRow.UpdateValue(columnName, newColor);
+					if (text != null && MessageIconClass.TryParseString(text, out var newIcon))
+						dynamicRow.UpdateValue(columnName, newIcon);
 					}
 				}
 
@@ -1422,15 +1422,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				{
 				if (value is IconSize)
 					{
-					IconSize color = (IconSize)value;
-					dynamicRow.UpdateValue(columnName, color);
+					IconSize size = (IconSize)value;
+					dynamicRow.UpdateValue(columnName, size);
 					}
 
 				else
 					{
 					string text = value as string;
-					if (text != null && IconSizeClass.TryParseString(text, out var newColor))
-						dynamicRow.UpdateValue(columnName, newColor);
+					if (text != null && IconSizeClass.TryParseString(text, out var newSize))
+						dynamicRow.UpdateValue(columnName, newSize);
 					}
 				}
 			}
