@@ -20,8 +20,8 @@ namespace EVRALIX.DataConverters.DASH
             {
                 // A member without a StringValue attribute yields "", so an empty input string
                 // matches the first such member.
-                var svalue1 = result.ToXmlString();
-                if (svalue.Equals(svalue1))
+                var xmlString = result.ToXmlString();
+                if (svalue.Equals(xmlString))
                 {
                     value = result;
                     return true;
@@ -39,8 +39,8 @@ namespace EVRALIX.DataConverters.DASH
         {
             foreach (PathType result in Enum.GetValues(typeof(PathType)))
             {
-                var svalue1 = result.ToXmlString();
-                if (svalue.Equals(svalue1))
+                var xmlString = result.ToXmlString();
+                if (svalue.Equals(xmlString))
                 {
                     return result;
                 }

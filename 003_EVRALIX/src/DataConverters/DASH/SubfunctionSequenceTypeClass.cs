@@ -17,8 +17,8 @@ namespace EVRALIX.DataConverters.DASH
         {
             foreach (SubfunctionSequenceType result in Enum.GetValues(typeof(SubfunctionSequenceType)))
             {
-                var svalue1 = result.ToXmlString();
-                if (svalue.Equals(svalue1))
+                var xmlString = result.ToXmlString();
+                if (svalue.Equals(xmlString))
                 {
                     return result;
                 }
@@ -35,8 +35,8 @@ namespace EVRALIX.DataConverters.DASH
         {
             foreach (SubfunctionSequenceType result in Enum.GetValues(typeof(SubfunctionSequenceType)))
             {
-                var svalue1 = result.ToXmlString();
-                if (svalue.Equals(svalue1))
+                var xmlString = result.ToXmlString();
+                if (svalue.Equals(xmlString))
                 {
                     value = result;
                     return true;

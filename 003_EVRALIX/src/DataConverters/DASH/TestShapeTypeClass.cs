@@ -17,8 +17,8 @@ namespace EVRALIX.DataConverters.DASH
         {
             foreach (TestShapeType result in Enum.GetValues(typeof(TestShapeType)))
             {
-                var svalue1 = result.ToXmlString();
-                if (svalue.Equals(svalue1))
+                var xmlString = result.ToXmlString();
+                if (svalue.Equals(xmlString))
                 {
                     value = result;
                     return true;

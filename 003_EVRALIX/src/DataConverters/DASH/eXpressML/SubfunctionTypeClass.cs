@@ -25,12 +25,12 @@ public static class SubfunctionTypeClass
     public static bool TryParse(string svalue, out SubfunctionType value)
     {
         // A linear scan over all members on every call, each doing a reflection lookup.
-        foreach (SubfunctionType value1 in Enum.GetValues(typeof(SubfunctionType)))
+        foreach (SubfunctionType result in Enum.GetValues(typeof(SubfunctionType)))
         {
-            string str = value1.ToXmlString();
+            string str = result.ToXmlString();
             if (svalue.Equals(str))
             {
-                value = value1;
+                value = result;
                 return true;
             }
         }
