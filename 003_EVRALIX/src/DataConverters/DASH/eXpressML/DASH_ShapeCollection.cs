@@ -566,11 +566,11 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                             // empty name when the outcome ID is not found in the test.
                             foreach (NextTestStep nextTestStep in exec?.FailSteps ?? Enumerable.Empty<NextTestStep>())
                             {
-                                AbstractStep snum = step.NextFailSteps.Find(s => s.ID == nextTestStep.DiagnosticStep_ID);
+                                AbstractStep failStep = step.NextFailSteps.Find(s => s.ID == nextTestStep.DiagnosticStep_ID);
                                 TestOutcome foundOutcome = test?.Procedure?.Outcomes.Find(nextTestStep.Outcome_ID);
 
                                 string name = foundOutcome != null ? foundOutcome.Name : string.Empty;
-                                afterFailOutcomes.Add(new NextOutcome(nextTestStep.Outcome_ID, name, snum));
+                                afterFailOutcomes.Add(new NextOutcome(nextTestStep.Outcome_ID, name, failStep));
                             }
 
                             break;
@@ -587,11 +587,11 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                                 // are skipped so only fail outcomes are collected.
                                 if (!nextTestStep.IsPassTest())
                                 {
-                                    AbstractStep snum = step.NextFailSteps.Find(s => s.ID == nextTestStep.DiagnosticStep_ID);
+                                    AbstractStep failStep = step.NextFailSteps.Find(s => s.ID == nextTestStep.DiagnosticStep_ID);
                                     TestOutcome foundOutcome = test?.Procedure?.Outcomes.Find(nextTestStep.Outcome_ID);
 
                                     string name = foundOutcome != null ? foundOutcome.Name : string.Empty;
-                                    afterFailOutcomes.Add(new NextOutcome(nextTestStep.Outcome_ID, name, snum));
+                                    afterFailOutcomes.Add(new NextOutcome(nextTestStep.Outcome_ID, name, failStep));
                                 }
                             }
                             break;
@@ -652,10 +652,10 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                                 int count = deatils.DASHShapes.Count;
                                 for (int i = 0; i < count; ++i)
                                 {
-                                    DASH_Shape wordMBase = deatils.DASHShapes[i];
-                                    if (wordMBase != null)
+                                    DASH_Shape templateShape = deatils.DASHShapes[i];
+                                    if (templateShape != null)
                                     {
-                                        DASH_Shape node = DASH_Shape.GetNewShape(wordMBase, ParentSubfunction.GetNextID());
+                                        DASH_Shape node = DASH_Shape.GetNewShape(templateShape, ParentSubfunction.GetNextID());
                                         if (node != null)
                                         {
                                             // The first copied shape takes the action ID as its

@@ -421,39 +421,39 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
 
                 // determine the name to used by using the naming convention assigned to the subfunction
                 // Name Generation
-                string _passingName;
+                string subfunctionName;
                 // Unlike the static test builder, this path has no Sequence branch. Any source
                 // other than TestName that has an attribute set uses the attribute.
                 if (converter.TestSubfunctions.ID_Source == TestSubfunctionNaming.TestName ||
                     string.IsNullOrWhiteSpace(converter.TestSubfunctions.ID_Attribute))
                 {
-                    _passingName = Test.Name;
+                    subfunctionName = Test.Name;
                 }
                 else
                 {
                     Attr value = Test.Attributes.FindAttibuteByName(converter.TestSubfunctions.ID_Attribute);
                     if (value == null)
                     {
-                        _passingName = Test.Name;
+                        subfunctionName = Test.Name;
                     }
                     else
                     {
                         string stringValue = value.ToString();
                         if (string.IsNullOrWhiteSpace(stringValue))
                         {
-                            _passingName = Test.Name;
+                            subfunctionName = Test.Name;
                         }
                         else
                         {
-                            _passingName = stringValue;
+                            subfunctionName = stringValue;
                         }
                     }
                 }
 
-                _displayName = _passingName;
+                _displayName = subfunctionName;
                 // OriginalFunctionName is captured here so that HasNameChange reports only renames
                 // made after construction.
-                OriginalFunctionName = FunctionName = _passingName.Replace(' ', '_');
+                OriginalFunctionName = FunctionName = subfunctionName.Replace(' ', '_');
 
                 testActions = Converter.Design?.TestActions;
                 if (testActions == null) { testActions = new TestActionCollection(); }
@@ -508,7 +508,7 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
         }
 
         Prefix = converter.GetNextPrefix();
-        string _passingName;
+        string subfunctionName;
         if (Test == null)
         {
             // The design's first procedure with no test is named after the LRU as its detection
@@ -516,46 +516,46 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
             // blank.
             if (Converter != null && Converter.Design != null && Converter.Design.FirstProcedure == procedure)
             {
-                _passingName = Converter.LRU + " Detection Sequence";
+                subfunctionName = Converter.LRU + " Detection Sequence";
             }
             else if (!string.IsNullOrWhiteSpace(procedure.Name))
             {
-                _passingName = procedure.Name;
+                subfunctionName = procedure.Name;
             }
             else
             {
-                _passingName = "<Unknown>";
+                subfunctionName = "<Unknown>";
             }
         }
         else if (converter.TestSubfunctions.ID_Source == TestSubfunctionNaming.TestName ||
                  string.IsNullOrWhiteSpace(converter.TestSubfunctions.ID_Attribute))
         {
-            _passingName = Test.Name;
+            subfunctionName = Test.Name;
         }
         else
         {
             Attr value = Test.Attributes.FindAttibuteByName(converter.TestSubfunctions.ID_Attribute);
             if (value == null)
             {
-                _passingName = Test.Name;
+                subfunctionName = Test.Name;
             }
             else
             {
                 string stringValue = value.ToString();
                 if (string.IsNullOrWhiteSpace(stringValue))
                 {
-                    _passingName = Test.Name;
+                    subfunctionName = Test.Name;
                 }
                 else
                 {
-                    _passingName = stringValue;
+                    subfunctionName = stringValue;
                 }
             }
         }
 
-        _displayName = _passingName;
+        _displayName = subfunctionName;
 
-        OriginalFunctionName = FunctionName = _passingName.Replace(' ', '_');
+        OriginalFunctionName = FunctionName = subfunctionName.Replace(' ', '_');
 
         // Only the start of the sequence is created here. The caller appends the rest of the
         // shapes and follows on from nextNodePath.

@@ -196,22 +196,22 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
             // The prefix is drawn from the converter only when a new subfunction is built, so
             // lookups that hit do not consume prefixes.
-            DASH_Subfunction test = new DASH_Subfunction(step, Converter, Converter.GetNextPrefix(), faultCode, out PathNode callNode);
+            DASH_Subfunction subfunction = new DASH_Subfunction(step, Converter, Converter.GetNextPrefix(), faultCode, out PathNode callNode);
 
             if (lb >= _stepList.Count)
             {
-                _stepList.Add(test);
+                _stepList.Add(subfunction);
             }
             else
             {
-                _stepList.Insert(lb, test);
+                _stepList.Insert(lb, subfunction);
             }
 
-            _ = SortedFunctionList.FindOrAdd(test);
+            _ = SortedFunctionList.FindOrAdd(subfunction);
 
             if (attachedSequence != null)
             {
-                SubfunctionNode callereNode = new SubfunctionNode(test.FunctionName, string.Empty, attachedSequence.GetNextID(), step);
+                SubfunctionNode callereNode = new SubfunctionNode(subfunction.FunctionName, string.Empty, attachedSequence.GetNextID(), step);
 
                 // Chains the previous path node to this call node before callingNode is replaced
                 // by the call node's Next path, so successive calls form a sequence.
@@ -225,7 +225,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                 localShapes.Add(callereNode);
             }
 
-            return test;
+            return subfunction;
         }
 
         public DASH_Subfunction FindByStep(AbstractStep step)

@@ -363,9 +363,9 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                 return;
             }
 
-            DiagnosticStep detail = step.GetDiagnosticStep();
+            DiagnosticStep diagnosticStep = step.GetDiagnosticStep();
 
-            _ = CalculateSuspectedFailures(detail);
+            _ = CalculateSuspectedFailures(diagnosticStep);
 
             List<string> tmpList = [];
 
