@@ -1320,7 +1320,7 @@ namespace EVRALIX.Project
             loading = true;
             // Reader Parameters carry the filename set by LoadXML. RootPath becomes the file's
             // folder, which RelativePathFromRoot and ResolvedFilename depend on.
-            Filename = ((object[]) reader.Parameters)?[0] as string ?? string.Empty;
+            Filename = reader.Parameters?[0] as string ?? string.Empty;
             FileInfo info = new FileInfo(Filename);
             RootPath = info.DirectoryName ?? string.Empty;
         }

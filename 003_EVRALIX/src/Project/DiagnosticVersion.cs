@@ -79,7 +79,7 @@ public class DiagnosticVersion : ProjectVersion, IDSISerializer, Xml.IXmlReader,
     {
         int count = base.Write(writer);
         writer.Write(FILEVER);
-        count += writer.WriteObject((IDSISerializer)ExportTool);
+        count += writer.WriteObject(ExportTool);
         // The 2 counts the Int16 version number, which the writer call does not report.
         return 2 + count ;
     }
@@ -92,7 +92,7 @@ public class DiagnosticVersion : ProjectVersion, IDSISerializer, Xml.IXmlReader,
     {
         int count = base.WriteEmbeddedFormat(writer);
         writer.Write(EmbeddedFILEVER);
-        count += writer.WriteEmbeddedObject((IDSIEmbeddedSerializer)ExportTool);
+        count += writer.WriteEmbeddedObject(ExportTool);
         return 2 + count ;
     }
 

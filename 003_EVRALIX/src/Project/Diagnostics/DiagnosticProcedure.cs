@@ -495,7 +495,7 @@ namespace EVRALIX.Project.Diagnostics
                         {
                             // Steps that run another diagnostic procedure are also kept in
                             // ProcedureSteps so they can be resolved later.
-                            ProcedureSteps.Add((AbstractStep)step);
+                            ProcedureSteps.Add(step);
                         }
 
                         DiagnosticSteps.Add(step);
@@ -703,7 +703,7 @@ namespace EVRALIX.Project.Diagnostics
                     var currentStep = reader.ReadClassData<DiagnosticStep>(NodeName);
                     if (currentStep.Execution is DiagnosticProcedureExecution)
                     {
-                        ProcedureSteps.Add((AbstractStep)currentStep);
+                        ProcedureSteps.Add(currentStep);
                     }
 
                     // A step named "End" is a terminator and is not kept as a step, although a

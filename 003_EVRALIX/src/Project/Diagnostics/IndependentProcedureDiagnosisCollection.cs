@@ -32,7 +32,7 @@ namespace EVRALIX.Project.Diagnostics
       }
       // low is the insertion point that keeps the order when no match is found.
       if ((low < _list.Count) && ((_list[low].IndependentProcedure.StartDiagnosticStep_ID) == stepID))
-        return _list[low] as IndependentProcedureDiagnosis;
+        return _list[low];
 
       DiagnosticProcedure diagProcedure = parentDiagnosis.DiagnosticProcedure;
       if (diagProcedure == null)

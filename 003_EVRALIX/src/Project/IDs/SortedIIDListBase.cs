@@ -200,7 +200,7 @@ namespace EVRALIX.Project.IDs
             // Sorts only by ID. List.Sort is not stable, so items with equal IDs may swap places.
             _list.Sort(delegate (T o1, T o2)
             {
-                return ((IID)o1).ID.CompareTo(((IID)o2).ID);
+                return o1.ID.CompareTo(o2.ID);
             });
         }
 

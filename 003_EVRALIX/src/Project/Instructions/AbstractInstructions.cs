@@ -210,7 +210,7 @@ namespace EVRALIX.Project.Instructions
 			} else if( NodeName.Equals( nameof( InstructionFile ) ) ) {
 				this.InstructionFile = reader.ReadTextNodeValue( NodeName ) ?? string.Empty;
 			} else if( NodeName.Equals( "Step" ) ) {
-				Steps.Add( ( InstructionStep )reader.ReadClassData<InstructionStep>( NodeName ) );
+				Steps.Add( reader.ReadClassData<InstructionStep>( NodeName ) );
 			} else if( NodeName.Equals( "Requirement_ID" ) || NodeName.Equals( "RequirementID" ) ) {
 				RequirementIDs.Add( reader.ReadIntNodeValue( NodeName ) );
 			} else {

@@ -95,7 +95,7 @@ namespace EVRALIX.Project.Instructions
 		/// </summary>
 		public void AddFromXml<T>( MlReader reader, string NodeName ) where T : AbstractInstructions, IXmlReader, new()
 		{
-			AbstractInstructions item = ( AbstractInstructions )reader.ReadClassData<T>( NodeName );
+			AbstractInstructions item = reader.ReadClassData<T>( NodeName );
 			Add( item, false );
 		}
 		#endregion

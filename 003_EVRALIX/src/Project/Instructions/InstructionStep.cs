@@ -179,7 +179,7 @@ namespace EVRALIX.Project.Instructions
 			} else if( NodeName.Equals( "Media" ) ) {
 				MediaFiles.AddFromXml( reader, NodeName );
 			} else if( NodeName.Equals( "Redline" ) ) {
-				Redlines.Add( ( Redline )reader.ReadClassData<Redline>( NodeName ) );
+				Redlines.Add( reader.ReadClassData<Redline>( NodeName ) );
 			} else {
 				return false;
 			}

@@ -84,7 +84,7 @@ namespace EVRALIX.Project.Instructions
             // The edit type is stored in a single byte, so enum values above 255 would not
             // round-trip.
             editType = (EditType)reader.ReadByte();
-            detail = (string)reader.ReadString();
+            detail = reader.ReadString();
         }
 
         public int Write(ProjectWriter writer)

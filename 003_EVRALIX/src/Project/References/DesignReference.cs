@@ -134,7 +134,7 @@ namespace EVRALIX.Project.References {
 
 				#region Private instance Data
 
-				private				ReferenceObject			type				= (ReferenceObject)0;
+				private				ReferenceObject			type				= ReferenceObject.Unspecified;
 
 				private				string					hier_Ext_ItemID		= string.Empty;
 

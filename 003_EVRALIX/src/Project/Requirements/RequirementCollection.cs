@@ -268,7 +268,7 @@ namespace EVRALIX.Project.Requirements {
 						for (System.Int32 index = 0; index < count; index++) {
 								Requirement requirement = (Requirement) List[index];
 								if (requirement != null) {
-										retValue += writer.WriteObject((IDSISerializer) requirement);
+										retValue += writer.WriteObject(requirement);
 								}
 						}
 						// The total is 2 for the version plus what WriteObject reports per item.

@@ -104,7 +104,7 @@ namespace EVRALIX.Project.Text
         /// <returns></returns>
 		public DescriptionSource this[int index]
 		{
-			get { return (DescriptionSource)_list[index];}
+			get { return _list[index];}
 		}
 
 		/// <summary>

@@ -163,7 +163,7 @@ namespace EVRALIX.Project.Types
             writer.Write(true);
             writer.Write((byte)(Value.ValueType));
             count += sizeof(byte);
-            if ((byte)(Value.ValueType) == (byte)ValueType.Primitive)
+            if (Value.ValueType == ValueType.Primitive)
                count += writer.WriteObject((PrimitiveValue)Value);
             else
                count += writer.WriteObject((CustomValue)Value);
@@ -211,7 +211,7 @@ namespace EVRALIX.Project.Types
             writer.Write(true);
             writer.Write((byte)(Value.ValueType));
             count += sizeof(byte);
-            if ((byte)(Value.ValueType) == (byte)ValueType.Primitive)
+            if (Value.ValueType == ValueType.Primitive)
                count += writer.WriteEmbeddedObject((PrimitiveValue)Value);
             else
                count += writer.WriteEmbeddedObject((CustomValue)Value);

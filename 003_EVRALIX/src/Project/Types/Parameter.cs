@@ -121,7 +121,7 @@ namespace EVRALIX.Project.Types
                 writer.Write(true);
                 writer.Write((byte)DefaultValue.ValueType);
                 s++;
-                if ((byte)DefaultValue.ValueType == (byte)ValueType.Primitive)
+                if (DefaultValue.ValueType == ValueType.Primitive)
                 {
                     s += writer.WriteObject(DefaultValue as PrimitiveValue);
                 }
@@ -200,7 +200,7 @@ namespace EVRALIX.Project.Types
                 writer.Write(true);
                 writer.Write((byte)DefaultValue.ValueType);
                 s++;
-                if ((byte)DefaultValue.ValueType == (byte)ValueType.Primitive)
+                if (DefaultValue.ValueType == ValueType.Primitive)
                 {
                     s += writer.WriteEmbeddedObject(DefaultValue as PrimitiveValue);
                 }
@@ -257,11 +257,11 @@ namespace EVRALIX.Project.Types
             // Template reflects both nodes.
             if (NodeName.Equals("Parameter_ID"))
             {
-                ((object[])reader.Parameters)[0] = id = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
+                reader.Parameters[0] = id = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
                 reader.Tests[0] = true;
                 if (reader.Tests[1])
                 {
-                    name = ((object[])reader.Parameters)[1] as string ?? string.Empty;
+                    name = reader.Parameters[1] as string ?? string.Empty;
                     Template = project?.Parameters.FindOrAddTemplateByNameFillID(id, name);
                 }
                 else
@@ -271,11 +271,11 @@ namespace EVRALIX.Project.Types
             }
             else if (NodeName.Equals("Name"))
             {
-                ((object[])reader.Parameters)[1] = name = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
+                reader.Parameters[1] = name = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
                 reader.Tests[1] = true;
                 if (reader.Tests[0])
                 {
-                    id = ((object[])reader.Parameters)[0] as string ?? string.Empty;
+                    id = reader.Parameters[0] as string ?? string.Empty;
                     Template = project?.Parameters.FindOrAddTemplateByIDFillName(id, name);
                 }
                 else

@@ -79,7 +79,7 @@ namespace EVRALIX.Project.Types
                 writer.Write(true);
                 writer.Write((byte)Value.ValueType);
                 result += 1;
-                if((byte)Value.ValueType == 0)
+                if(Value.ValueType == ValueType.Primitive)
                     result += writer.WriteObject((PrimitiveValue)Value);
                 else
                     result += writer.WriteObject((CustomValue)Value);
@@ -106,7 +106,7 @@ namespace EVRALIX.Project.Types
                 writer.Write(true);
                 writer.Write((byte)Value.ValueType);
                 result += 1;
-                if((byte)Value.ValueType == 0)
+                if(Value.ValueType == ValueType.Primitive)
                     result += writer.WriteObject((PrimitiveValue)Value);
                 else
                     result += writer.WriteObject((CustomValue)Value);

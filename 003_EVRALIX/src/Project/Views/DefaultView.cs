@@ -391,7 +391,7 @@ namespace EVRALIX.Project.Views
 
             writer.Write(FILEVER);
 
-            length += writer.WriteList((System.Collections.Generic.ICollection<DefaultView>)views);
+            length += writer.WriteList(views);
 
             // 2 covers the Int16 version; WriteList reports the rest.
             return 2 + length;  

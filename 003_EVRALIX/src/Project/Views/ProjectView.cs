@@ -801,8 +801,8 @@ namespace EVRALIX.Project.Views
         public void InitializeReader(MlReader reader)
         {
             // Expects reader.Parameters to be an object array whose first item is the diagnostic.
-            // A null Parameters gives a null ParentDiagnostic, and a non-array value throws.
-            ParentDiagnostic = ((object[])reader.Parameters)?[0] as WorkbenchDiagnostic;
+            // A null Parameters gives a null ParentDiagnostic.
+            ParentDiagnostic = reader.Parameters?[0] as WorkbenchDiagnostic;
         }
 
         /// <summary>

@@ -216,10 +216,10 @@ namespace EVRALIX.Project.Views
         {
             // The version number is read and discarded. The field order (Int16 version, hierExtID,
             // viewName) must match Write.
-            _ = ((BinaryReader)reader).ReadInt16();
+            _ = reader.ReadInt16();
 
-            hierExtID = ((BinaryReader)reader).ReadString();
-            viewName  = ((BinaryReader)reader).ReadString();
+            hierExtID = reader.ReadString();
+            viewName  = reader.ReadString();
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace EVRALIX.Project.Views
             var bytesWritten = 0;
             #region Write Information
 
-            ((BinaryWriter)writer).Write(FILEVER);
+            writer.Write(FILEVER);
             bytesWritten += writer.WriteString(hierExtID);
 			bytesWritten += writer.WriteString(viewName);
 			#endregion

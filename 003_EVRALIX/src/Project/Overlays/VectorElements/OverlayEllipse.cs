@@ -311,7 +311,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
         public void Read(ProjectReader reader)
         {
             var version = reader.ReadInt16();
-            rectangle = (SKRect)reader.ReadRectangle();
+            rectangle = reader.ReadRectangle();
         }
 
         public int Write(ProjectWriter writer)

@@ -236,7 +236,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
             // Only location is stored in the binary file; size is not read back, so a loaded
             // hotspot has the size left by the constructor.
             var version = reader.ReadInt16();
-            location = (SKPoint)reader.ReadPointF();
+            location = reader.ReadPointF();
         }
 
         public int Write(ProjectWriter writer)

@@ -53,7 +53,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
 
 		public OverlayRectangle(MlReader reader, String EndNode)
 		{
-			this.rectangle = (SKRect)reader.ReadAttributeRectangleFValue(EndNode);
+			this.rectangle = reader.ReadAttributeRectangleFValue(EndNode);
 			// Read to the end of this node.
 			reader.ReadToEndElement(EndNode);
 		}
@@ -260,7 +260,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
 		{
 			// The version is read to keep the stream in step; only format 100 is written.
 			short version = reader.ReadInt16();
-			rectangle = (SKRect)reader.ReadRectangle();
+			rectangle = reader.ReadRectangle();
 		}
 
 		public int Write(ProjectWriter writer)
