@@ -283,12 +283,12 @@ namespace EVRALIX.Workbench
         internal void CheckForValidItems()
         {
             // Walks backwards so that removing null entries skips none.
-            int FaultCtr = _list.Count;
-            while ((FaultCtr -= 1) >= 0)
+            int ctr = _list.Count;
+            while ((ctr -= 1) >= 0)
             {
-                WorkbenchProcedure diagProc = _list[FaultCtr];
+                WorkbenchProcedure diagProc = _list[ctr];
                 if (diagProc == null)
-                    _list.RemoveAt(FaultCtr);
+                    _list.RemoveAt(ctr);
             }
         }
 

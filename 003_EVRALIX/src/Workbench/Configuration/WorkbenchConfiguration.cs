@@ -84,7 +84,7 @@ namespace EVRALIX.Workbench.Configuration
 
         public void Add(UserRights userRights)
         {
-            var aid = userRights.UserID;
+            var userID = userRights.UserID;
             var spos = 0;
             var ipos = 0;
             var epos = _list.Count;
@@ -92,12 +92,12 @@ namespace EVRALIX.Workbench.Configuration
             while (spos < fpos)
             {
                 ipos = spos + (fpos - spos) / 2;
-                if (_list[ipos].UserID < aid)
+                if (_list[ipos].UserID < userID)
                     spos = ipos + 1;
                 else
                     fpos = ipos;
             }
-            if (spos < epos && _list[spos].UserID == aid)
+            if (spos < epos && _list[spos].UserID == userID)
                 return;
             userRights.UpdateStateChanged += Right_UpdateStateChanged;
             userRights.SecurityRightValueChanged += UserRights_SecurityRightValueChanged;
@@ -157,13 +157,13 @@ namespace EVRALIX.Workbench.Configuration
 
             for (var ind = 0; ind < cnt; ind++)
             {
-                var urid = reader.ReadObject<UserRights>();
+                var userRights = reader.ReadObject<UserRights>();
 
-                if (urid != null)
+                if (userRights != null)
                 {
-                    urid.UpdateStateChanged += Right_UpdateStateChanged;
-                    urid.SecurityRightValueChanged += UserRights_SecurityRightValueChanged;
-                    _list.Add(urid);
+                    userRights.UpdateStateChanged += Right_UpdateStateChanged;
+                    userRights.SecurityRightValueChanged += UserRights_SecurityRightValueChanged;
+                    _list.Add(userRights);
                 }
             }
         }

@@ -428,13 +428,13 @@ namespace EVRALIX.Workbench.Defaults {
 				return;
 			}
 			var href = value.Substring(anchor, end - anchor);
-			int displayString = lower.IndexOf('>', end);
-			if(displayString < 0) {
+			int displayStringStart = lower.IndexOf('>', end);
+			if(displayStringStart < 0) {
 				values.Add(value);
 				return;
 			}
-			++displayString;
-			if(displayString >= value.Length) {
+			++displayStringStart;
+			if(displayStringStart >= value.Length) {
 				values.Add(value);
 				return;
 			}
@@ -442,11 +442,11 @@ namespace EVRALIX.Workbench.Defaults {
 			// This search starts at the beginning of the tag, so a closing tag found before the
 			// display text falls back to the raw tag.
 			int displayStringEnd = lower.IndexOf(aend);
-			if(displayStringEnd < displayString) {
+			if(displayStringEnd < displayStringStart) {
 				values.Add(value);
 				return;
 			}
-			var disp = new RtfFormattedText(value.Substring(displayString, displayStringEnd - displayString), RtfCharacterFormatting.Hypertext, RtfParagraphFormatting.Normal);
+			var disp = new RtfFormattedText(value.Substring(displayStringStart, displayStringEnd - displayStringStart), RtfCharacterFormatting.Hypertext, RtfParagraphFormatting.Normal);
 			var ap = new RtfHyperlink(href, disp);
 			values.Add(ap);
 			return;

@@ -63,11 +63,11 @@ namespace EVRALIX.Workbench.PopupMessages
                     }
                 }
                 // Dispose of all message sets
-                foreach(MessageSet to in _list)
+                foreach(MessageSet messageSet in _list)
                 {
                     // Unhooked first so disposing a set cannot mark this collection again.
-                    to.UpdateStateChanged -= MessageSet_UpdateStateChanged;
-                    to.Dispose();
+                    messageSet.UpdateStateChanged -= MessageSet_UpdateStateChanged;
+                    messageSet.Dispose();
                 }
                 _list.Clear();
             }
@@ -121,9 +121,9 @@ namespace EVRALIX.Workbench.PopupMessages
         public void WriteXml( XmlWriter writer, string NodeName )
         {
             writer.WriteStartElement(NodeName);
-            foreach(MessageSet to in _list)
+            foreach(MessageSet messageSet in _list)
             {
-                to.WriteXml(writer);
+                messageSet.WriteXml(writer);
             }
             writer.WriteEndElement();
         }
