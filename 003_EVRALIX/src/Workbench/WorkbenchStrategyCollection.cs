@@ -326,7 +326,7 @@ namespace EVRALIX.Workbench
 
         public IEnumerator<WorkbenchStrategy> GetEnumerator()
         {
-            return (IEnumerator<WorkbenchStrategy>)_list.GetEnumerator();
+            return _list.GetEnumerator();
         }
 
         IEnumerator System.Collections.IEnumerable.GetEnumerator()
