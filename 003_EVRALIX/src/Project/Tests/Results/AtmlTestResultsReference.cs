@@ -33,9 +33,9 @@ namespace EVRALIX.Project.Tests.Results
         {
             // The match type is copied only when converting from another ATML reference. Any other
             // type gets TestID.
-            if (oldreference is AtmlTestResultsReference newRef)
+            if (oldreference is AtmlTestResultsReference reference)
             {
-                _atmlMatchType = newRef.AtmlMatchType;
+                _atmlMatchType = reference.AtmlMatchType;
             }
             else
             {

@@ -68,10 +68,10 @@ namespace EVRALIX.Project.Tests.Results
             // are lost on reload.
             if (NodeName.Equals("ReferenceType"))
             {
-                string referneceName = reader.ReadTextNodeValue(NodeName) ?? String.Empty;
+                string referenceName = reader.ReadTextNodeValue(NodeName) ?? String.Empty;
                 // The name is parsed back by ResultsReferenceTypeClass, the counterpart of
                 // ToXmlString used when writing.
-                this.referenceType = ResultsReferenceTypeClass.ParseString(referneceName);
+                this.referenceType = ResultsReferenceTypeClass.ParseString(referenceName);
             }
             else if (NodeName.Equals("ResultsReference"))
             {

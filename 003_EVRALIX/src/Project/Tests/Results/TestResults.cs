@@ -914,14 +914,14 @@ public class TestResults : IXmlReader, IEnumerable<TestResult>,
                         {
                             if (SaveBackup)
                             {
-                                string changdedFile = Filename + "BAK";
-                                if (File.Exists(changdedFile))
+                                string backupFile = Filename + "BAK";
+                                if (File.Exists(backupFile))
                                 {
                                     // File.Move throws when the destination exists, so an older
                                     // backup is removed first.
-                                    File.Delete(changdedFile);
+                                    File.Delete(backupFile);
                                 }
-                                File.Move(Filename, changdedFile);
+                                File.Move(Filename, backupFile);
                             }
                         }
                     }

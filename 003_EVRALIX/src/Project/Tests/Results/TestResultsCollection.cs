@@ -420,9 +420,9 @@ namespace EVRALIX.Project.Tests.Results
                 // be non-null.
                 if (!faultCodes.IsEmpty && _design != null)
                 {
-                    TestResults results2 = TestResults.CreateSessionResults(session.Model, session.ModelVersion,
+                    TestResults sessionResults = TestResults.CreateSessionResults(session.Model, session.ModelVersion,
                         session.UUT.UnitID, _design);
-                    AllResults.Add(results2);
+                    AllResults.Add(sessionResults);
                     OnGuidedResultsChanged(EventArgs.Empty);
                 }
 
@@ -501,9 +501,9 @@ namespace EVRALIX.Project.Tests.Results
             // is shown before the new set is added.
             if (multiResultCount > 0 & isNullable)
             {
-                INullableMultiResults inmr = new INullableMultiResults();
-                inmr.ShowMultiResultForm(this, results);
-                inmr.Dispose();
+                INullableMultiResults multiResults = new INullableMultiResults();
+                multiResults.ShowMultiResultForm(this, results);
+                multiResults.Dispose();
             }
 
             // Appended last, so CompileCurrentResults applies it over earlier series for the same
@@ -659,10 +659,10 @@ namespace EVRALIX.Project.Tests.Results
         public int Write(ProjectWriter writer)
         {
             writer.Write(FILEVER);
-            int count = writer.WriteObject(UUT);
-            count += writer.WriteList(AllResults);
+            int size = writer.WriteObject(UUT);
+            size += writer.WriteList(AllResults);
             // 2 covers the Int16 version. The rest is what WriteObject and WriteList report.
-            return 2 + count;
+            return 2 + size;
         }
 
         /// <summary>

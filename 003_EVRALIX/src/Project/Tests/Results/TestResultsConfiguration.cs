@@ -279,16 +279,16 @@ namespace EVRALIX.Project.Tests.Results
         /// </summary>
         public int Write(ProjectWriter writer)
         {
-            int count = 0;
+            int size = 0;
             writer.Write(FILEVER);
             writer.Write(requireProjectModelMatch);
             writer.Write(requireProjectVersionMatch);
             writer.Write(requireMultiFileModelMatch);
             writer.Write(requireMultiFileVersionMatch);
             writer.Write(requireMultiFileSerialNumberMatch);
-            count += writer.WriteObject(TestResultsReferences);
+            size += writer.WriteObject(TestResultsReferences);
             // 2 covers the Int16 version.
-            return 2 + count;
+            return 2 + size;
         }
 
         /// <summary>
@@ -300,10 +300,10 @@ namespace EVRALIX.Project.Tests.Results
         public ProcedureEntryReference FindEntryReferenceForProcedure(WorkbenchProcedure procedure)
         {
             if (procedure == null) return null;
-            int reference = procedure.ResultsReferenceID;
+            int referenceID = procedure.ResultsReferenceID;
             // A null ParentStrategy leaves -1, which goes straight on to the fallback search.
-            if (reference == -1) reference = procedure.ParentStrategy?.Defaults.DefaultResultsID ?? -1;
-            ProcedureEntryReference entryReference = TestResultsReferences.FindReferenceByID(reference) as ProcedureEntryReference;
+            if (referenceID == -1) referenceID = procedure.ParentStrategy?.Defaults.DefaultResultsID ?? -1;
+            ProcedureEntryReference entryReference = TestResultsReferences.FindReferenceByID(referenceID) as ProcedureEntryReference;
             if (entryReference == null)
             {
                 // for backwards compatibility to suport one default reference

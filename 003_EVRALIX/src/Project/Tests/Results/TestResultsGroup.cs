@@ -61,12 +61,10 @@ public class TestResultsGroup
     public static TestResultsGroup CreateNewResultsGroup(FaultCodes faultCodes)
     {
         // No guided troubleshooting results are created and nothing is compiled here.
-        var group = new TestResultsGroup
+        return new TestResultsGroup
         {
             FaultCodes = faultCodes
         };
-
-        return group;
     }
 
     /// <summary>
