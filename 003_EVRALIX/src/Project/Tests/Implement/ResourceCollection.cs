@@ -34,7 +34,7 @@ namespace EVRALIX.Project.Tests.Implement
             // at index 2, finds 9 there and returns null.
             int low = 0;
             int high, mid;
-            int tmp = high = Count;
+            int count = high = Count;
 
             while (low < high)
             {
@@ -47,7 +47,7 @@ namespace EVRALIX.Project.Tests.Implement
             }
             // low can equal Count when every ID is smaller than the one searched for, so it is
             // bounds-checked before indexing.
-            if ((low < tmp) && (this[low].ID == ID)) return this[low];
+            if ((low < count) && (this[low].ID == ID)) return this[low];
 
             return null;
         }

@@ -32,7 +32,7 @@ namespace EVRALIX.Project.Tests.Implement
             // with IDs 1, 4, 4, 7, searching for 4 returns the item at index 1, the first match.
             int low = 0;
             int high, mid;
-            int tmp = high = Count;
+            int count = high = Count;
 
             while (low < high)
             {
@@ -45,7 +45,7 @@ namespace EVRALIX.Project.Tests.Implement
             }
             // low can equal Count when every ID is smaller than the one searched for, so it is
             // bounds-checked before indexing.
-            if ((low < tmp) && (this[low].ID == ID)) return this[low];
+            if ((low < count) && (this[low].ID == ID)) return this[low];
 
             return null;
         }

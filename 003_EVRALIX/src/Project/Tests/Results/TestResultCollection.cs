@@ -67,7 +67,7 @@ namespace EVRALIX.Project.Tests.Results
             int end = Count;
             // Keeps the original Count, because end shrinks during the search and start may finish
             // equal to Count.
-            int i = end;
+            int count = end;
             while (start < end)
             {
                 // Written as start + half the span rather than (start + end) / 2 so the sum cannot
@@ -87,7 +87,7 @@ namespace EVRALIX.Project.Tests.Results
             }
             // start can stop at a larger ID or at the end of the list, so both the bound and an
             // exact match must hold.
-            if (start < i && this[start].Test_ID == test_ID)
+            if (start < count && this[start].Test_ID == test_ID)
             {
                 return this[start];
             }
