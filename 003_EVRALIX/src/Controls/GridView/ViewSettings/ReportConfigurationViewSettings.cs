@@ -44,7 +44,7 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
 
     public override GridContentsType ContentsType => GridContentsType.ReportConfigurations;
 
-    public static GridContextItem[] PortDetails { get => _reportConfigurationDetails; }
+    public static GridContextItem[] ReportConfigurationDetails { get => _reportConfigurationDetails; }
 
     static ReportConfigurationViewSettings()
     {
@@ -62,9 +62,9 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
     public override void FillViewControlTree(List<GridViewTreeNode> rootList, WorkbenchDiagnostic diagnostic, SelectedObjectGridContextTypeCollection contentTypes)
     {
         if (diagnostic == null) { return; }
-        GridViewTreeNode portDetails = new GridViewTreeNode { Name = "Report Details" };
-        rootList.Add(portDetails);
-        UpdateNode(portDetails, _reportConfigurationDetails);
+        GridViewTreeNode reportDetails = new GridViewTreeNode { Name = "Report Details" };
+        rootList.Add(reportDetails);
+        UpdateNode(reportDetails, _reportConfigurationDetails);
     }
 
     public override void TreeControlAfterCheck(GridViewTreeNode node, WorkbenchDiagnostic diagnostic)
@@ -77,7 +77,7 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
             // single child only toggles that item's column.
             if (node.Name == "Report Details")
             {
-                AddRemoveChildren(node, PortDetails);
+                AddRemoveChildren(node, ReportConfigurationDetails);
             }
             else
             {
@@ -114,8 +114,8 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
     {
         if (diagnostic == null) { return; }
         if (diagnostic.Design == null) { return; }
-        int objectCol;
-        GridContextItem firstColumn; PreFill(gridView, out objectCol, out firstColumn);
+        int selectedIndex;
+        GridContextItem firstColumn; PreFill(gridView, out selectedIndex, out firstColumn);
         // Without a first column there is nothing to filter on or select by, so the grid is left
         // as PreFill set it.
         if (firstColumn == null) { return; }
@@ -129,8 +129,8 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
             IReportConfiguration rc = rcs[i];
             // A true result means the row passes the filter and is kept. It is checked against the
             // column PreFill reports as first, not against every column.
-            bool alreadyFiltered = RowIsNotFiltered(rc, filter, firstColumn, diagnostic);
-            if (alreadyFiltered)
+            bool passesFilter = RowIsNotFiltered(rc, filter, firstColumn, diagnostic);
+            if (passesFilter)
             {
                 // The rowobjects list and the rows list grow together, so index k in one matches
                 // index k in the other when PostFillAndSelect uses them.
@@ -175,7 +175,7 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
                 rows.Add(r);
             }
         }
-        PostFillAndSelect(gridView, rows, rowobjects, firstColumn, objectCol);
+        PostFillAndSelect(gridView, rows, rowobjects, firstColumn, selectedIndex);
     }
 
     public override bool RowIsNotFiltered(object rowobject, string filter, GridContextItem item, WorkbenchDiagnostic diagnostic)
@@ -187,31 +187,31 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
         if (String.IsNullOrWhiteSpace(filter)) { return true; }
         // The filter is lowered here and each value is lowered too, while the Contains calls also
         // ignore case, so matching is case-insensitive under the current culture.
-        String filterTrimmed = filter.ToLower();
+        String lowerFilter = filter.ToLower();
         String column = item.ColumnName;
         IReportConfiguration row = rowobject as IReportConfiguration;
         if (row == null) { return true; }
         switch (column)
         {
             case "Report Name":
-                return row.Name.ToLower().Contains(filterTrimmed, StringComparison.CurrentCultureIgnoreCase);
+                return row.Name.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
             case "Is Default":
                 // Booleans are compared by their text form, so "tr" matches true values and "fa"
                 // matches false ones.
-                return row.IsDefault.ToString().ToLower().Contains(filterTrimmed, StringComparison.CurrentCultureIgnoreCase);
+                return row.IsDefault.ToString().ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
             case "Report Format":
                 // The format is matched by its display text when a converter exists. With no
                 // converter, or when it returns null, the row is kept.
                 if (item.ValueToString == null) { return true; }
-                return item.ValueToString.Invoke(row.ReportFormat)?.ToLower().Contains(filterTrimmed, StringComparison.CurrentCultureIgnoreCase) ?? true;
+                return item.ValueToString.Invoke(row.ReportFormat)?.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase) ?? true;
             case "Save Report Document":
-                return row.SaveReportDocument.ToString().ToLower().Contains(filterTrimmed, StringComparison.CurrentCultureIgnoreCase);
+                return row.SaveReportDocument.ToString().ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
             case "Report Document Location":
-                return row.ReportDocumentLocation.ToLower().Contains(filterTrimmed, StringComparison.CurrentCultureIgnoreCase);
+                return row.ReportDocumentLocation.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
             case "Save Xml Report":
-                return row.SaveXmlReport.ToString().ToLower().Contains(filterTrimmed, StringComparison.CurrentCultureIgnoreCase);
+                return row.SaveXmlReport.ToString().ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
             case "Xml Report Location":
-                return row.XmlReportLocation.ToLower().Contains(filterTrimmed, StringComparison.CurrentCultureIgnoreCase);
+                return row.XmlReportLocation.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
             // Columns without a case here, such as "Report Type", never hide a row.
             default:
                 return true;
