@@ -127,9 +127,9 @@ public class ObjectStatesViewSettings : AbstractViewSettings
             }
         }
 
-        foreach (DesignObject designObject2 in selectedObjects.Objects)
+        foreach (DesignObject selectedObject in selectedObjects.Objects)
         {
-            if (designObject2 is not IItemObject designObject) continue;
+            if (selectedObject is not IItemObject designObject) continue;
 
             Item? item = designObject as Item;
             ItemObject? itemObject = designObject as ItemObject;
@@ -273,16 +273,16 @@ public class ObjectStatesViewSettings : AbstractViewSettings
 
             case "Object":
                 {
-                    Item? item2 = design.Items.Find(state.Item_ID);
-                    if (item2 != null)
+                    Item? designItem = design.Items.Find(state.Item_ID);
+                    if (designItem != null)
                     {
                         if (state.Object_ID != 0)
                         {
-                            ItemObject? io = item2.Objects.Find(state.Object_ID);
-                            return (io == null ? item2.Name : io.Name).ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
+                            ItemObject? io = designItem.Objects.Find(state.Object_ID);
+                            return (io == null ? designItem.Name : io.Name).ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
                         }
                         else
-                            return item2.Name.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
+                            return designItem.Name.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
                     }
                     else
                         return "<unknown object>".Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
@@ -290,15 +290,15 @@ public class ObjectStatesViewSettings : AbstractViewSettings
 
             case "Object Context":
                 {
-                    Item? item2 = design.Items.Find(state.Item_ID);
-                    if (item2 != null)
+                    Item? designItem = design.Items.Find(state.Item_ID);
+                    if (designItem != null)
                     {
                         if (state.Object_ID != 0)
                         {
-                            ItemObject? io = item2.Objects.Find(state.Object_ID);
+                            ItemObject? io = designItem.Objects.Find(state.Object_ID);
                             if (io != null) return io.GetContext().ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
                         }
-                        return item2.GetContext().ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
+                        return designItem.GetContext().ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
                     }
 
                     // A state whose item is missing falls through to false: the cell is empty, so
