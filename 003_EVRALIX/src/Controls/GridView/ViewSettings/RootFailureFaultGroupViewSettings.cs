@@ -136,19 +136,19 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             ProjectData design = diagnostic.Design;
             if (design == null) return;
 
-            GridViewTreeNode jTreeNode = new GridViewTreeNode() { Name = "Root Failure Group Details" };
-            rootList.Add(jTreeNode);
-            UpdateNode(jTreeNode, _faultGroupsDetails);
-            jTreeNode = new GridViewTreeNode() { Name = "Root Failure Group Relationships" };
-            rootList.Add(jTreeNode);
-            UpdateNode(jTreeNode, _faultGroupRelationships);
+            GridViewTreeNode node = new GridViewTreeNode() { Name = "Root Failure Group Details" };
+            rootList.Add(node);
+            UpdateNode(node, _faultGroupsDetails);
+            node = new GridViewTreeNode() { Name = "Root Failure Group Relationships" };
+            rootList.Add(node);
+            UpdateNode(node, _faultGroupRelationships);
             // The attributes branch is offered only when the design defines maintenance
             // attributes, so an empty branch is never shown.
             if (design != null && design.MaintenanceAttributes.Count > 0)
             {
-                jTreeNode = new GridViewTreeNode() { Name = "Root Failure Group Attributes" };
-                rootList.Add(jTreeNode);
-                UpdateAttributesNode(jTreeNode, design.MaintenanceAttributes);
+                node = new GridViewTreeNode() { Name = "Root Failure Group Attributes" };
+                rootList.Add(node);
+                UpdateAttributesNode(node, design.MaintenanceAttributes);
             }
         }
 
@@ -175,12 +175,12 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     case "Root Failure Group Attributes":
                         if (true)
                         {
-                            List<ValueTemplate> units = new List<ValueTemplate>();
+                            List<ValueTemplate> attributes = new List<ValueTemplate>();
                             foreach (ValueTemplate t in design.MaintenanceAttributes)
                             {
-                                units.Add(t);
+                                attributes.Add(t);
                             }
-                            AddAttributeChildren(node, units, design);
+                            AddAttributeChildren(node, attributes, design);
                         }
                         break;
                     default:
@@ -211,9 +211,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             ProjectData design = diagnostic.Design;
             if (design == null) return;
 
-            // PreFill supplies the first data column and the column used for filtering. With no
+            // PreFill supplies the selected row index and the column used for filtering. With no
             // identifier column no row can be filtered or keyed, so nothing is filled.
-            PreFill(gridView, out int startColumn, out GridContextItem identifierItem);
+            PreFill(gridView, out int selectedIndex, out GridContextItem identifierItem);
             if (identifierItem == null) return;
             SelectedFaultGroupCollection objectList = selectedObjects.RootFailureFaultGroups;
             int numberOfSelectedObjects = objectList.Count;
@@ -221,7 +221,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
             int numberOfSelectedProperties = SelectedColumns.Count;
             List<object[]> values = new List<object[]>(numberOfSelectedObjects);
-            List<bool[]> hasValues = new List<bool[]>(numberOfSelectedObjects);
+            List<bool[]> cellFlags = new List<bool[]>(numberOfSelectedObjects);
             List<object> filteredSelectedObjects = new List<object>(numberOfSelectedObjects);
             // The layout list can change between fills, so the Screen Layout choices are rebuilt
             // from the current diagnostic each time rather than kept from an earlier fill.
@@ -246,10 +246,10 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     // Each row array holds the fault group in slot 0 and its name in slot 1, so
                     // selected column sc goes to slot sc + 2. For example, with three selected
                     // columns the array has five entries and the third column lands in slot 4.
-                    object[] temp = new object[SelectedColumns.Count + 2];
-                    bool[] hasValue = new bool[SelectedColumns.Count];
-                    temp[0] = faultGroup;
-                    temp[1] = faultGroup.Name;
+                    object[] rowValues = new object[SelectedColumns.Count + 2];
+                    bool[] rowFlags = new bool[SelectedColumns.Count];
+                    rowValues[0] = faultGroup;
+                    rowValues[1] = faultGroup.Name;
                     for (int sc = 0; sc < numberOfSelectedProperties; sc++)
                     {
                         // Column 0 of the grid is always the name column added in InitializeGrid,
@@ -262,55 +262,55 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                 switch (columnHeader)
                                 {
                                     case "Default Name":
-                                        temp[sc + 2] = faultGroup.DefaultName;
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = faultGroup.DefaultName;
+                                        rowFlags[sc] = true;
                                         break;
                                     case "Description":
-                                        temp[sc + 2] = faultGroup.Description;
-                                        hasValue[sc] = false;
+                                        rowValues[sc + 2] = faultGroup.Description;
+                                        rowFlags[sc] = false;
                                         break;
                                     case "Button Text":
-                                        temp[sc + 2] = faultGroup.ButtonText;
-                                        hasValue[sc] = false;
+                                        rowValues[sc + 2] = faultGroup.ButtonText;
+                                        rowFlags[sc] = false;
                                         break;
                                     case "Fault Group Behavior":
-                                        temp[sc + 2] = faultGroup.FaultGroupBehavior;
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = faultGroup.FaultGroupBehavior;
+                                        rowFlags[sc] = true;
                                         break;
                                     case "Maintenance Type":
-                                        temp[sc + 2] = faultGroup.MaintenanceType;
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = faultGroup.MaintenanceType;
+                                        rowFlags[sc] = true;
                                         break;
                                     case "Screen Layout":
                                         ViewPanelLayout layout = diagnostic.Layouts.FindByID(faultGroup.ScreenLayoutID);
-                                        temp[sc + 2] = layout;
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = layout;
+                                        rowFlags[sc] = true;
                                         break;
                                     case "Repair Items":
-                                        temp[sc + 2] = GetRepairItemsString(design, faultGroup);
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = GetRepairItemsString(design, faultGroup);
+                                        rowFlags[sc] = true;
                                         break;
                                     case "Functions":
-                                        temp[sc + 2] = GetRepairFunctionsString(design, faultGroup);
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = GetRepairFunctionsString(design, faultGroup);
+                                        rowFlags[sc] = true;
                                         break;
                                     case "Failure Modes":
-                                        temp[sc + 2] = GetRepairFailureModesString(design, faultGroup);
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = GetRepairFailureModesString(design, faultGroup);
+                                        rowFlags[sc] = true;
                                         break;
                                     case "Repair Item Group":
-                                        temp[sc + 2] = faultGroup.RepairItemGroup;
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = faultGroup.RepairItemGroup;
+                                        rowFlags[sc] = true;
                                         break;
                                     case "Messages":
                                         // Messages has no stored text to show, so the cell holds a
                                         // fixed prompt.
-                                        temp[sc + 2] = "Select to Edit";
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = "Select to Edit";
+                                        rowFlags[sc] = true;
                                         break;
                                     case "Use Repair Item Settings":
-                                        temp[sc + 2] = faultGroup.UseRepairItemSettings;
-                                        hasValue[sc] = true;
+                                        rowValues[sc + 2] = faultGroup.UseRepairItemSettings;
+                                        rowFlags[sc] = true;
                                         break;
                                 }
                                 break;
@@ -318,17 +318,17 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                 Attr attr = faultGroup.Attributes.FindAttibuteByName(columnHeader);
                                 if (attr != null)
                                 {
-                                    temp[sc + 2] = attr.Value?.AttrValue;
-                                    hasValue[sc] = false;
+                                    rowValues[sc + 2] = attr.Value?.AttrValue;
+                                    rowFlags[sc] = false;
                                 }
                                 break;
                         }
                     }
-                    values.Add(temp);
-                    hasValues.Add(hasValue);
+                    values.Add(rowValues);
+                    cellFlags.Add(rowFlags);
                 }
             }
-            PostFillAndSelect(gridView, values, filteredSelectedObjects, identifierItem, startColumn, hasValues);
+            PostFillAndSelect(gridView, values, filteredSelectedObjects, identifierItem, selectedIndex, cellFlags);
         }
 
         /// <summary>
@@ -524,9 +524,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             }
                         case "Repair Item Group":
                             {
-                                FaultGroupRepairItemHashList objValue2 = faultGroup.RepairItemGroup;
-                                if (objValue2 != null)
-                                    return objValue2.Name.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
+                                FaultGroupRepairItemHashList repairItemGroup = faultGroup.RepairItemGroup;
+                                if (repairItemGroup != null)
+                                    return repairItemGroup.Name.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
                                 return false;
                             }
                         case "Use Repair Item Settings":
@@ -566,13 +566,13 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             switch (contextItem.ItemType)
             {
                 case ContextItemType.ItemDetails:
-                    string attrName = contextItem.ColumnName;
-                    if (attrName.Equals("Root Failure Group Name"))
+                    string columnName = contextItem.ColumnName;
+                    if (columnName.Equals("Root Failure Group Name"))
                     {
                         if (value is string text) faultGroup.Name = text;
                         return;
                     }
-                    else if (attrName.Equals("Default Name"))
+                    else if (columnName.Equals("Default Name"))
                     {
                         // Edits may arrive as the typed value or as its text. Text that does not
                         // parse leaves the property unchanged rather than throwing.
@@ -582,17 +582,17 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             faultGroup.DefaultName = defaultStringFlag;
                         return;
                     }
-                    else if (attrName.Equals("Description"))
+                    else if (columnName.Equals("Description"))
                     {
                         if (value is string text) faultGroup.Description = text;
                         return;
                     }
-                    else if (attrName.Equals("Button Text"))
+                    else if (columnName.Equals("Button Text"))
                     {
                         if (value is string text) faultGroup.ButtonText = text;
                         return;
                     }
-                    else if (attrName.Equals("Fault Group Behavior"))
+                    else if (columnName.Equals("Fault Group Behavior"))
                     {
                         if (value is FaultGroupBehavior type)
                             faultGroup.FaultGroupBehavior = type;
@@ -600,7 +600,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             faultGroup.FaultGroupBehavior = type;
                         return;
                     }
-                    else if (attrName.Equals("Maintenance Type"))
+                    else if (columnName.Equals("Maintenance Type"))
                     {
                         if (value is MainType type)
                             faultGroup.MaintenanceType = type;
@@ -608,7 +608,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             faultGroup.MaintenanceType = type;
                         return;
                     }
-                    else if (attrName.Equals("Screen Layout"))
+                    else if (columnName.Equals("Screen Layout"))
                     {
                         // Any value that is not a layout, including null from a cleared cell,
                         // stores -1 as the layout ID.
@@ -618,7 +618,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             faultGroup.ScreenLayoutID = -1;
                         return;
                     }
-                    else if (attrName.Equals("Use Repair Item Settings"))
+                    else if (columnName.Equals("Use Repair Item Settings"))
                     {
                         if (value is bool defaultFlag)
                             faultGroup.UseRepairItemSettings = defaultFlag;
@@ -648,63 +648,63 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             switch (contextItem.ItemType)
             {
                 case ContextItemType.ItemDetails:
-                    string attrName = contextItem.ColumnName;
-                    if (attrName.Equals("Root Failure Group Name"))
+                    string columnName = contextItem.ColumnName;
+                    if (columnName.Equals("Root Failure Group Name"))
                     {
                         if (value is string text)
-                            dynamicRow.UpdateValue(attrName, text);
+                            dynamicRow.UpdateValue(columnName, text);
                         return;
                     }
-                    else if (attrName.Equals("Default Name"))
+                    else if (columnName.Equals("Default Name"))
                     {
                         if (value is bool defaultFlag)
-                            dynamicRow.UpdateValue(attrName, defaultFlag);
+                            dynamicRow.UpdateValue(columnName, defaultFlag);
                         else if (value is string defaultString && bool.TryParse(defaultString, out bool defaultStringFlag))
-                            dynamicRow.UpdateValue(attrName, defaultStringFlag);
+                            dynamicRow.UpdateValue(columnName, defaultStringFlag);
                         return;
                     }
-                    else if (attrName.Equals("Description"))
+                    else if (columnName.Equals("Description"))
                     {
                         if (value is string text)
-                            dynamicRow.UpdateValue(attrName, text);
+                            dynamicRow.UpdateValue(columnName, text);
                         return;
                     }
-                    else if (attrName.Equals("Button Text"))
+                    else if (columnName.Equals("Button Text"))
                     {
                         if (value is string text)
-                            dynamicRow.UpdateValue(attrName, text);
+                            dynamicRow.UpdateValue(columnName, text);
                         return;
                     }
-                    else if (attrName.Equals("Fault Group Behavior"))
+                    else if (columnName.Equals("Fault Group Behavior"))
                     {
                         if (value is FaultGroupBehavior type)
-                            dynamicRow.UpdateValue(attrName, type);
+                            dynamicRow.UpdateValue(columnName, type);
                         else if (value is string behaviorString && FaultGroupBehaviorClass.TryParseDisplayString(behaviorString, out type))
-                            dynamicRow.UpdateValue(attrName, type);
+                            dynamicRow.UpdateValue(columnName, type);
                         return;
                     }
-                    else if (attrName.Equals("Maintenance Type"))
+                    else if (columnName.Equals("Maintenance Type"))
                     {
                         if (value is MainType type)
-                            dynamicRow.UpdateValue(attrName, type);
+                            dynamicRow.UpdateValue(columnName, type);
                         else if (value is string mainTypeString && MainTypeClass.TryParseDisplayString(mainTypeString, out type))
-                            dynamicRow.UpdateValue(attrName, type);
+                            dynamicRow.UpdateValue(columnName, type);
                         return;
                     }
-                    else if (attrName.Equals("Screen Layout"))
+                    else if (columnName.Equals("Screen Layout"))
                     {
                         if (value is ViewPanelLayout layout)
-                            dynamicRow.UpdateValue(attrName, layout.ID);
+                            dynamicRow.UpdateValue(columnName, layout.ID);
                         else
-                            dynamicRow.UpdateValue(attrName, -1);
+                            dynamicRow.UpdateValue(columnName, -1);
                         return;
                     }
-                    else if (attrName.Equals("Use Repair Item Settings"))
+                    else if (columnName.Equals("Use Repair Item Settings"))
                     {
                         if (value is bool defaultFlag)
-                            dynamicRow.UpdateValue(attrName, defaultFlag);
+                            dynamicRow.UpdateValue(columnName, defaultFlag);
                         else if (value is string defaultString && bool.TryParse(defaultString, out bool defaultStringFlag))
-                            dynamicRow.UpdateValue(attrName, defaultStringFlag);
+                            dynamicRow.UpdateValue(columnName, defaultStringFlag);
                         return;
                     }
                     break;
