@@ -748,9 +748,9 @@ public class DesignDocumentViewModel : Document, IDisposable
         get => _selectedContentsType;
         set
         {
-            if (value is GridContentsType testType)
+            if (value is GridContentsType contentsType)
             {
-                if (SetProperty(ref _selectedContentsType, testType))
+                if (SetProperty(ref _selectedContentsType, contentsType))
                     OnContentsTypeChanged();
             }
         }
@@ -1288,9 +1288,9 @@ public class DesignDocumentViewModel : Document, IDisposable
         var dialog = MessageBoxManager.GetMessageBoxStandard(
             "Confirm", "Revert to default value?",
             ButtonEnum.YesNo, Icon.Question, windowStartupLocation: WindowStartupLocation.CenterScreen);
-        Avalonia.Controls.Window? owner2 = (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
-        ButtonResult result = owner2 is not null
-            ? await dialog.ShowWindowDialogAsync(owner2)
+        Avalonia.Controls.Window? owner = (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
+        ButtonResult result = owner is not null
+            ? await dialog.ShowWindowDialogAsync(owner)
             : await dialog.ShowAsync();
 
         if (result != ButtonResult.Yes) return;
@@ -1324,11 +1324,11 @@ public class DesignDocumentViewModel : Document, IDisposable
             "Select OK to confirm reverting to the original value.",
             ButtonEnum.OkCancel, Icon.Info, windowStartupLocation: WindowStartupLocation.CenterScreen);
         Avalonia.Controls.Window? owner = (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
-        ButtonResult result3 = owner is not null
+        ButtonResult result = owner is not null
             ? await dialog.ShowWindowDialogAsync(owner)
             : await dialog.ShowAsync();
 
-        if (result3 != ButtonResult.Ok) return;
+        if (result != ButtonResult.Ok) return;
 
         Attr attr = row.Attribute;
         string originalValue = attr.Value?.ToString() ?? string.Empty;
@@ -2006,17 +2006,17 @@ public class DesignDocumentViewModel : Document, IDisposable
         DesignViewerTreeNode locationsFolder = new DesignViewerTreeNode(testNode, locationName){ IsExpanded = true, IconOverride = "avares://DesignViewer/SvgImages/FolderOpen16.svg" };
         foreach (object item in items)
         {
-            string typeName;
+            string displayName;
             string imgPath;
             switch (item) {
-                case IoObject io: typeName = io.Name;
+                case IoObject io: displayName = io.Name;
                     imgPath = io.FlagType == FlagType.Bidirectional ? "avares://DesignViewer/SvgImages/BidirectionalFlag.svg" : "avares://DesignViewer/SvgImages/OutputFlag.svg"; break;
-                case Item i: typeName = i.Name; imgPath = "avares://DesignViewer/SvgImages/Component16.svg"; break;
-                case IItemObject ioo: typeName = ioo.GetContextName(); imgPath = "avares://DesignViewer/SvgImages/Component16.svg"; break;
-                case Net net: typeName = net.Name; imgPath = "avares://DesignViewer/SvgImages/net.svg"; break;
+                case Item i: displayName = i.Name; imgPath = "avares://DesignViewer/SvgImages/Component16.svg"; break;
+                case IItemObject ioo: displayName = ioo.GetContextName(); imgPath = "avares://DesignViewer/SvgImages/Component16.svg"; break;
+                case Net net: displayName = net.Name; imgPath = "avares://DesignViewer/SvgImages/net.svg"; break;
                 default: continue;
             }
-            locationsFolder.Children.Add(new DesignViewerTreeNode(locationsFolder, typeName, item) { IconOverride = imgPath });
+            locationsFolder.Children.Add(new DesignViewerTreeNode(locationsFolder, displayName, item) { IconOverride = imgPath });
         }
         testNode.Children.Add(locationsFolder);
     }
