@@ -571,14 +571,14 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 			// quoted run, an ampersand run or an operator symbol. It reads from start to end - 1.
 			buffer.Clear();
 			bool QuotationsExist = false;
-			char LastToken = ' ';
-			bool IsKey = false;
-			bool OperatorExpected = false;
+			char quote = ' ';
+			bool isReading = false;
+			bool inOperator = false;
 			for (int index = start; index < end; index++)
 			{
 				// If we have not seen an operator yet we should only get the key
 				// or value string.
-				if (OperatorExpected && name[index] != '=' && name[index] != '<' && name[index] != '>')
+				if (inOperator && name[index] != '=' && name[index] != '<' && name[index] != '>')
 				{
 					start = index;
 					return;
@@ -588,20 +588,20 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 				{
 					// An operator character after key text ends the key without consuming the
 					// operator, so "key==value" splits at the '='.
-					if (IsKey && !OperatorExpected)
+					if (isReading && !inOperator)
 					{
 						start = index;
 						return;
 					}
 					else
 					{
-						IsKey = true;
-						OperatorExpected = true;
+						isReading = true;
+						inOperator = true;
 					}
 				}
 				else if (name[index] == '&')
 				{
-					if (!IsKey)
+					if (!isReading)
 					{
 						// A run of ampersands is returned as one field, stopping at end.
 						for (; index < end && name[index] == '&'; index++)
@@ -613,9 +613,9 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 				else if (name[index] == ' ')
 				{
 					// Spaces before the first character of a field are skipped.
-					if (!IsKey)
+					if (!isReading)
 						continue;
-					if (LastToken == ' ')
+					if (quote == ' ')
 					{
 						// Skip the run of spaces, stopping at end.
 						for (; index < end && name[index] == ' '; index++) ;
@@ -625,16 +625,16 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 				}
 				else if (name[index] == '\'')
 				{
-					if (IsKey)
+					if (isReading)
 					{
-						if (LastToken == '\'')
+						if (quote == '\'')
 						{
 							// A closing single quote is consumed and dropped; the opening quote is
 							// never added to the buffer, so 'abc' yields abc.
 							start = index + 1;
 							return;
 						}
-						else if (LastToken == ' ')
+						else if (quote == ' ')
 						{
 							start = index;
 							return;
@@ -642,17 +642,17 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 					}
 					else
 					{
-						LastToken = '\'';
-						IsKey = true;
+						quote = '\'';
+						isReading = true;
 						continue;
 					}
 				}
 
 				else if (name[index] == '"')
 				{
-					if (IsKey)
+					if (isReading)
 					{
-						if (LastToken == '"')
+						if (quote == '"')
 						{
 							// Double quotes stay in the field, so "abc" is returned with its
 							// quotes.
@@ -660,7 +660,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 							start = index + 1;
 							return;
 						}
-						else if (LastToken == ' ')
+						else if (quote == ' ')
 						{
 							start = index;
 							return;
@@ -669,24 +669,24 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 					else
 					{
 						buffer.Append(name[index]);
-						LastToken = '"';
-						IsKey = true;
+						quote = '"';
+						isReading = true;
 						continue;
 					}
 				}
 
 				buffer.Append(name[index]);
 
-				if (!IsKey)
-					IsKey = true;
+				if (!isReading)
+					isReading = true;
 			}
 
 			// Puts back a missing closing quote when the input ran out inside a quoted field whose
 			// opening quote was kept in the buffer.
-			if (LastToken.Equals('"') && buffer[buffer.Length - 1] != LastToken)
-				buffer.Append(LastToken);
-			else if (LastToken.Equals('\'') && buffer.Length > 0 && buffer[0] == LastToken)
-				buffer.Append(LastToken);
+			if (quote.Equals('"') && buffer[buffer.Length - 1] != quote)
+				buffer.Append(quote);
+			else if (quote.Equals('\'') && buffer.Length > 0 && buffer[0] == quote)
+				buffer.Append(quote);
 		}
 		#endregion Fex Import and Export Methods
 
