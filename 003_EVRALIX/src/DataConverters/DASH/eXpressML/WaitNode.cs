@@ -198,7 +198,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         /// </summary>
         protected override void ReadChildFields(ProjectReader reader)
         {
-            short HeaderSize = reader.ReadInt16();
+            short version = reader.ReadInt16();
             this.PromptID = reader.ReadString();
             this.Append = reader.ReadBoolean();
             this.ProgressBar = reader.ReadBoolean();
@@ -224,7 +224,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         protected override int WriteChildFields(ProjectWriter writer)
         {
             writer.Write(FILEVER);
-            int HeaderSize = writer.WriteString(this.PromptID);
+            int size = writer.WriteString(this.PromptID);
             writer.Write(this.Append);
             writer.Write(this.ProgressBar);
             writer.Write((byte)this.ImagePosition);
@@ -232,13 +232,13 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             writer.Write(this.WaitTime_Raw);
 
             // Write the original values so that map generation can compare them
-            HeaderSize += writer.WriteString(this.OriginalPromptID);
+            size += writer.WriteString(this.OriginalPromptID);
             writer.Write(this.OriginalAppend);
             writer.Write(this.OriginalProgressBar);
             writer.Write((byte)this.OriginalImagePosition);
             writer.Write(this.OriginalWaitTime);
             writer.Write(this.OriginalWaitTime_Raw);
-            return HeaderSize + 24;  // Return data length
+            return size + 24;  // Return data length
         }
         #endregion
 

@@ -145,7 +145,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         /// </summary>
         protected override void ReadChildFields(ProjectReader reader)
         {
-            short HeaderSize = reader.ReadInt16();
+            short version = reader.ReadInt16();
             Array = reader.ReadString();
             Index = reader.ReadInt32();
             Variable = reader.ReadString();
@@ -164,15 +164,15 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         protected override int WriteChildFields(ProjectWriter writer)
         {
             writer.Write(FILEVER);
-            int HeaderSize = writer.WriteString(Array);
+            int size = writer.WriteString(Array);
             writer.Write(Index);
-            HeaderSize += writer.WriteString(Variable);
+            size += writer.WriteString(Variable);
 
             // Write the original values so that map generation can compare them
-            HeaderSize += writer.WriteString(OriginalArray);
+            size += writer.WriteString(OriginalArray);
             writer.Write(OriginalIndex);
-            HeaderSize += writer.WriteString(OriginalVariable);
-            return HeaderSize +10;  // Return data length
+            size += writer.WriteString(OriginalVariable);
+            return size +10;  // Return data length
         }
         #endregion
 
