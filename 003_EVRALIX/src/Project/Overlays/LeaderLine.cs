@@ -193,8 +193,7 @@ namespace EVRALIX.Project.Overlays
 		{
 			// Angle in degrees from p1 towards p2, with Y downward as on the canvas, in the range
 			// -180 to 180.
-			var angle = Math.Atan2(p2.Y - p1.Y, p2.X - p1.X) * 180 / Math.PI;
-			return angle;
+			return Math.Atan2(p2.Y - p1.Y, p2.X - p1.X) * 180 / Math.PI;
 		}
 
 		private static SKPoint ToSKPoint(Point p)

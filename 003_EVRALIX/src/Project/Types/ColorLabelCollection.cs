@@ -24,9 +24,7 @@ namespace EVRALIX.Project.Types
 
         public new bool Remove(ColorLabel colorLabel)
         {
-            bool boolRet = base.Remove(colorLabel);
-
-            return boolRet;
+            return base.Remove(colorLabel);
         }
 
         public new void Clear()

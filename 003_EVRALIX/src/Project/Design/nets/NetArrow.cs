@@ -56,8 +56,7 @@ namespace EVRALIX.Project.Design.nets
 
             // This count is fixed, not measured. The 2-byte version and 1 type byte leave 16 for
             // the two points, so changing a field above means updating 19.
-            int appended_length = 19;
-            return appended_length;
+            return 19;
         }
 
         public void ReadEmbeddedFormat(ProjectReader reader)
@@ -75,8 +74,7 @@ namespace EVRALIX.Project.Design.nets
             writer.Write(Point2);
             writer.Write((byte)type);
 
-            int appended_length = 19;
-            return appended_length;
+            return 19;
         }
 
         public bool Import(MlReader reader, string NodeName)

@@ -53,9 +53,7 @@ namespace EVRALIX.Project.Design.nets
 
             // This count is fixed, not measured. The 2-byte version and 1-byte flag leave 16 for
             // the two points, so it must be updated whenever the written fields change.
-            int appended_length = 19;
-
-            return appended_length;
+            return 19;
         }
 
         public void ReadEmbeddedFormat(ProjectReader reader)
@@ -73,9 +71,7 @@ namespace EVRALIX.Project.Design.nets
             writer.Write(Point2);
             writer.Write(Visible);
 
-            int appended_length = 19;
-
-            return appended_length;
+            return 19;
         }
 
         public bool Import(MlReader reader, string NodeName)

@@ -73,8 +73,7 @@ public class NetSegment : IDSISerializer, IXmlReader, IDSIEmbeddedSerializer
         writer.Write(Point1);
         writer.Write(Point2);
         // 18 counts the 2-byte version plus 8 bytes for each of the two points.
-        int dataSize = 18;
-        return dataSize;
+        return 18;
     }
 
     /// <summary>
@@ -101,8 +100,7 @@ public class NetSegment : IDSISerializer, IXmlReader, IDSIEmbeddedSerializer
         writer.Write(EmbeddedFILEVER);
         writer.Write(Point1);
         writer.Write(Point2);
-        int dataSize = 18;
-        return dataSize;
+        return 18;
     }
 
     #endregion

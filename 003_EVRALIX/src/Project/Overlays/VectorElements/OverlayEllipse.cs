@@ -300,9 +300,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
 
         public override bool CheckForDragState(SKPoint p, Scale scale)
         {
-            var result = CheckDragStateForRectangleByPoint(rectangle, p, scale);
-
-            return result;
+            return CheckDragStateForRectangleByPoint(rectangle, p, scale);
         }
 
         /// <summary>
