@@ -878,14 +878,14 @@ namespace EVRALIX.Workbench.Defaults
             List<object> suspectList,                              
             Test test)
         {
-            RtfParagraphFormatting paragraphFormatting2 = new(10.25f, RtfTextAlign.Left);
+            RtfParagraphFormatting paragraphFormatting = new(10.25f, RtfTextAlign.Left);
 
             foreach(var obj in suspectList)
             {
                 if(obj is SuspectItem suspect)
                 {
                     string coverageItemValue = $"    • {suspect.IItemObject.Name}";
-                    var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);
+                    var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting);
                     rtfParagraph.Contents.Add(new RtfFormattedText(coverageItemValue, RtfCharacterFormatting.None, 0, 10.25f));
                     document.Contents.Add(rtfParagraph);
 
@@ -920,7 +920,7 @@ namespace EVRALIX.Workbench.Defaults
             Test test,
             List<object> list)
         {
-            RtfParagraphFormatting paragraphFormatting2 = new(10.25f, RtfTextAlign.Left);
+            RtfParagraphFormatting paragraphFormatting = new(10.25f, RtfTextAlign.Left);
 
             foreach(var obj in list)
             {
@@ -931,9 +931,9 @@ namespace EVRALIX.Workbench.Defaults
                 else if(obj is FailureItem failure)
                 {
                     string rootFailure = GetTestRootFailure(test, failure);
-                    string value2 = $"    • {rootFailure}";
-                    var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);
-                    rtfParagraph.Contents.Add(new RtfFormattedText(value2, RtfCharacterFormatting.None, 0, 10.25f));
+                    string lineText = $"    • {rootFailure}";
+                    var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting);
+                    rtfParagraph.Contents.Add(new RtfFormattedText(lineText, RtfCharacterFormatting.None, 0, 10.25f));
                     document.Contents.Add(rtfParagraph);
                 }
             }
@@ -951,20 +951,20 @@ namespace EVRALIX.Workbench.Defaults
             List<object> list,
             int level)
         {
-            RtfParagraphFormatting paragraphFormatting2 = new(10.25f, RtfTextAlign.Left);
+            RtfParagraphFormatting paragraphFormatting = new(10.25f, RtfTextAlign.Left);
             string token = new string(' ', level);
 
             foreach(var obj in list)
             {
-                string value2;
+                string lineText;
 
                 if(obj is ItemList itemList)
                 {
                     string coverageItemValue = GetCoverageItemValue(test, itemList.IItemObject);
-                    value2 = "      " + token + token + coverageItemValue;
+                    lineText = "      " + token + token + coverageItemValue;
 
-                    var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);
-                    rtfParagraph.Contents.Add(new RtfFormattedText(value2, RtfCharacterFormatting.None, 0, 10.25f));
+                    var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting);
+                    rtfParagraph.Contents.Add(new RtfFormattedText(lineText, RtfCharacterFormatting.None, 0, 10.25f));
                     document.Contents.Add(rtfParagraph);
 
                     AddCoverageChildren(document, test, itemList.Children, level+1);
@@ -972,10 +972,10 @@ namespace EVRALIX.Workbench.Defaults
                 else if(obj is FailureItem failure)
                 {
                     string rootFailure = GetTestRootFailure(test, failure);
-                    value2 = "      " + token + token + rootFailure;
+                    lineText = "      " + token + token + rootFailure;
 
-                    var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);
-                    rtfParagraph.Contents.Add(new RtfFormattedText(value2, RtfCharacterFormatting.None, 0, 10.25f));
+                    var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting);
+                    rtfParagraph.Contents.Add(new RtfFormattedText(lineText, RtfCharacterFormatting.None, 0, 10.25f));
                     document.Contents.Add(rtfParagraph);
                 }
             }
@@ -990,7 +990,7 @@ namespace EVRALIX.Workbench.Defaults
             ProjectData design,
             Test test)
         {
-            RtfParagraphFormatting paragraphFormatting2 = new(10.25f, RtfTextAlign.Left);
+            RtfParagraphFormatting paragraphFormatting = new(10.25f, RtfTextAlign.Left);
 
             foreach(var coverage in test.Coverages)
             {
@@ -1005,7 +1005,7 @@ namespace EVRALIX.Workbench.Defaults
                     var function = design.Functions.Find(functionID);
                     if(function != null)
                     {
-                        var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);
+                        var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting);
 
                         if(function.ParentItemObject == null)
                         {
@@ -1036,7 +1036,7 @@ namespace EVRALIX.Workbench.Defaults
                     var aFailureMode = design.FailureModes.Find(failureModeID);
                     if(aFailureMode != null)
                     {
-                        var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting2);
+                        var rtfParagraph = new RtfFormattedParagraph(paragraphFormatting);
 
                         if(aFailureMode.ParentItemObject == null)
                         {
