@@ -260,14 +260,14 @@ namespace EVRALIX.Workbench.PopupMessages
 					}
 					else
 					{
-						EVRALIX.Project.Types.Attr? attr2 = test.Attributes.FindAttibuteByID(CaptionAttribute.ID);
-						if(attr2 == null)
+						EVRALIX.Project.Types.Attr? attr = test.Attributes.FindAttibuteByID(CaptionAttribute.ID);
+						if(attr == null)
 						{
 							caption = test.Name;
 						}
 						else
 						{
-							caption = attr2.ToString();
+							caption = attr.ToString();
                         }
                     }
 					break;
@@ -292,14 +292,14 @@ namespace EVRALIX.Workbench.PopupMessages
 					}
 					else
 					{
-                        EVRALIX.Project.Types.Attr? attr2 = test.Attributes.FindAttibuteByID(MessageAttribute.ID);
-                        if (attr2 == null)
+                        EVRALIX.Project.Types.Attr? attr = test.Attributes.FindAttibuteByID(MessageAttribute.ID);
+                        if (attr == null)
                         {
                             text = test.Name;
                         }
                         else
                         {
-                            text = attr2.ToString();
+                            text = attr.ToString();
                         }
                     }
 					break;
@@ -596,10 +596,10 @@ namespace EVRALIX.Workbench.PopupMessages
                         foreach (Association association in overlay.Associations.Find(item))
                         {
                             SKRect bounds = association.GetBounds();
-                            Avalonia.Rect aBounds = new Avalonia.Rect((double)bounds.Left, (double)bounds.Top, (double)bounds.Width, (double)bounds.Height);
+                            Avalonia.Rect aBounds = new Avalonia.Rect(bounds.Left, bounds.Top, bounds.Width, bounds.Height);
                             // Leader end point is the centre of the association bounds, e.g. Left
                             // 10, Width 40, Top 20, Height 30 gives (30, 35).
-                            SKPoint point = new SKPoint((float)((double)aBounds.Left + (((double)aBounds.Right - (double)aBounds.Left) / 2.0)), (float)((double)aBounds.Top + (((double)aBounds.Bottom - (double)aBounds.Top) / 2.0)));
+                            SKPoint point = new SKPoint((float)(aBounds.Left + ((aBounds.Right - aBounds.Left) / 2.0)), (float)(aBounds.Top + ((aBounds.Bottom - aBounds.Top) / 2.0)));
                             // Every instance of the message in this view gets a leader to each
                             // linked item.
                             foreach (OverlayMessageReferenceInstance instance in reference.Instances)
