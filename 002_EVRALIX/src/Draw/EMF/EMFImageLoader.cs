@@ -158,7 +158,7 @@ namespace EVRALIX.Draw.EMF
 
             // Any header size other than 40 is handed on whole, with its size already read, to be
             // wrapped into a file as it stands.
-            if (bmiHeaderSize != 40)
+            if (bmiHeaderSize != BitmapInfoHeader.size)
             {
                 retVal = GetPackedImage(reader, bmiHeaderSize, cbbmi + cbbits);
                 BytesRead += cbbmi + cbbits;
@@ -278,22 +278,22 @@ namespace EVRALIX.Draw.EMF
         }
 
         /// <summary>
-        /// Here bitCount is the total length of header, palette and pixels; the 4 size bytes
+        /// Here byteCount is the total length of header, palette and pixels; the 4 size bytes
         /// already read are put back in front so the whole block is copied intact.
         /// </summary>
-        public static SKBitmap GetPackedImage(EMFReader reader, int biSize, int bitCount)
+        public static SKBitmap GetPackedImage(EMFReader reader, int biSize, int byteCount)
         {
-            if (bitCount < 4 || bitCount > int.MaxValue - Marshal.SizeOf(typeof(BitmapFileHeader)) || !FitsInStream(reader, bitCount - 4L))
+            if (byteCount < 4 || byteCount > int.MaxValue - Marshal.SizeOf(typeof(BitmapFileHeader)) || !FitsInStream(reader, byteCount - 4L))
             {
                 return null;
             }
-            byte[] datas = new byte[bitCount];
+            byte[] datas = new byte[byteCount];
             // The header size is written back in little-endian order, matching how it was read.
             datas[3] = (byte)((biSize & 0xff000000) >> 24);
             datas[2] = (byte)((biSize & 0x00ff0000) >> 16);
             datas[1] = (byte)((biSize & 0x0000ff00) >> 8);
             datas[0] = (byte)((biSize & 0x000000ff));
-            for (int i = 4; i < bitCount; i++)
+            for (int i = 4; i < byteCount; i++)
             {
                 datas[i] = reader.ReadByte();
             }
@@ -303,7 +303,7 @@ namespace EVRALIX.Draw.EMF
             bmHeader.Type = new char[2];
             bmHeader.Type[0] = 'B';
             bmHeader.Type[1] = 'M';
-            bmHeader.Size = sizeOfBmHeader + bitCount;
+            bmHeader.Size = sizeOfBmHeader + byteCount;
             // Pixel offset lands after the header and any colour table that follows it.
             bmHeader.OffBits = sizeOfBmHeader + biSize + PackedPaletteSize(datas, biSize);
 

@@ -195,12 +195,12 @@ namespace EVRALIX.Draw.EMF
         /// </summary>
         public string ReadWChars(int CharCount)
         {
-            byte[] chars = ReadBytes(CheckCount(CharCount, 2) * 2);
+            byte[] bytes = ReadBytes(CheckCount(CharCount, 2) * 2);
 
-            char[] chars1 = new char[CharCount];
+            char[] chars = new char[CharCount];
             System.Text.Decoder theDecoder = Encoding.Unicode.GetDecoder();
-            theDecoder.Convert(chars, 0, chars.Length, chars1, 0, CharCount, true, out int bytesUsed, out int charsUsed, out bool completed);
-            var retVal = new string(chars1);
+            theDecoder.Convert(bytes, 0, bytes.Length, chars, 0, CharCount, true, out int bytesUsed, out int charsUsed, out bool completed);
+            var retVal = new string(chars);
             int idx = retVal.IndexOf('\0');
             if (idx == 0)
             {

@@ -32,22 +32,22 @@ namespace EVRALIX.Draw.EMF.GDI
             LogPalletes = new List<SKColor>();
             // The first field is the number of palette entries, the second the byte offset of the
             // palette from the record start.
-            int nColourTables = (int)reader.ReadUInt32();
-            int nColourPal = (int)reader.ReadUInt32();
+            int nPalEntries = (int)reader.ReadUInt32();
+            int offPalEntries = (int)reader.ReadUInt32();
             int nLength = 16;
 
-            if (nColourTables > 0)
+            if (nPalEntries > 0)
             {
                 // Palette bytes before the table are skipped only when the offset points past what
                 // has been read.
-                if (nLength < nColourPal)
+                if (nLength < offPalEntries)
                 {
                     // Skip to start of table
-                    reader.ReadBytes(nColourPal - nLength);
-                    nLength = nColourPal;
+                    reader.ReadBytes(offPalEntries - nLength);
+                    nLength = offPalEntries;
                 }
 
-                for (int n = 0; n < nColourTables; n++)
+                for (int n = 0; n < nPalEntries; n++)
                 {
                     // The first byte of each four-byte entry is discarded.
                     reader.ReadByte();

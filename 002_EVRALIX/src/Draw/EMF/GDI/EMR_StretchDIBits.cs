@@ -25,10 +25,10 @@ namespace EVRALIX.Draw.EMF.GDI
 
             this.Source = SKRectI.Create(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32());
 
-            int biOffsetToBits = reader.ReadInt32();
-            int biSizeInfo = reader.ReadInt32();
-            int biSizeBits = reader.ReadInt32();
-            int biSizeImage = reader.ReadInt32();
+            int offBmiSrc = reader.ReadInt32();
+            int cbBmiSrc = reader.ReadInt32();
+            int offBitsSrc = reader.ReadInt32();
+            int cbBitsSrc = reader.ReadInt32();
 
             this.Usage = (DIBColors)reader.ReadInt32();
             this.BitBltRasterOperation = (TernaryRasterOperation)reader.ReadInt32();
@@ -37,7 +37,7 @@ namespace EVRALIX.Draw.EMF.GDI
 
             int ActualBytesInRecord = 80;
 
-            this.Image = EMFImageLoader.GetImage(reader, biOffsetToBits, biSizeInfo, biSizeBits, biSizeImage, Length, ref ActualBytesInRecord);
+            this.Image = EMFImageLoader.GetImage(reader, offBmiSrc, cbBmiSrc, offBitsSrc, cbBitsSrc, Length, ref ActualBytesInRecord);
 
             if (ActualBytesInRecord < Length)
             {

@@ -33,11 +33,11 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
 
             this.UsageSource = (DIBColors)reader.ReadInt32();
 
-            int biOffsetToBits = reader.ReadInt32();
-            int biSizeInfo = reader.ReadInt32();
+            int offBmiSrc = reader.ReadInt32();
+            int cbBmiSrc = reader.ReadInt32();
 
-            int biSizeBits = reader.ReadInt32();
-            int biSizeImage = reader.ReadInt32();
+            int offBitsSrc = reader.ReadInt32();
+            int cbBitsSrc = reader.ReadInt32();
 
             int cxSource = reader.ReadInt32();
             int cySource = reader.ReadInt32();
@@ -46,7 +46,7 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
 
             int ActualBytesInRecord = 100;
 
-            this.Image = EMFImageLoader.GetImage(reader, biOffsetToBits, biSizeInfo, biSizeBits, biSizeImage, Length, ref ActualBytesInRecord);
+            this.Image = EMFImageLoader.GetImage(reader, offBmiSrc, cbBmiSrc, offBitsSrc, cbBitsSrc, Length, ref ActualBytesInRecord);
 
             if (ActualBytesInRecord < Length)
             {
