@@ -970,10 +970,10 @@ namespace EVRALIX.Draw.EMF
         {
             Canvas = canvas;
             // Save graphics original state
-            it = new SKMatrix(canvas.TotalMatrix.Values);
-            // it keeps the canvas matrix from before painting for the final restore;
+            savedTransform = new SKMatrix(canvas.TotalMatrix.Values);
+            // savedTransform keeps the canvas matrix from before painting for the final restore;
             // InitialTransform is the base every ResetTransform starts from.
-            InitialTransform = new SKMatrix(it.Values);
+            InitialTransform = new SKMatrix(savedTransform.Values);
             // By now only records having a Render method are rendered
             int count = Records.Count;
 
@@ -998,14 +998,14 @@ namespace EVRALIX.Draw.EMF
             IsStockBrush = true;
             // Puts back the matrix the canvas had before Paint, undoing any mapping applied by the
             // records.
-            canvas.SetMatrix(it);
+            canvas.SetMatrix(savedTransform);
         }
         #endregion
         #region Transform
         /// <summary>
         /// Canvas matrix captured at the start of Paint and restored at its end.
         /// </summary>
-        SKMatrix it;
+        SKMatrix savedTransform;
         /// <summary>
         /// Resets the transformation matrix to the original one.
         /// </summary>
@@ -1241,7 +1241,7 @@ namespace EVRALIX.Draw.EMF
             if (Canvas == null)
                 return;
             // The canvas matrix is saved and restored so transform applies to this bitmap only.
-            SKMatrix it = new SKMatrix(Canvas.TotalMatrix.Values);
+            SKMatrix savedTransform = new SKMatrix(Canvas.TotalMatrix.Values);
 
             Canvas.Concat(transform);
 
@@ -1251,7 +1251,7 @@ namespace EVRALIX.Draw.EMF
             }
 
 
-            Canvas.SetMatrix(it);
+            Canvas.SetMatrix(savedTransform);
         }
         /// <summary>
         /// Draws an <see cref="SKBitmap"/> into the given destination rectangle.

@@ -70,31 +70,31 @@ public class DibPatternBrush : IGDIObject, IDisposable, IEquatable<DibPatternBru
 	public bool Equals(DibPatternBrush other)
 	{
 		if (other == null) return false;
-		bool _euqals = Usage.Equals(other.Usage);
+		bool equal = Usage.Equals(other.Usage);
 		// Two brushes with no bitmap compare equal when their Usage matches.
-		if (_euqals && Bitmap == null && other.Bitmap != null) _euqals = false;
-		if (_euqals && Bitmap != null && other.Bitmap == null) _euqals = false;
-		if (_euqals && Bitmap != null && other.Bitmap != null)
+		if (equal && Bitmap == null && other.Bitmap != null) equal = false;
+		if (equal && Bitmap != null && other.Bitmap == null) equal = false;
+		if (equal && Bitmap != null && other.Bitmap != null)
 		{
-			_euqals = Bitmap.ColorType.Equals(other.Bitmap.ColorType);
-			_euqals &= Bitmap.Width == other.Bitmap.Width && Bitmap.Height == other.Bitmap.Height;
-			if (_euqals)
+			equal = Bitmap.ColorType.Equals(other.Bitmap.ColorType);
+			equal &= Bitmap.Width == other.Bitmap.Width && Bitmap.Height == other.Bitmap.Height;
+			if (equal)
 			{
 				// Stops at the first differing pixel; the worst case makes width × height GetPixel
 				// calls on each bitmap.
-				for (int x = 0; x < Bitmap.Width && _euqals; x++)
+				for (int x = 0; x < Bitmap.Width && equal; x++)
 				{
 					for (int y = 0; y < Bitmap.Height; y++)
 					{
 						if (!Bitmap.GetPixel(x, y).Equals(other.Bitmap.GetPixel(x, y)))
 						{
-							_euqals = false;
+							equal = false;
 							break;
 						}
 					}
 				}
 			}
 		}
-		return _euqals;
+		return equal;
 	}
 }

@@ -32,11 +32,11 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
 
         public void Render(EMFImage emf)
         {
-            SKPaint img;
+            SKPaint pen;
 
             if (Style == PenStyle.PS_NULL)
             {
-                img = null;
+                pen = null;
             }
             else
             {
@@ -48,64 +48,64 @@ namespace EVRALIX.Draw.EMF.GDI.BitmapRecords
                 else
                     width = 1 * emf.ImageScale;
 
-                img = new SKPaint() { Color = color, Style = SKPaintStyle.Stroke, StrokeWidth = Math.Abs(width), IsAntialias = true };
+                pen = new SKPaint() { Color = color, Style = SKPaintStyle.Stroke, StrokeWidth = Math.Abs(width), IsAntialias = true };
 
                 if (Style == PenStyle.PS_SOLID)
                 {
-                    img.StrokeCap = SKStrokeCap.Round;
-                    img.StrokeJoin = SKStrokeJoin.Round;
+                    pen.StrokeCap = SKStrokeCap.Round;
+                    pen.StrokeJoin = SKStrokeJoin.Round;
                 }
                 else
                 {
                     PenStyle lineStyle = Style & ~(PenStyle.PS_GEOMETRIC | PenStyle.PS_ENDCAP_SQUARE | PenStyle.PS_ENDCAP_FLAT | PenStyle.PS_JOIN_BEVEL | PenStyle.PS_JOIN_MITER);
                     if (lineStyle == PenStyle.PS_DASH)
                     {
-                        img.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3 }, 0);
+                        pen.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3 }, 0);
                     }
                     else if (lineStyle == PenStyle.PS_DOT)
                     {
-                        img.PathEffect = SKPathEffect.CreateDash(new float[] { 2, 2 }, 0);
+                        pen.PathEffect = SKPathEffect.CreateDash(new float[] { 2, 2 }, 0);
                     }
                     else if (lineStyle == PenStyle.PS_DASHDOT)
                     {
-                        img.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3, 2, 3 }, 0);
+                        pen.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3, 2, 3 }, 0);
                     }
                     else if (lineStyle == PenStyle.PS_DASHDOTDOT)
                     {
-                        img.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3, 2, 3, 2, 3 }, 0);
+                        pen.PathEffect = SKPathEffect.CreateDash(new float[] { 6, 3, 2, 3, 2, 3 }, 0);
                     }
 
                     if (HasPenStyle(PenStyle.PS_ENDCAP_SQUARE))
                     {
-                        img.StrokeCap = SKStrokeCap.Square;
+                        pen.StrokeCap = SKStrokeCap.Square;
                     }
                     else if (HasPenStyle(PenStyle.PS_ENDCAP_FLAT))
                     {
-                        img.StrokeCap = SKStrokeCap.Butt;
+                        pen.StrokeCap = SKStrokeCap.Butt;
                     }
                     else
                     {
-                        img.StrokeCap = SKStrokeCap.Round;
+                        pen.StrokeCap = SKStrokeCap.Round;
                     }
 
                     if (HasPenStyle(PenStyle.PS_JOIN_BEVEL))
                     {
-                        img.StrokeJoin = SKStrokeJoin.Bevel;
+                        pen.StrokeJoin = SKStrokeJoin.Bevel;
                     }
                     else if (HasPenStyle(PenStyle.PS_JOIN_MITER))
                     {
-                        img.StrokeJoin = SKStrokeJoin.Miter;
+                        pen.StrokeJoin = SKStrokeJoin.Miter;
                     }
                     else
                     {
-                        img.StrokeJoin = SKStrokeJoin.Round;
+                        pen.StrokeJoin = SKStrokeJoin.Round;
                     }
 
                 }
 
             }
                 
-            emf.CurrentPen = img;
+            emf.CurrentPen = pen;
             emf.penIsImmutable = false;
         }
 
