@@ -113,7 +113,7 @@ namespace EVRALIX.Draw.EMF
                     RecordType.EMR_SETCOLORADJUSTMENT => new EMFUndefinedRecord(type, reader, RecordLength),
                     RecordType.EMR_SETTEXTCOLOR => new EMR_SetTextColor(reader, RecordLength),
                     RecordType.EMR_SETBKCOLOR => new EMR_SetBkColor(reader, RecordLength),
-                    RecordType.EMR_OFFSETCLIPRGN => new EMR_OffsetClipRrn(reader, RecordLength),
+                    RecordType.EMR_OFFSETCLIPRGN => new EMR_OffsetClipRgn(reader, RecordLength),
                     RecordType.EMR_SETMETARGN => new EMFUndefinedRecord(type, reader, RecordLength),
                     RecordType.EMR_EXCLUDECLIPRECT => new EMR_ExcludeClipRect(reader, RecordLength),
                     RecordType.EMR_INTERSECTCLIPRECT => new EMR_IntersectClipRect(reader, RecordLength),

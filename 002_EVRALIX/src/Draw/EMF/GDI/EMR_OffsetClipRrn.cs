@@ -7,7 +7,7 @@ namespace EVRALIX.Draw.EMF.GDI
     /// EMR_OFFSETCLIPRGN Record
     /// https://msdn.microsoft.com/en-us/library/cc241169.aspx
     /// </summary>
-    public class EMR_OffsetClipRrn : EMFRecord
+    public class EMR_OffsetClipRgn : EMFRecord
     {
         /// <summary>
         /// Gets the type of EMF record.
@@ -30,7 +30,7 @@ namespace EVRALIX.Draw.EMF.GDI
         /// </summary>
         /// <param name="reader">The reader.</param>
         /// <param name="Length">The length.</param>
-        public EMR_OffsetClipRrn(EMFReader reader, int Length)
+        public EMR_OffsetClipRgn(EMFReader reader, int Length)
         {
             // Retrieve the Point data from the stream
             Offset = reader.ReadPointL();
