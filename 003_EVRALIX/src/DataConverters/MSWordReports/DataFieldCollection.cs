@@ -377,7 +377,7 @@ namespace EVRALIX.DataConverters.MSWordReports
                 if (newField != null)
                 {
                     // Subscribing lets a change in any loaded field mark this collection dirty.
-                    newField.UpdateStateChanged += FaultGroup_UpdateStateChanged;
+                    newField.UpdateStateChanged += Field_UpdateStateChanged;
                     Add(newField);
                 }
             }
@@ -388,7 +388,7 @@ namespace EVRALIX.DataConverters.MSWordReports
         /// <summary>
         /// Any change to a field marks the whole collection dirty.
         /// </summary>
-        private void FaultGroup_UpdateStateChanged(object? sender, EventArgs e)
+        private void Field_UpdateStateChanged(object? sender, EventArgs e)
         {
             UpdateRequired = true;
         }

@@ -110,9 +110,9 @@ namespace EVRALIX.DataConverters.MSWordReports
                         UpdateStateChanged -= del;
                     }
                 }
-                foreach (TRDDefinition TRDDefinition in _list)
+                foreach (TRDDefinition definition in _list)
                 {
-                    TRDDefinition.Dispose();
+                    definition.Dispose();
                 }
                 _list.Clear();
             }
@@ -228,9 +228,9 @@ namespace EVRALIX.DataConverters.MSWordReports
             writer.WriteStartElement("TRDDefinitions");
             // Written in list order, which is ID order, so a file saved here reloads already
             // sorted.
-            foreach (TRDDefinition Job in _list)
+            foreach (TRDDefinition definition in _list)
             {
-                Job.WriteXml(writer);
+                definition.WriteXml(writer);
             }
             writer.WriteEndElement();
         }
@@ -266,9 +266,9 @@ namespace EVRALIX.DataConverters.MSWordReports
             _list.RemoveAt(index);
         }
 
-        public bool Remove(TRDDefinition faultGroup)
+        public bool Remove(TRDDefinition definition)
         {
-            return _list.Remove(faultGroup);
+            return _list.Remove(definition);
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace EVRALIX.DataConverters.MSWordReports
         }
 
         /// <summary> Determines the ID that should be used for any new TRDDefinition to be added</summary>
-        public int NextStepID
+        public int NextDefinitionID
         {
             get
             {
@@ -303,7 +303,7 @@ namespace EVRALIX.DataConverters.MSWordReports
                     // One past the highest ID, so gaps are never reused: IDs {0, 4, 7} give 8. A
                     // maximum of int.MaxValue wraps to int.MinValue in the default unchecked
                     // context.
-                    return _list.Max(faultGroup => faultGroup.ID) + 1;
+                    return _list.Max(definition => definition.ID) + 1;
                 }
             }
         }
@@ -319,10 +319,10 @@ namespace EVRALIX.DataConverters.MSWordReports
             return definition1.ID.CompareTo(definition2.ID);
         }
 
-        public void AddRange(IEnumerable<TRDDefinition> faultGroups)
+        public void AddRange(IEnumerable<TRDDefinition> definitions)
         {
             // Appended without sorting or subscribing. Call Sort before relying on Find or Add.
-            _list.AddRange(faultGroups);
+            _list.AddRange(definitions);
         }
 
         /// <summary>
@@ -363,9 +363,9 @@ namespace EVRALIX.DataConverters.MSWordReports
         /// </summary>
         public TRDDefinition GetNewDefinition(TRDDefinition template, string name, string description)
         {
-            // NextStepID is above every stored ID, so Add never meets a duplicate and the new
+            // NextDefinitionID is above every stored ID, so Add never meets a duplicate and the new
             // definition goes at the end.
-            TRDDefinition newDefinition = new TRDDefinition(NextStepID, name, description, template);
+            TRDDefinition newDefinition = new TRDDefinition(NextDefinitionID, name, description, template);
             newDefinition.UpdateStateChanged += new EventHandler(Object_UpdateStateChanged);
             Add(newDefinition);
             UpdateRequired = true;
