@@ -213,13 +213,12 @@ namespace EVRALIX.DataConverters.MSWordReports.DataFields
 					// Steps are collected depth first: each fail branch with its descendants, then
 					// the pass step and its descendants.
 					AddChildSteps(stepList, step);
-					var dataRange = documentRange;
 					foreach(var childStep in stepList)
                     {
 						// TemplateObject is overwritten for each step and keeps the last step
 						// afterwards.
 						this.TemplateObject = childStep;
-						FillDataForSelectionItem(dataRange);
+						FillDataForSelectionItem(documentRange);
                     }
 					break;
 			}
