@@ -1549,8 +1549,8 @@ namespace EVRALIX.Project
                 }
             }
             SetTestLocationsAndStimuli(test);
-            ColorLabel label1 = ColorLabels.TestCoverage_Labels.Find(cl => cl.Label == "Test Interference");
-            if (label1 == null || label1.StatusVisibility != ColorLabelStatusVisibility.Never)
+            ColorLabel interferenceLabel = ColorLabels.TestCoverage_Labels.Find(cl => cl.Label == "Test Interference");
+            if (interferenceLabel == null || interferenceLabel.StatusVisibility != ColorLabelStatusVisibility.Never)
             {
                 SetCoverageItemColors(test.FailCoverage, DefaultColors.Interference);
             }
@@ -3344,9 +3344,9 @@ namespace EVRALIX.Project
                 bytes += writer.WriteString(DiagnosticReasoners[x]);
             }
             bytes += writer.WriteSortedIntList(DymanicRepairItems);
-            int count2 = TestActions.Count;
-            writer.Write(count2);
-            for (int x = 0; x < count2; x++)
+            int actionCount = TestActions.Count;
+            writer.Write(actionCount);
+            for (int x = 0; x < actionCount; x++)
             {
                 bytes += writer.WriteObject(TestActions[x]);
             }

@@ -355,18 +355,18 @@ public sealed class ProjectItemCollection : IDSISerializer, IDisposable, IEnumer
         writer.Write(FILEVER);
 
         ProjectItem item;
-        int lenited = 0;
+        int bytesWritten = 0;
         int count = projectItems.Count;
         writer.Write(count);
         for (int i = 0; i < count; i++)
         {
             item = projectItems[i];
-            lenited += writer.WriteObject(item);
-            lenited += item.SubItems.Write(writer);
+            bytesWritten += writer.WriteObject(item);
+            bytesWritten += item.SubItems.Write(writer);
         }
         // Adds 2 bytes for the Int16 version and 4 for the Int32 count to the bytes the items and
         // their sub-items wrote. An empty collection returns 6.
-        return 2 + 4 + lenited;
+        return 2 + 4 + bytesWritten;
     }
 
     public void RenameRoot(string srcPath, string newPath)

@@ -49,7 +49,7 @@ public class DesignStateCollection : IEnumerable<DesignState>, IDSISerializer
     /// </summary>
     public bool Add(DesignState reference)
     {
-        long num = (long)reference.ID;
+        long id = (long)reference.ID;
 
         int iNew = 0;
         int idx;
@@ -60,7 +60,7 @@ public class DesignStateCollection : IEnumerable<DesignState>, IDSISerializer
         while (iNew < iLower)
         {
             idx = iNew + (iLower - iNew) / 2;
-            if ((long)_list[idx].ID < num)
+            if ((long)_list[idx].ID < id)
                 iNew = idx + 1;
             else
                 iLower = idx;
@@ -123,7 +123,7 @@ public class DesignStateCollection : IEnumerable<DesignState>, IDSISerializer
     /// </summary>
     public bool Remove(DesignState DesignState)
     {
-        long num = (long)DesignState.ID;
+        long id = (long)DesignState.ID;
         int iNew = 0;
         int idx;
         int iUpper = _list.Count;
@@ -131,12 +131,12 @@ public class DesignStateCollection : IEnumerable<DesignState>, IDSISerializer
         while (iNew < iLower)
         {
             idx = iNew + (iLower - iNew) / 2;
-            if ((long)_list[idx].ID < num)
+            if ((long)_list[idx].ID < id)
                 iNew = idx + 1;
             else
                 iLower = idx;
         }
-        if (iNew < iUpper && (long)_list[iNew].ID == num)
+        if (iNew < iUpper && (long)_list[iNew].ID == id)
         {
             _list.RemoveAt(iNew);
             UpdateRequired = true;

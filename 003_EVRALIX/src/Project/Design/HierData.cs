@@ -176,9 +176,9 @@ namespace EVRALIX.Project.Design
                         {
                             // One glyph slot per UTF-16 char. The width is measured from glyph
                             // ids, not from the string.
-                            ushort[] array_uint16 = new ushort[Lines[i].Length];
-                            skFont.GetGlyphs(Lines[i], array_uint16);
-                            skFont.MeasureText(array_uint16, out SKRect bounds);
+                            ushort[] glyphs = new ushort[Lines[i].Length];
+                            skFont.GetGlyphs(Lines[i], glyphs);
+                            skFont.MeasureText(glyphs, out SKRect bounds);
 
 
                             float width = bounds.Width;
@@ -379,9 +379,9 @@ namespace EVRALIX.Project.Design
                 {
                     string text = netAppearance.ParentNet.Name;
 
-                    ushort[] array_uint16 = new ushort[text.Length];
-                    netFont.GetGlyphs(text, array_uint16);
-                    netFont.MeasureText(array_uint16, out SKRect bounds);
+                    ushort[] glyphs = new ushort[text.Length];
+                    netFont.GetGlyphs(text, glyphs);
+                    netFont.MeasureText(glyphs, out SKRect bounds);
 
                     float width = bounds.Width;
 

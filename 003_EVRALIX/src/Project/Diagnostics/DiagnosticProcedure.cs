@@ -1169,18 +1169,18 @@ namespace EVRALIX.Project.Diagnostics
             // All design tests are reset to zero first, so only tests reached from this
             // procedure's steps get a probability.
             ParentStrategy.Design.Tests.ForEach(test => test.TestProbability = 0.0);
-            Test? test5 = null;
+            Test? test = null;
             foreach (AbstractStep step in DiagnosticSteps)
             {
                 if (step.Execution is TestExecution tse)
                 {
-                    test5 = tse.Test;
-                    if (test5 != null)
+                    test = tse.Test;
+                    if (test != null)
                     {
                         // When InSequence is true, only tests flagged as in sequence are added up.
-                        if ((InSequence == false) || test5.InSequence == true)
+                        if ((InSequence == false) || test.InSequence == true)
                         {
-                            test5.TestProbability += step.StepProbability;
+                            test.TestProbability += step.StepProbability;
                         }
                     }
                 }

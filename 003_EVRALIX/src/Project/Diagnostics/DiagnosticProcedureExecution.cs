@@ -104,9 +104,9 @@ namespace EVRALIX.Project.Diagnostics
 			writer.Write(DiagnosticProcedureExecution.FILEVER);
 			int bytesWritten = writer.WriteList(this.Messages);
 			writer.Write(ID);
-			int count2 = this.NextSteps.Count;
-			writer.Write(count2);
-			for (int i = 0; i < count2; i++)
+			int stepCount = this.NextSteps.Count;
+			writer.Write(stepCount);
+			for (int i = 0; i < stepCount; i++)
 			{
 				bytesWritten += writer.WriteObject(this.NextSteps[i]);
 			}

@@ -70,7 +70,7 @@ namespace EVRALIX.Project.Diagnostics
 
 		public void Read(ProjectReader reader)
 		{
-			short num = reader.ReadInt16();
+			short version = reader.ReadInt16();
 			design = reader.PrimeContext as ProjectData;
 			Name = reader.ReadString();
 			Description = reader.ReadString();
@@ -78,7 +78,7 @@ namespace EVRALIX.Project.Diagnostics
 			StartDiagnosticProcedure_ID = reader.ReadInt32();
 			// Files from version 101 on store the collection format; older files store a plain
 			// list, and a null list is read as empty.
-			if (num >= 101)
+			if (version >= 101)
 			{
 				procedures.Read(reader);
 			}
@@ -105,15 +105,15 @@ namespace EVRALIX.Project.Diagnostics
 		public int Write(ProjectWriter writer)
 		{
 			writer.Write(FILEVER);
-			int num = writer.WriteString(Name);
-			num += writer.WriteString(Description);
-			num += writer.WriteObject(Version);
+			int byteCount = writer.WriteString(Name);
+			byteCount += writer.WriteString(Description);
+			byteCount += writer.WriteObject(Version);
 			writer.Write(StartDiagnosticProcedure_ID);
-			num += procedures.Write(writer);
+			byteCount += procedures.Write(writer);
 			// Two bytes for the FILEVER short and four for the start procedure ID are added here,
 			// as those Write calls return no count; e.g. 6 + 40 = 46 when the strings, version and
 			// procedures count 40 bytes.
-			return 6 + num;
+			return 6 + byteCount;
 		}
 
 		/// <summary>
@@ -147,13 +147,13 @@ namespace EVRALIX.Project.Diagnostics
 
 		public DiagnosticProcedure? FindProcedureByID(int ID)
 		{
-			int num = DiagnosticProcedures.Count;
+			int index = DiagnosticProcedures.Count;
 			// Searches from the end, so with duplicate IDs the last match is returned.
-			while (--num >= 0)
+			while (--index >= 0)
 			{
-				if (DiagnosticProcedures[num].ID.Equals(ID))
+				if (DiagnosticProcedures[index].ID.Equals(ID))
 				{
-					return DiagnosticProcedures[num];
+					return DiagnosticProcedures[index];
 				}
 			}
 			return null;

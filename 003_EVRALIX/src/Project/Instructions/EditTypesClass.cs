@@ -34,11 +34,11 @@ namespace EVRALIX.Project.Instructions
         /// </summary>
         public static EditType ParseString(string val)
         {
-            foreach (EditType redding in Enum.GetValues(typeof(EditType)))
+            foreach (EditType editType in Enum.GetValues(typeof(EditType)))
             {
-                if (redding.ToXmlString().Equals(val))
+                if (editType.ToXmlString().Equals(val))
                 {
-                    return redding;
+                    return editType;
                 }
             }
 

@@ -331,18 +331,18 @@ namespace EVRALIX.Project.Layout
                     if (objApp.ParentObject is FunctionalObject functionalObject)
                     {
                         SortedIIDList<Port> ports = functionalObject.Ports;
-                        bool found2 = false;
+                        bool portFound = false;
 
                         // Check the port hits in reverse order.
                         for (int i = ports.Count - 1; i >= 0; i--)
                         {
                             Port port = ports[i];
 
-                            if (!found2 && port.Appearance != null)
+                            if (!portFound && port.Appearance != null)
                             {
                                 if (PortHitRect(port.Appearance, objRect).Contains(canvasPoint))
                                 {
-                                    found2 = true;
+                                    portFound = true;
 
                                     if (Selected != port.Appearance)
                                     {
@@ -357,7 +357,7 @@ namespace EVRALIX.Project.Layout
                             }
                         }
 
-                        if (!found2)
+                        if (!portFound)
                         {
                             if (Selected != objApp)
                             {

@@ -167,30 +167,30 @@ namespace EVRALIX.Project.Subsets
         /// </summary>
         public bool Add(int item, bool notify)
         {
-            int num = 0;
+            int low = 0;
             int count = _list.Count;
-            int num3 = count;
-            // This is a lower-bound binary search. It ends with num at the first index whose value
+            int high = count;
+            // This is a lower-bound binary search. It ends with low at the first index whose value
             // is not below item, or at count when every value is smaller. The midpoint is written
-            // as num + (num3 - num) / 2 so the sum cannot overflow int.
-            while (num < num3)
+            // as low + (high - low) / 2 so the sum cannot overflow int.
+            while (low < high)
             {
-                int num4 = num + ((num3 - num) / 2);
-                if (_list[num4] < item)
+                int mid = low + ((high - low) / 2);
+                if (_list[mid] < item)
                 {
-                    num = num4 + 1;
+                    low = mid + 1;
                 }
                 else
                 {
-                    num3 = num4;
+                    high = mid;
                 }
             }
             // A duplicate is rejected and reported by returning false. Inserting at the
             // lower-bound index keeps _list ascending, and the binary searches in Contains and
             // Remove depend on that order.
-            if ((num < count) && (_list[num] == item)) return false;
-            if (num >= count) _list.Add(item);
-            else _list.Insert(num, item);
+            if ((low < count) && (_list[low] == item)) return false;
+            if (low >= count) _list.Add(item);
+            else _list.Insert(low, item);
 
             // Compile passes notify false so that one CollectionChanged is raised after the whole
             // rebuild instead of one per added ID.
@@ -222,22 +222,22 @@ namespace EVRALIX.Project.Subsets
         /// </summary>
         public bool Contains(int item)
         {
-            int num = 0;
+            int low = 0;
             int count = _list.Count;
-            int num3 = count;
-            while (num < num3)
+            int high = count;
+            while (low < high)
             {
-                int num4 = num + ((num3 - num) / 2);
-                if (_list[num4] < item)
+                int mid = low + ((high - low) / 2);
+                if (_list[mid] < item)
                 {
-                    num = num4 + 1;
+                    low = mid + 1;
                 }
                 else
                 {
-                    num3 = num4;
+                    high = mid;
                 }
             }
-            if ((num < count) && (_list[num] == item)) return true;
+            if ((low < count) && (_list[low] == item)) return true;
 
             return false;
         }
@@ -248,24 +248,24 @@ namespace EVRALIX.Project.Subsets
         /// </summary>
         public bool Remove(int item, bool notify)
         {
-            int num = 0;
+            int low = 0;
             int count = _list.Count;
-            int num3 = count;
-            while (num < num3)
+            int high = count;
+            while (low < high)
             {
-                int num4 = num + ((num3 - num) / 2);
-                if (_list[num4] < item)
+                int mid = low + ((high - low) / 2);
+                if (_list[mid] < item)
                 {
-                    num = num4 + 1;
+                    low = mid + 1;
                 }
                 else
                 {
-                    num3 = num4;
+                    high = mid;
                 }
             }
-            if ((num < count) && (_list[num] == item))
+            if ((low < count) && (_list[low] == item))
             {
-                _list.RemoveAt(num);
+                _list.RemoveAt(low);
 
                 if (notify)
                 {
