@@ -294,11 +294,11 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             // in _testDetails attaches these formatters and the IsSelection flag to the wrong
             // column.
             _testDetails[ 1 ].IsSelection = true;
-            _testDetails[ 1 ].ValueToString = delegate(object id)
+            _testDetails[ 1 ].ValueToString = delegate(object value)
             {
                 // Any value that is not an InfoDesign, including the string.Empty FillGrid stores
                 // for a missing design, renders as an empty string.
-                if(!( id is InfoDesign infoDesign ))
+                if(!( value is InfoDesign infoDesign ))
                 {
                     return string.Empty;
                 }
@@ -499,13 +499,13 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             // This fixed name column is added before BuildGridColumns, so the selected columns
             // start at grid index 1. FillGrid relies on that offset when it reads
             // gridView.Columns[index + 1].
-            var treeNode =  new DataGridTextColumn
+            var nameColumn =  new DataGridTextColumn
             {
                 Header = "Test Name",
                 IsReadOnly = false,
                 MinWidth = 200
             };
-            var treeNodeItem = new GridContextItem( 
+            var nameItem = new GridContextItem( 
                 "Test Name",
                 GridDataType.String,
                 ContextItemType.ItemDetails,
@@ -516,13 +516,13 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             };
             // Tag carries a context item so the name column is handled like the other columns; its
             // minimum width of 200 matches MinWidth.
-            treeNode.Tag = treeNodeItem;
+            nameColumn.Tag = nameItem;
             // TwoWay so edits in the name cell are written back through the row.
-            treeNode.Binding = new Binding("Values[0]")
+            nameColumn.Binding = new Binding("Values[0]")
             {
                 Mode = BindingMode.TwoWay
             };
-            gridView.Columns.Add(treeNode);
+            gridView.Columns.Add(nameColumn);
 
             BuildGridColumns(gridView);
         }
@@ -565,15 +565,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 return;
             }
 
-            var count = SelectedColumns.Count;
-            var lists = new List<object[]>(rowCount);
+            var columnCount = SelectedColumns.Count;
+            var rows = new List<object[]>(rowCount);
             var readOnlyLists = new List<bool[]>(rowCount);
             var testsAlsoShown = new List<object>(rowCount);
 
             // Combo lists for Info Design and Screen Layout are cleared and rebuilt from the
             // diagnostic on every fill, so added or renamed designs and layouts appear. Info
             // Design offers only info designs whose InfoType is Tests.
-            for (var outer = 0; outer < count; outer++)
+            for (var outer = 0; outer < columnCount; outer++)
             {
                 var column = SelectedColumns[outer];
                 var columnName = column.ColumnName;
@@ -581,13 +581,13 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                 {
                     case "Info Design":
                         column.ComboBoxItems.Clear();
-                        foreach(var item2 in diagnostic.InfoDesigns)
+                        foreach(var infoDesign in diagnostic.InfoDesigns)
                         {
-                            if(item2.InfoType == Project.Info.InfoType.Tests)
+                            if(infoDesign.InfoType == Project.Info.InfoType.Tests)
                             {
                                 column.ComboBoxItems.Add(new ComboBoxGridItem(
-                                    item2.Name,
-                                    item2
+                                    infoDesign.Name,
+                                    infoDesign
                                 ));
                             }
                         }
@@ -602,7 +602,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         break;
                 }
             }
-            var tester = diagnostic.TestDefaults;
+            var testDefaults = diagnostic.TestDefaults;
             for(var rowIndex = 0; rowIndex < rowCount; rowIndex++)
             {
                 var testDetails = testDetailses[rowIndex];
@@ -621,19 +621,19 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 
                 if (RowIsNotFiltered(testDetails, filter, item, diagnostic))
                 {
-                    // testsAlsoShown, lists and readOnlyLists each gain one entry per shown row,
+                    // testsAlsoShown, rows and readOnlyLists each gain one entry per shown row,
                     // in the same order. PostFillAndSelect can therefore pair them by index, and
                     // filtered-out rows appear in none of them.
                     testsAlsoShown.Add(testDetails);
                     // Row layout: slot 0 holds the TestDetails object, slot 1 its name, and
-                    // selected column i sits at slot i + 2. readOnlyList1 uses i with no offset.
-                    // With three selected columns, objArray has 5 slots and readOnlyList1 has 3.
-                    var objArray = new object[SelectedColumns.Count + 2];
-                    var readOnlyList1 = new bool[SelectedColumns.Count];
-                    objArray[0] = testDetails;
-                    objArray[1] = testDetails.Name;
+                    // selected column i sits at slot i + 2. rowReadOnly uses i with no offset.
+                    // With three selected columns, rowValues has 5 slots and rowReadOnly has 3.
+                    var rowValues = new object[SelectedColumns.Count + 2];
+                    var rowReadOnly = new bool[SelectedColumns.Count];
+                    rowValues[0] = testDetails;
+                    rowValues[1] = testDetails.Name;
 
-                    for (var index = 0; index < count; ++index)
+                    for (var index = 0; index < columnCount; ++index)
                     {
                         // The fixed name column occupies grid index 0, so selected column i is
                         // read from grid index i + 1. The switch below keys on this header text,
@@ -647,7 +647,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                 switch(columnHeader)
                                 {
                                     case "Default Name":
-                                        objArray[ index + 2 ]=testDetails.DefaultName;
+                                        rowValues[ index + 2 ]=testDetails.DefaultName;
                                         break;
                                     case "Info Design":
                                         var infoDesign = diagnostic.InfoDesigns.FindInfoDesignByName(testDetails.InfoDesignName);
@@ -656,50 +656,50 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                             // A missing info design is stored as string.Empty,
                                             // which the column's formatter renders as a blank
                                             // cell.
-                                            objArray[ index + 2 ] = string.Empty;
+                                            rowValues[ index + 2 ] = string.Empty;
                                         }
                                         else 
                                         {
-                                            objArray[ index + 2 ] = infoDesign;
+                                            rowValues[ index + 2 ] = infoDesign;
                                         }
                                         // Info Design, Test Type, Tree Test Type and Screen Layout
                                         // are always marked read-only in the grid.
-                                        readOnlyList1[ index ] = true;
+                                        rowReadOnly[ index ] = true;
                                         break;
                                     case "Test Type": 
                                         if(procedure is not null)
                                         {
-                                            objArray[ index + 2 ] = procedure.TestType;
+                                            rowValues[ index + 2 ] = procedure.TestType;
                                         }
-                                        readOnlyList1[ index ] = true;
+                                        rowReadOnly[ index ] = true;
                                         break;
                                     case "Tree Test Type":
                                         if(procedure is not null)
                                         {
-                                            objArray[ index + 2 ] = procedure.TreeTestType;
+                                            rowValues[ index + 2 ] = procedure.TreeTestType;
                                         }
-                                        readOnlyList1[ index ] = true;
+                                        rowReadOnly[ index ] = true;
                                         break;
                                     case "Screen Layout":
                                         var viewPanelLayout = diagnostic.Layouts.FindByID(testDetails.ScreenLayoutID);
                                         if(viewPanelLayout is not null)
                                         {
-                                            objArray[ index + 2 ] = viewPanelLayout;
+                                            rowValues[ index + 2 ] = viewPanelLayout;
                                         }
                                         else
                                         {
-                                            objArray[ index + 2 ]=string.Empty;
+                                            rowValues[ index + 2 ]=string.Empty;
                                         }
-                                        readOnlyList1[ index ] = true;
+                                        rowReadOnly[ index ] = true;
                                         break;
                                     case "Description Panel":
-                                        objArray[index + 2] = testDetails.GuidedTroubleshootingDescriptionType;
+                                        rowValues[index + 2] = testDetails.GuidedTroubleshootingDescriptionType;
                                         break;
                                     case "Test Behavior":
-                                        objArray[index + 2] = testDetails.TestBehavior;
+                                        rowValues[index + 2] = testDetails.TestBehavior;
                                         break;
                                     case "Retest Behavior":
-                                        objArray[index + 2] = testDetails.RetestBehavior;
+                                        rowValues[index + 2] = testDetails.RetestBehavior;
                                         break;
                                     case "Parameter Behavior":
                                         // When the test defaults take the parameter behaviour from
@@ -709,62 +709,62 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                         // back to the stored ParameterBehavior; the cell stays
                                         // editable in all three branches. Otherwise the stored
                                         // value is shown read-only.
-                                        if(tester.ParameterBehaviorSource == ParameterBehaviorSource.DefinedByAttribute)
+                                        if(testDefaults.ParameterBehaviorSource == ParameterBehaviorSource.DefinedByAttribute)
                                         {
-                                            var attribute = test.Attributes.FindAttibuteByName(tester.ParameterAttribute);
+                                            var attribute = test.Attributes.FindAttibuteByName(testDefaults.ParameterAttribute);
                                             var currentValue = string.Empty;
                                             if(attribute is not null)
                                             {
                                                 currentValue = attribute.ToString();
                                             }
-                                            if(TestParameterBehaviorClass.TryParseExplicit(currentValue, out var _value))
+                                            if(TestParameterBehaviorClass.TryParseExplicit(currentValue, out var parameterBehavior))
                                             {
-                                                objArray[index + 2] = _value;
-                                                readOnlyList1[index] = false;
+                                                rowValues[index + 2] = parameterBehavior;
+                                                rowReadOnly[index] = false;
                                             }
-                                            else if(TestParameterBehaviorClass.TryParseStringValue(currentValue, out _value))
+                                            else if(TestParameterBehaviorClass.TryParseStringValue(currentValue, out parameterBehavior))
                                             {
-                                                objArray[index + 2] = _value;
-                                                readOnlyList1[index] = false;
+                                                rowValues[index + 2] = parameterBehavior;
+                                                rowReadOnly[index] = false;
                                             }
                                             else
                                             {
-                                                objArray[index + 2] = testDetails.ParameterBehavior;
-                                                readOnlyList1[index] = false;
+                                                rowValues[index + 2] = testDetails.ParameterBehavior;
+                                                rowReadOnly[index] = false;
                                             }
                                         }
                                         else
                                         {
-                                            objArray[index + 2] = testDetails.ParameterBehavior;
-                                            readOnlyList1[index] = true;
+                                            rowValues[index + 2] = testDetails.ParameterBehavior;
+                                            rowReadOnly[index] = true;
                                         }
                                         break;
                                     case "Button Icon":
-                                        objArray[index + 2] = testDetails.ButtonIcon;
+                                        rowValues[index + 2] = testDetails.ButtonIcon;
                                         break;
                                     case "Button1 Text":
-                                        objArray[index + 2] = testDetails.Button1Text;
+                                        rowValues[index + 2] = testDetails.Button1Text;
                                         break;
                                     case "Button1 Text Color":
-                                        objArray[index + 2] = testDetails.Button1TextColor;
+                                        rowValues[index + 2] = testDetails.Button1TextColor;
                                         break;
                                     case "Button1 Icon File":
-                                        objArray[index + 2] = testDetails.Button1IconFile;
+                                        rowValues[index + 2] = testDetails.Button1IconFile;
                                         break;
                                     case "Button2 Text":
-                                        objArray[index + 2] = testDetails.Button2Text;
+                                        rowValues[index + 2] = testDetails.Button2Text;
                                         break;
                                     case "Button2 Text Color":
-                                        objArray[index + 2] = testDetails.Button2TextColor;
+                                        rowValues[index + 2] = testDetails.Button2TextColor;
                                         break;
                                     case "Button2 Icon File":
-                                        objArray[index + 2] = testDetails.Button2IconFile;
+                                        rowValues[index + 2] = testDetails.Button2IconFile;
                                         break;
                                     case "Description":
-                                        objArray[ index + 2 ] = testDetails.Description;
+                                        rowValues[ index + 2 ] = testDetails.Description;
                                         break;
                                     case "Prompt":
-                                        objArray[ index + 2 ] = test.Prompt;
+                                        rowValues[ index + 2 ] = test.Prompt;
                                         break;
                                 }
                                 break;
@@ -776,17 +776,17 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                                 var attr = test.Attributes.FindAttibuteByName(columnHeader);
                                 if (attr is not null)
                                 {
-                                    objArray[ index + 2 ] = attr.Value?.AttrValue;
+                                    rowValues[ index + 2 ] = attr.Value?.AttrValue;
                                 }
                                 break;
                         }
                     }
 
-                    lists.Add(objArray);
-                    readOnlyLists.Add(readOnlyList1);
+                    rows.Add(rowValues);
+                    readOnlyLists.Add(rowReadOnly);
                 }
             }
-            PostFillAndSelect(gridView, lists, testsAlsoShown, item, selectedIndex, readOnlyLists);
+            PostFillAndSelect(gridView, rows, testsAlsoShown, item, selectedIndex, readOnlyLists);
         }
 
         /// <summary>
