@@ -78,7 +78,7 @@ public class ViewCategoryViewSettings : AbstractViewSettings
 
         // The name column is read-only in the grid even though UpdateObject would accept a name
         // value.
-        DataGridTextColumn c1 = new()
+        DataGridTextColumn nameColumn = new()
         {
             Header = nameItem.ColumnName,
             IsReadOnly = true,
@@ -87,7 +87,7 @@ public class ViewCategoryViewSettings : AbstractViewSettings
             Tag = nameItem,
         };
 
-        gridView.Columns.Add(c1);
+        gridView.Columns.Add(nameColumn);
 
         BuildGridColumns(gridView);
     }

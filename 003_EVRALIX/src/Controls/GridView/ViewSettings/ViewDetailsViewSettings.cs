@@ -209,7 +209,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             ProjectData? design = diagnostic.Design;
             if (design == null) return;
 
-            PreFill(gridView, out int columnCount, out GridContextItem? contextItem);
+            PreFill(gridView, out int selectedIndex, out GridContextItem? contextItem);
             if(contextItem == null) return;
 
             SelectedViewDetailsCollection selectedViewDetails = selectedObjects.ViewDetails;
@@ -269,7 +269,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     rows.Add(row);
                 }
             }
-            PostFillAndSelect(gridView, rows, dataObjects, contextItem, columnCount);
+            PostFillAndSelect(gridView, rows, dataObjects, contextItem, selectedIndex);
         }
 
         /// <summary>
@@ -332,8 +332,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             if (diagnostic.Design == null) return;
             if (contextItem == null) return;
             if (!(selectedObject is ViewDetails vDetails)) return;
-            string contextName = contextItem.ColumnName;
-            if (contextName.Equals("View Name"))
+            string columnName = contextItem.ColumnName;
+            if (columnName.Equals("View Name"))
             {
                 if (value is string st)
                 {
@@ -344,7 +344,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     return;
                 }
             }
-            else if (contextName.Equals("Default Name"))
+            else if (columnName.Equals("Default Name"))
             {
                 if (value is bool bl)
                 {
@@ -360,7 +360,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     }
                 }
             }
-            else if (contextName.Equals("Include In Filter"))
+            else if (columnName.Equals("Include In Filter"))
             {
                 if (value is bool bl)
                 {
@@ -376,7 +376,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     }
                 }
             }
-            else if (contextName.Equals("Category"))
+            else if (columnName.Equals("Category"))
             {
                 if (value is ViewCategory category)
                 {

@@ -115,7 +115,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             if (diagnostic == null) return;
             if (diagnostic.Design == null) return;
 
-            PreFill(gridView, out int columnCount, out GridContextItem? contextItem);
+            PreFill(gridView, out int selectedIndex, out GridContextItem? contextItem);
             if (contextItem == null) return;
             SelectedViewPanelLayoutCollection selLayoutCol = selectedObjects.ViewPanelLayouts;
             int count = selLayoutCol.Count;
@@ -148,7 +148,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     rows.Add(row);
                 }
             }
-            PostFillAndSelect(gridView, rows, dataObjects, contextItem, columnCount);
+            PostFillAndSelect(gridView, rows, dataObjects, contextItem, selectedIndex);
         }
 
         public override bool RowIsNotFiltered(object rowobject, string filter, GridContextItem item, WorkbenchDiagnostic diagnostic)
