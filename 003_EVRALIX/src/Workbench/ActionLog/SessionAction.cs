@@ -363,10 +363,9 @@ namespace EVRALIX.Workbench.ActionLog
       return new SessionAction(summaryLabel, summary.ToString(), username, DateTime.Now, faultGroup, detail.ToString());
     }
     /// <summary>
-    /// Writes a tree of repair items, indenting each nesting level by five spaces; count is the
-    /// depth, not a number of items.
+    /// Writes a tree of repair items, indenting each nesting level by five spaces.
     /// </summary>
-    private static void AddChildNodes(StringBuilder summary, List<object> children, int count)
+    private static void AddChildNodes(StringBuilder summary, List<object> children, int depth)
     {
       foreach (object? suspect in children)
       {
@@ -377,17 +376,17 @@ namespace EVRALIX.Workbench.ActionLog
           // first entry, and the item name then adds its own "Repair: ".
           if (summary.Length > 0)
             summary.Append("\r\n");
-          else if (count == 0)
+          else if (depth == 0)
             summary.Append("Repair: ");
 
-          for (int i = 0; i < count; i++)
+          for (int i = 0; i < depth; i++)
             summary.Append("     ");
 
           if (itemList.IItemObject != null)
             summary.Append(string.Format("Repair: {0}", itemList.IItemObject.Name));
 
           // Recursion depth follows the nesting depth of ItemList children.
-          AddChildNodes(summary, itemList.Children, count + 1);
+          AddChildNodes(summary, itemList.Children, depth + 1);
           continue;
         }
 
@@ -396,7 +395,7 @@ namespace EVRALIX.Workbench.ActionLog
         {
           // Failures always start a new line, even when the builder is empty.
           summary.Append("\r\n");
-          for (int i = 0; i < count; i++)
+          for (int i = 0; i < depth; i++)
             summary.Append("     ");
 
           summary.Append(string.Format("  Failure: {0}", failureInfo.Name));
