@@ -30,8 +30,7 @@ public class RectangleExtensions {
             y = y2;
             bottom = y1;
         }
-        var res = new SKRect(x, y, right, bottom);
-        return res;
+        return new SKRect(x, y, right, bottom);
 
     }
     /// <summary>
@@ -56,8 +55,7 @@ public class RectangleExtensions {
             y = y2;
             bottom = y1;
         }
-        var res = new SKRectI(x, y, right, bottom);
-        return res;
+        return new SKRectI(x, y, right, bottom);
     }
 
     /// <summary>
