@@ -59,14 +59,13 @@ public static class ProcedureTaskSourceClass
     /// </summary>
     public static string ToXmlString(this ProcedureTaskSource value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         // A value cast from a number that has no member, such as (ProcedureTaskSource)9, gives "9"
         // from ToString. GetField then finds nothing, so the result is an empty string rather than
         // an exception.
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         // Only the first StringValue attribute is used. A member without one yields an empty
         // string, which TryParse rejects.
         object[] attrs = field.GetCustomAttributes(typeof(StringValueAttribute), false);
@@ -81,11 +80,10 @@ public static class ProcedureTaskSourceClass
     /// </summary>
     public static string ToDisplayValue(this ProcedureTaskSource value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(DisplayValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -147,11 +145,10 @@ public static class ProcedureConditionSourceClass
     /// </summary>
     public static string ToXmlString(this ProcedureConditionSource value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(StringValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -164,11 +161,10 @@ public static class ProcedureConditionSourceClass
     /// </summary>
     public static string ToDisplayValue(this ProcedureConditionSource value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(DisplayValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -217,11 +213,10 @@ public static class RequiredResourcesSourceClass
     /// </summary>
     public static string ToXmlString(this RequiredResourcesSource value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(StringValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -233,11 +228,10 @@ public static class RequiredResourcesSourceClass
     /// </summary>
     public static string ToDisplayValue(this RequiredResourcesSource value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(DisplayValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -286,11 +280,10 @@ public static class IsolationTestPromptSourceClass
     /// </summary>
     public static string ToXmlString(this IsolationTestPromptSource value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(StringValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -302,11 +295,10 @@ public static class IsolationTestPromptSourceClass
     /// </summary>
     public static string ToDisplayValue(this IsolationTestPromptSource value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(DisplayValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -351,11 +343,10 @@ public static class OutcomePromptTypeClass
     /// </summary>
     public static string ToXmlString(this OutcomePromptType value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(StringValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -367,11 +358,10 @@ public static class OutcomePromptTypeClass
     /// </summary>
     public static string ToDisplayValue(this OutcomePromptType value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(DisplayValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -437,11 +427,10 @@ public static class TestStepFormatClass
     /// </summary>
     public static string ToXmlString(this TestStepFormat value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(StringValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -453,11 +442,10 @@ public static class TestStepFormatClass
     /// </summary>
     public static string ToDisplayValue(this TestStepFormat value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(DisplayValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -523,11 +511,10 @@ public static class TestLimitDescriptionClass
     /// </summary>
     public static string ToXmlString(this TestLimitDescription value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(StringValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -539,11 +526,10 @@ public static class TestLimitDescriptionClass
     /// </summary>
     public static string ToDisplayValue(this TestLimitDescription value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(DisplayValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -592,11 +578,10 @@ public static class TestOperationsNumberingClass
     /// </summary>
     public static string ToXmlString(this TestOperationsNumbering value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(StringValueAttribute), false);
         if (attrs.Length == 0)
             return "";
@@ -608,11 +593,10 @@ public static class TestOperationsNumberingClass
     /// </summary>
     public static string ToDisplayValue(this TestOperationsNumbering value)
     {
-        string rstr = string.Empty;
         Type type = value.GetType();
         FieldInfo? field = type.GetField(value.ToString());
         if (field == null)
-            return rstr;
+            return string.Empty;
         object[] attrs = field.GetCustomAttributes(typeof(DisplayValueAttribute), false);
         if (attrs.Length == 0)
             return "";

@@ -786,7 +786,6 @@ namespace EVRALIX.DataConverters.RALNERELDiagSheet
                 return;
 
             ProjectData design = Design;
-            RALNERELDiagnosticSpreadsheetOptions options = Options;
 
             WorksheetPart worksheetPart = workbookPart.AddNewPart<WorksheetPart>();
             SheetData sheetData = new SheetData();
