@@ -7,7 +7,7 @@ namespace EVRALIX.Project.Design;
 /// Exporting these to strings
 /// </summary>
 // Renamed from ObjectType: the design's ObjectType (Component, Assembly, I/O Flag, Annotation) is in
-// ObjectType.2.cs and is the one every caller means; these members have no caller.
+// ObjectType.cs and is the one every caller means; these members have no caller.
 public enum LayoutObjectType
 {
     Unknown = 0,

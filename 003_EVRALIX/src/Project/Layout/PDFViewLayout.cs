@@ -23,7 +23,7 @@ namespace EVRALIX.Project.Layout
       CurrentPageChanged?.Invoke(this, e);
     }
     public event EventHandler? ResolutionChanged;
-    protected void OnResolutionChangedChanged(EventArgs e)
+    protected void OnResolutionChanged(EventArgs e)
     {
       ResolutionChanged?.Invoke(this, e);
     }
@@ -101,7 +101,7 @@ namespace EVRALIX.Project.Layout
               Pages[i] = null;
             }
         this.LoadImage();
-        OnResolutionChangedChanged(EventArgs.Empty);
+        OnResolutionChanged(EventArgs.Empty);
       }
     }
 

@@ -48,21 +48,21 @@ namespace EVRALIX.Project.Viewers
 
       private sealed class ViewDrawOp : ICustomDrawOperation
       {
-         private Rect oo;
-         private ViewCanvas op;
+         private Rect _bounds;
+         private ViewCanvas _owner;
          public ViewDrawOp(Rect bounds, ViewCanvas owner)
          {
-            oo = bounds;
-            op = owner;
+            _bounds = bounds;
+            _owner = owner;
          }
          public Rect Bounds
          {
-            get { return oo; }
+            get { return _bounds; }
          }
 
          public bool HitTest(Point p)
          {
-            return oo.Contains(p);
+            return _bounds.Contains(p);
          }
 
          public bool Equals(ICustomDrawOperation other)
@@ -86,7 +86,7 @@ namespace EVRALIX.Project.Viewers
             // The lease must be disposed before the render pass continues, so painting happens
             // only inside this using block.
             using (ISkiaSharpApiLease lease = skia.Lease())
-               op.PaintDevice(lease.SkCanvas);
+               _owner.PaintDevice(lease.SkCanvas);
          }
       }
 
