@@ -430,13 +430,13 @@ namespace EVRALIX.Controls.DiagnosticFlow
                 {
                     NodeLayout node = CurrentNodes[i];
 
-                    if (node.CurrentStep.Execution is TestExecution test1)
+                    if (node.CurrentStep.Execution is TestExecution testExecution)
                     {
                         // Tests with fewer than two fail outcomes are flagged as already painted,
                         // so only multi-outcome tests get a group background. This must run before
                         // PaintNodeBackgrounds because that pass sets the flag on every step it
                         // draws.
-                        node.CurrentStep.IsBackPainted = test1.FailSteps.Count < 2;
+                        node.CurrentStep.IsBackPainted = testExecution.FailSteps.Count < 2;
                     }
                 }
 
@@ -531,7 +531,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
                     // Only the first node of a run sharing one DiagnosticProcedureStep draws the
                     // outline, and it spans the whole run.
                     if (node.PriorStep == null || node.PriorStep.DiagnosticProcedureStep != procStep)
-                        PaintProcedureOutline2(canvas, node, procFill, procBorder, xratio, yratio);
+                        PaintProcedureRunOutline(canvas, node, procFill, procBorder, xratio, yratio);
                 }
             }
         }
@@ -548,7 +548,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
             canvas.DrawRect(rect, border);
         }
 
-        private static void PaintProcedureOutline2(SKCanvas canvas, NodeLayout node, SKPaint fill, SKPaint border, float xratio, float yratio)
+        private static void PaintProcedureRunOutline(SKCanvas canvas, NodeLayout node, SKPaint fill, SKPaint border, float xratio, float yratio)
         {
             float x = (node.X - 8) * xratio;
             float y = (node.Y - 8) * yratio;
@@ -867,7 +867,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
             node.CalculateSizeFromSettings(_paintSettings);
 
             SKPointI priorLocation;
-            bool faildToPrior;
+            bool failedToPrior;
             int deltaX;
 
             // Placement follows the link from the active prior. A fail child sits one column right
@@ -876,13 +876,13 @@ namespace EVRALIX.Controls.DiagnosticFlow
             if (node.PriorStep != null && node.PriorStep.IsActive)
             {
                 priorLocation = node.PriorStep.Location;
-                faildToPrior = node.PriorStep.NextFailStep == node;
+                failedToPrior = node.PriorStep.NextFailStep == node;
                 deltaX = _paintSettings.NodeWidth + ColumnSpacing;
             }
             else
             {
                 priorLocation = new SKPointI((int)TreeMargin.Left, (int)TreeMargin.Top);
-                faildToPrior = true;
+                failedToPrior = true;
                 deltaX = 0;
             }
 
@@ -890,7 +890,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
             // placed so far in that column.
             int nodeColumn = node.NodeColumn;
 
-            if (faildToPrior)
+            if (failedToPrior)
             {
                 int x = priorLocation.X + deltaX;
                 int y = priorLocation.Y;
@@ -921,7 +921,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
             else
             {
                 int x = priorLocation.X;
-                // PriorStep is non-null here because faildToPrior is false only when an active
+                // PriorStep is non-null here because failedToPrior is false only when an active
                 // prior exists.
                 int y = priorLocation.Y + node.PriorStep!.Height + rowSpacing;
 
@@ -1365,8 +1365,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
         {
             if (CurrentNodes.Count > 0)
             {
-                var last = CurrentNodes[CurrentNodes.Count - 1];
-                CurrentNode = last;
+                CurrentNode = CurrentNodes[CurrentNodes.Count - 1];
             }
         }
 
