@@ -234,13 +234,13 @@ namespace EVRALIX.Controls.DiagnosticFlow
                             var context = item.GetContext();
                             if (!string.IsNullOrWhiteSpace(context))
                             {
-                                string layout;
+                                string suffix;
                                 if (refName.Length > 7)
-                                    layout = refName.Substring(7);
+                                    suffix = refName.Substring(7);
                                 else
-                                    layout = string.Empty;
+                                    suffix = string.Empty;
 
-                                ComponentDesignator.Append(context + layout);
+                                ComponentDesignator.Append(context + suffix);
                             }
                         }
                         else if (refName.Equals("ItemName"))

@@ -124,17 +124,17 @@ namespace EVRALIX.Controls.DiagnosticFlow
             set
             {
                 isActive = value;
-                var a = this;
+                var node = this;
                 // Spreads the active flag along the pass chain, but only while the next node
                 // belongs to the same step and is not a detection test. The walk stops at the
                 // first node that breaks either rule. Each hop runs the setter again, so the walk
                 // repeats from there.
-                while (   a.CurrentStep != null && a.NextPassStep != null
-                       && a.NextPassStep.CurrentStep == a.CurrentStep
-                       && a.NextPassStep.Test?.IsDetectionTest != true)
+                while (   node.CurrentStep != null && node.NextPassStep != null
+                       && node.NextPassStep.CurrentStep == node.CurrentStep
+                       && node.NextPassStep.Test?.IsDetectionTest != true)
                 {
-                    a = a.NextPassStep;
-                    a.IsActive = value;
+                    node = node.NextPassStep;
+                    node.IsActive = value;
                 }
             }
         }
@@ -439,12 +439,12 @@ namespace EVRALIX.Controls.DiagnosticFlow
             // shrinks it only on the top edge while IsMove is set. Several nodes can share one
             // CurrentStep, so the box ends up covering all of them. CurrentStep is read without a
             // null check, so any bounds change needs CurrentStep to be set.
-            var xx = Location.X;
-            var yy = Location.Y;
-            if (CurrentStep.TopLeft.X > xx) CurrentStep.TopLeft = new SKPointI(xx, CurrentStep.TopLeft.Y);
-            if (IsMove || CurrentStep.TopLeft.Y > yy) CurrentStep.TopLeft = new SKPointI(CurrentStep.TopLeft.X, yy);
-            int right = xx + Width;
-            int bottom = yy + Height;
+            var left = Location.X;
+            var top = Location.Y;
+            if (CurrentStep.TopLeft.X > left) CurrentStep.TopLeft = new SKPointI(left, CurrentStep.TopLeft.Y);
+            if (IsMove || CurrentStep.TopLeft.Y > top) CurrentStep.TopLeft = new SKPointI(CurrentStep.TopLeft.X, top);
+            int right = left + Width;
+            int bottom = top + Height;
             if (CurrentStep.BottomRight.X < right) CurrentStep.BottomRight = new SKPointI(right, CurrentStep.BottomRight.Y);
             if (CurrentStep.BottomRight.Y < bottom) CurrentStep.BottomRight = new SKPointI(CurrentStep.BottomRight.X, bottom);
         }
@@ -586,11 +586,11 @@ namespace EVRALIX.Controls.DiagnosticFlow
                                 // nothing, spacing included.
                                 if (item is FaultGroupAttributeNode || item is TestOutcomeNode || item is TestDescriptonNode)
                                 {
-                                    height += Convert.ToInt32(itemheight) + 6;
+                                    height += itemheight + 6;
                                 }
                                 else
                                 {
-                                    height += Convert.ToInt32(itemheight);
+                                    height += itemheight;
                                 }
                             }
                         }

@@ -134,7 +134,7 @@ public abstract class NodeLayoutItem
                 break;
         }
 
-        var paint = GetText(node, settings);
+        var text = GetText(node, settings);
         int left = Convert.ToInt32(node.Left * xratio);
         int width = Convert.ToInt32(settings.NodeWidth * xratio);
 
@@ -169,7 +169,7 @@ public abstract class NodeLayoutItem
         
 
         var lineBreaks = new[] { "\r\n", "\n" };
-        if (string.IsNullOrWhiteSpace(paint) == false)
+        if (string.IsNullOrWhiteSpace(text) == false)
         {
             using (var font = new SKFont { Typeface = SKTypeface.FromFamilyName("Segoe UI", SKFontStyle.Normal), Size = FontSize, Edging = SKFontEdging.Antialias, ForceAutoHinting = true })
             using (SKPaint textBrush = new SKPaint { Style = SKPaintStyle.Fill, Color = textColor })
@@ -201,26 +201,26 @@ public abstract class NodeLayoutItem
 
                         // In the icon path, empty lines are dropped, so blank lines add no
                         // vertical space here.
-                        var lines = paint.Split(lineBreaks, StringSplitOptions.RemoveEmptyEntries);
-                        // Despite its name, textTop is the x position where the text starts. The
+                        var lines = text.Split(lineBreaks, StringSplitOptions.RemoveEmptyEntries);
+                        // textLeft is the x position where the text starts. The
                         // icon shifts it 18 units to the right.
-                        float textTop = imageBounds.Left;
+                        float textLeft = imageBounds.Left;
                         float nextTop = imageBounds.Top + 1 * yratio;
                         float lineTop;
                         float textWidth;
 
                         // Add a generic icon if this does not support per paragraph icons
                         if(svg?.Picture != null && this.ParagraphIcons == false) {
-                            var bounds = SKMatrix.CreateTranslation(textTop, nextTop);
+                            var bounds = SKMatrix.CreateTranslation(textLeft, nextTop);
                             bounds = SKMatrix.Concat(bounds, SKMatrix.CreateScale(iconScale, iconScale));
 
                             canvas.DrawPicture(svg.Picture, ref bounds);
 
-                            textTop += 18;
+                            textLeft += 18;
                         }
 
                         lineTop = nextTop;
-                        textWidth = boundedRect.Right - textTop - horizontalPadding;
+                        textWidth = boundedRect.Right - textLeft - horizontalPadding;
 
                     foreach (var line in lines)
                     {
@@ -231,14 +231,14 @@ public abstract class NodeLayoutItem
                                 // With per-paragraph icons, each non-empty line gets its own icon
                                 // at the left. Its text is then indented past that icon.
                                 if(this.ParagraphIcons && svg?.Picture != null) {
-                                    textTop = imageBounds.Left;
+                                    textLeft = imageBounds.Left;
                                     nextTop = lineTop + 1 * yratio;
-                                    var bounds = SKMatrix.CreateTranslation(textTop, nextTop);
+                                    var bounds = SKMatrix.CreateTranslation(textLeft, nextTop);
                                     bounds = SKMatrix.Concat(bounds, SKMatrix.CreateScale(iconScale, iconScale));
 
                                     canvas.DrawPicture(svg.Picture, ref bounds);
-                                    textTop += 18;
-                                    textWidth = boundedRect.Right - textTop - horizontalPadding;
+                                    textLeft += 18;
+                                    textWidth = boundedRect.Right - textLeft - horizontalPadding;
 
                                     // For single line items (Name of fault group etc.) partially center it to the icon
                                     lineTop += (17 + font.Metrics.Ascent) / 2;
@@ -250,17 +250,17 @@ public abstract class NodeLayoutItem
                             {
                                 if (TextJustification == TextJustification.Full)
                                 {
-                                    blockHeight = DrawJustifiedText(canvas, line, textTop, lineTop, textWidth, lineHeight, font, textBrush);
+                                    blockHeight = DrawJustifiedText(canvas, line, textLeft, lineTop, textWidth, lineHeight, font, textBrush);
                                 }
                                 else
                                 {
-                                    var lineLeft = textAlign == SKTextAlign.Center ? textTop + textWidth / 2 : textAlign == SKTextAlign.Right ? textTop + textWidth : textTop;
+                                    var lineLeft = textAlign == SKTextAlign.Center ? textLeft + textWidth / 2 : textAlign == SKTextAlign.Right ? textLeft + textWidth : textLeft;
                                     canvas.DrawText(line, lineLeft, lineTop + lineHeight, textAlign, font, textBrush);
                                 }
                             }
                             else
                             {
-                                var innerBounds = new SKRect(textTop, lineTop, textTop + textWidth, boundedRect.Bottom);
+                                var innerBounds = new SKRect(textLeft, lineTop, textLeft + textWidth, boundedRect.Bottom);
                                 // DrawText returns the bottom y of the text it drew. Subtracting
                                 // lineTop turns that into the height of the block.
                                 blockHeight = DrawText(canvas, this.TextJustification, line, innerBounds, font, textBrush, lineHeight) - lineTop;
@@ -278,7 +278,7 @@ public abstract class NodeLayoutItem
                     var textEnd = boundedRect.Right - horizontalPadding;
                     var textWidth = textEnd - textStart;
                     // Here empty lines are kept, so a blank line still advances by one lineHeight.
-                    var lines = paint.Split(lineBreaks, StringSplitOptions.None);
+                    var lines = text.Split(lineBreaks, StringSplitOptions.None);
 
                     var lineTop = boundedRect.Top;
 

@@ -133,9 +133,7 @@ namespace EVRALIX.Controls.DiagnosticFlow
 
             // The file name is case-sensitive within the avares resource path, so the lower-case
             // names must match the embedded files exactly.
-            SKImage img = SvgImages.LoadSvgAsSkImage(new Uri("avares://RalneVel/SvgImages/" + icon), width, height);
-
-            return img;
+            return SvgImages.LoadSvgAsSkImage(new Uri("avares://RalneVel/SvgImages/" + icon), width, height);
         }
 
         /// <summary>
