@@ -1805,14 +1805,14 @@ namespace EVRALIX.Workbench.Session
             {
                 if (System.IO.File.Exists(filename))
                 {
-                    XmlReaderSettings Settings1 = new XmlReaderSettings
+                    XmlReaderSettings settings = new XmlReaderSettings
                     {
                         ConformanceLevel = System.Xml.ConformanceLevel.Fragment,
                         IgnoreWhitespace = false,
                         IgnoreComments = true
                     };
 
-                    MlReader? Reader = new(XmlReader.Create(filename, Settings1));
+                    MlReader? Reader = new(XmlReader.Create(filename, settings));
                     if (Reader != null)
                     {
                         if (IsWorkbenchSession(Reader))
@@ -2142,17 +2142,17 @@ namespace EVRALIX.Workbench.Session
                 // item goes in the attribute, not in the failure paths.
                 foreach (object item in list.Children)
                 {
-                    if (item is EVRALIX.Project.Design.Suspects.SuspectItem itemList1)
+                    if (item is EVRALIX.Project.Design.Suspects.SuspectItem topItem)
                     {
                         writer.WriteStartElement("Item");
-                        writer.WriteAttributeString("Name", itemList1.IItemObject?.Name ?? "");
+                        writer.WriteAttributeString("Name", topItem.IItemObject?.Name ?? "");
                         // Paths start below the top item. For example, a failure mode "Short"
                         // inside sub-item "Board" of top item "PSU" is written as "Board::Short"
                         // under Item Name="PSU".
-                        WriteLowestFailure(writer, itemList1.Children, "");
-                        WriteItemData(writer, "Probability", itemList1.FailProb.ToString());
-                        WriteItemData(writer, "Cost", itemList1.Cost.ToString());
-                        WriteItemData(writer, "Time", itemList1.Time.ToString());
+                        WriteLowestFailure(writer, topItem.Children, "");
+                        WriteItemData(writer, "Probability", topItem.FailProb.ToString());
+                        WriteItemData(writer, "Cost", topItem.Cost.ToString());
+                        WriteItemData(writer, "Time", topItem.Time.ToString());
                         writer.WriteEndElement();
                     }
                 }
@@ -2204,14 +2204,14 @@ namespace EVRALIX.Workbench.Session
                 }
                 foreach (object item in list.Children)
                 {
-                    if (item is EVRALIX.Project.Design.Suspects.SuspectItem itemList1)
+                    if (item is EVRALIX.Project.Design.Suspects.SuspectItem topItem)
                     {
                         writer.WriteStartElement("Item");
-                        writer.WriteAttributeString("Name", itemList1.IItemObject?.Name ?? "");
-                        WriteLowestFailure(writer, itemList1.Children, "");
-                        WriteItemData(writer, "Probability", itemList1.FailProb.ToString());
-                        WriteItemData(writer, "Cost", itemList1.Cost.ToString());
-                        WriteItemData(writer, "Time", itemList1.Time.ToString());
+                        writer.WriteAttributeString("Name", topItem.IItemObject?.Name ?? "");
+                        WriteLowestFailure(writer, topItem.Children, "");
+                        WriteItemData(writer, "Probability", topItem.FailProb.ToString());
+                        WriteItemData(writer, "Cost", topItem.Cost.ToString());
+                        WriteItemData(writer, "Time", topItem.Time.ToString());
                         writer.WriteEndElement();
                     }
                 }
@@ -4014,30 +4014,30 @@ namespace EVRALIX.Workbench.Session
             // stop the view from updating.
             try
             {
-                // This local shadows the field so the session's aggregate is left untouched.
-                SuspectedFailures allSuspectedFailures = diagnosis.SuspectedFailures;
-                _ = allSuspectedFailures.RepairItems;
-                foreach (RootFailure rFail in allSuspectedFailures.SuspectedFailureModes)
+                // The diagnosis's own suspects, not the session's aggregate.
+                SuspectedFailures suspectedFailures = diagnosis.SuspectedFailures;
+                _ = suspectedFailures.RepairItems;
+                foreach (RootFailure rFail in suspectedFailures.SuspectedFailureModes)
                 {
                     FailureMode? fMode = design.FailureModes.Find(rFail.SuspectID);
                     if (fMode?.ParentItemObject is null)
                     {
                         continue;
                     }
-                    var list = EVRALIX.Project.Design.Suspects.SuspectItem.GetRootList(fMode, allSuspectedFailures.RepairItems, allSuspectedFailures);
+                    var list = EVRALIX.Project.Design.Suspects.SuspectItem.GetRootList(fMode, suspectedFailures.RepairItems, suspectedFailures);
                     if (list != null)
                     {
                         ProjectData.SetStatusColor(list, statusColor, objStatus);
                     }
                 }
-                foreach (RootFailure rFail in allSuspectedFailures.SuspectedFunctions)
+                foreach (RootFailure rFail in suspectedFailures.SuspectedFunctions)
                 {
                     EVRALIX.Project.Design.Function? funct = design.Functions.Find(rFail.SuspectID);
                     if (funct?.ParentItemObject is null)
                     {
                         continue;
                     }
-                    var list = EVRALIX.Project.Design.Suspects.SuspectItem.GetRootList(funct, allSuspectedFailures.RepairItems, allSuspectedFailures);
+                    var list = EVRALIX.Project.Design.Suspects.SuspectItem.GetRootList(funct, suspectedFailures.RepairItems, suspectedFailures);
                     if (list != null)
                     {
                         ProjectData.SetStatusColor(list, statusColor, objStatus);
@@ -5401,12 +5401,12 @@ namespace EVRALIX.Workbench.Session
                 // Reaching full isolation swaps in a synthetic fault group step with ID 0, built
                 // from the current suspects and chained after the last executed step. When not
                 // isolated, the current step is left as it is.
-                DiagnosticStep noFaultGroup = DiagnosticStep.CreateFaultGroupStep(0, "Fault Group", "Suspects Fully Isolated", this.CurrentSuspectedFailures);
+                DiagnosticStep faultGroupStep = DiagnosticStep.CreateFaultGroupStep(0, "Fault Group", "Suspects Fully Isolated", this.CurrentSuspectedFailures);
                 if (this.DynamicTroubleshootingSequence.Count > 0)
                 {
-                    noFaultGroup.PriorStep = this.DynamicTroubleshootingSequence[this.DynamicTroubleshootingSequence.Count - 1];
+                    faultGroupStep.PriorStep = this.DynamicTroubleshootingSequence[this.DynamicTroubleshootingSequence.Count - 1];
                 }
-                CurrentStep = noFaultGroup; // Do not move this to see if next step is same
+                CurrentStep = faultGroupStep; // Do not move this to see if next step is same
             } // No else needed when ready to troubleshoot again
             // Suspects and colors are refreshed whether or not the step changed.
             OnSuspectsCalculated(EventArgs.Empty);
