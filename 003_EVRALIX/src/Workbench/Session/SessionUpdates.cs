@@ -335,7 +335,7 @@ namespace EVRALIX.Workbench.Session
                 // Assigning the session here does not rebuild Results, so imported results stay
                 // until the next step change or parameterless save. OriginalResults stays empty
                 // for a loaded instance, so the next rebuild keeps every compiled result.
-                Session = ((object[])reader.Parameters)[0] as WorkbenchSession;
+                Session = reader.Parameters[0] as WorkbenchSession;
             }
         }
     }
