@@ -791,9 +791,9 @@ namespace EVRALIX.Project.Design
             foreach (ObjectAppearance appearance in this.Appearances)
             {
                 Item item = null;
-                if (appearance.ParentObject is Item item_)
+                if (appearance.ParentObject is Item parentItem)
                 {
-                    item = item_;
+                    item = parentItem;
                 }
                 else if (appearance.ParentObject is ItemObject itemObj)
                 {

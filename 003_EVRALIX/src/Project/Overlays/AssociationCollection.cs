@@ -154,8 +154,8 @@ public class AssociationCollection : IEnumerable<Association>
 
     public void AddRange(IEnumerable<Association> collection)
     {
-        foreach (Association as_ in collection)
-            as_.UpdateStateChanged += Item_UpdateStateChanged;
+        foreach (Association association in collection)
+            association.UpdateStateChanged += Item_UpdateStateChanged;
 
         _list.AddRange(collection);
 
