@@ -33,22 +33,20 @@ namespace EVRALIX.Collections.SelectedObjects
             var hi = max;
             while (lo < hi)
             {
-                var i1 = lo + ((hi - lo) >> 1);
+                var mid = lo + ((hi - lo) >> 1);
 
-                if (_list[i1].FilenameHash < filenameHash)
+                if (_list[mid].FilenameHash < filenameHash)
                 {
-                    lo = i1 + 1;
+                    lo = mid + 1;
                 }
                 else
                 {
-                    hi = i1;
+                    hi = mid;
                 }
             }
 
             var loopCount = lo;
-            // The cast to object forces a reference comparison, so any overloaded == on
-            // OverlayReference is bypassed.
-            if (loopCount < max && (object)_list[loopCount] == overlayReference)
+            if (loopCount < max && _list[loopCount] == overlayReference)
             {
                 return true;
             }
@@ -57,7 +55,7 @@ namespace EVRALIX.Collections.SelectedObjects
             var startPosition = lo + 1;
             for (; loopCount >= 0 && _list[loopCount].FilenameHash == filenameHash; --loopCount)
             {
-                if ((object)_list[loopCount] == overlayReference)
+                if (_list[loopCount] == overlayReference)
                 {
                     return true;
                 }
@@ -65,7 +63,7 @@ namespace EVRALIX.Collections.SelectedObjects
 
             for (; startPosition < max && _list[startPosition].FilenameHash == filenameHash; ++startPosition)
             {
-                if ((object)_list[startPosition] == overlayReference)
+                if (_list[startPosition] == overlayReference)
                 {
                     return true;
                 }
@@ -91,33 +89,33 @@ namespace EVRALIX.Collections.SelectedObjects
             var filenameHash = overlayReference.FilenameHash;
             var min = 0;
             var max = _list.Count;
-            var lo1 = min;
-            var i1 = max;
-            while (lo1 < i1)
+            var lo = min;
+            var hi = max;
+            while (lo < hi)
             {
-                var i2 = lo1 + ((i1 - lo1) >> 1);
+                var mid = lo + ((hi - lo) >> 1);
 
-                if (_list[i2].FilenameHash < filenameHash)
+                if (_list[mid].FilenameHash < filenameHash)
                 {
-                    lo1 = i2 + 1;
+                    lo = mid + 1;
                 }
                 else
                 {
-                    i1 = i2;
+                    hi = mid;
                 }
             }
 
-            var loopCount = lo1;
-            if (loopCount < max && (object)_list[loopCount] == overlayReference)
+            var loopCount = lo;
+            if (loopCount < max && _list[loopCount] == overlayReference)
             {
                 return false;
             }
 
-            loopCount = lo1 - 1;
-            var startPosition = lo1 + 1;
+            loopCount = lo - 1;
+            var startPosition = lo + 1;
             for (; loopCount >= 0 && _list[loopCount].FilenameHash == filenameHash; --loopCount)
             {
-                if ((object)_list[loopCount] == overlayReference)
+                if (_list[loopCount] == overlayReference)
                 {
                     return false;
                 }
@@ -125,19 +123,19 @@ namespace EVRALIX.Collections.SelectedObjects
 
             for (; startPosition < max && _list[startPosition].FilenameHash == filenameHash; ++startPosition)
             {
-                if ((object)_list[startPosition] == overlayReference)
+                if (_list[startPosition] == overlayReference)
                 {
                     return false;
                 }
             }
 
-            if (lo1 >= max)
+            if (lo >= max)
             {
                 _list.Add(overlayReference);
             }
             else
             {
-                _list.Insert(lo1, overlayReference);
+                _list.Insert(lo, overlayReference);
             }
 
             return true;
@@ -163,7 +161,7 @@ namespace EVRALIX.Collections.SelectedObjects
         /// List.Sort is not a stable sort, so entries with equal hashes may change their relative
         /// order. The searches here only rely on equal hashes being grouped together.
         /// </summary>
-        public void Sort() => _list.Sort((Comparison<OverlayReference>)((o1, o2) => o1.FilenameHash.CompareTo(o2.FilenameHash)));
+        public void Sort() => _list.Sort((o1, o2) => o1.FilenameHash.CompareTo(o2.FilenameHash));
 
         public virtual bool Remove(OverlayReference overlayReference)
         {
@@ -175,20 +173,20 @@ namespace EVRALIX.Collections.SelectedObjects
             var hi = max;
             while (lo < hi)
             {
-                var i1 = lo + ((hi - lo) >> 1);
+                var mid = lo + ((hi - lo) >> 1);
 
-                if (_list[i1].FilenameHash < filenameHash)
+                if (_list[mid].FilenameHash < filenameHash)
                 {
-                    lo = i1 + 1;
+                    lo = mid + 1;
                 }
                 else
                 {
-                    hi = i1;
+                    hi = mid;
                 }
             }
 
             var loopCount = lo;
-            if (loopCount < max && (object)_list[loopCount] == overlayReference)
+            if (loopCount < max && _list[loopCount] == overlayReference)
             {
                 _list.RemoveAt(loopCount);
                 return true;
@@ -197,7 +195,7 @@ namespace EVRALIX.Collections.SelectedObjects
             var index = lo - 1;
             for (; index >= 0 && _list[index].FilenameHash == filenameHash; --index)
             {
-                if ((object)_list[index] == overlayReference)
+                if (_list[index] == overlayReference)
                 {
                     _list.RemoveAt(index);
                     return true;
@@ -209,7 +207,7 @@ namespace EVRALIX.Collections.SelectedObjects
             var startPosition = 1 + hi;
             for (; startPosition < max && _list[startPosition].FilenameHash == filenameHash; ++startPosition)
             {
-                if ((object)_list[startPosition] == overlayReference)
+                if (_list[startPosition] == overlayReference)
                 {
                     _list.RemoveAt(startPosition);
                     return true;
@@ -221,9 +219,9 @@ namespace EVRALIX.Collections.SelectedObjects
 
         public virtual void Clear() => _list.Clear();
 
-        public IEnumerator<OverlayReference> GetEnumerator() => (IEnumerator<OverlayReference>)_list.GetEnumerator();
+        public IEnumerator<OverlayReference> GetEnumerator() => _list.GetEnumerator();
 
-        IEnumerator IEnumerable.GetEnumerator() => (IEnumerator)_list.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => _list.GetEnumerator();
 
         internal static int CompareByFilenameHash(OverlayReference obj1, OverlayReference obj2) => obj1.FilenameHash.CompareTo(obj2.FilenameHash);
     }
