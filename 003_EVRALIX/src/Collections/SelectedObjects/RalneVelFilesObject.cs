@@ -76,11 +76,11 @@ namespace EVRALIX.Collections.SelectedObjects
             catch (Exception ex)
             {
                 string caption = "File Move/Rename Failed";
-                string managerMessage = ex.Message;
+                string message = ex.Message;
 
-                var pptMessageBox = MessageBoxManager.GetMessageBoxStandard(
+                var messageBox = MessageBoxManager.GetMessageBoxStandard(
                                     caption,
-                                    managerMessage,
+                                    message,
                                     ButtonEnum.Ok,
                                     Icon.Error,
                                     null,
@@ -90,11 +90,11 @@ namespace EVRALIX.Collections.SelectedObjects
                 // the user has closed the box.
                 if (owner == null)
                 {
-                    pptMessageBox.ShowWindowAsync(); // Show the MsBox
+                    messageBox.ShowWindowAsync(); // Show the MsBox
                 }
                 else
                 {
-                    pptMessageBox.ShowWindowDialogAsync(owner); // Show the MsBox in relation to your window
+                    messageBox.ShowWindowDialogAsync(owner); // Show the MsBox in relation to your window
                 }
             }
 

@@ -69,13 +69,13 @@ namespace EVRALIX.Collections.SelectedObjects
             catch (Exception ex)
             {
                 string caption = "Directory Rename Failed";
-                string managerMessage = ex.Message;
+                string message = ex.Message;
 
-                var pptMessageBox = MessageBoxManager.GetMessageBoxStandard(new MessageBoxStandardParams
+                var messageBox = MessageBoxManager.GetMessageBoxStandard(new MessageBoxStandardParams
                 {
                     ButtonDefinitions = ButtonEnum.Ok,
                     ContentTitle = caption,
-                    ContentMessage = managerMessage,
+                    ContentMessage = message,
                     Icon = Icon.Error,
                 });
 
@@ -84,11 +84,11 @@ namespace EVRALIX.Collections.SelectedObjects
                 // only after the user closes it.
                 if (owner == null)
                 {
-                    await pptMessageBox.ShowAsync(); // Show the MsBox
+                    await messageBox.ShowAsync(); // Show the MsBox
                 }
                 else
                 {
-                    await pptMessageBox.ShowWindowDialogAsync(owner); // Show the MsBox in relation to your window
+                    await messageBox.ShowWindowDialogAsync(owner); // Show the MsBox in relation to your window
                 }
             }
 

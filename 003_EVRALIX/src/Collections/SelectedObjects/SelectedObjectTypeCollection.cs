@@ -133,9 +133,9 @@ namespace EVRALIX.Collections.SelectedObjects
         /// </summary>
         private void AddDesign(EVRALIX.Project.ProjectData design)
         {
-            foreach (EVRALIX.Project.Design.Item relationship in design.Items)
+            foreach (EVRALIX.Project.Design.Item item in design.Items)
             {
-                AddItemTypes(relationship);
+                AddItemTypes(item);
             }
 
             if (design.TestGroups.Count > 0)
@@ -176,9 +176,9 @@ namespace EVRALIX.Collections.SelectedObjects
             if (item.Objects.Count > 1)
             {
 
-                foreach (EVRALIX.Project.Design.ItemObject iObject in item.Objects)
+                foreach (EVRALIX.Project.Design.ItemObject itemObject in item.Objects)
                 {
-                    AddItemObjectTypes(iObject);
+                    AddItemObjectTypes(itemObject);
                 }
             }
         }
