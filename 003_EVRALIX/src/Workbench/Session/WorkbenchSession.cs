@@ -5053,10 +5053,9 @@ namespace EVRALIX.Workbench.Session
             }
             public bool Import(MlReader reader, string NodeName)
             {
-                TestSeqResult res;
                 if (NodeName == "Test")
                 {
-                    Sequence.Add(res = reader.ReadClassData<TestSeqResult>(NodeName));
+                    Sequence.Add(reader.ReadClassData<TestSeqResult>(NodeName));
                 }
                 else
                 {
@@ -5211,10 +5210,9 @@ namespace EVRALIX.Workbench.Session
             }
             public bool Import(MlReader reader, string NodeName)
             {
-                ReasonerResult res;
                 if (NodeName == "Test")
                 {
-                    Sequence.Add(res = reader.ReadClassData<ReasonerResult>(NodeName));
+                    Sequence.Add(reader.ReadClassData<ReasonerResult>(NodeName));
                 }
                 else
                 {
