@@ -72,7 +72,7 @@ public sealed class RtfDiagnosticBanner : IDSISerializer, IXmlReader, IXmlReader
     ///<summary>
     /// Banner Text
     ///</summary>
-    public string RtF
+    public string Rtf
     {
         get => _rtf;
         set

@@ -85,7 +85,7 @@ namespace EVRALIX.Project.Banners
             }
         }
 
-        public string RtF
+        public string Rtf
         {
             get => _rtf;
             set
@@ -233,7 +233,7 @@ namespace EVRALIX.Project.Banners
             Visible = banner.Visible;
             Position = banner.Position;
             Height = banner.Height;
-            RtF = banner.RtF;
+            Rtf = banner.Rtf;
         }
 
         #endregion
