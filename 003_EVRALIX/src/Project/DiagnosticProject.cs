@@ -1254,7 +1254,7 @@ namespace EVRALIX.Project
             }
 
             // Move them down to the next slot
-            for (int n = 4; n > 0; n--)
+            for (int n = RecentFileCount; n > 0; n--)
             {
                 if(i == 0 || i > n)
                 {
