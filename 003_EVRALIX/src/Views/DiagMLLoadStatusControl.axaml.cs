@@ -44,13 +44,13 @@ public partial class DiagMLLoadStatusControl : UserControl
 
         // Stays true until the first top-level entry is seen, so the list never opens with a
         // separator. Sub-type entries never get one.
-        var isletest = true;
+        var isFirstGroup = true;
         foreach (var item in datumItems)
         {
-            items.Add(new DatumTypeItemViewModel(item, !item.IsSubType && !isletest));
+            items.Add(new DatumTypeItemViewModel(item, !item.IsSubType && !isFirstGroup));
 
             if (!item.IsSubType)
-                isletest = false;
+                isFirstGroup = false;
         }
 
         // A new collection is assigned instead of mutated, so the property change rebinds the

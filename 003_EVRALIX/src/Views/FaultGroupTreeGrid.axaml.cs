@@ -111,9 +111,9 @@ public partial class FaultGroupTreeGrid : UserControl
             rootFailureModeIds,
             rootFunctionIds);
 
-        foreach (var url in updatedRepairItems)
+        foreach (var updatedRepairItem in updatedRepairItems)
         {
-            var repairItem = url.RepairItem;
+            var repairItem = updatedRepairItem.RepairItem;
             // Entries without a repair item get no row.
             if (repairItem == null)
                 continue;
@@ -137,12 +137,12 @@ public partial class FaultGroupTreeGrid : UserControl
             // with their item context.
             if (InfoDesign!.DisplayRootFailures)
             {   
-                foreach (var failure in url.AtLevelRootFailures)
+                foreach (var failure in updatedRepairItem.AtLevelRootFailures)
                 {
                     rowNode.Children.Add(CreateRootFailureRow(repairItem, failure, false));
                 }
 
-                foreach (var failure in url.LowerRootFailures)
+                foreach (var failure in updatedRepairItem.LowerRootFailures)
                 {
                     rowNode.Children.Add(CreateRootFailureRow(repairItem, failure, true));
                 }
@@ -161,7 +161,7 @@ public partial class FaultGroupTreeGrid : UserControl
 
         // A null Item marks a root-failure row. Its empty AttributeValues make every dynamic
         // column blank.
-        var row = new FaultGroupGridRow
+        return new FaultGroupGridRow
         {
             IsRootFailure = true,
             Item = null,
@@ -174,8 +174,6 @@ public partial class FaultGroupTreeGrid : UserControl
             AttributeValues = new List<string>(),
             Children = new ObservableCollection<FaultGroupGridRow>()
         };
-
-        return row;
     }
 
     private string GetRepairDetails(Item item)

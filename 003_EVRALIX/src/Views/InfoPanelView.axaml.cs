@@ -180,10 +180,10 @@ namespace EVRALIX.Views
             {
                 if (_infoObject is Test testObj && _design != null)
                 {
-                    TestGroup test = _design.TestGroups.FindByID(testObj.TestGroup_ID);
-                    if (test != null)
+                    TestGroup testGroup = _design.TestGroups.FindByID(testObj.TestGroup_ID);
+                    if (testGroup != null)
                     {
-                        return test.Name;
+                        return testGroup.Name;
                     }
                 }
 
@@ -407,16 +407,16 @@ namespace EVRALIX.Views
 
             if (sourceType == TextSourceType.Attribute)
             {
-                if (_infoObject is Test test1)
+                if (_infoObject is Test test)
                 {
                     // _descriptionSource is non-null here, since a null source maps to Default. An
                     // attribute that is missing or null gives empty text.
-                    var value = test1.Attributes.FindAttributeValueByName(_descriptionSource.TextReference);
+                    var value = test.Attributes.FindAttributeValueByName(_descriptionSource.TextReference);
                     text = value?.ToString() ?? string.Empty;
                 }
-                else if (_infoObject is FaultGroup faultGroup1)
+                else if (_infoObject is FaultGroup faultGroup)
                 {
-                    var value = faultGroup1.Attributes.FindAttributeValueByName(_descriptionSource.TextReference);
+                    var value = faultGroup.Attributes.FindAttributeValueByName(_descriptionSource.TextReference);
                     text = value?.ToString() ?? string.Empty;
                 }
                 else
@@ -489,8 +489,7 @@ namespace EVRALIX.Views
 
             // The test's own source with the same SourceDefinitionID takes precedence; the
             // caller's source is the fallback.
-            DescriptionSource resultingSource = test.TestDetails?.DescriptionSources.FindDescriptionSourceByID(currentSource.SourceDefinitionID) ?? currentSource;
-            return resultingSource;
+            return test.TestDetails?.DescriptionSources.FindDescriptionSourceByID(currentSource.SourceDefinitionID) ?? currentSource;
         }
 
         /// <summary>
@@ -714,16 +713,16 @@ namespace EVRALIX.Views
         /// </summary>
         private void FillObjectHeader(ObjectInfoDesign objectDesign)
         {
-            bool btnObjectName = objectDesign.DisplayName && objectDesign.NameLocation == DisplayLocation.Header;
-            bool btnRepairItem = objectDesign.DisplayRepairItem && objectDesign.RepairItemLocation == DisplayLocation.Header;
-            bool btnContext = objectDesign.DisplayContext && objectDesign.ContextLocation == DisplayLocation.Header;
+            bool showObjectName = objectDesign.DisplayName && objectDesign.NameLocation == DisplayLocation.Header;
+            bool showRepairItem = objectDesign.DisplayRepairItem && objectDesign.RepairItemLocation == DisplayLocation.Header;
+            bool showContext = objectDesign.DisplayContext && objectDesign.ContextLocation == DisplayLocation.Header;
 
-            if (btnObjectName)
+            if (showObjectName)
             {
                 HeaderRow1.IsVisible = true;
                 Label_Primary.Text = "Object:";
                 Value_Primary.Text = ObjectName;
-                if (btnContext)
+                if (showContext)
                 {
                     Label_PrimaryContext.IsVisible = true;
                     Value_PrimaryContext.IsVisible = true;
@@ -741,14 +740,14 @@ namespace EVRALIX.Views
                 HeaderRow1.IsVisible = false;
             }
 
-            if (btnRepairItem)
+            if (showRepairItem)
             {
-                if (!btnObjectName)
+                if (!showObjectName)
                 {
                     HeaderRow1.IsVisible = true;
                     Label_Primary.Text = "Repair Item:";
                     Value_Primary.Text = ObjectRepairItem;
-                    if (btnContext)
+                    if (showContext)
                     {
                         Label_PrimaryContext.IsVisible = true;
                         Value_PrimaryContext.IsVisible = true;
@@ -768,7 +767,7 @@ namespace EVRALIX.Views
                     HeaderRow2.IsVisible = true;
                     Label_Secondary.Text = "Repair Item:";
                     Value_Secondary.Text = ObjectRepairItem;
-                    if (btnContext)
+                    if (showContext)
                     {
                         Label_SecondaryContext.IsVisible = true;
                         Value_SecondaryContext.IsVisible = true;
@@ -782,7 +781,7 @@ namespace EVRALIX.Views
                     }
                 }
             }
-            else if (btnObjectName)
+            else if (showObjectName)
             {
                 HeaderRow2.IsVisible = false;
             }
@@ -793,10 +792,10 @@ namespace EVRALIX.Views
 
         private void FillTestHeader(TestInfoDesign testDesign)
         {
-            bool btnTestName = testDesign.DisplayName && testDesign.NameLocation == DisplayLocation.Header;
-            bool btnTestGroup = testDesign.DisplayTestGroup && testDesign.TestGroupLocation == DisplayLocation.Header;
+            bool showTestName = testDesign.DisplayName && testDesign.NameLocation == DisplayLocation.Header;
+            bool showTestGroup = testDesign.DisplayTestGroup && testDesign.TestGroupLocation == DisplayLocation.Header;
 
-            if (btnTestName)
+            if (showTestName)
             {
                 HeaderRow1.IsVisible = true;
                 Label_Primary.Text = "Test:";
@@ -809,9 +808,9 @@ namespace EVRALIX.Views
                 HeaderRow1.IsVisible = false;
             }
 
-            if (btnTestGroup)
+            if (showTestGroup)
             {
-                if (!btnTestName)
+                if (!showTestName)
                 {
                     HeaderRow1.IsVisible = true;
                     Label_Primary.Text = "Test Group:";
@@ -830,7 +829,7 @@ namespace EVRALIX.Views
                     Value_SecondaryContext.IsVisible = false;
                 }
             }
-            else if (btnTestName)
+            else if (showTestName)
             {
                 HeaderRow2.IsVisible = false;
             }
