@@ -42,7 +42,7 @@ public partial class LoadDialog : Window
             // after a later refresh.
             if (lastRefresh.AddMilliseconds(300) < DateTime.Now)
             {
-                diagMLLoadStatusControl1.RefreshItems();
+                diagMLLoadStatusControl.RefreshItems();
                 lastRefresh = DateTime.Now;
             }
         });
@@ -50,12 +50,12 @@ public partial class LoadDialog : Window
 
     public DatumTypeItem[] DatumItems
     {
-        get => diagMLLoadStatusControl1.datumItems;
+        get => diagMLLoadStatusControl.datumItems;
         set
         {
             // If the status control does not exist yet, the assigned array is dropped.
-            if (diagMLLoadStatusControl1 != null)
-                diagMLLoadStatusControl1.datumItems = value;
+            if (diagMLLoadStatusControl != null)
+                diagMLLoadStatusControl.datumItems = value;
         }
     }
 
@@ -79,7 +79,7 @@ public partial class LoadDialog : Window
             // drawn only if 100 ms have passed since any refresh.
             if (lastRefresh.AddMilliseconds(100) < DateTime.Now)
             {
-                diagMLLoadStatusControl1.RefreshItems();
+                diagMLLoadStatusControl.RefreshItems();
                 lastRefresh = DateTime.Now;
             }
         });
@@ -103,7 +103,7 @@ public partial class LoadDialog : Window
 
             if (lastRefresh.AddMilliseconds(100) < DateTime.Now)
             {
-                diagMLLoadStatusControl1.RefreshItems();
+                diagMLLoadStatusControl.RefreshItems();
                 lastRefresh = DateTime.Now;
             }
         });
@@ -127,7 +127,7 @@ public partial class LoadDialog : Window
 
             if (lastRefresh.AddMilliseconds(100) < DateTime.Now)
             {
-                diagMLLoadStatusControl1.RefreshItems();
+                diagMLLoadStatusControl.RefreshItems();
                 lastRefresh = DateTime.Now;
             }
         });
