@@ -614,7 +614,7 @@ namespace EVRALIX.Views
                     break;
             }
 
-            // This path also runs in Absolute mode, where no case matches. There the page is
+            // This path also runs in Custom mode, where no case matches. There the page is
             // simply re-rendered at the unchanged zoom.
             InvalidateCurrentPage();
         }
