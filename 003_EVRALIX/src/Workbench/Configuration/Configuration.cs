@@ -18,16 +18,16 @@ namespace EVRALIX.Workbench.Configuration
         {
             // GetField returns null for a value with no named member, such as a cast integer or a
             // combination of flags, which is why the null check follows.
-            FieldInfo sortInfo = val.GetType().GetField(val.ToString());
+            FieldInfo fieldInfo = val.GetType().GetField(val.ToString());
 
-            if (sortInfo == null)
+            if (fieldInfo == null)
             {
                 return string.Empty;
             }
 
             // The attribute is read without inheritance; only the first instance is used if
             // several are present.
-            DisplayValueAttribute[] att = (DisplayValueAttribute[])sortInfo.GetCustomAttributes(typeof(DisplayValueAttribute), false);
+            DisplayValueAttribute[] att = (DisplayValueAttribute[])fieldInfo.GetCustomAttributes(typeof(DisplayValueAttribute), false);
 
             if (att.Length == 0)
             {

@@ -82,11 +82,11 @@ namespace EVRALIX.Workbench.Configuration
 
         public static ConnectionsListType ParseString(string val)
         {
-            foreach (ConnectionsListType list in Enum.GetValues(typeof(ConnectionsListType)))
+            foreach (ConnectionsListType listType in Enum.GetValues(typeof(ConnectionsListType)))
             {
                 // The match is exact and case-sensitive. Null or unknown text gives
                 // FlatConnectionsList.
-                if (list.ToString().Equals(val)) { return list; }
+                if (listType.ToString().Equals(val)) { return listType; }
             }
 
             return ConnectionsListType.FlatConnectionsList;
