@@ -111,14 +111,14 @@ namespace EVRALIX.Project
             UpdateRequired = true;
             OnCollectionChanged(EventArgs.Empty);
         }
-        public void Add(UserAgreement classification, bool notify)
+        public void Add(UserAgreement agreement, bool notify)
         {
-            if (classification == null)
+            if (agreement == null)
             {
                 return;
             }
 
-            int key = classification.ID;
+            int key = agreement.ID;
 
             // binary search for insert point
             int lo = 0, mid;
@@ -145,13 +145,13 @@ namespace EVRALIX.Project
             // insert not exist
             if (lo == _list.Count)
             {
-                _list.Add(classification);
+                _list.Add(agreement);
             }
             else
             {
-                _list.Insert(lo, classification);
+                _list.Insert(lo, agreement);
             }
-            classification.UpdateStateChanged += Object_UpdateStateChanged;
+            agreement.UpdateStateChanged += Object_UpdateStateChanged;
             if (notify)
             {
                 UpdateRequired = true;

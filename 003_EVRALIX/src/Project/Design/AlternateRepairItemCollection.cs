@@ -175,10 +175,10 @@ namespace EVRALIX.Project.Design
 		/// <summary>
 		/// Adds an alternate part number item to the collection.
 		/// </summary>
-		/// <param name="testDetails">
+		/// <param name="alternateRepairItem">
 		/// The alternate part numbers to add or update.
 		/// </param>
-		public void Add(AlternateRepairItem testDetails) => Add(testDetails, true);
+		public void Add(AlternateRepairItem alternateRepairItem) => Add(alternateRepairItem, true);
 
 		/// <summary>
 		/// Adds an alternate part number item to the collection.

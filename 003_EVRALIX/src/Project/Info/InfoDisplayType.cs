@@ -70,11 +70,11 @@ namespace EVRALIX.Project.Info
         /// </summary>
         public static InfoDisplayType ParseXMLString(string val)
         {
-            foreach (InfoDisplayType usage in Enum.GetValues(typeof(InfoDisplayType)))
+            foreach (InfoDisplayType displayType in Enum.GetValues(typeof(InfoDisplayType)))
             {
-                if (InfoDisplayTypeExtensions.ToXmlString(usage).Equals(val))
+                if (InfoDisplayTypeExtensions.ToXmlString(displayType).Equals(val))
                 {
-                    return usage;
+                    return displayType;
                 }
             }
 
@@ -87,11 +87,11 @@ namespace EVRALIX.Project.Info
         /// </summary>
         public static InfoDisplayType ParseDisplayString(string val)
         {
-            foreach (InfoDisplayType usage in Enum.GetValues(typeof(InfoDisplayType)))
+            foreach (InfoDisplayType displayType in Enum.GetValues(typeof(InfoDisplayType)))
             {
-                if (InfoDisplayTypeExtensions.ToDisplayString(usage).Equals(val))
+                if (InfoDisplayTypeExtensions.ToDisplayString(displayType).Equals(val))
                 {
-                    return usage;
+                    return displayType;
                 }
             }
 

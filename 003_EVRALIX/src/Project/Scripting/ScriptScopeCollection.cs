@@ -11,7 +11,7 @@ namespace EVRALIX.Project.Scripting;
 public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<ScriptScope>, System.Collections.IEnumerable
 {
     private static readonly short FILEVER = 100;
-    private readonly List<ScriptScope> requirements = new();
+    private readonly List<ScriptScope> scopes = new();
     private bool updateRequired;
 
     public ScriptScopeCollection()
@@ -52,10 +52,10 @@ public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<Sc
         // Assigns the field directly, so UpdateStateChanged is not raised when the flag is
         // cleared.
         updateRequired = false;
-        var i = requirements.Count;
+        var i = scopes.Count;
         while (--i >= 0)
         {
-            requirements[i].ResetUpdateRequired();
+            scopes[i].ResetUpdateRequired();
         }
     }
 
@@ -89,16 +89,16 @@ public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<Sc
                 }
             }
 
-            foreach (var requirement in requirements)
+            foreach (var scope in scopes)
             {
-                requirement.Dispose();
+                scope.Dispose();
             }
 
-            requirements.Clear();
+            scopes.Clear();
         }   
     }
 
-    public ScriptScope this[int index] => requirements[index];
+    public ScriptScope this[int index] => scopes[index];
 
     /// <summary>
     /// Null results are skipped. Items are added without marking the collection dirty, so loading
@@ -106,10 +106,10 @@ public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<Sc
     /// </summary>
     public void AddFromXml(MlReader reader, string NodeName)
     {
-        var requirement = reader.ReadClassData<ScriptScope>(NodeName);
-        if (requirement is not null)
+        var scope = reader.ReadClassData<ScriptScope>(NodeName);
+        if (scope is not null)
         {
-            Add(requirement, false);
+            Add(scope, false);
         }
     }
 
@@ -120,33 +120,33 @@ public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<Sc
 
     public void WriteXml(XmlWriter writer)
     {
-        var count = requirements.Count;
+        var count = scopes.Count;
         for (var i = 0; i < count; i++)
         {
-            requirements[i].WriteXml(writer);
+            scopes[i].WriteXml(writer);
         }
     }
 
     public int Capacity
     {
-        get => requirements.Capacity;
-        set => requirements.Capacity = value;
+        get => scopes.Capacity;
+        set => scopes.Capacity = value;
     }
 
-    public int Count => requirements.Count;
+    public int Count => scopes.Count;
 
-    public void Add(ScriptScope requirement)
+    public void Add(ScriptScope scope)
     {
-        Add(requirement, true);
+        Add(scope, true);
     }
 
     /// <summary>
     /// CollectionChanged is always raised. UpdateRequired is set only when notify is true.
     /// </summary>
-    public void Add(ScriptScope requirement, bool notify)
+    public void Add(ScriptScope scope, bool notify)
     {
-        requirements.Add(requirement);
-        requirement.UpdateStateChanged += Item_UpdateStateChanged!;
+        scopes.Add(scope);
+        scope.UpdateStateChanged += Item_UpdateStateChanged!;
 
         OnCollectionChanged(EventArgs.Empty);
         if (notify)
@@ -159,10 +159,10 @@ public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<Sc
     /// The handler is detached and both notifications fire even when the item was not in the list.
     /// The return value tells whether it was.
     /// </summary>
-    public bool Remove(ScriptScope requirement)
+    public bool Remove(ScriptScope scope)
     {
-        var removed = requirements.Remove(requirement);
-        requirement.UpdateStateChanged -= Item_UpdateStateChanged;
+        var removed = scopes.Remove(scope);
+        scope.UpdateStateChanged -= Item_UpdateStateChanged;
 
         OnCollectionChanged(EventArgs.Empty);
         UpdateRequired = true;
@@ -172,18 +172,18 @@ public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<Sc
 
     public void RemoveAt(int index)
     {
-        Remove(requirements[index]);
+        Remove(scopes[index]);
     }
 
-    public int IndexOf(ScriptScope requirement)
+    public int IndexOf(ScriptScope scope)
     {
-        return requirements.IndexOf(requirement);
+        return scopes.IndexOf(scope);
     }
 
-    public void Insert(int index, ScriptScope requirement)
+    public void Insert(int index, ScriptScope scope)
     {
-        requirements.Insert(index, requirement);
-        requirement.UpdateStateChanged += Item_UpdateStateChanged!;
+        scopes.Insert(index, scope);
+        scope.UpdateStateChanged += Item_UpdateStateChanged!;
 
         OnCollectionChanged(EventArgs.Empty);
         UpdateRequired = true;
@@ -200,9 +200,9 @@ public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<Sc
         var count = reader.ReadInt32();
         for (var i = 0; i < count; i++)
         {
-            var requirement = reader.ReadObject<ScriptScope>();
-            if (requirement is not null)
-                Add(requirement, false);
+            var scope = reader.ReadObject<ScriptScope>();
+            if (scope is not null)
+                Add(scope, false);
         }
     }
 
@@ -212,12 +212,12 @@ public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<Sc
 
         var size = 0;
 
-        var count = requirements.Count;
+        var count = scopes.Count;
         writer.Write(count);
 
         for (var i = 0; i < count; i++)
         {
-            size += writer.WriteObject(requirements[i]);
+            size += writer.WriteObject(scopes[i]);
         }
 
         // 2 bytes of version plus 4 of count, then the item sizes. Two items of 30 and 40 bytes
@@ -229,17 +229,17 @@ public class ScriptScopeCollection : IDSISerializer, IDisposable, IEnumerable<Sc
 
     public IEnumerator<ScriptScope> GetEnumerator()
     {
-        return requirements.GetEnumerator();
+        return scopes.GetEnumerator();
     }
 
     IEnumerator<ScriptScope> IEnumerable<ScriptScope>.GetEnumerator()
     {
-        return requirements.GetEnumerator();
+        return scopes.GetEnumerator();
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
-        return requirements.GetEnumerator();
+        return scopes.GetEnumerator();
     }
 
     #endregion

@@ -562,24 +562,24 @@ namespace EVRALIX.Project.Views
             // Every default panel starts docked at Bottom on screen 1 with AllSucceedingNodes
             // true. Saved settings then override the state and alignment derived from that
             // location.
-            PanelLayout viewDetails = new PanelLayout(panelName, 0, 0, DefaultViewType.PanelView, panelType, 1, DockLocation.Bottom);
+            PanelLayout panelLayout = new PanelLayout(panelName, 0, 0, DefaultViewType.PanelView, panelType, 1, DockLocation.Bottom);
 
             // Restore the last ViewState from the workbench settings
-            viewDetails.LoadLastPanelState();
+            panelLayout.LoadLastPanelState();
 
-            return viewDetails;
+            return panelLayout;
         }
 
         public static PanelLayout CreateDefaultPanelLayout(string panelName, PanelType panelType, DockState defaultState, DockAlignment defaultAlignment)
         {
             // Here the caller's defaults, not the state derived from Bottom, apply when nothing
             // has been saved.
-            PanelLayout viewDetails = new PanelLayout(panelName, 0, 0, DefaultViewType.PanelView, panelType, 1, DockLocation.Bottom);
+            PanelLayout panelLayout = new PanelLayout(panelName, 0, 0, DefaultViewType.PanelView, panelType, 1, DockLocation.Bottom);
 
             // Restore the last ViewState from the workbench settings
-            viewDetails.LoadLastPanelState(defaultState, defaultAlignment);
+            panelLayout.LoadLastPanelState(defaultState, defaultAlignment);
 
-            return viewDetails;
+            return panelLayout;
         }
     }
     #endregion
