@@ -44,7 +44,7 @@ public class ProjectTreeNode : INotifyPropertyChanged
             if (_isExpanded == value)
                 return;
             _isExpanded = value;
-            OnProjectChanged(nameof(IsExpanded));
+            OnPropertyChanged(nameof(IsExpanded));
             // Expanded runs only on a change from collapsed to expanded, after PropertyChanged has
             // been raised. Collapsing never invokes it.
             if (value)
@@ -54,7 +54,7 @@ public class ProjectTreeNode : INotifyPropertyChanged
 
     public event PropertyChangedEventHandler? PropertyChanged;
 
-    private void OnProjectChanged(string propertyName)
+    private void OnPropertyChanged(string propertyName)
     {
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }

@@ -36,11 +36,11 @@ namespace DesignViewer.ViewModels
             get
             {
                 var level = 0;
-                var temp = this;
-                while (temp?.Parent != null)
+                var node = this;
+                while (node?.Parent != null)
                 {
                     level++;
-                    temp = temp.Parent;
+                    node = node.Parent;
                 }
 
                 return level;
