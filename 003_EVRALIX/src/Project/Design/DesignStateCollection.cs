@@ -47,9 +47,9 @@ public class DesignStateCollection : IEnumerable<DesignState>, IDSISerializer
     /// Keeps _list sorted ascending by ID with no duplicate IDs; returns false and leaves the list
     /// unchanged when the ID already exists.
     /// </summary>
-    public bool Add(DesignState reference)
+    public bool Add(DesignState designState)
     {
-        long id = (long)reference.ID;
+        long id = (long)designState.ID;
 
         int iNew = 0;
         int idx;
@@ -66,13 +66,13 @@ public class DesignStateCollection : IEnumerable<DesignState>, IDSISerializer
                 iLower = idx;
         }
 
-        if (iNew < iUpper && (long)_list[iNew].ID == (long)reference.ID)
+        if (iNew < iUpper && (long)_list[iNew].ID == (long)designState.ID)
             return false;
 
         if (iNew >= iUpper)
-            _list.Add(reference);
+            _list.Add(designState);
         else
-            _list.Insert(iNew, reference);
+            _list.Insert(iNew, designState);
 
         UpdateRequired = true;
         return true;
@@ -121,9 +121,9 @@ public class DesignStateCollection : IEnumerable<DesignState>, IDSISerializer
     /// <summary>
     /// Matches by ID only, so any entry with the same ID is removed, not just this instance.
     /// </summary>
-    public bool Remove(DesignState DesignState)
+    public bool Remove(DesignState designState)
     {
-        long id = (long)DesignState.ID;
+        long id = (long)designState.ID;
         int iNew = 0;
         int idx;
         int iUpper = _list.Count;

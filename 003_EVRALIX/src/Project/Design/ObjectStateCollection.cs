@@ -60,9 +60,9 @@ public class ObjectStateCollection : IEnumerable<ObjectState>, IDSISerializer
     /// <summary>
     /// Rejects duplicate IDs and returns false for them.
     /// </summary>
-    public bool Add(ObjectState reference)
+    public bool Add(ObjectState objectState)
     {
-        long ID = reference.ID;
+        long ID = objectState.ID;
         //Look for an exsting
         int lo = 0, mid;
         int hi = _list.Count, end = hi;
@@ -76,14 +76,14 @@ public class ObjectStateCollection : IEnumerable<ObjectState>, IDSISerializer
         }
 
         //If we found one return false
-        if (lo < end && _list[lo].ID == reference.ID)
+        if (lo < end && _list[lo].ID == objectState.ID)
             return false;
 
         //Insert into the correct location
         if (lo >= end)
-            _list.Add(reference);
+            _list.Add(objectState);
         else
-            _list.Insert(lo, reference);
+            _list.Insert(lo, objectState);
 
         UpdateRequired = true;
         return true;
@@ -222,15 +222,15 @@ public class ObjectStateCollection : IEnumerable<ObjectState>, IDSISerializer
     {
         this._index.Clear();
 
-        foreach (var reference in _list)
+        foreach (var objectState in _list)
         {
-            int itemID = reference.Item_ID;
+            int itemID = objectState.Item_ID;
             if (!this._index.ContainsKey(itemID))
             {
                 this._index.Add(itemID, new List<ObjectState>());
             }
 
-            this._index[itemID].Add(reference);
+            this._index[itemID].Add(objectState);
 
         }
     }

@@ -31,15 +31,15 @@ namespace EVRALIX.Project.Info
 		}
 		#endregion CollectionChanged
 
-		#region NodeView_UpdateStateChanged
+		#region Description_UpdateStateChanged
 		/// <summary>
 		/// Any item's change marks the whole collection as needing an update.
 		/// </summary>
-		private void NodeView_UpdateStateChanged(object sender, EventArgs e)
+		private void Description_UpdateStateChanged(object sender, EventArgs e)
 		{
 			UpdateRequired = true ;
 		}
-		#endregion NodeView_UpdateStateChanged
+		#endregion Description_UpdateStateChanged
 		#endregion Events and Event handlers
 
 		#region Members
@@ -183,8 +183,8 @@ namespace EVRALIX.Project.Info
             reader.ReadList<InfoDescription>(infoItems);
             foreach (InfoDescription item in infoItems)
             {
-                item.UpdateStateChanged -= NodeView_UpdateStateChanged;
-                item.UpdateStateChanged += NodeView_UpdateStateChanged;
+                item.UpdateStateChanged -= Description_UpdateStateChanged;
+                item.UpdateStateChanged += Description_UpdateStateChanged;
             }
 		}
 		#endregion Read
@@ -232,10 +232,10 @@ namespace EVRALIX.Project.Info
 		/// dirty flag stays as it is. The item is still subscribed, so later edits to it mark the
 		/// collection dirty.
 		/// </summary>
-		public void Add(InfoDescription NodeView, bool notify)
+		public void Add(InfoDescription description, bool notify)
 		{
-			infoItems.Add(NodeView);
-			NodeView.UpdateStateChanged += NodeView_UpdateStateChanged;
+			infoItems.Add(description);
+			description.UpdateStateChanged += Description_UpdateStateChanged;
 
 			if (notify)
 			{
@@ -246,12 +246,12 @@ namespace EVRALIX.Project.Info
 		#endregion Add
 
 		#region Remove
-		public bool Remove(InfoDescription NodeView)
+		public bool Remove(InfoDescription description)
 		{
 			// The events and dirty flag below fire whether or not the item was found.
-			bool result = infoItems.Remove(NodeView);
+			bool result = infoItems.Remove(description);
 			
-			NodeView.UpdateStateChanged -= NodeView_UpdateStateChanged;
+			description.UpdateStateChanged -= Description_UpdateStateChanged;
 			
 			OnCollectionChanged(EventArgs.Empty);
 			UpdateRequired = true ;
@@ -264,10 +264,10 @@ namespace EVRALIX.Project.Info
 		public void RemoveAt(int index)
 		{
 			// The item is taken before removal so its handler can be detached afterwards.
-			InfoDescription NodeView = infoItems[index];
+			InfoDescription description = infoItems[index];
 			infoItems.RemoveAt(index);
 			
-			NodeView.UpdateStateChanged -= NodeView_UpdateStateChanged;
+			description.UpdateStateChanged -= Description_UpdateStateChanged;
 			
 			OnCollectionChanged(EventArgs.Empty);
 			UpdateRequired = true ;
@@ -283,7 +283,7 @@ namespace EVRALIX.Project.Info
 		public void Insert(int index, InfoDescription infoItem)
 		{
 			infoItems.Insert(index, infoItem);
-			infoItem.UpdateStateChanged += NodeView_UpdateStateChanged;
+			infoItem.UpdateStateChanged += Description_UpdateStateChanged;
 
 			OnCollectionChanged(EventArgs.Empty);
 			UpdateRequired = true ;

@@ -227,9 +227,9 @@ namespace EVRALIX.Project.Scripting
         /// <summary>
         /// Adds an ObjectScript to a collection and triggers an event to update the UI.
         /// </summary>
-        public void Add(ObjectScript properties)
+        public void Add(ObjectScript objectScript)
         {
-            Add(properties, true);
+            Add(objectScript, true);
         }
 
         /// <summary>

@@ -185,9 +185,9 @@ namespace EVRALIX.Project.Scripting
 		}
 
 		/// @brief Adds a new ScriptAction to the end of this collection.
-		public void Add(ScriptAction properties)
+		public void Add(ScriptAction action)
 		{
-			Add(properties, true);
+			Add(action, true);
 		}
 
 		/// <summary>

@@ -162,11 +162,11 @@ namespace EVRALIX.Project.Scripting
 		/// <summary>
 		/// Adds a new ObjectScript to the end of this collection.
 		/// </summary>
-		/// <param name="properties"></param>
+		/// <param name="objectScript"></param>
 		/// <returns>True if successful, false if not (perhaps because the ID is already in use)</returns>
-		public bool Add(ObjectScript properties)
+		public bool Add(ObjectScript objectScript)
 		{
-			return Add(properties, true);
+			return Add(objectScript, true);
 		}
 
 		/// <summary>

@@ -125,9 +125,9 @@ namespace EVRALIX.Project.Views
 		{
 			// Loading subscribes to change notifications but raises neither CollectionChanged nor
 			// UpdateRequired, so a freshly read project is not marked changed.
-			PanelLayout DefaultView = reader.ReadClassData<PanelLayout>(NodeName);
-			DefaultView.UpdateStateChanged += DefaultView_UpdateStateChanged;
-			views.Add(DefaultView);
+			PanelLayout panelLayout = reader.ReadClassData<PanelLayout>(NodeName);
+			panelLayout.UpdateStateChanged += DefaultView_UpdateStateChanged;
+			views.Add(panelLayout);
 		}
 
 		private void DefaultView_UpdateStateChanged(object? sender, EventArgs e)
@@ -207,9 +207,9 @@ namespace EVRALIX.Project.Views
 		/// <summary>
 		///     Add a new PanelLayout to the collection
 		/// </summary>
-		public void Add(PanelLayout DefaultView)
+		public void Add(PanelLayout panelLayout)
 		{
-			Add(DefaultView, true);
+			Add(panelLayout, true);
 		}
 
 		/// <summary>
@@ -218,10 +218,10 @@ namespace EVRALIX.Project.Views
 		/// <param name="notify">
 		///     Notify listeners of collection changed event
 		/// </param>
-		public void Add(PanelLayout DefaultView, bool notify)
+		public void Add(PanelLayout panelLayout, bool notify)
 		{
-			views.Add(DefaultView);
-			DefaultView.UpdateStateChanged += new EventHandler(DefaultView_UpdateStateChanged);
+			views.Add(panelLayout);
+			panelLayout.UpdateStateChanged += new EventHandler(DefaultView_UpdateStateChanged);
 			// With notify false, the layout is still watched for changes, but no CollectionChanged
 			// is raised and the collection is not marked changed.
 			if (notify)
@@ -234,12 +234,12 @@ namespace EVRALIX.Project.Views
 		/// <summary>
 		///     Remove a PanelLayout from the collection
 		/// </summary>
-		public bool Remove(PanelLayout DefaultView)
+		public bool Remove(PanelLayout panelLayout)
 		{
 			// Listeners are notified and UpdateRequired is set even when the layout was not in the
 			// list. Removing a handler that was never attached has no effect.
-			bool rc = views.Remove(DefaultView);
-			DefaultView.UpdateStateChanged -= DefaultView_UpdateStateChanged;
+			bool rc = views.Remove(panelLayout);
+			panelLayout.UpdateStateChanged -= DefaultView_UpdateStateChanged;
 			OnCollectionChanged(EventArgs.Empty);
 			UpdateRequired = true;
 			return rc;
@@ -252,9 +252,9 @@ namespace EVRALIX.Project.Views
 		{
 			// The layout is fetched before removal so its handler can be detached. An invalid
 			// index throws before anything changes.
-			PanelLayout DefaultView = views[index];
+			PanelLayout panelLayout = views[index];
 			views.RemoveAt(index);
-			DefaultView.UpdateStateChanged -= DefaultView_UpdateStateChanged;
+			panelLayout.UpdateStateChanged -= DefaultView_UpdateStateChanged;
 			OnCollectionChanged(EventArgs.Empty);
 			UpdateRequired = true;
 		}
@@ -347,18 +347,18 @@ namespace EVRALIX.Project.Views
 		/// <summary>
 		///     Finds the DefaultView in the collection
 		/// </summary>
-		public int IndexOf(PanelLayout DefaultView)
+		public int IndexOf(PanelLayout panelLayout)
 		{
-			return views.IndexOf(DefaultView);
+			return views.IndexOf(panelLayout);
 		}
 
 		/// <summary>
 		///     Insert a DefaultView into the collection at index
 		/// </summary>
-		public void Insert(int index, PanelLayout DefaultView)
+		public void Insert(int index, PanelLayout panelLayout)
 		{
-			views.Insert(index, DefaultView);
-			DefaultView.UpdateStateChanged += DefaultView_UpdateStateChanged;
+			views.Insert(index, panelLayout);
+			panelLayout.UpdateStateChanged += DefaultView_UpdateStateChanged;
 			OnCollectionChanged(EventArgs.Empty);
 			UpdateRequired = true;
 		}
