@@ -36,7 +36,7 @@ public partial class NetDetailsTabViewModel : RedlineTabViewModel
     protected override (eXpressCommentEntityType Type, int ID, string Name)? Entity
         => _net is null ? null : (eXpressCommentEntityType.Net, _net.ID, _net.Name);
 
-    private string Color => _net?.Appearance?.Color.ParseColorToXmlString() ?? string.Empty;
+    private string Color => _net?.Appearance?.Color.ToXmlString() ?? string.Empty;
     private string SegmentWidth => _net?.Appearance?.SegmentWidth.ToString() ?? string.Empty;
 
     public void SetNet(Net? net)

@@ -212,12 +212,12 @@ public class ObjectBatchChangesTabViewModel : ObservableObject
             if (_selectedObjects.All(o =>
                     o.Appearance?.Symbol != null && o.Appearance.Symbol.Color.Equals(firstColor)))
             {
-                string xml = firstColor.ParseColorToXmlString();
+                string xml = firstColor.ToXmlString();
                 // Matching is done on the XML form of the RGB channels only, so a palette entry is
                 // found even when alpha differs. If no palette entry matches, FirstOrDefault
                 // leaves the selection null and Apply proposes no object colour.
                 SelectedObjectColor = ObjectColors.FirstOrDefault(c =>
-                    new SKColor(c.Color.R, c.Color.G, c.Color.B).ParseColorToXmlString() == xml);
+                    new SKColor(c.Color.R, c.Color.G, c.Color.B).ToXmlString() == xml);
             }
 
             if (_selectedObjects.All(o =>
@@ -242,9 +242,9 @@ public class ObjectBatchChangesTabViewModel : ObservableObject
                     o.Appearance?.TextFormat != null
                     && o.Appearance.TextFormat.TextColor.Equals(firstTextColor)))
             {
-                string xml = firstTextColor.ParseColorToXmlString();
+                string xml = firstTextColor.ToXmlString();
                 SelectedTextColor = TextColors.FirstOrDefault(c =>
-                    new SKColor(c.Color.R, c.Color.G, c.Color.B).ParseColorToXmlString() == xml);
+                    new SKColor(c.Color.R, c.Color.G, c.Color.B).ToXmlString() == xml);
             }
 
             if (_selectedObjects.All(o =>
@@ -313,12 +313,12 @@ public class ObjectBatchChangesTabViewModel : ObservableObject
                 // An object with no symbol compares as empty, so any chosen colour counts as a
                 // change for it.
                 string oldColor = obj.Appearance?.Symbol != null
-                    ? obj.Appearance.Symbol.Color.ParseColorToXmlString()
+                    ? obj.Appearance.Symbol.Color.ToXmlString()
                     : string.Empty;
                 string newColor = new SKColor(
                     SelectedObjectColor.Color.R,
                     SelectedObjectColor.Color.G,
-                    SelectedObjectColor.Color.B).ParseColorToXmlString();
+                    SelectedObjectColor.Color.B).ToXmlString();
 
                 if (oldColor != newColor)
                 {
@@ -370,12 +370,12 @@ public class ObjectBatchChangesTabViewModel : ObservableObject
                 // As with object colour, a missing text format compares as empty and gets a
                 // proposal.
                 string oldTextColor = obj.Appearance?.TextFormat != null
-                    ? obj.Appearance.TextFormat.TextColor.ParseColorToXmlString()
+                    ? obj.Appearance.TextFormat.TextColor.ToXmlString()
                     : string.Empty;
                 string newTextColor = new SKColor(
                     SelectedTextColor.Color.R,
                     SelectedTextColor.Color.G,
-                    SelectedTextColor.Color.B).ParseColorToXmlString();
+                    SelectedTextColor.Color.B).ToXmlString();
 
                 if (oldTextColor != newTextColor)
                 {

@@ -132,7 +132,7 @@ public abstract partial class RedlineTabViewModel : ViewModelBase
 
     /// <summary>A palette colour as the XML colour string that colour fields propose.</summary>
     protected static string ToXml(ColorItem? item)
-        => item is null ? string.Empty : new SKColor(item.Color.R, item.Color.G, item.Color.B).ParseColorToXmlString();
+        => item is null ? string.Empty : new SKColor(item.Color.R, item.Color.G, item.Color.B).ToXmlString();
 
     /// <summary>The palette colour with that XML colour string, or null.</summary>
     protected static ColorItem? FindColor(string xmlColor)

@@ -21,7 +21,7 @@ namespace EVRALIX.Draw
         /// <summary>
         /// Writes the color as "#AARRGGBB", the form ParseXmlStringToSKColor reads back.
         /// </summary>
-        public static string ParseColorToXmlString(this SKColor color)
+        public static string ToXmlString(this SKColor color)
         {
             return $"#{color.Alpha:X2}{color.Red:X2}{color.Green:X2}{color.Blue:X2}";
         }

@@ -671,7 +671,7 @@ namespace EVRALIX.Project.Overlays
             }
             writer.WriteElementString("IsClosed", isClosed.ToString());
             writer.WriteElementString("IsOutlined", IsOutlined.ToString());
-            writer.WriteElementString("OutlineColor", outlineColor.ParseColorToXmlString());
+            writer.WriteElementString("OutlineColor", outlineColor.ToXmlString());
             // The width is written with the current culture. On a machine where the decimal
             // separator is a comma, the text differs from the invariant form.
             writer.WriteElementString("OutlineWidth", OutlineWidth.ToString());

@@ -163,7 +163,7 @@ namespace EVRALIX.Project.Types
             writer.WriteElementString("Instance_ID", Instance_ID);
             writer.WriteElementString("Parent_Item_ID", Parent_Item_ID.ToString());
             writer.WriteElementString("Parent_Object_ID", Parent_Object_ID.ToString());
-            writer.WriteElementString("Color", Color.ParseColorToXmlString());
+            writer.WriteElementString("Color", Color.ToXmlString());
             writer.WriteElementString("Label", Label);
             writer.WriteElementString("IsPipe", IsPipe.ToString());
             writer.WriteEndElement();

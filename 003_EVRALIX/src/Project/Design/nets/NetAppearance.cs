@@ -663,7 +663,7 @@ namespace EVRALIX.Project.Design.nets
             writer.WriteElementString("LabelStyle", LabelStyle.ToXmlString());
             writer.WriteElementString("ArrowStyle", ArrowStyle.ToXmlString());
             writer.WriteElementString("JunctionStyle", JunctionStyle.ToXmlString());
-            writer.WriteElementString("Color", ColorsExtensions.ParseColorToXmlString(Color));
+            writer.WriteElementString("Color", ColorsExtensions.ToXmlString(Color));
 
             if (Segments != null)
             {

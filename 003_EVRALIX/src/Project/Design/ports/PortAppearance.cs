@@ -174,7 +174,7 @@ public class PortAppearance : AbstractAppearance, IDSISerializer, IXmlReader, ID
     public void WriteXml(XmlWriter writer, string localName)
     {
         writer.WriteStartElement(localName);
-        writer.WriteElementString("Color", Color.ParseColorToXmlString());
+        writer.WriteElementString("Color", Color.ToXmlString());
         writer.WriteElementString("Shape", Shape.ToXmlString());
         // Position is written through the attribute-point helper, so Import reads it back with
         // ReadAttributePointValue rather than as element text.

@@ -191,7 +191,7 @@ namespace EVRALIX.Project.Types.Appearance
         {
             writer.WriteStartElement(localName);
             writer.WriteElementString("Symbol_ID", Symbol_ID.ToString());
-            writer.WriteElementString("Color", Color.ParseColorToXmlString());
+            writer.WriteElementString("Color", Color.ToXmlString());
             writer.WriteElementString("Height", Height.ToString());
             writer.WriteElementString("Width", Width.ToString());
             writer.WriteElementString("FlipHorizontal", IsFlipHorizontal.ToString());

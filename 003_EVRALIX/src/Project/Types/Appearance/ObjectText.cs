@@ -176,7 +176,7 @@ namespace EVRALIX.Project.Types.Appearance
             // keep their black default.
             if (!IsDefaultColor)
             {
-                writer.WriteElementString("TextColor", TextColor.ParseColorToXmlString());
+                writer.WriteElementString("TextColor", TextColor.ToXmlString());
             }
             // TextStyle is a flag set, and ToXmlString only finds an attribute for single named
             // values, so combined styles may be written as an empty string.
