@@ -162,7 +162,7 @@ namespace EVRALIX.Workbench.PopupMessages
             int id = messageSet.ID;
             int lo = 0;
             int mid, hi = _list.Count;
-            int index = hi;
+            int count = hi;
             while(lo < hi)
             {
                 mid = lo + ((hi - lo) >> 1);
@@ -175,13 +175,13 @@ namespace EVRALIX.Workbench.PopupMessages
                     hi = mid;
                 }
             }
-            if(lo < index && _list[lo].ID == id)
+            if(lo < count && _list[lo].ID == id)
             {
                 return false;
             }
 
             messageSet.UpdateStateChanged += MessageSet_UpdateStateChanged;
-            if(lo >= index)
+            if(lo >= count)
             {
                 _list.Add(messageSet);
             }
@@ -201,7 +201,7 @@ namespace EVRALIX.Workbench.PopupMessages
             int id = messageSet.ID;
             int lo = 0;
             int mid, hi = _list.Count;
-            int index = hi;
+            int count = hi;
             while(lo < hi)
             {
                 mid = lo + ((hi - lo) >> 1);
@@ -214,7 +214,7 @@ namespace EVRALIX.Workbench.PopupMessages
                     hi = mid;
                 }
             }
-            if(lo < index && _list[lo].ID == id)
+            if(lo < count && _list[lo].ID == id)
             {
                 messageSet.UpdateStateChanged -= MessageSet_UpdateStateChanged;
                 _list.RemoveAt(lo);
@@ -231,7 +231,7 @@ namespace EVRALIX.Workbench.PopupMessages
         {
             int lo = 0;
             int mid, hi = _list.Count;
-            int index = hi;
+            int count = hi;
             while(lo < hi)
             {
                 mid = lo + ((hi - lo) >> 1);
@@ -244,7 +244,7 @@ namespace EVRALIX.Workbench.PopupMessages
                     hi = mid;
                 }
             }
-            if(lo < index && _list[lo].ID == messageSetID)
+            if(lo < count && _list[lo].ID == messageSetID)
             {
                 return _list[lo];
             }
@@ -271,7 +271,7 @@ namespace EVRALIX.Workbench.PopupMessages
         {
             int lo = 0;
             int mid, hi = _list.Count;
-            int index = hi;
+            int count = hi;
             while(lo < hi)
             {
                 mid = lo + ((hi - lo) >> 1);
@@ -284,7 +284,7 @@ namespace EVRALIX.Workbench.PopupMessages
                     hi = mid;
                 }
             }
-            if(lo < index && _list[lo].ID == messageSetID)
+            if(lo < count && _list[lo].ID == messageSetID)
             {
                 return true;
             }

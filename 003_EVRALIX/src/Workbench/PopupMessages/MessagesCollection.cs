@@ -119,7 +119,7 @@ namespace EVRALIX.Workbench.PopupMessages
             int id = message.ID;
             int lo = 0;
             int mid, hi = _list.Count;
-            int index = hi;
+            int count = hi;
             while(lo < hi)
             {
                 // Written as lo + half the span rather than (lo + hi) / 2 so the sum cannot
@@ -135,7 +135,7 @@ namespace EVRALIX.Workbench.PopupMessages
                 }
             }
             // lo equals Count when every ID is smaller, and then there is no element to compare.
-            if(lo < index && _list[lo].ID == id)
+            if(lo < count && _list[lo].ID == id)
             {
                 return false;
             }
@@ -143,7 +143,7 @@ namespace EVRALIX.Workbench.PopupMessages
             // Subscribes only after the duplicate check, so a rejected message never marks the
             // collection.
             message.UpdateStateChanged += Message_UpdateStateChanged;
-            if(lo >= index)
+            if(lo >= count)
             {
                 _list.Add(message);
             }
@@ -164,7 +164,7 @@ namespace EVRALIX.Workbench.PopupMessages
             int id = message.ID;
             int lo = 0;
             int mid, hi = _list.Count;
-            int index = hi;
+            int count = hi;
             while(lo < hi)
             {
                 mid = lo + ((hi - lo) >> 1);
@@ -177,7 +177,7 @@ namespace EVRALIX.Workbench.PopupMessages
                     hi = mid;
                 }
             }
-            if(lo < index && _list[lo].ID == id)
+            if(lo < count && _list[lo].ID == id)
             {
                 message.UpdateStateChanged -= Message_UpdateStateChanged;
                 _list.RemoveAt(lo);
@@ -208,7 +208,7 @@ namespace EVRALIX.Workbench.PopupMessages
         {
             int lo = 0;
             int mid, hi = _list.Count;
-            int index = hi;
+            int count = hi;
             while(lo < hi)
             {
                 mid = lo + ((hi - lo) >> 1);
@@ -221,7 +221,7 @@ namespace EVRALIX.Workbench.PopupMessages
                     hi = mid;
                 }
             }
-            if(lo < index && _list[lo].ID == ID)
+            if(lo < count && _list[lo].ID == ID)
             {
                 return _list[lo];
             }
