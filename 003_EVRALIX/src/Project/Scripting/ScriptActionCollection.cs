@@ -11,9 +11,9 @@ namespace EVRALIX.Project.Scripting
 	public class ScriptActionCollection : IDSISerializer, IDisposable, IEnumerable<ScriptAction>
 	{
 		/// <summary>
-		/// Private database of references.
+		/// Private database of actions.
 		/// </summary>
-		private readonly List<ScriptAction> references = new();
+		private readonly List<ScriptAction> actions = new();
 
 		#region Change Event Handling
 
@@ -67,9 +67,9 @@ namespace EVRALIX.Project.Scripting
 			// Clears the field directly and resets each child, so no UpdateStateChanged events are
 			// raised at any level.
 			updateRequired = false;
-			int i = references.Count;
+			int i = actions.Count;
 			while(--i >= 0)
-				references[i].ResetUpdateRequired();
+				actions[i].ResetUpdateRequired();
 		}
 
 		bool updateRequired;
@@ -81,7 +81,7 @@ namespace EVRALIX.Project.Scripting
 		/// </summary>
 		public ScriptActionCollection()
 		{
-			references = new List<ScriptAction>();
+			actions = new List<ScriptAction>();
 			ResetUpdateRequired();
 		}
 		/// @details Releases all resources used by this  object.
@@ -102,7 +102,7 @@ namespace EVRALIX.Project.Scripting
 					foreach (var d in CollectionChanged.GetInvocationList().Cast<EventHandler>())
 						CollectionChanged -= d;
 				// The collection owns its actions, so disposing it disposes every action as well.
-				foreach (var r in references)
+				foreach (var r in actions)
 					r.Dispose();
 			}
 		}
@@ -113,7 +113,7 @@ namespace EVRALIX.Project.Scripting
 		{
 			get
 			{
-				return references[index];
+				return actions[index];
 			}
 		}
 
@@ -155,9 +155,9 @@ namespace EVRALIX.Project.Scripting
 		{
 			// Writes one ScriptAction element per item in list order, with no wrapping element;
 			// the caller provides the enclosing element.
-			var count = references.Count;
+			var count = actions.Count;
 			for (var i = 0; i < count; i++)
-				references[i].WriteXml(writer);
+				actions[i].WriteXml(writer);
 		}
 
 		#region IList subset
@@ -167,20 +167,20 @@ namespace EVRALIX.Project.Scripting
 		{
 			get
 			{
-				return references.Capacity;
+				return actions.Capacity;
 			}
 			set
 			{
-				references.Capacity = value;
+				actions.Capacity = value;
 			}
 		}
 
-		/// @brief Returns the number of references in the collection.
+		/// @brief Returns the number of actions in the collection.
 		public int Count
 		{
 			get
 			{
-				return references.Count;
+				return actions.Count;
 			}
 		}
 
@@ -199,7 +199,7 @@ namespace EVRALIX.Project.Scripting
 		{
 			// Subscribing lets later edits of the action set UpdateRequired here.
 			// CollectionChanged fires even when notify is false.
-			references.Add(stepScript);
+			actions.Add(stepScript);
 			stepScript.UpdateStateChanged += Item_UpdateStateChanged;
 			OnCollectionChanged(EventArgs.Empty);
 			if (notify)
@@ -215,7 +215,7 @@ namespace EVRALIX.Project.Scripting
 		{
 			// The handler is detached and both events raised even if the item was not in the list;
 			// the return value only tells whether it was found.
-			var retValue = references.Remove(stepScript);
+			var retValue = actions.Remove(stepScript);
 			stepScript.UpdateStateChanged -= Item_UpdateStateChanged;
 			OnCollectionChanged(EventArgs.Empty);
 			UpdateRequired = true;
@@ -227,19 +227,19 @@ namespace EVRALIX.Project.Scripting
 		public void RemoveAt(int index)
 		{
 			// Throws ArgumentOutOfRangeException for an index outside 0 to Count-1.
-			Remove(references[index]);
+			Remove(actions[index]);
 		}
 
 		/// @brief Returns the index of the item in this collection. 
 		public int IndexOf(ScriptAction stepScript)
 		{
-			return references.IndexOf(stepScript);
+			return actions.IndexOf(stepScript);
 		}
 
 		/// @brief	Inserts a script action into the collection.
 		public void Insert(int index, ScriptAction stepScript)
 		{
-			references.Insert(index, stepScript);
+			actions.Insert(index, stepScript);
 			stepScript.UpdateStateChanged += Item_UpdateStateChanged;
 			OnCollectionChanged(EventArgs.Empty);
 			UpdateRequired = true;
@@ -280,7 +280,7 @@ namespace EVRALIX.Project.Scripting
 				}
 				if (newitem != null)
 				{
-					references.Add(newitem);
+					actions.Add(newitem);
 					newitem.UpdateStateChanged += Item_UpdateStateChanged;
 				}
 			}
@@ -291,14 +291,14 @@ namespace EVRALIX.Project.Scripting
 		{
 			int totalSize = 0;
 			writer.Write(FILEVER);
-			int count = references.Count;
+			int count = actions.Count;
 			writer.Write(count);
 			for (int i = 0; i < count; ++i)
 			{
 				// The type byte goes before each object so Read can choose the class;
 				// ScriptActionType values must therefore fit in a byte.
-				writer.Write((byte)references[i].ScriptActionType);
-				totalSize += writer.WriteObject(references[i]);
+				writer.Write((byte)actions[i].ScriptActionType);
+				totalSize += writer.WriteObject(actions[i]);
 			}
 			// 6 is the 2-byte version plus the 4-byte count. For example, two objects reported as
 			// 10 bytes each give 26.
@@ -313,17 +313,17 @@ namespace EVRALIX.Project.Scripting
 
 		public IEnumerator<ScriptAction> GetEnumerator()
 		{
-			return references.GetEnumerator();
+			return actions.GetEnumerator();
 		}
 
 		/// @brief Returns the non-generic enumerator for the collection.
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			return references.GetEnumerator();
+			return actions.GetEnumerator();
 		}
 		IEnumerator<ScriptAction> IEnumerable<ScriptAction>.GetEnumerator()
 		{
-			return references.GetEnumerator();
+			return actions.GetEnumerator();
 		}
 
 		#endregion
