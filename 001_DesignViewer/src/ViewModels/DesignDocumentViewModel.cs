@@ -195,7 +195,7 @@ public class DesignDocumentViewModel : Document, IDisposable
         {
             // Tree selection is pushed into the layout's selected objects, which raises the change
             // event that refreshes the panels.
-            designViewLayout.SelectedObjects.UpdateSelectedObjectsForDesignViewer2(_selectedNodes, Design);
+            designViewLayout.SelectedObjects.UpdateSelectedObjectsForDesignViewer(_selectedNodes, Design);
         }
     }
 

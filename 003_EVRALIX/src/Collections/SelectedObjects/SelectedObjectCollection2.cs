@@ -178,7 +178,7 @@ namespace EVRALIX.Collections.SelectedObjects
         /// Replaces the selection with the nodes selected in the design tree and announces it. A
         /// folder node (one without a tag) selects all objects of its kind.
         /// </summary>
-        public void UpdateSelectedObjectsForDesignViewer2(IEnumerable<DesignViewerTreeNode> nodes, ProjectData design)
+        public void UpdateSelectedObjectsForDesignViewer(IEnumerable<DesignViewerTreeNode> nodes, ProjectData design)
         {
             Clear();
             foreach (DesignViewerTreeNode node in nodes)
