@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using EVRALIX;
 using EVRALIX.Workbench;
-using SvgPicture = Svg.Skia.SKSvg;
+using Svg.Skia;
 using SkiaSharp;
 
 namespace EVRALIX {
@@ -187,7 +187,7 @@ namespace EVRALIX {
         public static SKImage? LoadSvgAsSkImage(string svgPath, int? targetWidth = null, int? targetHeight = null) {
             // The SKSvg owns the picture and is disposed on return, so the image has to be built
             // before this scope ends.
-            using var svg = new SvgPicture();
+            using var svg = new SKSvg();
             // A non-null Load result alone is not enough; the Picture is checked as well because
             // the cull rectangle is read from it.
             if(svg.Load(svgPath) == null || svg.Picture == null) {
@@ -210,11 +210,11 @@ namespace EVRALIX {
         /// Returns the loaded SKSvg itself. The caller owns it and must dispose it, because the
         /// picture stays tied to it.
         /// </summary>
-        public static SvgPicture LoadSvg(Uri assetUri) {
+        public static SKSvg LoadSvg(Uri assetUri) {
             // The asset stream is closed on return, so the picture must be fully parsed during
             // Load.
             using var assetStream = Avalonia.Platform.AssetLoader.Open(assetUri);
-            var svg = new SvgPicture();
+            var svg = new SKSvg();
             if(svg.Load(assetStream) == null || svg.Picture == null) {
                 // On failure the SKSvg is disposed here because no caller will receive it to
                 // dispose later.
@@ -230,7 +230,7 @@ namespace EVRALIX {
         /// </summary>
         public static SKImage? LoadSvgAsSkImage(Uri assetUri, int? targetWidth= null, int? targetHeight = null) {
             using var assetStream = Avalonia.Platform.AssetLoader.Open(assetUri);
-            using var svg = new SvgPicture();
+            using var svg = new SKSvg();
             if (svg.Load(assetStream) == null || svg.Picture == null) return null;
             // Sizing follows the same rule as the path overload: an omitted dimension comes from
             // the truncated cull rectangle.
@@ -248,7 +248,7 @@ namespace EVRALIX {
         /// </summary>
         public static SKImage? LoadSvgFromStream(Stream? stream, int targetWidth = 16, int targetHeight = 16) {
             if (stream == null) return null;
-            using var svg = new SvgPicture();
+            using var svg = new SKSvg();
             if (svg.Load(stream) == null || svg.Picture == null) return null;
             var imageSize = new SKSizeI(targetWidth, targetHeight);
             return SKImage.FromPicture(svg.Picture, imageSize);
