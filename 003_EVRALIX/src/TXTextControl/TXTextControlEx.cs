@@ -38,10 +38,10 @@ namespace EVRALIX.TXTextControl
                         textControl.ViewMode = ViewMode.PageView;
                     else
                     {
-                        // From here on, noTables means formatted view is allowed. It also becomes
+                        // fitsFloatingText starts true when there are no tables. It also becomes
                         // true when tables exist but none is too wide.
-                        bool noTables = textControl.Tables.Count == 0;
-                        if (!noTables) {
+                        bool fitsFloatingText = textControl.Tables.Count == 0;
+                        if (!fitsFloatingText) {
                             bool tooWide = false;
                             int numTables = textControl.Tables.Count;
                             for (int tableId = 0; tableId < numTables; ++tableId)
@@ -65,11 +65,11 @@ namespace EVRALIX.TXTextControl
                                 }
                             }
                             if (!tooWide)
-                                noTables = true;
+                                fitsFloatingText = true;
                         }
                         // Images are checked only when the tables allow formatted view. One image
-                        // that is too wide sets noTables back to false.
-                        if (noTables && textControl.Images.Count > 0)
+                        // that is too wide sets fitsFloatingText back to false.
+                        if (fitsFloatingText && textControl.Images.Count > 0)
                         {
                             bool tooWide = false;
                             int numImages = textControl.Images.Count;
@@ -83,14 +83,14 @@ namespace EVRALIX.TXTextControl
                                 }
                             }
                             if (tooWide)
-                                noTables = false;
+                                fitsFloatingText = false;
                         }
 
                         // This only switches between page view and formatted, so any other mode is
                         // kept.
-                        if (noTables && textControl.ViewMode == ViewMode.PageView)
+                        if (fitsFloatingText && textControl.ViewMode == ViewMode.PageView)
                             textControl.ViewMode = ViewMode.FloatingText;
-                        else if (!noTables && textControl.ViewMode == ViewMode.FloatingText)
+                        else if (!fitsFloatingText && textControl.ViewMode == ViewMode.FloatingText)
                             textControl.ViewMode = ViewMode.PageView;
                     }
                 }
