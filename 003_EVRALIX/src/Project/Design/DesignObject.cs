@@ -57,9 +57,9 @@ public abstract class DesignObject : IDSISerializer, IXmlReader, IID, IDSIEmbedd
 
     public virtual void Read(ProjectReader reader)
     {
-        // The local FILEVER shadows the static one and holds the version found in the stream, so
-        // older files written at 100 skip the MultiLine_Name read below.
-        short FILEVER = reader.ReadInt16();
+        // fileVersion holds the version found in the stream, so older files written at 100 skip
+        // the MultiLine_Name read below.
+        short fileVersion = reader.ReadInt16();
 
         ID = reader.ReadInt32();
         eXpressID = reader.ReadInt32();
@@ -78,7 +78,7 @@ public abstract class DesignObject : IDSISerializer, IXmlReader, IID, IDSIEmbedd
         reader.Context = objref;
         // Fields added in later versions are read only when the stream version is at least that
         // version; the order here must match Write.
-        if (FILEVER >= 101)
+        if (fileVersion >= 101)
         {
             MultiLine_Name = reader.ReadString();
         }
@@ -110,7 +110,7 @@ public abstract class DesignObject : IDSISerializer, IXmlReader, IID, IDSIEmbedd
 
     public virtual void ReadEmbeddedFormat(ProjectReader reader)
     {
-        short FILEVER = reader.ReadInt16();     // possibly unused
+        short fileVersion = reader.ReadInt16();     // possibly unused
 
         ID = reader.ReadInt32();
         eXpressID = reader.ReadInt32();

@@ -24,7 +24,7 @@ public class DesignState : IDSISerializer, IXmlReader
     public void Read(ProjectReader reader)
     {
         // Version 100 streams have no Instance_ID, which then keeps its empty default.
-        short FILEVER = reader.ReadInt16();
+        short fileVersion = reader.ReadInt16();
 
         ID = reader.ReadInt32();
         DesignState_Ext_ID = reader.ReadInt32();
@@ -33,7 +33,7 @@ public class DesignState : IDSISerializer, IXmlReader
         Description = reader.ReadString();
         Context = reader.ReadString();
         EnabledObjectState_IDs = reader.ReadSortedIntList();
-        if (FILEVER >= 101) Instance_ID = reader.ReadString();
+        if (fileVersion >= 101) Instance_ID = reader.ReadString();
     }
 
     public int Write(ProjectWriter writer)

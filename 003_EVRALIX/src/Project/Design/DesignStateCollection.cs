@@ -175,7 +175,7 @@ public class DesignStateCollection : IEnumerable<DesignState>, IDSISerializer
     /// </summary>
     public void Read(ProjectReader reader)
     {
-        short FILEVER = reader.ReadInt16();
+        short fileVersion = reader.ReadInt16();
 
         int iNumObjects = reader.ReadInt32();
 

@@ -30,7 +30,7 @@ public abstract class FailureItem : IParentItemObject, IID, IDSISerializer, IXml
 
     public virtual void Read(ProjectReader reader)
     {
-        short FILEVER = reader.ReadInt16();
+        short fileVersion = reader.ReadInt16();
         ID = reader.ReadInt32();
         Name = reader.ReadString();
         Context = reader.ReadString();
@@ -42,8 +42,8 @@ public abstract class FailureItem : IParentItemObject, IID, IDSISerializer, IXml
         // A stored zero is replaced with the default probability, so RelativeFailProb is never
         // zero after loading.
         if (RelativeFailProb == 0) RelativeFailProb = 0.0000001;
-        if (FILEVER >= 101) FaultGroupMessage = reader.ReadBoolean();
-        if (FILEVER >= 102) Ext_ID = reader.ReadString();
+        if (fileVersion >= 101) FaultGroupMessage = reader.ReadBoolean();
+        if (fileVersion >= 102) Ext_ID = reader.ReadString();
 
         // The binary format holds no parent link; it is cleared here and assigned afterwards.
         ParentItemObject = null;                                            // ParentItemObject is set later
@@ -51,7 +51,7 @@ public abstract class FailureItem : IParentItemObject, IID, IDSISerializer, IXml
 
     public virtual void ReadEmbeddedFormat(ProjectReader reader)
     {
-        short FILEVER = reader.ReadInt16();
+        short fileVersion = reader.ReadInt16();
         ID = reader.ReadInt32();
         Name = reader.ReadString();
 

@@ -40,7 +40,7 @@ namespace EVRALIX.Project.Types
         /// <param name="reader">ProjectReader</param>
         public void Read(ProjectReader reader)
         {
-            Int16 FILEVER = reader.ReadInt16();
+            Int16 fileVersion = reader.ReadInt16();
             Int32 TemplateID = reader.ReadInt32();
             // Template IDs resolve only against the project being loaded, so parameter templates
             // must already be read when values are read. Without that context the template stays

@@ -33,7 +33,7 @@ namespace EVRALIX.Project.Types
         /// <param name="reader">ProjectReader</param>
         public override void Read(ProjectReader reader)
         {
-            Int16 FILEVER = reader.ReadInt16();
+            Int16 fileVersion = reader.ReadInt16();
             Int32 NElements = reader.ReadInt32();
             for(int i = 0; i < NElements; ++i)
             {
