@@ -18,7 +18,7 @@ namespace EVRALIX.EmbeddedFormat
         /// <summary>
         /// Configuration file version
         /// </summary>
-        private static readonly short EmbeddedFILEVER = (short)100;
+        private static readonly short EmbeddedFILEVER = 100;
 
         /// <summary>
         /// Storage variable for the data format strings

@@ -17,9 +17,9 @@ namespace EVRALIX.EmbeddedFormat
         /// <summary> Event to notify the UI that the object has been updated </summary>
         public event EventHandler UpdateStateChanged;
         /// <summary> The file version</summary>
-        private static readonly short FILEVER = (short)100;
+        private static readonly short FILEVER = 100;
         /// <summary> The embedded file version</summary>
-        private static readonly short EmbeddedFILEVER = (short)100;
+        private static readonly short EmbeddedFILEVER = 100;
         /// <summary> Contains the name of the diagnostic </summary>
         private string _name;
         /// <summary> Contains the text string of the publication revision</summary>
