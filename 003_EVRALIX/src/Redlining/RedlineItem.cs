@@ -266,9 +266,9 @@ namespace EVRALIX.Redlining
         public RedlineItem(Item item, Attr attribute, RedlineSource source)
         {
             InitializeItem(item, RedlineValueType.ObjectAttributeValue, source);
-            var ChildID = attribute.Template?.Name ?? String.Empty;
-            ChildName = ChildID;
-            this.ChildID = ChildID;
+            var attributeName = attribute.Template?.Name ?? String.Empty;
+            ChildName = attributeName;
+            this.ChildID = attributeName;
 
         }
         /// <summary>
