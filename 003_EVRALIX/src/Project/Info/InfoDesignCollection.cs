@@ -32,15 +32,15 @@ namespace EVRALIX.Project.Info
         }
         #endregion CollectionChanged
 
-        #region NodeView_UpdateStateChanged
+        #region InfoDesign_UpdateStateChanged
         /// <summary>
         /// Any design's change marks the whole collection as needing an update.
         /// </summary>
-        private void NodeView_UpdateStateChanged(object sender, EventArgs e)
+        private void InfoDesign_UpdateStateChanged(object sender, EventArgs e)
         {
             UpdateRequired = true;
         }
-        #endregion NodeView_UpdateStateChanged
+        #endregion InfoDesign_UpdateStateChanged
         #endregion Events and Event handlers
 
         #region Members
@@ -259,7 +259,7 @@ namespace EVRALIX.Project.Info
         public void Add(InfoDesign infoDesign, bool notify)
         {
             infoDesigns.Add(infoDesign);
-            infoDesign.UpdateStateChanged += NodeView_UpdateStateChanged;
+            infoDesign.UpdateStateChanged += InfoDesign_UpdateStateChanged;
 
             if (notify)
             {
@@ -275,7 +275,7 @@ namespace EVRALIX.Project.Info
             // The events and dirty flag below fire whether or not the design was found.
             bool result = infoDesigns.Remove(infoDesign);
 
-            infoDesign.UpdateStateChanged -= NodeView_UpdateStateChanged;
+            infoDesign.UpdateStateChanged -= InfoDesign_UpdateStateChanged;
 
             OnCollectionChanged(EventArgs.Empty);
             UpdateRequired = true;
@@ -288,10 +288,10 @@ namespace EVRALIX.Project.Info
         public void RemoveAt(int index)
         {
             // The design is taken before removal so its handler can be detached afterwards.
-            InfoDesign NodeView = infoDesigns[index];
+            InfoDesign infoDesign = infoDesigns[index];
             infoDesigns.RemoveAt(index);
 
-            NodeView.UpdateStateChanged -= NodeView_UpdateStateChanged;
+            infoDesign.UpdateStateChanged -= InfoDesign_UpdateStateChanged;
 
             OnCollectionChanged(EventArgs.Empty);
             UpdateRequired = true;
@@ -331,7 +331,7 @@ namespace EVRALIX.Project.Info
         {
             infoDesigns.Insert(index, infoDesign);
             // Insert always notifies, unlike Add with notify false.
-            infoDesign.UpdateStateChanged += NodeView_UpdateStateChanged;
+            infoDesign.UpdateStateChanged += InfoDesign_UpdateStateChanged;
 
             OnCollectionChanged(EventArgs.Empty);
             UpdateRequired = true;

@@ -52,10 +52,10 @@ namespace EVRALIX.Project.Types
             bool Assigned = reader.ReadBoolean();
             if(Assigned)
             {
-                byte ValueType = reader.ReadByte();
+                byte valueType = reader.ReadByte();
                 // Type byte 0 selects PrimitiveValue and any other byte selects CustomValue. This
                 // matches the cast chosen in Write.
-                if(ValueType == 0)
+                if(valueType == (byte)ValueType.Primitive)
                     this.Value = reader.ReadObject<PrimitiveValue>();
                 else
                     this.Value = reader.ReadObject<CustomValue>();
