@@ -147,8 +147,8 @@ namespace EVRALIX.Project.IDs
             if (NodeName.Equals("Outcome_ID"))
             {
                 // A local that hides the Int_ID property; the property is not changed here.
-                int Int_ID;
-                if (!int.TryParse(reader.ReadTextNodeValue(NodeName) ?? string.Empty, out Int_ID))
+                int outcomeID;
+                if (!int.TryParse(reader.ReadTextNodeValue(NodeName) ?? string.Empty, out outcomeID))
                     SortedOutcomeIDs.CanParse = false;
                 succeeded = true;
             }
@@ -424,26 +424,26 @@ namespace EVRALIX.Project.IDs
             Int64 LongID = listItem.LongID;
 
             // Binary insert
-            int side = 0; // L
+            int left = 0;
             int mid;
             int R = _list.Count;
-            int i = R;
+            int last = R;
 
             // Lower-bound search: ends at the first index whose key is not less than the new key.
-            while (side < R)
+            while (left < R)
             {
-                mid = side + ((R - side) / 2);
+                mid = left + ((R - left) / 2);
                 if (_list[mid].LongID < LongID)
-                    side = mid + 1;
+                    left = mid + 1;
                 else
                     R = mid;
             }
-            if (side < i && _list[side].LongID == LongID)
+            if (left < last && _list[left].LongID == LongID)
                 return false; // non-Unique value
-            if (side >= i)  // Insert at ending or empty list
+            if (left >= last)  // Insert at ending or empty list
                 _list.Add(listItem);
             else // Insert in middle
-                _list.Insert(side, listItem);
+                _list.Insert(left, listItem);
             return true;
         }
         /// <summary>
@@ -527,25 +527,25 @@ namespace EVRALIX.Project.IDs
             int OldID = idMap.OldID;
 
             // Binary insert
-            int side = 0; // L
+            int left = 0;
             int mid;
             int R = _list.Count;
-            int i = R;
+            int last = R;
 
-            while (side < R)
+            while (left < R)
             {
-                mid = side + ((R - side) / 2);
+                mid = left + ((R - left) / 2);
                 if (_list[mid].OldID < OldID)
-                    side = mid + 1;
+                    left = mid + 1;
                 else
                     R = mid;
             }
-            if (side < i && _list[side].OldID == OldID)
+            if (left < last && _list[left].OldID == OldID)
                 return false; // non-Unique value
-            if (side >= i)  // Insert at ending or empty list
+            if (left >= last)  // Insert at ending or empty list
                 _list.Add(idMap);
             else // Insert in middle
-                _list.Insert(side, idMap);
+                _list.Insert(left, idMap);
             return true;
         }
         public IDMap? Find(int oldID)
@@ -784,25 +784,25 @@ public class LongSortedIDObjectReference<T1, T2> : IEnumerable<LongIDObjectRefer
         {
 
             // Binary insert
-            int side = 0;
+            int left = 0;
             int mid;
             int R = _list.Count;
-            int i = R;
+            int last = R;
 
-            while (side < R)
+            while (left < R)
             {
-                mid = side + ((R - side) / 2);
+                mid = left + ((R - left) / 2);
                 if (_list[mid].ID < id)
-                    side = mid + 1;
+                    left = mid + 1;
                 else
                     R = mid;
             }
-            if (side < i && _list[side].ID == id)
+            if (left < last && _list[left].ID == id)
                 return false; // non-Unique value
-            if (side >= i)  // Insert at ending or empty list
+            if (left >= last)  // Insert at ending or empty list
                 _list.Add(new LongIDObjectReference<T1, T2>(id, reference1, reference2));
             else // Insert in middle
-                _list.Insert(side, new LongIDObjectReference<T1, T2>(id, reference1, reference2));
+                _list.Insert(left, new LongIDObjectReference<T1, T2>(id, reference1, reference2));
             return true;
         }
         public LongIDObjectReference<T1, T2>? Find(int ID1, int ID2)
