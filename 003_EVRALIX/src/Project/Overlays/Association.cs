@@ -287,7 +287,7 @@ namespace EVRALIX.Project.Overlays
 
 			StringBuilder builder = new StringBuilder();
 			string type = string.Empty;
-			int schems = 0;
+			int itemCount = 0;
 			int aspects = 0;
 
 			for (int j = 0; j < References.Count; j++)
@@ -296,7 +296,7 @@ namespace EVRALIX.Project.Overlays
 				if (ro != null)
 				{
 					if (ro is Item || ro is ItemObject)
-						schems++;
+						itemCount++;
 					if (ro is ItemAspect)
 						aspects++;
 					names.Add(ro.Name);
@@ -304,9 +304,9 @@ namespace EVRALIX.Project.Overlays
 			}
 			// Items win over aspects when naming the type, so a mix of one item and two aspects is
 			// labelled "Item". With no resolved references the type stays empty.
-			if (schems == 1)
+			if (itemCount == 1)
 				type = "Item";
-			else if (schems > 1)
+			else if (itemCount > 1)
 				type = "Items";
 			else if (aspects == 1)
 				type = "Aspect";

@@ -168,11 +168,11 @@ namespace EVRALIX.Project.Overlays
 
         public static Point LeaderMiddlePoint(OverlayMessageReferenceInstance instance, Avalonia.Size measuredSize, Scale scale)
         {
-            double ydiv2 = measuredSize.Height / 2;
+            double halfHeight = measuredSize.Height / 2;
             double lowX = double.MaxValue;
             double highX = double.MinValue;
-            double _region = instance.Location.X * scale.XScale;
-            double _wide = measuredSize.Width;
+            double left = instance.Location.X * scale.XScale;
+            double width = measuredSize.Width;
 
             foreach (LeaderLine leaderLine in instance.LeaderLines)
             {
@@ -184,10 +184,10 @@ namespace EVRALIX.Project.Overlays
 
                 // The leader end is clamped inward by half the message height from each side, so
                 // the midpoint never falls inside the rounded ends of the box.
-                if (leader.X < _region + ydiv2)
-                    thisX = _region + ydiv2;
-                else if (leader.X > _region + _wide - ydiv2)
-                    thisX = _region + _wide - ydiv2;
+                if (leader.X < left + halfHeight)
+                    thisX = left + halfHeight;
+                else if (leader.X > left + width - halfHeight)
+                    thisX = left + width - halfHeight;
                 else
                     thisX = leader.X;
 
@@ -200,11 +200,11 @@ namespace EVRALIX.Project.Overlays
 
             // With no leader lines the horizontal middle of the message box is used instead.
             if (lowX > highX)
-                lowX = highX = _region + (_wide / 2);
+                lowX = highX = left + (width / 2);
 
             // X is divided back out of screen scale into page units; Y is half the height below
             // the top, also in page units.
-            return new Point((lowX + ((highX - lowX)/2))/scale.XScale, instance.Location.Y + (ydiv2/scale.YScale));
+            return new Point((lowX + ((highX - lowX)/2))/scale.XScale, instance.Location.Y + (halfHeight/scale.YScale));
         }
 
         public static Point GetRotatedMessagePoint(OverlayMessageReferenceInstance instance, Rotation rotation, Scale scale, Point offset, Size measuredSize)

@@ -108,13 +108,13 @@ namespace EVRALIX.Project.Design.Suspects
 
         public void SortByName()
         {
-            Children.Sort(NameCaparison);
+            Children.Sort(NameComparison);
         }
 
         /// <summary>
         /// Name order with nulls last; mixed kinds compare as equal.
         /// </summary>
-        int NameCaparison(object c1, object c2)
+        int NameComparison(object c1, object c2)
         {
             if (c1 == null)
             {
