@@ -17,13 +17,13 @@ public class EmfImageTests
         var body = new MemoryStream();
         foreach (var r in records) body.Write(r);
         body.Write(Record(14, 0, 0, 20));                     // EMR_EOF
-        int records_ = records.Length + 2, bytes = 88 + (int)body.Length;
+        int recordCount = records.Length + 2, bytes = 88 + (int)body.Length;
         var file = new MemoryStream();
         var w = new BinaryWriter(file);
         w.Write(1u); w.Write(88u);                            // EMR_HEADER, size
         foreach (int v in new[] { 0, 0, 63, 63, 0, 0, 1667, 1667 }) w.Write(v); // bounds, frame
         w.Write(0x464D4520u); w.Write(0x10000u);              // " EMF", version
-        w.Write(bytes); w.Write(records_);
+        w.Write(bytes); w.Write(recordCount);
         w.Write((ushort)2); w.Write((ushort)0);               // handles, reserved
         w.Write(0u); w.Write(0u); w.Write(0u);                // description, palette
         foreach (int v in new[] { 1024, 768, 270, 203 }) w.Write(v); // device pixels, millimetres
