@@ -5,8 +5,6 @@ using Avalonia.Controls;
 using EVRALIX.AvaloniaTreeNodes;
 using EVRALIX.Draw;
 
-using Attribute = EVRALIX.Project.Types.ValueTemplate;
-
 namespace EVRALIX.Controls.GridView;
 
 /// <summary>
@@ -94,7 +92,7 @@ public class GridContextItem
     /// <summary>
     /// The attribute
     /// </summary>
-    public Attribute Attribute { get; set; }
+    public EVRALIX.Project.Types.ValueTemplate Attribute { get; set; }
 
     /// <summary>
     /// The project classification

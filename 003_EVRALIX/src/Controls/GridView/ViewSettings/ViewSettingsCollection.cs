@@ -122,12 +122,12 @@ namespace EVRALIX.Controls.GridView.ViewSettings
         }
         public IEnumerator<AbstractViewSettings> GetEnumerator()
         {
-            return ((IEnumerable<AbstractViewSettings>)_list).GetEnumerator();
+            return _list.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return ((IEnumerable<AbstractViewSettings>)_list).GetEnumerator();
+            return _list.GetEnumerator();
         }
     }
 }
