@@ -1338,9 +1338,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                         {
                             foreach (var item in contextItem.ComboBoxItems)
                             {
-                                if (item.Value is ViewPanelLayout layout2 && layout2.Name.Equals(vplString))
+                                if (item.Value is ViewPanelLayout layout && layout.Name.Equals(vplString))
                                 {
-                                    dynamicRow.UpdateValue(columnName, layout2);
+                                    dynamicRow.UpdateValue(columnName, layout);
                                     break;
                                 }
                             }
