@@ -268,31 +268,31 @@ namespace EVRALIX.Project.Overlays.VectorElements
 			}
 			for (int i = 0; i < (pts.Length - 1); i++)
 			{
-				SKPoint none;
+				SKPoint p0;
 				if (i > 0)
 				{
-					none = pts[i - 1];
+					p0 = pts[i - 1];
 				}
 				else
 				{
-					none = pts[0];
+					p0 = pts[0];
 				}
-				SKPoint one = pts[i];
-				SKPoint two = pts[i + 1];
-				SKPoint hole;
+				SKPoint p1 = pts[i];
+				SKPoint p2 = pts[i + 1];
+				SKPoint p3;
 				if ((i + 2) < pts.Length)
 				{
-					hole = pts[i + 2];
+					p3 = pts[i + 2];
 				}
 				else
 				{
-					hole = pts[pts.Length - 1];
+					p3 = pts[pts.Length - 1];
 				}
-				var x1 = one.X + (two.X - none.X) * cardinalConstant / 3.0f;
-				var y1 = one.Y + (two.Y - none.Y) * cardinalConstant / 3.0f;
-				var x2 = two.X - (hole.X - one.X) * cardinalConstant / 3.0f;
-				var y2 = two.Y - (hole.Y - one.Y) * cardinalConstant / 3.0f;
-				path.CubicTo(x1, y1, x2, y2, two.X, two.Y);
+				var x1 = p1.X + (p2.X - p0.X) * cardinalConstant / 3.0f;
+				var y1 = p1.Y + (p2.Y - p0.Y) * cardinalConstant / 3.0f;
+				var x2 = p2.X - (p3.X - p1.X) * cardinalConstant / 3.0f;
+				var y2 = p2.Y - (p3.Y - p1.Y) * cardinalConstant / 3.0f;
+				path.CubicTo(x1, y1, x2, y2, p2.X, p2.Y);
 			}
 		}
 
