@@ -509,8 +509,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             }
                         case "Repair Items":
                             {
-                                string list = GetRepairItemsString(design, faultGroup);
-                                return list.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
+                                string repairItems = GetRepairItemsString(design, faultGroup);
+                                return repairItems.ToLower().Contains(lowerFilter, StringComparison.CurrentCultureIgnoreCase);
                             }
                         case "Functions":
                             {
