@@ -698,19 +698,19 @@ namespace EVRALIX.Project.Design
                 }
                 else
                 {
-                    ColorLabel cll;
+                    ColorLabel colorLabel;
                     if (appearance.ParentObject is IoObject)
                     {
-                        cll = Design.ColorLabels.IO_Labels.Find(cl => cl.Color == appearance.Symbol.Color);
+                        colorLabel = Design.ColorLabels.IO_Labels.Find(cl => cl.Color == appearance.Symbol.Color);
                     }
                     else
                     {
-                        cll = Design.ColorLabels.Object_Labels.Find(cl => cl.Color == appearance.Symbol.Color);
+                        colorLabel = Design.ColorLabels.Object_Labels.Find(cl => cl.Color == appearance.Symbol.Color);
                     }
 
                     // A colour with no label, or a label set to always visible, shows its own
                     // colour. Other labelled colours are dimmed to dark gray.
-                    if (cll == null || cll.StatusVisibility == ColorLabelStatusVisibility.Always)
+                    if (colorLabel == null || colorLabel.StatusVisibility == ColorLabelStatusVisibility.Always)
                     {
                         appearance.ForegroundColor = appearance.Symbol.Color;
                     }
@@ -739,8 +739,8 @@ namespace EVRALIX.Project.Design
             {
                 // Net labels match on colour and kind. Pipe labels apply only to segments wider
                 // than 1, plain labels only to width exactly 1.
-                ColorLabel cll = Design.ColorLabels.Net_Labels.Find(cl => cl.Color == netAppearance.Color && (!cl.IsPipe && netAppearance.SegmentWidth == 1 || (cl.IsPipe && netAppearance.SegmentWidth > 1)));
-                if (cll == null || cll.StatusVisibility == ColorLabelStatusVisibility.Always)
+                ColorLabel colorLabel = Design.ColorLabels.Net_Labels.Find(cl => cl.Color == netAppearance.Color && (!cl.IsPipe && netAppearance.SegmentWidth == 1 || (cl.IsPipe && netAppearance.SegmentWidth > 1)));
+                if (colorLabel == null || colorLabel.StatusVisibility == ColorLabelStatusVisibility.Always)
                 {
                     netAppearance.ViewType = NetViewType.Design;
                 }

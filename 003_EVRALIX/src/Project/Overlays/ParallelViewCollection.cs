@@ -339,10 +339,10 @@ namespace EVRALIX.Project.Overlays
             // Read each record into the collection
             while (--_count >= 0)
             {
-                ParallelView? obPv = reader.ReadObject<ParallelView>();
+                ParallelView? parallelView = reader.ReadObject<ParallelView>();
                 // Null records are skipped, and records are appended in file order without
                 // re-sorting, so the file must already be sorted by HierID.
-                if (obPv != null) _list.Add(obPv);
+                if (parallelView != null) _list.Add(parallelView);
             }
         }
 

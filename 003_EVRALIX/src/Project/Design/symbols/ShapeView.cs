@@ -189,7 +189,7 @@ namespace EVRALIX.Project.Design.symbols
         public void AdjustFlagVectors(ShapeVector polygon, SymbolFlagType symbolFlagType, ObjectAppearance appearance)
         {
             // Any nonzero rotation swaps the ratio to width over height.
-            bool ck = appearance.Symbol.Rotation != 0;
+            bool isRotated = appearance.Symbol.Rotation != 0;
 
             int ndx, jdx, x, mx;
             int LocalEdgeIndex = 0;
@@ -223,7 +223,7 @@ namespace EVRALIX.Project.Design.symbols
 
             ShapeVector? shape;
             double def;
-            if (ck) def = (double)appearance.Symbol.Width / (double)appearance.Symbol.Height;
+            if (isRotated) def = (double)appearance.Symbol.Width / (double)appearance.Symbol.Height;
             else def = (double)appearance.Symbol.Height / (double)appearance.Symbol.Width;
 
             // Example: height 20 and width 100 with no rotation give 0.2 * 1.2 = 0.24, halved to
