@@ -42,7 +42,7 @@ public class FailureItemCollection : IEnumerable<FailureItem>
         // Lower-bound search: left ends at the first index whose ID is not below the one sought,
         // or at Count when every ID is smaller.
         var right = _list.Count; 
-        var temp = right;
+        var count = right;
         while(left < right)
         {
             pos = left+(right-left)/2;
@@ -52,8 +52,8 @@ public class FailureItemCollection : IEnumerable<FailureItem>
                 right = pos;
         }
 
-        // With an empty list left stays 0 and temp is 0, so the result is false without indexing.
-        return left < temp && _list[left].ID == ID;
+        // With an empty list left stays 0 and count is 0, so the result is false without indexing.
+        return left < count && _list[left].ID == ID;
     }
 
     public bool Contains(FailureItem item)
@@ -66,7 +66,7 @@ public class FailureItemCollection : IEnumerable<FailureItem>
         var left = 0;
         int pos;
         var right = _list.Count; 
-        var temp = right;
+        var count = right;
         while(left < right)
         {
             pos = left+(right-left)/2;
@@ -76,7 +76,7 @@ public class FailureItemCollection : IEnumerable<FailureItem>
                 right = pos;
         }
 
-        return left < temp && _list[left].ID == ID ? _list[left] : null;
+        return left < count && _list[left].ID == ID ? _list[left] : null;
     }
 
     public int Count => _list.Count;
@@ -93,7 +93,7 @@ public class FailureItemCollection : IEnumerable<FailureItem>
         var left = 0;
         int pos;
         var right = _list.Count; 
-        var temp = right;
+        var count = right;
         while(left < right)
         {
             pos = left+(right-left)/2;
@@ -105,9 +105,9 @@ public class FailureItemCollection : IEnumerable<FailureItem>
 
         // This compares by reference, so a different object with the same ID is still inserted
         // next to the existing one and IDs may repeat.
-        if(left < temp && _list[left] == item) 
+        if(left < count && _list[left] == item) 
             return false;
-        if(left >= temp)
+        if(left >= count)
             _list.Add(item);
         else
             _list.Insert(left, item);
@@ -142,7 +142,7 @@ public class FailureItemCollection : IEnumerable<FailureItem>
         var left = 0;
         int pos;
         var right = _list.Count; 
-        var temp = right;
+        var count = right;
         while(left < right)
         {
             pos = left+(right-left)/2;
@@ -154,7 +154,7 @@ public class FailureItemCollection : IEnumerable<FailureItem>
 
         // When IDs repeat, only the first entry with that ID is checked, so a later object sharing
         // the ID is reported as not found.
-        if(left >= temp || _list[left] != item) 
+        if(left >= count || _list[left] != item) 
             return false;
        
         _list.RemoveAt(left);

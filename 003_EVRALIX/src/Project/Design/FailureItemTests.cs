@@ -44,7 +44,7 @@ public class FailureItemTestsCollection: IEnumerable<FailureItemTests>
         var left = 0;
         int pos;
         var right = _list.Count;
-        var temp = right;
+        var count = right;
         while (left < right)
         {
             pos = left + (right - left) / 2;
@@ -55,7 +55,7 @@ public class FailureItemTestsCollection: IEnumerable<FailureItemTests>
         }
 
         // An ID with no entry yields false rather than an error.
-        return left < temp && _list[left].ID == ID && 
+        return left < count && _list[left].ID == ID && 
                _list[left].ProvenByTests.Contains(test);
     }
     
@@ -64,7 +64,7 @@ public class FailureItemTestsCollection: IEnumerable<FailureItemTests>
         var left = 0;
         int pos;
         var right = _list.Count;
-        var temp = right;
+        var count = right;
         while (left < right)
         {
             pos = left + (right - left) / 2;
@@ -74,7 +74,7 @@ public class FailureItemTestsCollection: IEnumerable<FailureItemTests>
                 right = pos;
         }
 
-        return left < temp && _list[left].ID == ID && 
+        return left < count && _list[left].ID == ID && 
                _list[left].IndictedByTests.Contains(test);
     }
 
@@ -83,7 +83,7 @@ public class FailureItemTestsCollection: IEnumerable<FailureItemTests>
         var left = 0;
         int pos;
         var right = _list.Count;
-        var temp = right;
+        var count = right;
         while (left < right)
         {
             pos = left + (right - left) / 2;
@@ -96,14 +96,14 @@ public class FailureItemTestsCollection: IEnumerable<FailureItemTests>
         // The entry for an ID is created the first time a test is attached to it, so each ID has
         // at most one entry.
         FailureItemTests item;
-        if (left < temp && _list[left].ID == ID)
+        if (left < count && _list[left].ID == ID)
             item = _list[left];
         else
         {
             item = new FailureItemTests(ID);
             // Appending when left equals Count keeps the list sorted, because every existing ID is
             // smaller.
-            if (left >= temp)
+            if (left >= count)
                 _list.Add(item);
             else
                 _list.Insert(left, item);
@@ -116,7 +116,7 @@ public class FailureItemTestsCollection: IEnumerable<FailureItemTests>
         var left = 0;
         int pos;
         var right = _list.Count;
-        var temp = right;
+        var count = right;
         while (left < right)
         {
             pos = left + (right - left) / 2;
@@ -129,12 +129,12 @@ public class FailureItemTestsCollection: IEnumerable<FailureItemTests>
         // Same find-or-insert step as AddProvenByTest, so one ID can hold both proving and
         // indicting tests in a single entry.
         FailureItemTests item;
-        if (left < temp && _list[left].ID == ID)
+        if (left < count && _list[left].ID == ID)
             item = _list[left];
         else
         {
             item = new FailureItemTests(ID);
-            if (left >= temp)
+            if (left >= count)
                 _list.Add(item);
             else
                 _list.Insert(left, item);

@@ -136,18 +136,18 @@ namespace EVRALIX.Project.Diagnostics
         {
             // An Object_ID that resolves to 0 means the entry is looked up as an item by Item_ID.
             // Otherwise the resolved object index is used.
-            int tempID = ProjectLoader.MainLoader?.GetItemID(reader.GetAttribute("Item_ID")) ?? 0;
-            int basePreStepIndex = ProjectLoader.MainLoader?.SortedObjectIDs.FindorAddID(reader.GetAttribute("Object_ID"), null) ?? 0;
+            int itemID = ProjectLoader.MainLoader?.GetItemID(reader.GetAttribute("Item_ID")) ?? 0;
+            int objectID = ProjectLoader.MainLoader?.SortedObjectIDs.FindorAddID(reader.GetAttribute("Object_ID"), null) ?? 0;
 
             FunctionalObject obj;
             ProjectData project = reader.LoadedObject as ProjectData;
-            if (basePreStepIndex == 0)
+            if (objectID == 0)
             {
-                obj = project?.Items.Find(tempID);
+                obj = project?.Items.Find(itemID);
             }
             else
             {
-                obj = project?.Objects.Find(basePreStepIndex);
+                obj = project?.Objects.Find(objectID);
             }
 
             if (obj != null)
