@@ -35,16 +35,16 @@ public abstract class FunctionalObject : DesignObject, IParentItemObject
         // box.
         if(Appearance == null || Appearance.Symbol == null)
             return;
-        var scope = layout.ViewOffset;
+        var viewOffset = layout.ViewOffset;
         var offset = layout.ScrollPosition;
         var left = (float)layout.ActualMargin.Left;
         var top = (float)layout.ActualMargin.Top;
         var zoom = layout.Zoom;
         // Maps design coordinates to the screen: subtract view offset and scroll, scale by zoom,
         // add the margin. For example X 100, offset 40, zoom 2 and margin 10 gives 130.
-        var x = (float)((Appearance.Placement.X - (scope.X + offset.X)) * zoom) + left;
+        var x = (float)((Appearance.Placement.X - (viewOffset.X + offset.X)) * zoom) + left;
         var wide = (float)(Appearance.Symbol.Width * zoom);
-        var y = (float)((Appearance.Placement.Y - (scope.Y + offset.Y)) * zoom) + top;
+        var y = (float)((Appearance.Placement.Y - (viewOffset.Y + offset.Y)) * zoom) + top;
         var high = (float)(Appearance.Symbol.Height * zoom);
         var box = new SKRect(x, y, x + wide, y + high);
         var temp = Appearance.ForegroundColor;

@@ -153,10 +153,10 @@ namespace EVRALIX.Project.Overlays
                 {
                     SKPoint lastPoint = SKPoint.Empty;
                     SKPoint sOffset = new((float)offset.X, (float)offset.Y);
-                    SKPoint avalonia = new((float)rotatedPoint.X, (float)rotatedPoint.Y);
+                    SKPoint messageLocation = new((float)rotatedPoint.X, (float)rotatedPoint.Y);
                     foreach (LeaderLine line in instance.LeaderLines)
                     {
-                        line.Paint(canvas, measuredSize, avalonia, lastPoint, layout.Rotation, scale, sOffset);
+                        line.Paint(canvas, measuredSize, messageLocation, lastPoint, layout.Rotation, scale, sOffset);
                     }
                 }
                 catch { }

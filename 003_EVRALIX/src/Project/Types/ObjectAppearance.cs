@@ -216,7 +216,7 @@ namespace EVRALIX.Project.Types
             SKCanvas? canvas = layout.Canvas;
             if (canvas == null || Symbol.Symbol == null || ParentObject == null) return;
             double zoom = layout.Zoom;
-            SKColor title = ForegroundColor;
+            SKColor foregroundColor = ForegroundColor;
             ObjectText fmt = TextFormat;
             double fsize = fmt.FontSize * zoom * fontAdjustment;
             // For example, FontSize 12 at zoom 0.5 gives 4.8, so no text is drawn.
@@ -228,7 +228,7 @@ namespace EVRALIX.Project.Types
                 // chosen for contrast with the symbol.
                 if (layout.ViewMode == DesignViewMode.DesignView && !fmt.IsDefaultColor)
                     textColor = fmt.TextColor;
-                else if (title.Blue * 0.11 + title.Green * 0.59 + title.Red * 0.3 < 80 && Symbol.Symbol.IsFilled())  //edge case for dark symbols
+                else if (foregroundColor.Blue * 0.11 + foregroundColor.Green * 0.59 + foregroundColor.Red * 0.3 < 80 && Symbol.Symbol.IsFilled())  //edge case for dark symbols
                     textColor = SKColors.White;
                 else
                     textColor = SKColors.Black;
