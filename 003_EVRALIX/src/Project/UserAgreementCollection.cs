@@ -99,12 +99,12 @@ namespace EVRALIX.Project
 
         public void Clear()
         {
-            foreach (var classification in _list)
+            foreach (var agreement in _list)
             {
-                if (classification != null)
+                if (agreement != null)
                 {
-                    classification.UpdateStateChanged -= Object_UpdateStateChanged;
-                    classification.Dispose();
+                    agreement.UpdateStateChanged -= Object_UpdateStateChanged;
+                    agreement.Dispose();
                 }
             }
             _list.Clear();

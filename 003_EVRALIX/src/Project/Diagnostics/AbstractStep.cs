@@ -252,11 +252,11 @@ namespace EVRALIX.Project.Diagnostics
                     DiagnosticProcedure proc = null;
                     foreach (DiagnosticStrategy strategy in design.DiagnosticStrategies)
                     {
-                        foreach (DiagnosticProcedure strat in strategy.DiagnosticProcedures)
+                        foreach (DiagnosticProcedure diagnosticProcedure in strategy.DiagnosticProcedures)
                         {
-                            if (strat.ID == Execution.ID)
+                            if (diagnosticProcedure.ID == Execution.ID)
                             {
-                                proc = strat;
+                                proc = diagnosticProcedure;
                                 break;
                             }
                         }

@@ -33,11 +33,11 @@ namespace EVRALIX.Project.Instructions
         /// </summary>
         public static InstructionType ParseString(string val)
         {
-            foreach (InstructionType redding in Enum.GetValues(typeof(InstructionType)))
+            foreach (InstructionType instructionType in Enum.GetValues(typeof(InstructionType)))
             {
-                if (redding.ToXmlString().Equals(val))
+                if (instructionType.ToXmlString().Equals(val))
                 {
-                    return redding;
+                    return instructionType;
                 }
             }
 

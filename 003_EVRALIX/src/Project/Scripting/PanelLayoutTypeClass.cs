@@ -70,11 +70,11 @@ namespace EVRALIX.Project.Scripting
         /// </summary>
         public static PanelLayoutType ParseXMLString(string val)
         {
-            foreach (PanelLayoutType myAct in Enum.GetValues(typeof(PanelLayoutType)))
+            foreach (PanelLayoutType layoutType in Enum.GetValues(typeof(PanelLayoutType)))
             {
-                if (myAct.ToXmlString().Equals(val))
+                if (layoutType.ToXmlString().Equals(val))
                 {
-                    return myAct;
+                    return layoutType;
                 }
             }
             return PanelLayoutType.SinglePanel;
@@ -84,11 +84,11 @@ namespace EVRALIX.Project.Scripting
         /// </summary>
         public static PanelLayoutType ParseDisplayString(string val)
         {
-            foreach (PanelLayoutType myAct in Enum.GetValues(typeof(PanelLayoutType)))
+            foreach (PanelLayoutType layoutType in Enum.GetValues(typeof(PanelLayoutType)))
             {
-                if (myAct.ToDisplayString().Equals(val))
+                if (layoutType.ToDisplayString().Equals(val))
                 {
-                    return myAct;
+                    return layoutType;
                 }
             }
 

@@ -272,9 +272,9 @@ namespace EVRALIX.Project.Types
 
         public void WriteXml(XmlWriter writer)
         {
-            foreach (TestOutcome valueDictionary in _list)
+            foreach (TestOutcome outcome in _list)
             {
-                valueDictionary.WriteXml(writer, "Outcome");
+                outcome.WriteXml(writer, "Outcome");
             }
         }
 
