@@ -229,7 +229,7 @@ namespace EVRALIX.Project.Design
 			//	If the left pointer is less than the number of items in the
 			//	collection, and the item is already in the collection, then
 			//	update the existing item with the new information.
-			if (left < origCount && (object)_list[left] == (object)alternateRepairItem)
+			if (left < origCount && _list[left] == alternateRepairItem)
 			{
 				// Only the same instance at the search position counts as present. A different
 				// object with an equal OriginalItemID takes the insert branch and lands before the
