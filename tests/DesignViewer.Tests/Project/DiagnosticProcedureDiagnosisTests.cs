@@ -42,4 +42,27 @@ public class DiagnosticProcedureDiagnosisTests
         Assert.True(apply.Wait(TimeSpan.FromSeconds(5)), "applying the results did not finish");
         Assert.Same(start, diagnosis.CurrentStep);
     }
+
+    [Fact]
+    public void ItemStatusesListCarriesEachIndependentDiagnosisStatuses()
+    {
+        var pressure = new Test(true) { ID = 5, Name = "Pressure test" };
+        DiagnosticStep start = DiagnosticStep.CreateTestStep(1, "Check pressure", pressure);
+        var procedure = new DiagnosticProcedure();
+        procedure.DiagnosticSteps.Add(start);
+        var design = new ProjectData();
+        design.Tests.Add(pressure);
+        using var reader = new MlReader(XmlReader.Create(new StringReader("<DiagnosticStrategy/>"))) { Parent = design };
+        var strategy = reader.ReadClassData<DiagnosticStrategy>("DiagnosticStrategy");
+        strategy.PrimaryProcedures.Add(procedure);
+        procedure.ParentStrategy = strategy;
+        var session = new WorkbenchSession();
+        var diagnosis = new DiagnosticProcedureDiagnosis(procedure, session);
+        IndependentProcedureDiagnosis independent = diagnosis.IndependentDiagnosis.AddAsRequired(start, diagnosis, new TestResults(), session);
+        independent.ItemStatuses.AdjustLists(new ItemStatusData { ItemStatuses = { new ItemStatus { Item_ID = 9, Status = Status.Good } } });
+
+        ItemStatuses statuses = Assert.Single(diagnosis.GetItemStatusesList()!);
+
+        Assert.Equal(new[] { 9 }, statuses.Good);
+    }
 }

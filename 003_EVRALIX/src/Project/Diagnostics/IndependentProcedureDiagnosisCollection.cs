@@ -145,8 +145,7 @@ namespace EVRALIX.Project.Diagnostics
     }
 
     /// <summary>
-    /// One fresh, empty ItemStatuses per diagnosis that has statuses; the diagnoses' own contents
-    /// are not copied.
+    /// The ItemStatuses of each diagnosis that has them, in collection order.
     /// </summary>
     public List<ItemStatuses> GetItemStatusesList()
     {
@@ -154,7 +153,7 @@ namespace EVRALIX.Project.Diagnostics
       foreach (IndependentProcedureDiagnosis diagnosis in _list)
       {
         if (diagnosis.ItemStatuses != null)
-          isl.Add(new ItemStatuses());
+          isl.Add(diagnosis.ItemStatuses);
       }
       return isl;
     }
