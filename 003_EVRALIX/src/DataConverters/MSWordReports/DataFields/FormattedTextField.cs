@@ -129,9 +129,9 @@ namespace EVRALIX.DataConverters.MSWordReports.DataFields
         public override DataFieldSource Source { get { return DataFieldSource.FormattedTextField; } }
 
         /// <summary>
-        /// Re-syncs Fields with the format, as the Format setter does, and then writes the
-        /// builder's text to the bookmark. The builder only receives text when an unmatched '['
-        /// ends the loop. A format with no '[' or with only complete pairs gives empty text.
+        /// Re-syncs Fields with the format, as the Format setter does, and writes the format to
+        /// the bookmark with each "[name]" replaced by that sub-field's value. From an unmatched
+        /// '[' on, the format is copied as it stands.
         /// </summary>
         public override bool FillValue(DataFieldRange bookmark)
         {
@@ -144,6 +144,8 @@ namespace EVRALIX.DataConverters.MSWordReports.DataFields
             {
                 if ((end = _format.IndexOf(']', start)) != -1)
                 {
+                    // the literal text before this bracket
+                    builder.Append(_format, currentIndex, start - currentIndex);
                     fieldName = _format.Substring(start + 1, end - start - 1);
                     //Fields: existing fields
                     if (Fields.Count > fieldIndex)
@@ -185,7 +187,13 @@ namespace EVRALIX.DataConverters.MSWordReports.DataFields
                     }
                     fieldIndex++;
 
+                    // the sub-field's value takes the place of "[name]"
+                    DataFieldRange fieldRange = new DataFieldRange();
+                    Fields.Find(fieldName).FillValue(fieldRange);
+                    builder.Append(fieldRange.Text);
+
                     start = end;
+                    currentIndex = end + 1;
                 }
                 else
                 {
@@ -195,7 +203,10 @@ namespace EVRALIX.DataConverters.MSWordReports.DataFields
                     break;
                 }
             }
-            
+            // the literal text after the last bracket pair
+            if (start == -1)
+                builder.Append(_format, currentIndex, _format.Length - currentIndex);
+
             bookmark.Text = builder.ToString();
             return true;
         }
