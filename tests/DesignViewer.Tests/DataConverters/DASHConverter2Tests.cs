@@ -10,6 +10,7 @@ using EVRALIX.Project.Tests.Implement;
 using EVRALIX.Project.Tests.Implement.Details;
 using EVRALIX.Serialization;
 using EVRALIX.Workbench;
+using EVRALIX.Xml;
 using Xunit;
 
 namespace DesignViewer.Tests.DataConverters;
@@ -86,6 +87,24 @@ public class DASHConverter2Tests
             Assert.Equal(PathType.Next, path.PathType);
             Assert.Equal(target, path.NextNodeID);
         }
+    }
+
+    [Fact]
+    public void ImportedDecisionSwitchKeepsEachBranchValue()
+    {
+        Guid target = Guid.NewGuid();
+        string xml = "<DASH_DecisionSwitch>"
+            + "<DecisionPath type='EQ' key='Status' bit_mask='FF'>0x12</DecisionPath>"
+            + $"<DecisionPath type='DEFAULT'>{target}</DecisionPath>"
+            + "</DASH_DecisionSwitch>";
+
+        using var reader = new MlReader(XmlReader.Create(new StringReader(xml)));
+        DecisionSwitchNode node = reader.ReadClassData<DecisionSwitchNode>("DASH_DecisionSwitch");
+
+        Assert.Equal(2, node.NextNodes.Count);
+        var branch = Assert.IsType<DecisionPath>(node.NextNodes[0]);
+        Assert.Equal(("Status", "FF", DecisionOperator.EQ, "0x12"), (branch.Key, branch.Mask, branch.Operator, branch.Value));
+        Assert.Equal(target, node.NextNodes[1].NextNodeID);
     }
 
     [Fact]

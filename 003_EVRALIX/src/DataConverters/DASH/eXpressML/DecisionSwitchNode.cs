@@ -35,7 +35,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 			if (NodeName.Equals("DecisionPath"))
 			{
 				// The "type" attribute decides the branch form: any operator other than DEFAULT
-				// reads key, mask and value attributes; DEFAULT reads only the target Guid.
+				// reads key and mask attributes and the value from the element text; DEFAULT reads
+				// only the target Guid.
 				DecisionOperator eOperator = DecisionOperatorClass.Parse( reader.ReadAttributeTextValue( "type"));
 				string key;
 				string mask;
@@ -72,7 +73,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 						}
 					}
 					reader.Reader.MoveToContent();
-					valueExpression = reader.Reader.Value;
+					valueExpression = reader.ReadTextNodeValueWithWhiteSpace(NodeName);
 					// This constructor sets no next node, so a non-default branch imported here is
 					// created without a target.
 					AddDecisionPath(new DecisionPath(key, mask, eOperator, valueExpression));
