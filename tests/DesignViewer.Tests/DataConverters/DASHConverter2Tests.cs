@@ -108,6 +108,17 @@ public class DASHConverter2Tests
     }
 
     [Fact]
+    public void AddingASubfunctionByAKnownNameFindsTheOneHeld()
+    {
+        var list = new DASH_SubfunctionSortedCollection();
+        var held = new DASH_Subfunction { FunctionName = "Pressure_test" };
+        list.FindOrAdd(held);
+
+        Assert.Same(held, list.FindOrAdd(new DASH_Subfunction { FunctionName = "Pressure_test" }));
+        Assert.Same(held, Assert.Single(Assert.Single(list)));
+    }
+
+    [Fact]
     public void AfterTestActionDoesNotLeadBackToItself()
     {
         var test = new Test(true) { ID = 5, Name = "Pressure test" };

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace EVRALIX.DataConverters.DASH.eXpressML
 {
     /// <summary>
-    /// Bucket of subfunctions whose names share one hash code; entries are told apart by reference
-    /// in FindOrAdd and by exact name in Find.
+    /// Bucket of subfunctions whose names share one hash code; entries are told apart by exact
+    /// name.
     /// </summary>
     public class DASH_SubfunctionHashCodeList : IEnumerable<DASH_Subfunction>
     {
@@ -27,9 +27,8 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
             int cnt = _list.Count;
             for (int i = 0; i < cnt; i++)
             {
-                // Reference comparison: a different instance with the same name is added as a
-                // second entry, and Find then returns the first one.
-                if (_list[i] == subfunction)
+                // A different instance with the same name finds the entry already held.
+                if (_list[i].FunctionName == subfunction.FunctionName)
                 {
                     return _list[i];
                 }

@@ -86,7 +86,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
                 }
             }
 
-            // Same hash found: the bucket decides whether this instance is already present.
+            // Same hash found: the bucket decides whether this name is already present.
             if (lb < _hashList.Count && _hashList[lb].HashCode == hashCode)
             {
                 return _hashList[lb].FindOrAdd(subfunction);
