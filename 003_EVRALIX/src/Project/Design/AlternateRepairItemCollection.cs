@@ -229,11 +229,9 @@ namespace EVRALIX.Project.Design
 			//	If the left pointer is less than the number of items in the
 			//	collection, and the item is already in the collection, then
 			//	update the existing item with the new information.
-			if (left < origCount && _list[left] == alternateRepairItem)
+			if (left < origCount && _list[left].OriginalItemID == newID)
 			{
-				// Only the same instance at the search position counts as present. A different
-				// object with an equal OriginalItemID takes the insert branch and lands before the
-				// existing entry.
+				// An entry with the same OriginalItemID takes the new alternate; nothing is inserted.
 				AlternateRepairItem item = _list[left];
 				item.AlternateItemID = alternateRepairItem.AlternateItemID;
 				item.AlternateItem = alternateRepairItem.AlternateItem;
