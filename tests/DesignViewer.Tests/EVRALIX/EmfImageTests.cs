@@ -74,6 +74,14 @@ public class EmfImageTests
     }
 
     [Fact]
+    public void PaletteQuadIsReadBlueFirst()
+    {
+        // An RGBQUAD palette entry for red: blue, green, red, reserved.
+        using var reader = new EMFReader(new MemoryStream(new byte[] { 0x00, 0x00, 0xFF, 0x00 }), null);
+        Assert.Equal(SKColors.Red, reader.ReadRGBQuad());
+    }
+
+    [Fact]
     public void UnknownRecordIsSkippedAndTheRestStillDraws()
     {
         byte[][] records = { Record(0x7FFF, 1, 2, 3, 4), RedRectangle[0], RedRectangle[1], RedRectangle[2], RedRectangle[3] };

@@ -104,9 +104,9 @@ namespace EVRALIX.Draw.EMF
 
         public SKColor ReadRGBQuad()
         {
-            byte nRed = ReadByte();
-            byte nGreen = ReadByte();
             byte nBlue = ReadByte();
+            byte nGreen = ReadByte();
+            byte nRed = ReadByte();
             byte Reserved = ReadByte();
 
             return new SKColor(nRed, nGreen, nBlue, 255);
