@@ -135,6 +135,20 @@ public class DASHConverter2Tests
     }
 
     [Fact]
+    public void ScriptDecisionActionIsCopiedIntoTheConversion()
+    {
+        var test = new Test(true) { ID = 5, Name = "Pressure test" };
+        ProjectData design = DesignWithDetectionTest(test);
+        var details = new CustomDetails();
+        details.DASHShapes.Add(new ScriptDecisionNode { Function = "CheckValve" });
+        design.TestActions.Add(new TestAction { ID = 1, Details = details });
+        test.Procedure!.Implementation.TriggeredActions.Add(new TriggeredAction { ID = 1, ActionID = "A1", Triggered = TriggeredType.AfterTest });
+
+        XElement root = ConvertToXml(design);
+        Assert.Contains(root.Element("LocalSubfunctions")!.Descendants("node"), n => (string?)n.Attribute("type") == "ScriptDecisionShape");
+    }
+
+    [Fact]
     public void ChangingASuspectUpdateSettingMarksTheConverterChanged()
     {
         var converter = new DASHConverter2();

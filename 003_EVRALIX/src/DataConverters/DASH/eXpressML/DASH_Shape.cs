@@ -551,9 +551,7 @@ public abstract class DASH_Shape : IXmlReaderScanAttributes, IDSISerializer
                 }
             case DASHShapeType.ScriptDecisionShape:
                 {
-                    // The ScriptDecisionShape and SetAmbiguityShape cases both cast to
-                    // RestrictFaultsNode.
-                    newShape = ((RestrictFaultsNode)shape).Clone();
+                    newShape = ((ScriptDecisionNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.SetAmbiguityShape:
