@@ -4,8 +4,10 @@ using System.Xml.Linq;
 using EVRALIX.DataConverters.MSWordReports;
 using EVRALIX.DataConverters.MSWordReports.DataFields;
 using EVRALIX.DataConverters.MSWordReports.Enums;
+using EVRALIX.Project.TRD;
 using EVRALIX.Xml;
 using Xunit;
+using TRDDefinition = EVRALIX.DataConverters.MSWordReports.TRDDefinition;
 
 namespace DesignViewer.Tests.DataConverters;
 
@@ -46,5 +48,24 @@ public class TRDDefinitionTests
         using var reader = new MlReader(XmlReader.Create(new StringReader(xml.ToString())));
         TRDDefinition loaded = reader.ReadClassData<TRDDefinition>("TRDDefinition");
         Assert.Equal(DataSelection.AllParentItems, Assert.Single(loaded.Script).DataSelection);
+    }
+
+    [Fact]
+    public void RevisionEntriesAreReadBackAfterSaving()
+    {
+        const string saved = "<RevisionDetails><RevisionDetails><Revision>B</Revision><ReasonForChange>New pump</ReasonForChange></RevisionDetails>" +
+            "<RevisionDetails><Revision>C</Revision></RevisionDetails></RevisionDetails>";
+        using var first = new MlReader(XmlReader.Create(new StringReader(saved)));
+        RevisionDetailsCollection revisions = first.ReadClassData<RevisionDetailsCollection>("RevisionDetails");
+
+        var xml = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(xml))
+            revisions.WriteXml(writer);
+
+        using var reader = new MlReader(XmlReader.Create(new StringReader(xml.ToString())));
+        RevisionDetailsCollection loaded = reader.ReadClassData<RevisionDetailsCollection>("RevisionDetails");
+        Assert.Equal(2, loaded.Count);
+        Assert.Equal("New pump", loaded[0]!.ReasonForChange);
+        Assert.Equal("C", loaded[1]!.Revision);
     }
 }

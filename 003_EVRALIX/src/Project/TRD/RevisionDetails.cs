@@ -280,9 +280,10 @@ namespace EVRALIX.Project.TRD
 
         public void WriteXml(XmlWriter writer)
         {
-            // Fields are written in this order under a single TRDDetails element. The names must
-            // stay in step with those Import accepts.
-            writer.WriteStartElement("TRDDetails");
+            // Fields are written in this order under a single RevisionDetails element, the name
+            // RevisionDetailsCollection.Import reads each entry by. The names must stay in step
+            // with those Import accepts.
+            writer.WriteStartElement("RevisionDetails");
             writer.WriteElementString("PageOrParaNumber", _pageOrParaNumber);
             writer.WriteElementString("PageOrParaNumberLabel", _pageOrParaNumberLabel);
             writer.WriteElementString("Revision", _revision);
