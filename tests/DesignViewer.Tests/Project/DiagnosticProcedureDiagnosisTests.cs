@@ -65,4 +65,14 @@ public class DiagnosticProcedureDiagnosisTests
 
         Assert.Equal(new[] { 9 }, statuses.Good);
     }
+
+    [Fact]
+    public void SecondarySuspectStepDataFillsTheSecondarySuspectList()
+    {
+        var statuses = new ItemStatuses();
+
+        statuses.AdjustLists(new ItemStatusData { ItemStatuses = { new ItemStatus { Item_ID = 9, Status = Status.SecondarySuspect } } });
+
+        Assert.Equal(new[] { 9 }, statuses.SecondarySuspect);
+    }
 }

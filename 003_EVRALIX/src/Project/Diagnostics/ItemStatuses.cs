@@ -189,7 +189,7 @@ namespace EVRALIX.Project.Diagnostics
 
         /// <summary>
         /// First status wins. StatusSet.Add fails for an id already seen, so later data cannot
-        /// change it. An id whose status has no case below, such as SecondarySuspect, is still
+        /// change it. An id whose status has no case below, such as Unknown, is still
         /// recorded in StatusSet and kept out of every list.
         /// </summary>
         public void AdjustLists(ItemStatusData data)
@@ -222,6 +222,11 @@ namespace EVRALIX.Project.Diagnostics
                                     // Suspects is the union of PrimarySuspect, Isolated and
                                     // IsolatedWithin.
                                     this.Suspects.Add(id);
+                                }
+                                break;
+                            case Status.SecondarySuspect:
+                                {
+                                    this.SecondarySuspect.Add(id);
                                 }
                                 break;
                             case Status.Isolated:
