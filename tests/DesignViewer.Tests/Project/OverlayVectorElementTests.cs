@@ -37,6 +37,21 @@ public class OverlayVectorElementTests
     }
 
     [AvaloniaFact]
+    public void CurveComesBackAsACurveAfterSaveAndLoad()
+    {
+        var vector = new OverlayVector();
+        vector.AddElement(new OverlayCurve([new SKPoint(0, 0), new SKPoint(10, 20), new SKPoint(30, 0)], 0.5f), false);
+        var text = new StringWriter();
+        using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            vector.WriteXml(writer);
+
+        using var reader = new MlReader(XmlReader.Create(new StringReader(text.ToString())));
+        OverlayVector loaded = reader.ReadClassData<OverlayVector>("Vector");
+
+        Assert.Equal("Overlay Curve: 3 Points, Tension = 0.5", Assert.Single(loaded.VectorElements).ToString());
+    }
+
+    [AvaloniaFact]
     public void PolygonGoesOnAfterCloseWithOnePoint()
     {
         var scale = new Scale(1, 1);

@@ -94,12 +94,8 @@ public sealed partial class OverlayCurve : AbstractVectorElement, IXmlReader {
 		return true;
 	}
 
-	/// <summary>
-	/// Written under the same element name as OverlayCubicBezier, so the element name alone does
-	/// not tell the two apart when reading.
-	/// </summary>
 	public override void WriteXml(XmlWriter writer) {
-		writer.WriteStartElement("Bezier");
+		writer.WriteStartElement("Curve");
 
 		int i = points.Count;
 		for (int j = 0; j < i; ++j) {
