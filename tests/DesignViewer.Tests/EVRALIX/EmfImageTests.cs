@@ -90,6 +90,23 @@ public class EmfImageTests
     }
 
     [Fact]
+    public void PolyPolygonInnerPolygonIsAHoleUnderAlternateFill()
+    {
+        byte[][] records =
+        {
+            Record(19, 1),                                    // EMR_SETPOLYFILLMODE ALTERNATE
+            RedRectangle[0], RedRectangle[1], RedRectangle[2],
+            Record(8, 0, 0, 63, 63, 2, 8, 4, 4,               // EMR_POLYPOLYGON: bounds, 2 polygons, 8 points
+                10, 10, 50, 10, 50, 50, 10, 50,               // outer square
+                20, 20, 40, 20, 40, 40, 20, 40),              // inner square
+        };
+
+        using SKBitmap bitmap = Draw(Metafile(records));
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(15, 15));
+        Assert.Equal(SKColors.White, bitmap.GetPixel(30, 30));
+    }
+
+    [Fact]
     public void WindowAndViewportOriginsPlaceTheDrawing()
     {
         // Anisotropic mapping at twice the size: device = (logical - window origin 5) * 2 + viewport origin 4,

@@ -27,38 +27,35 @@ namespace EVRALIX.Draw.EMF.GDI
 
             if (numberOfPolygons > 0)
             {
-                // Each polygon is built, filled and outlined separately, so overlapping polygons
-                // are not combined by the fill mode.
-                for(int i = 0; i < numberOfPolygons; i++)
+                // All polygons are built into one path, so the fill mode from the device context
+                // decides which overlapping parts get filled, and an inner polygon can leave a hole.
+                using (SKPath path = new SKPath() { FillType = emf.PolyFillMode })
                 {
-                    SKPointI[] points = Points[i];
-                    // Null or empty polygons are skipped instead of throwing on points[0].
-                    if (points == null || points.Length == 0) continue;
-                    // The fill mode from the device context decides which overlapping parts of a
-                    // self-intersecting polygon get filled.
-                    using (SKPath path = new SKPath() { FillType = emf.PolyFillMode })
+                    for(int i = 0; i < numberOfPolygons; i++)
                     {
+                        SKPointI[] points = Points[i];
+                        // Null or empty polygons are skipped instead of throwing on points[0].
+                        if (points == null || points.Length == 0) continue;
                         path.MoveTo(points[0].X, points[0].Y);
                         for (int j = 1; j < points.Length; j++) path.LineTo(points[j].X, points[j].Y);
                         // Closing adds the edge from the last point back to the first, so the
                         // outline matches the filled area.
                         path.Close();
+                    }
 
-                        // The fill is drawn before the outline so the pen stroke stays on top of
-                        // the brush.
-                        if (emf.CurrentBrush != null)
-                            emf.Canvas.DrawPath(path, emf.CurrentBrush);
+                    // The fill is drawn before the outline so the pen stroke stays on top of
+                    // the brush.
+                    if (emf.CurrentBrush != null)
+                        emf.Canvas.DrawPath(path, emf.CurrentBrush);
 
-                        if (emf.CurrentPen != null)
+                    if (emf.CurrentPen != null)
+                    {
+                        // The pen paint is disposed after the outline is drawn.
+                        using (SKPaint boundryPaint = emf.GetROP2Pen())
                         {
-                            // The pen paint is disposed after each polygon; a new one is obtained
-                            // for every polygon.
-                            using (SKPaint boundryPaint = emf.GetROP2Pen())
+                            if (boundryPaint != null)
                             {
-                                if (boundryPaint != null)
-                                {
-                                    emf.Canvas.DrawPath(path, boundryPaint);
-                                }
+                                emf.Canvas.DrawPath(path, boundryPaint);
                             }
                         }
                     }
