@@ -3,6 +3,7 @@ using System.Xml;
 using EVRALIX.Project.Types;
 using EVRALIX.Project.Types.Appearance;
 using EVRALIX.Project.Types.DistributionCurves;
+using EVRALIX.Project.Types.Prerequisites;
 using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using SkiaSharp;
@@ -79,5 +80,21 @@ public class TypesSaveLoadTests
 
         Assert.True(back.InBackground);
         Assert.Equal(SKColors.Red, back.TextFormat!.TextColor);
+    }
+
+    [Fact]
+    public void PrerequisiteGroupKeepsItsOperatorsThroughXml()
+    {
+        var group = new PrerequisiteType();
+        group.Prerequisites.Add(new TestPrerequisiteType());
+        group.Prerequisites.Add(new TestPrerequisiteType());
+        group.Operators.Add(PrerequisiteOperator.OR);
+
+        using MlReader reader = ReaderOver(Xml(w => group.WriteXml(w, "Prerequisites")));
+        reader.IsType("Prerequisites", "Error");
+        PrerequisiteType back = reader.ReadClassData<PrerequisiteType>("Prerequisites");
+
+        Assert.Equal(2, back.Prerequisites.Count);
+        Assert.Equal(new[] { PrerequisiteOperator.OR }, back.Operators);
     }
 }

@@ -139,8 +139,8 @@ namespace EVRALIX.Project.Types
             writer.WriteStartElement(localName);
             int Elements = Prerequisites.Count;
             int nOperators = Operators.Count;
-            // The loop runs to the larger of the two counts, and element indexes past the end are
-            // skipped.
+            // The loop runs to the larger of the two counts, writing each element followed by the
+            // operator at the same index; indexes past the end of either list are skipped.
             for(int i=0, j=0; i < Elements || j<nOperators; ++i, ++j)
             {
                 if(i < Elements)
@@ -162,6 +162,8 @@ namespace EVRALIX.Project.Types
                             break;
                     }
                 }
+                if(j < nOperators)
+                    writer.WriteElementString("Operator", Operators[j].ToDiagMLString());
             }
             writer.WriteEndElement();
         }
