@@ -83,6 +83,18 @@ public class TypesSaveLoadTests
     }
 
     [Fact]
+    public void CombinedTextStyleSurvivesXmlSaveAndLoad()
+    {
+        var text = new ObjectText { TextStyle = TextStyle.Bold | TextStyle.Italic };
+
+        using MlReader reader = ReaderOver(Xml(w => text.WriteXml(w, "Text")));
+        reader.IsType("Text", "Error");
+        ObjectText back = reader.ReadClassData<ObjectText>("Text");
+
+        Assert.Equal(TextStyle.Bold | TextStyle.Italic, back.TextStyle);
+    }
+
+    [Fact]
     public void PrerequisiteGroupKeepsItsOperatorsThroughXml()
     {
         var group = new PrerequisiteType();

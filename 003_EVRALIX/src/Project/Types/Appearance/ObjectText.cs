@@ -178,9 +178,9 @@ namespace EVRALIX.Project.Types.Appearance
             {
                 writer.WriteElementString("TextColor", TextColor.ToXmlString());
             }
-            // TextStyle is a flag set, and ToXmlString only finds an attribute for single named
-            // values, so combined styles may be written as an empty string.
-            writer.WriteElementString("TextStyle", TextStyle.ToXmlString());
+            // TextStyle is a flag set, so it is written by its member names, comma separated for
+            // combined styles, which ParseXmlStringToTextStyle reads back flag by flag.
+            writer.WriteElementString("TextStyle", TextStyle.ToString());
             writer.WriteElementString("Justification", Justification.ToXmlString());
             writer.WriteElementString("VAlignment", VAlignment.ToXmlString());
             writer.WriteElementString("X_Anchor", XAnchor.ToString());
