@@ -10,6 +10,7 @@ using EVRALIX.Project;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Tests;
 using EVRALIX.Workbench;
+using EVRALIX.Workbench.Session.Report;
 using Xunit;
 
 namespace DesignViewer.Tests.Controls;
@@ -111,5 +112,17 @@ public class GridViewTests
 
         DynamicRow row = Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource));
         Assert.Equal("Fuse check", row.GetValue("Test Name"));
+    }
+
+    [Fact]
+    public void Selecting_a_report_configuration_offers_the_report_configurations_grid()
+    {
+        SelectedObjectCollection2 selection = new SelectedObjectCollection2();
+        selection.GridContextTypes.HasTestResultReferences = true;
+        selection.AddDesignViewerObject(new SessionReportOptions { Name = "Session" }, new ProjectData(), false);
+
+        Assert.Equal(new[] { GridContentsType.TestResultReferences, GridContentsType.ReportConfigurations }, selection.GridContextTypes);
+        selection.GridContextTypes.HasTestResultReferences = false;
+        Assert.Equal(new[] { GridContentsType.ReportConfigurations }, selection.GridContextTypes);
     }
 }

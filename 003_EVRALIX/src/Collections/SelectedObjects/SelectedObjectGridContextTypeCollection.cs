@@ -494,16 +494,13 @@ namespace EVRALIX.Collections.SelectedObjects
 
                 _hasReportConfigurations = value;
 
-                // This flag maps to the same GridContentsType.TestResultReferences entry as
-                // HasTestResultReferences. Setting either flag to false removes that shared entry,
-                // even while the other flag is still true.
                 if (_hasReportConfigurations)
                 {
-                    Add(GridContentsType.TestResultReferences);
+                    Add(GridContentsType.ReportConfigurations);
                 }
                 else
                 {
-                    Remove(GridContentsType.TestResultReferences);
+                    Remove(GridContentsType.ReportConfigurations);
                 }
             }
         }
