@@ -194,7 +194,7 @@ namespace EVRALIX.Project.Overlays
             else if (NodeName.Equals("Pointing1"))
                 Shape = reader.ReadClassData<ShapePointing1>(NodeName);
 
-            else if (NodeName.Equals("Leader"))
+            else if (NodeName.Equals("Leader") || NodeName.Equals("LeaderLine"))
                 Leaders.Add(reader.ReadClassData<LeaderLine>(NodeName));
             else if (NodeName.Equals("FontFamily"))
                 fontFamily = reader.ReadTextNodeValue(NodeName) ?? "Arial";
@@ -224,6 +224,29 @@ namespace EVRALIX.Project.Overlays
 			// Create the Font with the current Font details as the properties are externally assigned.
 			var tf = SKTypeface.FromFamilyName(fontFamily, fontStyle);
 			Font = new SKFont(tf, fontSize, 1, 0);
+		}
+
+		/// <summary>
+		/// Writes the nodes that Import reads. Leaders are written by LeaderLine under its own
+		/// "LeaderLine" name, which Import reads as well as "Leader".
+		/// </summary>
+		public void WriteXml(XmlWriter writer)
+		{
+			writer.WriteStartElement("Annotation");
+			writer.WriteElementString("Text", Text);
+			writer.WriteElementString("Reference", Reference);
+			writer.WriteElementString("ShowText", ShowText.ToString());
+			writer.WriteElementString("ShowReference", ShowReference.ToString());
+			Shape?.WriteXml(writer);
+			foreach (LeaderLine leader in Leaders)
+				leader.WriteXml(writer);
+			writer.WriteElementString("FontFamily", fontFamily);
+			bool bold = fontStyle.Weight >= (int)SKFontStyleWeight.Bold;
+			bool italic = fontStyle.Slant != SKFontStyleSlant.Upright;
+			writer.WriteElementString("FontStyle", bold && italic ? "Bold, Italic" : bold ? "Bold" : italic ? "Italic" : "Normal");
+			writer.WriteElementString("FontSize", fontSize.ToString());
+			Usage.WriteXml(writer);
+			writer.WriteEndElement();
 		}
 
 		#endregion

@@ -241,6 +241,9 @@ namespace EVRALIX.Project.Overlays
             for (int index = 0; index < capacity; index++)
                 Associations[index].WriteXml(writer);
 
+            foreach (Annotation annotation in Annotations)
+                annotation.WriteXml(writer);
+
             AssociationGroups.WriteXml(writer);
             PopupMessages.WriteXml(writer);
 
