@@ -125,4 +125,30 @@ public class GridViewTests
         selection.GridContextTypes.HasTestResultReferences = false;
         Assert.Equal(new[] { GridContentsType.ReportConfigurations }, selection.GridContextTypes);
     }
+
+    [AvaloniaFact]
+    public void Ticking_save_xml_report_in_the_report_grid_sets_it_on_the_configuration()
+    {
+        SessionReportOptions report = new SessionReportOptions { Name = "Session" };
+        SelectedObjectCollection2 selection = new SelectedObjectCollection2();
+        selection.AddDesignViewerObject(report, new ProjectData(), false);
+        WorkbenchDiagnostic diagnostic = new WorkbenchDiagnostic { Design = new ProjectData() };
+        DataGrid grid = new DataGrid();
+        new Window { Width = 600, Height = 300, Content = grid }.Show();
+        AbstractViewSettings settings = new ViewSettingsCollection().Find(GridContentsType.ReportConfigurations);
+        List<GridViewTreeNode> options = new();
+        settings.FillViewControlTree(options, diagnostic, selection.GridContextTypes);
+        options[0].IsChecked = true;
+        settings.TreeControlAfterCheck(options[0], diagnostic);
+        settings.InitializeGrid(grid);
+        settings.FillGrid(grid, selection, diagnostic, "");
+        DynamicRow row = Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource));
+        GridContextItem saveXml = ReportConfigurationViewSettings.ReportConfigurationDetails.Single(c => c.ColumnName == "Save Xml Report");
+
+        settings.UpdateCell(row, report, saveXml, true, diagnostic);
+        settings.UpdateObject(row, report, saveXml, true, diagnostic);
+
+        Assert.True(report.SaveXmlReport);
+        Assert.Equal(true, row.GetValue("Save Xml Report"));
+    }
 }

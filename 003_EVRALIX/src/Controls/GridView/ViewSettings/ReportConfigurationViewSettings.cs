@@ -223,10 +223,12 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
         if (diagnostic == null) { return; }
         if (diagnostic.Design == null) { return; }
         if (contextItem == null) { return; }
-        Port port = selectedObject as Port;
-        if (port == null) { return; }
-        if (contextItem.ColumnName.Equals("Port Name"))
-        { if (value is String str) { port.Name = str; } }
+        IReportConfiguration configuration = selectedObject as IReportConfiguration;
+        if (configuration == null) { return; }
+        if (contextItem.ColumnName.Equals("Save Report Document"))
+        { if (value is Boolean save) { configuration.SaveReportDocument = save; } }
+        else if (contextItem.ColumnName.Equals("Save Xml Report"))
+        { if (value is Boolean save) { configuration.SaveXmlReport = save; } }
     }
 
     public override void UpdateCell(DynamicRow dynamicRow, Object selectedObject, GridContextItem contextItem, Object value, WorkbenchDiagnostic diagnostic)
@@ -234,9 +236,9 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
         if (diagnostic == null) { return; }
         if (diagnostic.Design == null) { return; }
         if (contextItem == null) { return; }
-        if (!(selectedObject is Port)) { return; }
+        if (!(selectedObject is IReportConfiguration)) { return; }
         String name = contextItem.ColumnName;
-        if (name.Equals("Port Name"))
-        { if (value is String str) { dynamicRow.UpdateValue(name, str); } }
+        if (name.Equals("Save Report Document") || name.Equals("Save Xml Report"))
+        { if (value is Boolean save) { dynamicRow.UpdateValue(name, save); } }
     }
 }
