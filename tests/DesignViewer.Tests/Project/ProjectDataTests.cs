@@ -7,6 +7,7 @@ using EVRALIX.Project.Tests;
 using EVRALIX.Project.Tests.Implement;
 using EVRALIX.Project.Tests.Implement.Details;
 using EVRALIX.Project.Types;
+using EVRALIX.Project.Views;
 using EVRALIX.Xml;
 using SkiaSharp;
 using Xunit;
@@ -173,5 +174,23 @@ public class ProjectDataTests
             ErrorMessages.ErrorHandler = null;
             File.Delete(file);
         }
+    }
+
+    [Fact]
+    public void RenamingAViewWithoutOverlaysMarksItForSaving()
+    {
+        var view = new ProjectView();
+        view.Name = "Front Panel";
+        Assert.True(view.UpdateRequired);
+
+        view.ResetUpdateRequired();
+        view.SetHierReferenceName(null!, "Rear Panel", 0);
+        Assert.True(view.UpdateRequired);
+
+        // Reading a saved view is not an edit.
+        using var reader = new MlReader(XmlReader.Create(new StringReader("<ProjectView><ID>3</ID><Name>Front Panel</Name></ProjectView>")));
+        ProjectView loaded = reader.ReadClassData<ProjectView>("ProjectView");
+        Assert.Equal("Front Panel", loaded.Name);
+        Assert.False(loaded.UpdateRequired);
     }
 }

@@ -105,8 +105,6 @@ namespace EVRALIX.Project.Views
                 if (name != value)
                 {
                     name = value;
-                    // The loop runs once per overlay reference, so a view with no overlay
-                    // references only fires ViewListChanged and leaves UpdateRequired unchanged.
                     foreach (OverlayReference reference in OverlayReferenceList)
                     {
                         if (reference.HasRelatedHierarchy)
@@ -137,8 +135,8 @@ namespace EVRALIX.Project.Views
                                 hierarchy.SetViewName(name, hierarchyContext);
                             }
                         }
-                        UpdateRequired = true;
                     }
+                    UpdateRequired = true;
                     OnViewListChanged(EventArgs.Empty);
                 }
             }
@@ -192,9 +190,10 @@ namespace EVRALIX.Project.Views
             }
             else
             {
-                // This writes the field directly, so related hierarchies are not renamed and
-                // UpdateRequired is not set, unlike the Name setter.
+                // This writes the field directly, so related hierarchies are not renamed, unlike
+                // the Name setter.
                 this.name = name;
+                UpdateRequired = true;
                 OnViewListChanged(EventArgs.Empty);
             }
         }
@@ -686,9 +685,11 @@ namespace EVRALIX.Project.Views
             else if (NodeName.Equals("Name"))
             {
                 // Name goes through the property, so renaming runs against any overlay references
-                // already read. Other fields are written directly so that reading does not mark
-                // the view as changed.
+                // already read; the flag it sets is put back so that reading does not mark the
+                // view as changed. Other fields are written directly for the same reason.
+                bool updated = updateRequired;
                 Name = reader.ReadTextNodeValue(NodeName) ?? string.Empty;
+                updateRequired = updated;
             }
             else if (NodeName.Equals("Description"))
             {
