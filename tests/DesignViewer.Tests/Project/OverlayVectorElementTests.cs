@@ -52,6 +52,18 @@ public class OverlayVectorElementTests
     }
 
     [AvaloniaFact]
+    public void DraggingTheFirstHandleOfALineMovesTheFirstPoint()
+    {
+        var scale = new Scale(1, 1);
+        var line = new OverlayLine(new SKPoint(0, 0), new SKPoint(30, 10));
+        line.BeginEditing();
+        line.AddPoint(new SKPoint(1, 1), false, scale);
+        line.AddPoint(new SKPoint(5, 5), false, scale);
+
+        Assert.Equal(new SKRect(5, 5, 30, 10), line.GetBounds());
+    }
+
+    [AvaloniaFact]
     public void PolygonGoesOnAfterCloseWithOnePoint()
     {
         var scale = new Scale(1, 1);

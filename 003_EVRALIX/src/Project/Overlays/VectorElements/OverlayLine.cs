@@ -133,15 +133,16 @@ namespace EVRALIX.Project.Overlays.VectorElements
 
                     case EditType.PointDrag:
                         {
-                            // pointIndex 0 moves point2 and any other index moves point1; this
-                            // mapping depends on what SetEditTypeForPointGroupByPoint sets.
+                            // pointIndex 0 moves point1 and any other index moves point2, in
+                            // the order SetEditTypeByPoint passes them to
+                            // SetEditTypeForPointGroupByPoint.
                             if (pointIndex == 0)
                             {
-                                point2 = spoint;
+                                point1 = spoint;
                             }
                             else
                             {
-                                point1 = spoint;
+                                point2 = spoint;
                             }
                             UpdateRequired = true;
                         }
