@@ -151,4 +151,13 @@ public class GridViewTests
         Assert.True(report.SaveXmlReport);
         Assert.Equal(true, row.GetValue("Save Xml Report"));
     }
+
+    [Fact]
+    public void Report_configurations_have_one_settings_object_and_find_returns_it()
+    {
+        ViewSettingsCollection collection = new ViewSettingsCollection();
+
+        AbstractViewSettings reports = Assert.Single(collection, s => s.ContentsType == GridContentsType.ReportConfigurations);
+        Assert.Same(reports, collection.Find(GridContentsType.ReportConfigurations));
+    }
 }

@@ -24,7 +24,6 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             _list.Add(new TestGroupViewSettings());
             _list.Add(new TestDetailsViewSettings());
             _list.Add(new TestViewSettings());
-            _list.Add(new ReportConfigurationViewSettings());
 
             _list.Add(new RepairItemGroupViewSettings()); 
             _list.Add(new RootFailureFaultGroupViewSettings());
@@ -33,9 +32,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             _list.Add(new ViewPanelLayoutViewSettings());
             _list.Add(new MessageViewSettings());
             _list.Add(new MaintenanceProcedureViewSettings());
-            // The sort is what Find relies on. ReportConfigurationViewSettings is added twice
-            // above, so two entries share a contents type and Find returns whichever the search
-            // lands on first.
+            // The sort is what Find relies on.
             _list.Sort((a1, a2) => a1.ContentsType.CompareTo(a2.ContentsType));
         }
 
