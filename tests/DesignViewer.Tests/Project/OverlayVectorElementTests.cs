@@ -64,6 +64,27 @@ public class OverlayVectorElementTests
     }
 
     [AvaloniaFact]
+    public void PathPointIsHitWhereItIsDrawnAtAScaleOtherThanOne()
+    {
+        Scale saved = OverlayVector.DPI;
+        OverlayVector.DPI = new Scale(2, 2);
+        try
+        {
+            var vector = new OverlayVector();
+            vector.AddElement(new OverlayLine(new SKPoint(0, 0), new SKPoint(30, 10)), false);
+            vector.UpdatePath();
+            var point = new SKPointI(61, 21);
+
+            Assert.True(vector.IsSelectablePoint(ref point, EVRALIX.Project.Layout.Rotation.None, new SKPointI(0, 0)));
+            Assert.Equal(new SKPointI(60, 20), point);
+        }
+        finally
+        {
+            OverlayVector.DPI = saved;
+        }
+    }
+
+    [AvaloniaFact]
     public void PolygonGoesOnAfterCloseWithOnePoint()
     {
         var scale = new Scale(1, 1);

@@ -355,14 +355,12 @@ namespace EVRALIX.Project.Overlays
 
         /// <summary>
         /// On a hit, point is moved onto the matched path point. Points are tested from last to
-        /// first, so when hit boxes overlap the later point wins. The path is scaled by DPI a
-        /// second time here on top of TransformPath.
+        /// first, so when hit boxes overlap the later point wins.
         /// </summary>
         public bool IsSelectablePoint(ref SKPointI point, Layout.Rotation rotation, SKPointI offset)
         {
             using (SKPath transformedpath = TransformPath(path, rotation, new SKPoint(offset.X, offset.Y)))
             {
-                transformedpath.Transform(SKMatrix.CreateScale(DPI.XScale, DPI.YScale));
                 SKPoint[] points = transformedpath.Points;
                 int k = points.Length;
                 while (--k >= 0)
