@@ -160,4 +160,17 @@ public class GridViewTests
         AbstractViewSettings reports = Assert.Single(collection, s => s.ContentsType == GridContentsType.ReportConfigurations);
         Assert.Same(reports, collection.Find(GridContentsType.ReportConfigurations));
     }
+
+    [Fact]
+    public void A_child_added_under_a_leaf_classification_item_joins_the_column_choices()
+    {
+        Classification material = new Classification { Name = "Material" };
+        ClassificationItem walls = new ClassificationItem { Name = "Walls" };
+        material.ChildItems.Add(walls);
+        GridContextItem column = new GridContextItem(material);
+
+        walls.ChildItems.Add(new ClassificationItem { Name = "Brick", ParentItem = walls });
+
+        Assert.Equal(new[] { "Walls", "Walls|Brick" }, column.ComboBoxItems.Select(c => c.Text));
+    }
 }

@@ -205,11 +205,9 @@ public class GridContextItem
 
             ComboBoxItems.Add(newItem);
 
-            // Leaf items are skipped for recursion but still added above.
-            if (item.ChildItems.Count > 0)
-            {
-                AddClassificationItemsToComboBox(item.ChildItems);
-            }
+            // Leaf items recurse too, so their empty child list is subscribed and a child added
+            // to them later rebuilds the list.
+            AddClassificationItemsToComboBox(item.ChildItems);
         }
     }
 
@@ -225,10 +223,7 @@ public class GridContextItem
 
             ComboBoxItems.Add(newItem);
 
-            if (item.ChildItems.Count > 0)
-            {
-                AddClassificationItemsToComboBox(item.ChildItems);
-            }
+            AddClassificationItemsToComboBox(item.ChildItems);
         }
     }
 
