@@ -10,6 +10,7 @@ using EVRALIX.Project;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Tests;
 using EVRALIX.Workbench;
+using EVRALIX.Workbench.Reports;
 using EVRALIX.Workbench.Session.Report;
 using Xunit;
 
@@ -126,10 +127,11 @@ public class GridViewTests
         Assert.Equal(new[] { GridContentsType.ReportConfigurations }, selection.GridContextTypes);
     }
 
-    [AvaloniaFact]
-    public void Ticking_save_xml_report_in_the_report_grid_sets_it_on_the_configuration()
+    /// <summary>
+    /// The report configurations grid with every report detail column ticked, showing one report.
+    /// </summary>
+    private static (AbstractViewSettings, DynamicRow, WorkbenchDiagnostic) ShowReportRow(SessionReportOptions report)
     {
-        SessionReportOptions report = new SessionReportOptions { Name = "Session" };
         SelectedObjectCollection2 selection = new SelectedObjectCollection2();
         selection.AddDesignViewerObject(report, new ProjectData(), false);
         WorkbenchDiagnostic diagnostic = new WorkbenchDiagnostic { Design = new ProjectData() };
@@ -142,7 +144,22 @@ public class GridViewTests
         settings.TreeControlAfterCheck(options[0], diagnostic);
         settings.InitializeGrid(grid);
         settings.FillGrid(grid, selection, diagnostic, "");
-        DynamicRow row = Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource));
+        return (settings, Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource)), diagnostic);
+    }
+
+    [AvaloniaFact]
+    public void Report_grid_shows_the_type_of_each_report_configuration()
+    {
+        (_, DynamicRow row, _) = ShowReportRow(new SessionReportOptions { Name = "Session" });
+
+        Assert.Equal(ReportType.SessionReport, row.GetValue("Report Type"));
+    }
+
+    [AvaloniaFact]
+    public void Ticking_save_xml_report_in_the_report_grid_sets_it_on_the_configuration()
+    {
+        SessionReportOptions report = new SessionReportOptions { Name = "Session" };
+        (AbstractViewSettings settings, DynamicRow row, WorkbenchDiagnostic diagnostic) = ShowReportRow(report);
         GridContextItem saveXml = ReportConfigurationViewSettings.ReportConfigurationDetails.Single(c => c.ColumnName == "Save Xml Report");
 
         settings.UpdateCell(row, report, saveXml, true, diagnostic);

@@ -156,6 +156,9 @@ public class ReportConfigurationViewSettings : AbstractViewSettings
                         case "Report Format":
                             r[j + 2] = rc.ReportFormat;
                             break;
+                        case "Report Type":
+                            r[j + 2] = rc.ReportType;
+                            break;
                         case "Save Report Document":
                             r[j + 2] = rc.SaveReportDocument;
                             break;
