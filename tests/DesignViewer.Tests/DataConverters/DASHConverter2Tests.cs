@@ -141,11 +141,16 @@ public class DASHConverter2Tests
         ProjectData design = DesignWithDetectionTest(test);
         var details = new CustomDetails();
         details.DASHShapes.Add(new ScriptDecisionNode { Function = "CheckValve" });
+        details.DASHShapes.Add(new WaitForNode());
+        details.DASHShapes.Add(new SetAmbiguityNode());
         design.TestActions.Add(new TestAction { ID = 1, Details = details });
         test.Procedure!.Implementation.TriggeredActions.Add(new TriggeredAction { ID = 1, ActionID = "A1", Triggered = TriggeredType.AfterTest });
 
         XElement root = ConvertToXml(design);
-        Assert.Contains(root.Element("LocalSubfunctions")!.Descendants("node"), n => (string?)n.Attribute("type") == "ScriptDecisionShape");
+        IEnumerable<string?> types = root.Element("LocalSubfunctions")!.Descendants("node").Select(n => (string?)n.Attribute("type"));
+        Assert.Contains("ScriptDecisionShape", types);
+        Assert.Contains("WaitForShape", types);
+        Assert.Contains("SetAmbiguityShape", types);
     }
 
     [Fact]

@@ -556,7 +556,7 @@ public abstract class DASH_Shape : IXmlReaderScanAttributes, IDSISerializer
                 }
             case DASHShapeType.SetAmbiguityShape:
                 {
-                    newShape = ((RestrictFaultsNode)shape).Clone();
+                    newShape = ((SetAmbiguityNode)shape).Clone();
                     break;
                 }
             case DASHShapeType.SetVariablesShape:

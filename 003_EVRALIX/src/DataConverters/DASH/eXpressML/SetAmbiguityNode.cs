@@ -67,7 +67,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
         /// <summary>
         /// Gets the enumerated type of this <see cref="DASH_Shape"/>.
         /// </summary>
-        public override DASHShapeType ShapeType { get { return DASHShapeType.RemoveAmbiguityShape; } }
+        public override DASHShapeType ShapeType { get { return DASHShapeType.SetAmbiguityShape; } }
         /// <summary>
         /// Returns true if this <see cref="DASH_Shape">shape</see> has been changed from its loaded state.
         /// </summary>

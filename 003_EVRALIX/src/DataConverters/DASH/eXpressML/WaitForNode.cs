@@ -70,7 +70,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 				return sb.ToString();
 			}
 		}
-		public override DASHShapeType ShapeType => DASHShapeType.Wait;
+		public override DASHShapeType ShapeType => DASHShapeType.WaitFor;
 
 		/// <summary>
 		/// Any base change counts. Conditions and PathType are not compared here, and WaitTime_Raw
