@@ -27,12 +27,7 @@ public class DiagnosticProcedureDiagnosisTests
         procedure.DiagnosticSteps.Add(start);
         procedure.DiagnosticSteps.Add(leak);
         procedure.DiagnosticSteps.Add(blocked);
-        var design = new ProjectData();
-        design.Tests.Add(pressure);
-        using var reader = new MlReader(XmlReader.Create(new StringReader("<DiagnosticStrategy/>"))) { Parent = design };
-        var strategy = reader.ReadClassData<DiagnosticStrategy>("DiagnosticStrategy");
-        strategy.PrimaryProcedures.Add(procedure);
-        procedure.ParentStrategy = strategy;
+        PlaceInStrategy(procedure, pressure);
         var results = new TestResults();
         results.AddTestResult(new TestResult(pressure, ResultBy.ManualEntry, Result.Fail, DateTime.Now, DateTime.Now, string.Empty, "Noise", default));
 
@@ -50,12 +45,7 @@ public class DiagnosticProcedureDiagnosisTests
         DiagnosticStep start = DiagnosticStep.CreateTestStep(1, "Check pressure", pressure);
         var procedure = new DiagnosticProcedure();
         procedure.DiagnosticSteps.Add(start);
-        var design = new ProjectData();
-        design.Tests.Add(pressure);
-        using var reader = new MlReader(XmlReader.Create(new StringReader("<DiagnosticStrategy/>"))) { Parent = design };
-        var strategy = reader.ReadClassData<DiagnosticStrategy>("DiagnosticStrategy");
-        strategy.PrimaryProcedures.Add(procedure);
-        procedure.ParentStrategy = strategy;
+        PlaceInStrategy(procedure, pressure);
         var session = new WorkbenchSession();
         var diagnosis = new DiagnosticProcedureDiagnosis(procedure, session);
         IndependentProcedureDiagnosis independent = diagnosis.IndependentDiagnosis.AddAsRequired(start, diagnosis, new TestResults(), session);
@@ -74,5 +64,15 @@ public class DiagnosticProcedureDiagnosisTests
         statuses.AdjustLists(new ItemStatusData { ItemStatuses = { new ItemStatus { Item_ID = 9, Status = Status.SecondarySuspect } } });
 
         Assert.Equal(new[] { 9 }, statuses.SecondarySuspect);
+    }
+
+    private static void PlaceInStrategy(DiagnosticProcedure procedure, Test test)
+    {
+        var design = new ProjectData();
+        design.Tests.Add(test);
+        using var reader = new MlReader(XmlReader.Create(new StringReader("<DiagnosticStrategy/>"))) { Parent = design };
+        var strategy = reader.ReadClassData<DiagnosticStrategy>("DiagnosticStrategy");
+        strategy.PrimaryProcedures.Add(procedure);
+        procedure.ParentStrategy = strategy;
     }
 }
