@@ -135,7 +135,7 @@ public class DASHConverter2Tests
     }
 
     [Fact]
-    public void ScriptDecisionActionIsCopiedIntoTheConversion()
+    public void CustomActionShapesAreCopiedIntoTheConversionAsTheirOwnTypes()
     {
         var test = new Test(true) { ID = 5, Name = "Pressure test" };
         ProjectData design = DesignWithDetectionTest(test);
