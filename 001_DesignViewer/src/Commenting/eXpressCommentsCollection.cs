@@ -556,8 +556,8 @@ namespace DesignViewer.Commenting
             }
             else if (NodeName.Equals("CommentsHashList"))
             {
-                // A stored bucket is placed at its sorted position by the HashCode read from the
-                // file, so the sort order still holds after loading.
+                // A stored bucket is placed at its sorted position by the HashCode recomputed from
+                // its ModelID while reading, so the sort order still holds after loading.
                 eXpressCommentsHashCodeList? list = reader.ReadClassData<eXpressCommentsHashCodeList>(NodeName);
                 if (list != null)
                 {

@@ -80,7 +80,8 @@ namespace DesignViewer.Commenting
         }
 
         /// <summary>
-        /// Used by the XML reader. HashCode is then set by InitializeReader.
+        /// Used by the XML reader. HashCode is then set by InitializeReader and recomputed from
+        /// each model Import reads.
         /// </summary>
         public eXpressCommentsHashCodeList()
         {
@@ -226,6 +227,9 @@ namespace DesignViewer.Commenting
                 {
                     this.comments.Add(comments);
                     comments.UpdateStateChanged += Comments_UpdateStateChanged;
+                    // The stored HashCode may come from another hash, so it is recomputed from
+                    // the ModelID that lookups hash.
+                    HashCode = CalculateHashCode(comments);
                 }
             }
             else
@@ -237,7 +241,7 @@ namespace DesignViewer.Commenting
         public void WriteXml(XmlWriter writer, ProjectData design)
         {
             writer.WriteStartElement("CommentsHashList");
-            // InitializeReader reads this attribute back.
+            // InitializeReader reads this attribute back; Import then recomputes it.
             writer.WriteAttributeString("HashCode", this.HashCode.ToString());
             foreach (eXpressComments comment in comments)
             {
