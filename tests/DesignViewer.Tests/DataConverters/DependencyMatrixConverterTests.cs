@@ -36,6 +36,23 @@ public class DependencyMatrixConverterTests
     }
 
     [Fact]
+    public void WorksheetOrientationIsWrittenAndReadBack()
+    {
+        var matrices = new DependencyMatrixConverterCollection();
+        matrices.GetNewMatrix("Hydraulics", "Pump and valves").Worksheets.GetNewWorksheet("Valves", "Valve failures")
+            .Orientation = MatrixOrientation.FailuresOnTop;
+        var xml = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(xml))
+            matrices.WriteXml(writer);
+
+        var loaded = new DependencyMatrixConverterCollection();
+        using var reader = new MlReader(XmlReader.Create(new StringReader(xml.ToString())));
+        reader.ReadObjectData(loaded, "DependencyMatrices");
+
+        Assert.Equal(MatrixOrientation.FailuresOnTop, Assert.Single(loaded).Worksheets.Find("Valves")!.Orientation);
+    }
+
+    [Fact]
     public void EditingALoadedMatrixMarksTheCollectionChanged()
     {
         var matrices = new DependencyMatrixConverterCollection();

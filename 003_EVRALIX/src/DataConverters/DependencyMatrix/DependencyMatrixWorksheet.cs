@@ -413,6 +413,13 @@ namespace EVRALIX.DataConverters.DependencyMatrix
           _backgroundColorType = bgct;
         }
       }
+      else if (NodeName.Equals("Orientation"))
+      {
+        if (MatrixOrientationClass.TryParseString(reader.ReadTextNodeValue(NodeName) ?? string.Empty, out MatrixOrientation mo))
+        {
+          _orientation = mo;
+        }
+      }
       else
       {
         return false;
@@ -446,6 +453,7 @@ namespace EVRALIX.DataConverters.DependencyMatrix
       writer.WriteElementString("NotProvenSymbol", _notProvenSymbol);
       writer.WriteElementString("SymbolDisplayType", _symbolDisplayType.ToXmlString());
       writer.WriteElementString("BackgroundColorType", _backgroundColorType.ToXmlString());
+      writer.WriteElementString("Orientation", _orientation.ToXmlString());
       IncludedGroups.WriteXmlIntList(writer, "IncludedGroups");
       writer.WriteEndElement();
     }
