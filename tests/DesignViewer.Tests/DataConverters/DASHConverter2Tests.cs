@@ -90,6 +90,25 @@ public class DASHConverter2Tests
     }
 
     [Fact]
+    public void MaintenanceLinkNodeKeepsItsNotesAndPathsInsideTheNode()
+    {
+        var shape = new AddMaintenanceLinkNode { Name = Guid.NewGuid(), Notes = "Replace seal" };
+        shape.AddPathNode(PathType.Next).NextNodeID = Guid.NewGuid();
+
+        var xml = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(xml))
+        {
+            writer.WriteStartElement("node_list");
+            shape.WriteDASHNode(writer);
+            writer.WriteEndElement();
+        }
+
+        XElement node = Assert.Single(XDocument.Parse(xml.ToString()).Root!.Elements("node"));
+        Assert.Equal("Replace seal", (string?)node.Element("Notes"));
+        Assert.Single(node.Elements("path"));
+    }
+
+    [Fact]
     public void ImportedDecisionSwitchKeepsEachBranchValue()
     {
         Guid target = Guid.NewGuid();

@@ -144,10 +144,7 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 
         protected override void WriteDASHNodeBody(XmlWriter writer)
         {
-            // This also closes an element that was opened outside this method, so the caller's
-            // start and end calls must allow for it.
             writer.WriteElementString("Notes", Notes);
-            writer.WriteEndElement();
         }
 
         protected override void WriteDASHNodeBody(StringBuilder Xml, int level)
