@@ -12,6 +12,7 @@ using EVRALIX.Project.Tests;
 using EVRALIX.Workbench;
 using EVRALIX.Workbench.Reports;
 using EVRALIX.Workbench.Session.Report;
+using SkiaSharp;
 using Xunit;
 
 namespace DesignViewer.Tests.Controls;
@@ -189,5 +190,22 @@ public class GridViewTests
         walls.ChildItems.Add(new ClassificationItem { Name = "Brick", ParentItem = walls });
 
         Assert.Equal(new[] { "Walls", "Walls|Brick" }, column.ComboBoxItems.Select(c => c.Text));
+    }
+
+    [Fact]
+    public void Text_that_is_no_color_typed_into_a_message_color_cell_leaves_the_color_as_it_was()
+    {
+        EVRALIX.Workbench.PopupMessages.Message message = new EVRALIX.Workbench.PopupMessages.Message();
+        SKColor before = message.CaptionTextColor;
+        GridContextItem column = MessageViewSettings.MessageCaptionDetails.Single(c => c.ColumnName == "Caption Text Color");
+        DynamicRow row = new DynamicRow(new object[] { before }, new Dictionary<string, int> { ["Caption Text Color"] = 0 }, new Dictionary<int, string>(), message);
+        WorkbenchDiagnostic diagnostic = new WorkbenchDiagnostic { Design = new ProjectData() };
+        MessageViewSettings settings = new MessageViewSettings();
+
+        settings.UpdateCell(row, message, column, "not a color", diagnostic);
+        settings.UpdateObject(row, message, column, "not a color", diagnostic);
+
+        Assert.Equal(before, row.GetValue("Caption Text Color"));
+        Assert.Equal(before, message.CaptionTextColor);
     }
 }

@@ -934,11 +934,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				else
 					{
 					string text = value as string;
-					if (text != null)
+					// Text that is not a color leaves the color as it was.
+					if (text != null && Color.TryParse(text, out Color color))
 						{
-						// Avalonia's Color.Parse throws on text it cannot read, so an unparsable
-						// color string raises an exception here instead of being skipped.
-						Color color = Color.Parse(text);
 						message.CaptionTextColor = new SKColor(color.R, color.G, color.B, color.A);
 						}
 					}
@@ -956,9 +954,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				else
 					{
 					string text = value as string;
-					if (text != null)
+					if (text != null && Color.TryParse(text, out Color color))
 						{
-						Color color = Color.Parse(text);
 						message.CaptionBackgroundColor = new SKColor(color.R, color.G, color.B, color.A);
 						}
 					}
@@ -1032,9 +1029,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				else
 					{
 					string text = value as string;
-					if (text != null)
+					if (text != null && Color.TryParse(text, out Color color))
 						{
-						Color color = Color.Parse(text);
 						message.MessageTextColor = new SKColor(color.R, color.G, color.B, color.A);
 						}
 					}
@@ -1052,9 +1048,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				else
 					{
 					string text = value as string;
-					if (text != null)
+					if (text != null && Color.TryParse(text, out Color color))
 						{
-						Color color = Color.Parse(text);
 						message.MessageBackgroundColor = new SKColor(color.R, color.G, color.B, color.A);
 						}
 					}
@@ -1254,9 +1249,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				else
 					{
 					string text = value as string;
-					// Color.Parse throws on unreadable text here as well.
-					if (text != null)
-						dynamicRow.UpdateValue(columnName, Color.Parse(text));
+					// Text that is not a color leaves the cell as it was, as in UpdateObject.
+					if (text != null && Color.TryParse(text, out Color color))
+						dynamicRow.UpdateValue(columnName, color);
 					}
 				}
 
@@ -1272,8 +1267,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				else
 					{
 					string text = value as string;
-					if (text != null)
-						dynamicRow.UpdateValue(columnName, Color.Parse(text));
+					if (text != null && Color.TryParse(text, out Color color))
+						dynamicRow.UpdateValue(columnName, color);
 					}
 				}
 
@@ -1345,8 +1340,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				else
 					{
 					string text = value as string;
-					if (text != null)
-						dynamicRow.UpdateValue(columnName, Color.Parse(text));
+					if (text != null && Color.TryParse(text, out Color color))
+						dynamicRow.UpdateValue(columnName, color);
 					}
 				}
 
@@ -1362,8 +1357,8 @@ namespace EVRALIX.Controls.GridView.ViewSettings
 				else
 					{
 					string text = value as string;
-					if (text != null)
-						dynamicRow.UpdateValue(columnName, Color.Parse(text));
+					if (text != null && Color.TryParse(text, out Color color))
+						dynamicRow.UpdateValue(columnName, color);
 					}
 				}
 
