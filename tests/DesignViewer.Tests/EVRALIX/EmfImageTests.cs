@@ -145,4 +145,29 @@ public class EmfImageTests
         Assert.Equal(SKColors.Red, bitmap.GetPixel(42, 45));
         Assert.Equal(SKColors.White, bitmap.GetPixel(52, 45));
     }
+
+    // Geometric solid red pen four units wide as object 1, selected.
+    private static readonly byte[][] RedPen =
+    {
+        Record(38, 1, 0x10000, 4, 0, 0x0000FF),               // EMR_CREATEPEN: PS_GEOMETRIC | PS_SOLID, width 4, red
+        Record(37, 1),                                        // EMR_SELECTOBJECT pen
+    };
+
+    [Theory]
+    [InlineData(4u)]                                          // EMR_POLYLINE
+    [InlineData(2u)]                                          // EMR_POLYBEZIER
+    public void PlainPolylineLeavesTheCurrentPositionForLineTo(uint type)
+    {
+        byte[][] records =
+        {
+            RedPen[0], RedPen[1],
+            Record(27, 10, 50),                               // EMR_MOVETOEX
+            Record(type, 0, 0, 63, 63, 4, 10, 10, 20, 10, 40, 10, 50, 10), // straight along the top
+            Record(54, 50, 50),                               // EMR_LINETO from (10,50), not from (50,10)
+        };
+
+        using SKBitmap bitmap = Draw(Metafile(records));
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(30, 50));
+        Assert.Equal(SKColors.White, bitmap.GetPixel(50, 30));
+    }
 }

@@ -56,8 +56,10 @@ namespace EVRALIX.Draw.EMF.GDI
                         emf.Canvas?.DrawPath(path, p);
                 }
             }
-            // The current position becomes the end of the last whole curve.
-            emf.CurrentPosition = last;
+            // The "To" variants move the current position to the end of the last whole curve;
+            // plain beziers neither use nor change it.
+            if (this.GetType().Equals(typeof(EMR_PolyBezierTo)) || this.GetType().Equals(typeof(EMR_PolyBezierTo16)))
+                emf.CurrentPosition = last;
         }
 
         public override string ToString()

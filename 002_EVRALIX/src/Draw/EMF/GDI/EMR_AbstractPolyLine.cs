@@ -30,8 +30,9 @@ namespace EVRALIX.Draw.EMF.GDI
 
             // The exact type check means only EMR_PolyLineTo and EMR_PolyLineTo16 are treated as
             // "To" records; a subclass of either would fall into the plain branch.
-            if (this.GetType().Equals(typeof(EMR_PolyLineTo))
-                || this.GetType().Equals(typeof(EMR_PolyLineTo16)))
+            bool polyLineTo = this.GetType().Equals(typeof(EMR_PolyLineTo))
+                || this.GetType().Equals(typeof(EMR_PolyLineTo16));
+            if (polyLineTo)
             {
                 // TO should start at the last point and connect all of the points
                 linePoints = new SKPointI[this.Points.Length + 1];
@@ -46,8 +47,8 @@ namespace EVRALIX.Draw.EMF.GDI
             }
             else
             {
-                // Plain polylines and polygons use only their own points; the current position is
-                // ignored.
+                // Plain polylines use only their own points; the current position is ignored and
+                // left where it is.
                 int pointCount = this.Points.Length;
                 linePoints = new SKPointI[pointCount];
                 for (int i = 0; i < pointCount; i++)
@@ -93,9 +94,9 @@ namespace EVRALIX.Draw.EMF.GDI
                 }
             }
 
-            // The current position only moves when no path is open; inside a path it keeps its
-            // earlier value.
-            if (emf.Path == null)
+            // Only the "To" records move the current position, inside a path as well as outside;
+            // plain polylines neither use nor change it.
+            if (polyLineTo)
             {
                 // The last record point becomes the new current position, not the prepended one.
                 emf.CurrentPosition = this.Points[this.Points.Length - 1];
