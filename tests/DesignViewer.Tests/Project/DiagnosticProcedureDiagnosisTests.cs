@@ -66,6 +66,28 @@ public class DiagnosticProcedureDiagnosisTests
         Assert.Equal(new[] { 9 }, statuses.SecondarySuspect);
     }
 
+    [Fact]
+    public void ProcedureSetByIndexIsFoundByItsID()
+    {
+        // ID has an internal setter, so the procedures are numbered through reflection.
+        static DiagnosticProcedure WithID(int id)
+        {
+            var procedure = new DiagnosticProcedure();
+            typeof(ITroubleshootingProcedure).GetProperty(nameof(ITroubleshootingProcedure.ID))!.SetValue(procedure, id);
+            return procedure;
+        }
+        var procedures = new DiagnosticProcedureCollection();
+        procedures.Add(WithID(1));
+        procedures.Add(WithID(2));
+        procedures.Add(WithID(3));
+        DiagnosticProcedure replacement = WithID(5);
+
+        procedures[0] = replacement;
+
+        Assert.Same(replacement, procedures.Find(5));
+        Assert.Equal(new[] { 2, 3, 5 }, procedures.Select(p => p.ID));
+    }
+
     private static void PlaceInStrategy(DiagnosticProcedure procedure, Test test)
     {
         var design = new ProjectData();

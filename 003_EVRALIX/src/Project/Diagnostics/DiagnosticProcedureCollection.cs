@@ -108,7 +108,9 @@ namespace EVRALIX.Project.Diagnostics
             {
                 if (_list[index] == value || value == null)
                     return;
-                _list[index] = value;
+                // Add places the new procedure by its ID, so the list stays sorted with unique IDs.
+                _list.RemoveAt(index);
+                Add(value);
             }
         }
         public DiagnosticProcedure Find(int ID)
