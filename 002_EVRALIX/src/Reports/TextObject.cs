@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Avalonia.Media;
 using EVRALIX.TXTextControl;
@@ -219,9 +220,11 @@ namespace EVRALIX.Reports
                 return string.Empty;
             }
 
-            // Any literal backslash-r or backslash-n already in the text is not escaped, so it
-            // turns into a real CR or LF on reload.
-            return value.Replace("\r", "\\r").Replace("\n", "\\n");
+            // A run of backslashes in front of an r, n, CR or LF is doubled, so the text's own
+            // backslash-r or backslash-n keeps an even run and reads back as it was. A CR or LF
+            // becomes backslash-r or backslash-n, which leaves an odd run. Example: "C:\new"
+            // becomes "C:\\new"; other backslashes, such as in "\\server", are kept as they are.
+            return Regex.Replace(value, @"(\\*)([rn\r\n])", m => m.Groups[1].Value + m.Groups[1].Value + m.Groups[2].Value switch { "\r" => "\\r", "\n" => "\\n", var c => c });
         }
 
 
@@ -237,8 +240,9 @@ namespace EVRALIX.Reports
                 return string.Empty;
             }
 
-            XmlString = XmlString.Replace("\\r", "\r");
-            XmlString = XmlString.Replace("\\n", "\n");
+            // An odd run of backslashes in front of an r or n ends in a CR or LF; the rest of the
+            // run, and an even run, are halved.
+            XmlString = Regex.Replace(XmlString, @"(\\+)([rn])", m => new string('\\', m.Groups[1].Length / 2) + (m.Groups[1].Length % 2 == 0 ? m.Groups[2].Value : m.Groups[2].Value == "r" ? "\r" : "\n"));
             // The non-breaking space entity is turned into a normal space on load only;
             // ToXmlString has no reverse step.
             return XmlString.Replace("&#160;"," ");
