@@ -170,4 +170,24 @@ public class EmfImageTests
         Assert.Equal(SKColors.Red, bitmap.GetPixel(30, 50));
         Assert.Equal(SKColors.White, bitmap.GetPixel(50, 30));
     }
+
+    [Fact]
+    public void PolylineToRecordsInAPathContinueOneFigure()
+    {
+        // Move to (10,10), then two polyline-to records trace the square (10,10)-(50,50) as one figure.
+        byte[][] records =
+        {
+            RedRectangle[0], RedRectangle[1], RedRectangle[2],
+            Record(59),                                       // EMR_BEGINPATH
+            Record(27, 10, 10),                               // EMR_MOVETOEX
+            Record(6, 0, 0, 63, 63, 1, 50, 10),               // EMR_POLYLINETO
+            Record(6, 0, 0, 63, 63, 2, 50, 50, 10, 50),       // EMR_POLYLINETO
+            Record(60),                                       // EMR_ENDPATH
+            Record(62, 0, 0, 63, 63),                         // EMR_FILLPATH
+        };
+
+        using SKBitmap bitmap = Draw(Metafile(records));
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(40, 15));
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(15, 40));
+    }
 }

@@ -84,11 +84,13 @@ namespace EVRALIX.Draw.EMF.GDI
                     }
                 }
 
-                // While a path is being recorded the points go into it with a fresh MoveTo,
-                // starting a new figure rather than joining the previous one.
+                // While a path is being recorded the points go into it. A "To" record continues
+                // the figure that ends at the current position, as EMR_LineTo does; otherwise a
+                // fresh MoveTo starts a new figure.
                 if (emf.Path != null)
                 {
-                    emf.Path.MoveTo(linePoints[0].X, linePoints[0].Y);
+                    if (!polyLineTo || emf.Path.PointCount == 0 || emf.Path.LastPoint != linePoints[0])
+                        emf.Path.MoveTo(linePoints[0].X, linePoints[0].Y);
                     for (int i = 1; i < linePoints.Length; i++)
                         emf.Path.LineTo(linePoints[i].X, linePoints[i].Y);
                 }
