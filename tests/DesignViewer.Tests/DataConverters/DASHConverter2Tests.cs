@@ -90,6 +90,23 @@ public class DASHConverter2Tests
     }
 
     [Fact]
+    public void SavedSubfunctionNodeKeepsItsPathType()
+    {
+        var shape = new SubfunctionNode("Pressure_test", 3) { PathType = DASHPathType.binary };
+
+        var stream = new MemoryStream();
+        using (var writer = new ProjectWriter(stream, Encoding.UTF8))
+        {
+            writer.WriteObject(shape);
+            writer.Flush();
+            stream.Position = 0;
+            var loaded = new ProjectReader(stream, Encoding.UTF8).ReadObject<SubfunctionNode>();
+
+            Assert.Equal(DASHPathType.binary, loaded.PathType);
+        }
+    }
+
+    [Fact]
     public void MaintenanceLinkNodeKeepsItsNotesAndPathsInsideTheNode()
     {
         var shape = new AddMaintenanceLinkNode { Name = Guid.NewGuid(), Notes = "Replace seal" };

@@ -103,14 +103,14 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 		}
 
 		//Shape DATA
-		static readonly short FILEVER = 100;
+		static readonly short FILEVER = 101;
 		/// <summary>
-		/// The field order must match WriteChildFields. The version is read only to skip it.
+		/// The field order must match WriteChildFields. The path types follow from version 101.
 		/// </summary>
 		protected override void ReadChildFields(ProjectReader reader)
 		{
 			//get file ver
-			reader.ReadInt16();
+			short version = reader.ReadInt16();
 
 			//READ IT
 			Function = reader.ReadString();
@@ -118,6 +118,11 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 			SubfunctionType = (SubfunctionType)reader.ReadByte();
 			OriginalFunction = reader.ReadString();
 			OriginalSubfunctionType = (SubfunctionType)reader.ReadByte();
+			if (version >= 101)
+			{
+				PathType = (DASHPathType)reader.ReadByte();
+				OriginalPathType = (DASHPathType)reader.ReadByte();
+			}
 		}
 
 		protected override int WriteChildFields(ProjectWriter writer)
@@ -130,10 +135,12 @@ namespace EVRALIX.DataConverters.DASH.eXpressML
 			writer.Write((byte)SubfunctionType);
 			sent += writer.WriteString(OriginalFunction);
 			writer.Write((byte)OriginalSubfunctionType);
+			writer.Write((byte)PathType);
+			writer.Write((byte)OriginalPathType);
 
-			// 4 = 2 bytes of version plus one byte each for the current and original
-			// SubfunctionType.
-			return sent + 4;
+			// 6 = 2 bytes of version plus one byte each for the current and original
+			// SubfunctionType and PathType.
+			return sent + 6;
 		}
 	}
 }
