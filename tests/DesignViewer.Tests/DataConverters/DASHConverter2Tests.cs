@@ -144,6 +144,22 @@ public class DASHConverter2Tests
     }
 
     [Fact]
+    public void EditedPassConditionsStillShowTheChangeAfterAReload()
+    {
+        var conditions = TestConditionCollection.ParseConditionsAttribute("<condition type='EQ' field_path='Number' value='5'/>");
+        conditions.SetOriginalValues();
+        conditions.Single().Value = "6";
+
+        var xml = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(xml))
+            conditions.WriteXml(writer, "pass_condition");
+        var loaded = MlReader.LoadDetailType<TestConditionCollection>("pass_condition", xml.ToString(), null!);
+
+        Assert.Equal("6", loaded.Single().Value);
+        Assert.True(loaded.HasChanged);
+    }
+
+    [Fact]
     public void AddingASubfunctionByAKnownNameFindsTheOneHeld()
     {
         var list = new DASH_SubfunctionSortedCollection();

@@ -575,9 +575,8 @@ namespace EVRALIX.DataConverters.DASH
             {
                 condition.WriteXml(writer, "condition");
             }
-            // orig_cond elements are written from the current list, not from originalConditions,
-            // so reading this XML back makes HasChanged false.
-            foreach (var condition in _list)
+            // orig_cond elements carry the original snapshot, so HasChanged reads the same after a reload.
+            foreach (var condition in originalConditions)
             {
                 condition.WriteXml(writer, "orig_cond");
             }
