@@ -160,6 +160,18 @@ public class DASHConverter2Tests
     }
 
     [Fact]
+    public void RenamedShapeReportsAChange()
+    {
+        var shape = new CommitActionsNode { Name = Guid.NewGuid() };
+        shape.SetOriginalValues();
+
+        shape.Name = Guid.NewGuid();
+
+        Assert.True(shape.HasChanged);
+        Assert.True(shape.IsChanged(false));
+    }
+
+    [Fact]
     public void AddingASubfunctionByAKnownNameFindsTheOneHeld()
     {
         var list = new DASH_SubfunctionSortedCollection();

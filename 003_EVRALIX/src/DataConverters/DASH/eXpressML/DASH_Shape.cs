@@ -54,15 +54,14 @@ public abstract class DASH_Shape : IXmlReaderScanAttributes, IDSISerializer
 
     #region Variables...
     /// <summary>
-    /// A flag indicating that the name and the key fields of this node have changed.
+    /// A flag indicating that the name or the key fields of this node have changed.
     /// </summary>
     public virtual bool HasChanged
     {
         get
         {
-            // Both checks must hold, so a renamed node whose ID, instructions and paths are
-            // unchanged does not report HasChanged.
-            return Name != OriginalName && HasLimitedChange;
+            // Either check is enough, so a renamed node reports HasChanged.
+            return Name != OriginalName || HasLimitedChange;
         }
     }
     /// <summary>
