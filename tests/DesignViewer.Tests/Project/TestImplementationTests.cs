@@ -62,4 +62,22 @@ public class TestImplementationTests
         Assert.Equal(Colors.Yellow, back.Message.BackgroundColor);
         Assert.Equal(EVRALIX.Workbench.PopupMessages.MessageIcon.Caution, back.Message.Icon?.Icon);
     }
+
+    [Fact]
+    public void ActionWrittenToXmlReadsBackAsAnAction()
+    {
+        var action = new TestAction { Action_ID = "A7", ActionType = TestActionType.Delay };
+        var text = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(text))
+        {
+            action.WriteXml(writer);
+        }
+
+        using var reader = new EVRALIX.Xml.MlReader(XmlReader.Create(new StringReader(text.ToString())));
+        Assert.True(reader.IsType("Action", "Error"));
+        TestAction back = reader.ReadClassData<TestAction>("Action");
+
+        Assert.Equal("A7", back.Action_ID);
+        Assert.Equal(TestActionType.Delay, back.ActionType);
+    }
 }

@@ -127,7 +127,7 @@ namespace EVRALIX.Project.Tests.Implement
 
         public void WriteXml(System.Xml.XmlWriter writer)
         {
-            writer.WriteStartElement("Measurement");
+            writer.WriteStartElement("Action");
             writer.WriteElementString("Action_ID", Action_ID);
             writer.WriteElementString("Action_Ext_ID", Action_Ext_ID);
             writer.WriteElementString("Label", Label);
