@@ -56,4 +56,22 @@ public class ScriptingTests
             Assert.True(loaded.UpdateRequired);
         }
     }
+
+    [Fact]
+    public void LayoutKeepsItsObjectAndParentThroughXml()
+    {
+        var layout = new ViewPanelLayout(5) { ObjectType = ScriptObjectType.Test, ObjectID = 42, ParentID = 7 };
+        var text = new StringBuilder();
+        using (XmlWriter xml = XmlWriter.Create(text))
+        {
+            layout.WriteXml(xml);
+        }
+
+        using var reader = new MlReader(XmlReader.Create(new StringReader(text.ToString())));
+        ViewPanelLayout back = reader.ReadClassData<ViewPanelLayout>("ViewPanelLayout");
+
+        Assert.Equal(ScriptObjectType.Test, back.ObjectType);
+        Assert.Equal(42, back.ObjectID);
+        Assert.Equal(7, back.ParentID);
+    }
 }

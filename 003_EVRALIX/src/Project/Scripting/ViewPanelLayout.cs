@@ -324,6 +324,9 @@ public class ViewPanelLayout : IDSISerializer, IXmlReader, IDisposable, INameCha
         writer.WriteAttributeString("ID", ID.ToString());
         writer.WriteAttributeString("Name", name);
         writer.WriteElementString("LayoutType", layoutType.ToXmlString());
+        writer.WriteElementString("ObjectType", objectType.ToXmlString());
+        writer.WriteElementString("ObjectID", objectID.ToString());
+        writer.WriteElementString("ParentID", parentID.ToString());
         foreach (var config in panelConfigurations)
         {
             config.WriteXml(writer);
