@@ -9,7 +9,9 @@ using EVRALIX.Controls.GridView.ViewSettings;
 using EVRALIX.Project;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Tests;
+using EVRALIX.Project.Types;
 using EVRALIX.Workbench;
+using EVRALIX.Workbench.Defaults;
 using EVRALIX.Workbench.Reports;
 using EVRALIX.Workbench.Session.Report;
 using SkiaSharp;
@@ -114,6 +116,34 @@ public class GridViewTests
 
         DynamicRow row = Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource));
         Assert.Equal("Fuse check", row.GetValue("Test Name"));
+    }
+
+    [AvaloniaFact]
+    public void Editing_a_parameter_behavior_taken_from_a_test_attribute_stores_it_in_that_attribute()
+    {
+        Test test = new Test(true) { ID = 1, Name = "Fuse check" };
+        Attr behavior = new Attr(new ValueTemplate(1, "", "Behavior"), PrimType.String);
+        ((PrimitiveValue)behavior.Value).Values[0].Value = "Normal";
+        test.Attributes.Add(behavior);
+        TestDetails details = new TestDetails(test);
+        SelectedObjectCollection2 selection = new SelectedObjectCollection2();
+        selection.TestDetails.Add(details);
+        WorkbenchDiagnostic diagnostic = new WorkbenchDiagnostic { Design = new ProjectData() };
+        diagnostic.TestDefaults = new TestDefaults { ParameterBehaviorSource = ParameterBehaviorSource.DefinedByAttribute, ParameterAttribute = "Behavior" };
+        DataGrid grid = new DataGrid();
+        new Window { Width = 600, Height = 300, Content = grid }.Show();
+        AbstractViewSettings settings = new ViewSettingsCollection().Find(GridContentsType.TestsDetails);
+        GridContextItem column = TestDetailsViewSettings.GuidedTroubleshootingDetails.Single(c => c.ColumnName == "Parameter Behavior");
+        settings.SelectedColumns.Add(column);
+        settings.InitializeGrid(grid);
+        settings.FillGrid(grid, selection, diagnostic, "");
+        DynamicRow row = Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource));
+
+        settings.UpdateObject(row, details, column, TestParameterBehavior.EnterParameterValues, diagnostic);
+        settings.FillGrid(grid, selection, diagnostic, "");
+
+        row = Assert.Single(Assert.IsAssignableFrom<IEnumerable<DynamicRow>>(grid.ItemsSource));
+        Assert.Equal(TestParameterBehavior.EnterParameterValues, row.GetValue("Parameter Behavior"));
     }
 
     [Fact]

@@ -1104,7 +1104,7 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     {
                         if(value is TestParameterBehavior parameterBehavior)
                         {
-                            testDetails.ParameterBehavior = parameterBehavior;
+                            SetParameterBehavior(testDetails, parameterBehavior, diagnostic);
                         }
                         else if(value is string _string)
                         {
@@ -1113,15 +1113,15 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                             // and the model agree.
                             if(TestParameterBehaviorClass.TryParseExplicit(_string, out var @enum))
                             {
-                                testDetails.ParameterBehavior = @enum;
+                                SetParameterBehavior(testDetails, @enum, diagnostic);
                             }
                             else if(TestParameterBehaviorClass.TryParseDisplayValue(_string, out @enum))
                             {
-                                testDetails.ParameterBehavior = @enum;
+                                SetParameterBehavior(testDetails, @enum, diagnostic);
                             }
                             else if(TestParameterBehaviorClass.TryParseStringValue(_string, out @enum))
                             {
-                                testDetails.ParameterBehavior = @enum;
+                                SetParameterBehavior(testDetails, @enum, diagnostic);
                             }
                         }
                     }
@@ -1191,6 +1191,29 @@ namespace EVRALIX.Controls.GridView.ViewSettings
                     UpdateAttribute(contextItem, test.Attributes, value, design);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Stores an edited parameter behaviour where FillGrid reads it: in the test attribute named
+        /// by the test defaults when they take the behaviour from it and it holds one, otherwise in
+        /// ParameterBehavior.
+        /// </summary>
+        private static void SetParameterBehavior(TestDetails testDetails, TestParameterBehavior parameterBehavior, WorkbenchDiagnostic diagnostic)
+        {
+            var testDefaults = diagnostic.TestDefaults;
+            if(testDefaults.ParameterBehaviorSource == ParameterBehaviorSource.DefinedByAttribute)
+            {
+                var attribute = testDetails.Test?.Attributes.FindAttibuteByName(testDefaults.ParameterAttribute);
+                var currentValue = attribute?.ToString() ?? string.Empty;
+                if((TestParameterBehaviorClass.TryParseExplicit(currentValue, out _) || TestParameterBehaviorClass.TryParseStringValue(currentValue, out _))
+                    && attribute.Value is PrimitiveValue primitiveValue)
+                {
+                    primitiveValue.Values[0].Value = parameterBehavior.ToString();
+                    diagnostic.Design.UpdateRequired = true;
+                    return;
+                }
+            }
+            testDetails.ParameterBehavior = parameterBehavior;
         }
 
         /// <summary>
