@@ -5,6 +5,7 @@ using EVRALIX.Draw;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Overlays;
 using EVRALIX.Project.Overlays.VectorElements;
+using EVRALIX.Serialization;
 using EVRALIX.Xml;
 using SkiaSharp;
 using Xunit;
@@ -135,5 +136,22 @@ public class OverlayVectorElementTests
         {
             CultureInfo.CurrentCulture = saved;
         }
+    }
+
+    [AvaloniaFact]
+    public void SizedHotspotKeepsItsSizeThroughTheBinaryFile()
+    {
+        using var stream = new MemoryStream();
+        var writer = new ProjectWriter(stream, System.Text.Encoding.UTF8);
+        int reported = new OverlayHotspot(new SKPoint(10, 20), new SKSize(30, 40)).Write(writer);
+        writer.Flush();
+        Assert.Equal(stream.Length, reported);
+
+        stream.Position = 0;
+        var loaded = new OverlayHotspot();
+        loaded.Read(new ProjectReader(stream));
+
+        Assert.Equal(new SKPoint(10, 20), loaded.Location);
+        Assert.Equal(new SKSize(30, 40), loaded.Size);
     }
 }

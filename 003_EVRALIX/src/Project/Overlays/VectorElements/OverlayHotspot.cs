@@ -14,7 +14,7 @@ namespace EVRALIX.Project.Overlays.VectorElements
     public sealed class OverlayHotspot : AbstractVectorElement, IDSISerializer
     {
 
-        private static readonly short FILEVER = 100;
+        private static readonly short FILEVER = 101;
         private SKPoint location;
         private SKRect spot;
         public SKSize size;
@@ -233,17 +233,19 @@ namespace EVRALIX.Project.Overlays.VectorElements
 
         public void Read(ProjectReader reader)
         {
-            // Only location is stored in the binary file; size is not read back, so a loaded
-            // hotspot has the size left by the constructor.
+            // Version 100 stored only location; from 101 the size follows it.
             var version = reader.ReadInt16();
             location = reader.ReadPointF();
+            if (version >= 101)
+                size = reader.ReadSizeF();
         }
 
         public int Write(ProjectWriter writer)
         {
             writer.Write(FILEVER);
             writer.Write(location);
-            // 18 bytes are reported although only the version and a point are written.
+            writer.Write(size);
+            // 18 bytes: a 2-byte version, then the location and the size as two 4-byte floats each.
             return 18;
         }
 
