@@ -3,6 +3,7 @@ using System.Xml;
 using EVRALIX.Project;
 using EVRALIX.Project.Design;
 using EVRALIX.Project.Design.ports;
+using EVRALIX.Project.Overlays;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Tests.Implement;
 using EVRALIX.Project.Tests.Implement.Details;
@@ -192,5 +193,16 @@ public class ProjectDataTests
         ProjectView loaded = reader.ReadClassData<ProjectView>("ProjectView");
         Assert.Equal("Front Panel", loaded.Name);
         Assert.False(loaded.UpdateRequired);
+    }
+
+    [Fact]
+    public void DisposingAViewCopyLeavesTheOriginalItsOverlays()
+    {
+        var view = new ProjectView();
+        view.OverlayReferenceList.Add(new OverlayReference { Filename = "front.ovl" });
+
+        ((ProjectView)view.MakeViewCopy()).Dispose();
+
+        Assert.Equal("front.ovl", Assert.Single(view.OverlayReferenceList).Filename);
     }
 }

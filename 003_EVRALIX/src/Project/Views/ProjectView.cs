@@ -297,6 +297,7 @@ namespace EVRALIX.Project.Views
         }
 
         private readonly OverlayReferenceList overlayReferenceList = new OverlayReferenceList();
+        private readonly bool sharesOverlayReferenceList;
 
         /// <summary>
         /// Gets the view's OverlayReferenceList
@@ -534,8 +535,9 @@ namespace EVRALIX.Project.Views
             mimeType = currentView.mimeType;
             name = currentView.name;
             // The overlay reference list is shared with the source view, not copied, so changes to
-            // overlays in either view show up in both.
+            // overlays in either view show up in both; the source view keeps ownership of it.
             overlayReferenceList = currentView.overlayReferenceList;
+            sharesOverlayReferenceList = true;
             pageCount = currentView.pageCount;
             pageCountInitialized = currentView.pageCountInitialized;
             Parent = currentView.Parent;
@@ -641,9 +643,12 @@ namespace EVRALIX.Project.Views
                 overlayReferenceList.UpdateStateChanged -= Overlays_UpdateStateChanged;
                 overlayReferenceList.ViewListChanged -= OverlayReferenceList_ViewListChanged;
                 overlayReferenceList.CollectionChanged -= OverlayReferenceList_ViewListChanged;
-                // The list is disposed here. Since copies share the list, disposing one view also
-                // disposes the list the other uses.
-                overlayReferenceList.Dispose();
+                // The list is disposed only by the view that owns it, so disposing a copy leaves the
+                // source view's overlays in place.
+                if (!sharesOverlayReferenceList)
+                {
+                    overlayReferenceList.Dispose();
+                }
                 Parent = null;
                 ParentDiagnostic = null;
             }
