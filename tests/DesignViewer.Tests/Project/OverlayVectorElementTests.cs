@@ -65,6 +65,34 @@ public class OverlayVectorElementTests
     }
 
     [AvaloniaFact]
+    public void DraggingTheWholeElementMovesItByThePointerStep()
+    {
+        var scale = new Scale(1, 1);
+        AbstractVectorElement[] elements =
+        [
+            new OverlayLine(new SKPoint(0, 0), new SKPoint(30, 10)),
+            new OverlayArc(SKRect.Create(0, 0, 30, 20), 0, 90),
+            new OverlayCubicBezier(new SKPoint(0, 0), new SKPoint(10, 20), new SKPoint(20, 20), new SKPoint(30, 0)),
+            new OverlayCurve([new SKPoint(0, 0), new SKPoint(10, 20), new SKPoint(30, 0)], 0.5f),
+        ];
+        foreach (var element in elements)
+        {
+            using var before = new SKPath();
+            element.AddVectorToPath(before);
+            element.BeginEditing();
+            element.EditType = EditType.ElementDrag;
+            element.AddPoint(new SKPoint(50, 50), false, scale);
+            element.AddPoint(new SKPoint(55, 52), true, scale);
+            element.AddPoint(new SKPoint(60, 54), false, scale);
+
+            using var after = new SKPath();
+            element.AddVectorToPath(after);
+            Assert.Equal(before.Bounds.Left + 10, after.Bounds.Left, 3);
+            Assert.Equal(before.Bounds.Top + 4, after.Bounds.Top, 3);
+        }
+    }
+
+    [AvaloniaFact]
     public void PathPointIsHitWhereItIsDrawnAtAScaleOtherThanOne()
     {
         Scale saved = OverlayVector.DPI;

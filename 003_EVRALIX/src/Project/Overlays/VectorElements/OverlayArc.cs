@@ -178,7 +178,13 @@ public sealed partial class OverlayArc : AbstractVectorElement, IDSISerializer {
 				case EditType.Right:
 					MoveX2(p.X); break;
 				case EditType.ElementDrag:
-					Drag(p.X, p.Y);
+					// Moves by the step since the previous point; the first point only marks
+					// where the drag starts.
+					if (!awaitingFirstPoint) {
+						Drag(p.X - editPoint.X, p.Y - editPoint.Y);
+					}
+					editPoint = p;
+					awaitingFirstPoint = false;
 					break;
 			}
 		}

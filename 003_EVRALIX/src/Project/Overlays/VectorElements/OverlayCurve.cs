@@ -144,7 +144,13 @@ public sealed partial class OverlayCurve : AbstractVectorElement, IXmlReader {
 					UpdateRequired = true;
 					break;
 				case EditType.ElementDrag:
-					Drag(p.X, p.Y);
+					// Moves by the step since the previous point; the first point only marks
+					// where the drag starts.
+					if (!awaitingFirstPoint) {
+						Drag(p.X - editPoint.X, p.Y - editPoint.Y);
+					}
+					editPoint = p;
+					awaitingFirstPoint = false;
 					break;
 			}
 		}

@@ -150,9 +150,14 @@ namespace EVRALIX.Project.Overlays.VectorElements
 
                     case EditType.ElementDrag:
                         {
-                            // The absolute image position is passed as the drag offset, not the
-                            // step since the last point.
-                            Drag(spoint.X, spoint.Y);
+                            // Moves by the step since the previous point; the first point only
+                            // marks where the drag starts.
+                            if (!awaitingFirstPoint)
+                            {
+                                Drag(spoint.X - editPoint.X, spoint.Y - editPoint.Y);
+                            }
+                            editPoint = spoint;
+                            awaitingFirstPoint = false;
                         }
                         break;
                 }
