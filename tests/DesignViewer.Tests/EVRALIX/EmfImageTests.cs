@@ -190,4 +190,19 @@ public class EmfImageTests
         Assert.Equal(SKColors.Red, bitmap.GetPixel(40, 15));
         Assert.Equal(SKColors.Red, bitmap.GetPixel(15, 40));
     }
+
+    [Fact]
+    public void PolylineInsideAPathBracketIsNotDrawnUntilThePathIs()
+    {
+        byte[][] records =
+        {
+            RedPen[0], RedPen[1],
+            Record(59),                                       // EMR_BEGINPATH
+            Record(4, 0, 0, 63, 63, 2, 10, 30, 50, 30),       // EMR_POLYLINE
+            Record(60),                                       // EMR_ENDPATH, and the path is never stroked
+        };
+
+        using SKBitmap bitmap = Draw(Metafile(records));
+        Assert.Equal(SKColors.White, bitmap.GetPixel(30, 30));
+    }
 }

@@ -56,14 +56,14 @@ namespace EVRALIX.Draw.EMF.GDI
                     linePoints[i] = new SKPointI(this.Points[i].X, this.Points[i].Y);
                 }
             }
-            // The stroke is drawn even while a path bracket is open, and the same points are also
-            // appended to the open path.
+            // The stroke is drawn only when no path is being recorded; while one is, the points
+            // are only appended to it.
             using (SKPath path = new SKPath())
             {
                 path.MoveTo(linePoints[0].X, linePoints[0].Y);
                 for (int i = 1; i < linePoints.Length; i++)
                     path.LineTo(linePoints[i].X, linePoints[i].Y);
-                if (emf.CurrentPen != null)
+                if (emf.CurrentPen != null && emf.Path == null)
                 {
                     // Any exception from building or using the pen is swallowed so one bad pen
                     // does not stop replay of later records.
