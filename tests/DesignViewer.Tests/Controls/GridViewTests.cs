@@ -98,6 +98,19 @@ public class GridViewTests
         Assert.Equal("<Unknown Object>::OUT\r\n<Unknown Object>::IN", row.GetValue("Ports"));
     }
 
+    [Fact]
+    public void A_design_with_item_attributes_only_offers_them_in_the_object_attributes_group()
+    {
+        ProjectData design = new ProjectData();
+        design.ItemAttributes.Add(new ValueTemplate(1, "", "Supplier"));
+        List<GridViewTreeNode> options = new();
+
+        new ViewSettingsCollection().Find(GridContentsType.Objects).FillViewControlTree(options, new WorkbenchDiagnostic { Design = design }, new SelectedObjectGridContextTypeCollection());
+
+        GridViewTreeNode attributes = Assert.Single(options, o => o.Name == "Object Attributes");
+        Assert.Equal("Supplier", Assert.Single(attributes.Children).Name);
+    }
+
     [AvaloniaFact]
     public void Test_details_grid_skips_a_test_without_a_procedure_and_lists_the_others()
     {

@@ -224,9 +224,9 @@ namespace EVRALIX.Controls.GridView.ViewSettings
             rootList.Add(detailsNode);
             UpdateNode(detailsNode, _objectDetails);
 
-            // The attribute group is only added when the design has failure mode attributes. Its
-            // children come from the design's item attributes.
-            if (design is not null && design.FailureModeAttributes.Count > 0)
+            // The attribute group is only added when the design has item attributes, which are
+            // its children.
+            if (design is not null && design.ItemAttributes.Count > 0)
             {
                 var attributeNode = new GridViewTreeNode() { Name = "Object Attributes" };
                 rootList.Add(attributeNode);
