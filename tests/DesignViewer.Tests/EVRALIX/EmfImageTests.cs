@@ -205,4 +205,24 @@ public class EmfImageTests
         using SKBitmap bitmap = Draw(Metafile(records));
         Assert.Equal(SKColors.White, bitmap.GetPixel(30, 30));
     }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CopyClipRegionReplacesAnEarlierNarrowClip(bool withRegion)
+    {
+        // A clip of (10,10)-(20,40), then RGN_COPY with no region (reset) or with the region (30,10)-(50,40).
+        byte[] copy = withRegion
+            ? Record(75, 48, 5, 32, 1, 1, 16, 30, 10, 50, 40, 30, 10, 50, 40)
+            : Record(75, 0, 5);
+        byte[][] records =
+        {
+            Record(30, 10, 10, 20, 40),                       // EMR_INTERSECTCLIPRECT
+            copy,                                             // EMR_EXTSELECTCLIPRGN
+            RedRectangle[0], RedRectangle[1], RedRectangle[2], RedRectangle[3],
+        };
+
+        using SKBitmap bitmap = Draw(Metafile(records));
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(40, 25));
+    }
 }

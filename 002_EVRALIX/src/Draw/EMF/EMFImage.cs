@@ -399,6 +399,10 @@ namespace EVRALIX.Draw.EMF
         /// Saved device-context states, last saved on top.
         /// </summary>
         readonly Stack<DeviceContext> DCs = new Stack<DeviceContext>();
+        /// <summary>
+        /// Canvas save count from the start of Paint, below every state the records save.
+        /// </summary>
+        int paintSaveCount;
         #endregion
         #region Default Values
         /// <summary>
@@ -969,6 +973,8 @@ namespace EVRALIX.Draw.EMF
         public void Paint(SKCanvas canvas)
         {
             Canvas = canvas;
+            // The canvas state is saved so a clip reset can go back to the clip painting began with.
+            paintSaveCount = canvas.Save();
             // Save graphics original state
             savedTransform = new SKMatrix(canvas.TotalMatrix.Values);
             // savedTransform keeps the canvas matrix from before painting for the final restore;
@@ -996,8 +1002,9 @@ namespace EVRALIX.Draw.EMF
             CurrentBrush = new SKPaint() { Color = SKColors.Transparent, Style = SKPaintStyle.Fill };
             brushIsImmutable = true;
             IsStockBrush = true;
-            // Puts back the matrix the canvas had before Paint, undoing any mapping applied by the
-            // records.
+            // Puts back the clip and matrix the canvas had before Paint, undoing any clipping and
+            // mapping applied by the records.
+            canvas.RestoreToCount(paintSaveCount);
             canvas.SetMatrix(savedTransform);
         }
         #endregion
@@ -1150,6 +1157,18 @@ namespace EVRALIX.Draw.EMF
                 DeviceContext dc = DCs.Pop();
                 dc.Restore(this);
             }
+        }
+
+        /// <summary>
+        /// Widens the clip back to the one in force at the latest SaveDC, or when painting began,
+        /// since a Skia clip only widens by restoring a saved state; the current matrix is kept.
+        /// </summary>
+        public void ResetClip()
+        {
+            SKMatrix current = Canvas.TotalMatrix;
+            Canvas.RestoreToCount(DCs.Count > 0 ? DCs.Peek().SaveCount : paintSaveCount);
+            Canvas.Save();
+            Canvas.SetMatrix(current);
         }
         #endregion
 

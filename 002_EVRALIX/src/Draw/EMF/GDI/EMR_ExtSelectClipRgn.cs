@@ -162,16 +162,10 @@ namespace EVRALIX.Draw.EMF.GDI
 				return;
 			}
 
-			// COPY intersects with the frame rectangle. Intersection can only shrink the clip, so
-			// this never widens an earlier one.
+			// COPY with no region resets clipping, widening it back from any earlier narrower clip.
 			if (this.SetToDefault)
 			{
-				// Reset clipping to the frame bounds
-				if (emf.Header != null)
-				{
-					emf.Canvas.ClipRect(new SKRect(emf.Left, emf.Top, emf.Right, emf.Bottom), SKClipOperation.Intersect, true);
-				}
-
+				emf.ResetClip();
 				return;
 			}
 
@@ -227,6 +221,10 @@ namespace EVRALIX.Draw.EMF.GDI
 							clipOp = SKClipOperation.Difference;
 							break;
 					}
+
+					// COPY replaces the clip, so the earlier one is taken back before the region is
+					// intersected.
+					if (this.RegionMode == RegionMode.COPY) emf.ResetClip();
 
 					// The rectangles are in metafile device units, which InitialTransform maps onto
 					// the canvas, so the clip is applied under that matrix and the current one put
