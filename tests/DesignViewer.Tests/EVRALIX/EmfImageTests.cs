@@ -225,4 +225,24 @@ public class EmfImageTests
         using SKBitmap bitmap = Draw(Metafile(records));
         Assert.Equal(SKColors.Red, bitmap.GetPixel(40, 25));
     }
+
+    [Fact]
+    public void CopyClipPathReplacesAnEarlierNarrowClip()
+    {
+        byte[][] records =
+        {
+            Record(30, 10, 10, 20, 40),                       // EMR_INTERSECTCLIPRECT
+            Record(59),                                       // EMR_BEGINPATH
+            Record(27, 30, 10),                               // EMR_MOVETOEX, then the square (30,10)-(50,40)
+            Record(54, 50, 10), Record(54, 50, 40), Record(54, 30, 40), // EMR_LINETO
+            Record(61),                                       // EMR_CLOSEFIGURE
+            Record(60),                                       // EMR_ENDPATH
+            Record(67, 5),                                    // EMR_SELECTCLIPPATH RGN_COPY
+            RedRectangle[0], RedRectangle[1], RedRectangle[2], RedRectangle[3],
+        };
+
+        using SKBitmap bitmap = Draw(Metafile(records));
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(40, 25));
+        Assert.Equal(SKColors.White, bitmap.GetPixel(25, 25));
+    }
 }

@@ -46,8 +46,8 @@ namespace EVRALIX.Draw.EMF.GDI
         }
 
         /// <summary>
-        /// Always intersects with the open path, whatever RegionMode holds. The path is left in
-        /// place.
+        /// Intersects with the open path, whatever RegionMode holds, after COPY has first taken
+        /// the earlier clip back. The path is left in place.
         /// </summary>
         public override void Render(EMFImage emf)
         {
@@ -55,6 +55,9 @@ namespace EVRALIX.Draw.EMF.GDI
             {
                 return;
             }
+
+            // COPY replaces the clip, so the earlier one is taken back before the path is intersected.
+            if (RegionMode == RegionMode.COPY) emf.ResetClip();
 
             // The clip is antialiased, and intersection can only narrow it.
             emf.Canvas.ClipPath(emf.Path, SkiaSharp.SKClipOperation.Intersect, true);
