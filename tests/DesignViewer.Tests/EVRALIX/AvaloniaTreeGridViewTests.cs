@@ -1,3 +1,4 @@
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using EVRALIX.Controls;
 using Xunit;
@@ -28,5 +29,26 @@ public class AvaloniaTreeGridViewTests
 
         grid.ExpandNode(parent);   // child stayed expanded, so its own child shows again
         Assert.Equal(3, grid.FlatRows.Count);
+    }
+
+    [AvaloniaFact]
+    public void RowsScrolledAwayAndBackLetGoOfTheirOldCellControls()
+    {
+        var grid = new AvaloniaTreeGridView();
+        grid.AddCheckBoxColumn("On", 0);
+        for (int i = 0; i < 100; i++)
+            grid.Nodes.Add(new AvaloniaTreeGridNode());
+        var window = new Window { Content = grid };
+        window.Show();
+        grid.DataGrid.ScrollIntoView(grid.FlatRows[^1], null);
+        window.UpdateLayout();
+        grid.DataGrid.ScrollIntoView(grid.FlatRows[0], null);
+        window.UpdateLayout();
+        int changes = 0;
+        grid.CellValueChanged += (_, _) => changes++;
+
+        grid.FlatRows[0].Cells[0].Value = true;
+
+        Assert.Equal(1, changes);   // from the shown check box only
     }
 }
