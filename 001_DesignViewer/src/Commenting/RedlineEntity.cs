@@ -98,7 +98,7 @@ namespace DesignViewer.Commenting
 		public void WriteXml(XmlWriter writer, string localName)
 		{
 			writer.WriteStartElement(localName);
-			// Blank Entity_ID and a None type are left out; on reading they return as empty and
+			// Blank Entity_ID and an Unknown type are left out; on reading they return as empty and
 			// the type parsed from a missing attribute.
 			if (!string.IsNullOrWhiteSpace(Entity_ID))
 			{
