@@ -51,4 +51,14 @@ public class AvaloniaTreeGridViewTests
 
         Assert.Equal(1, changes);   // from the shown check box only
     }
+
+    [AvaloniaFact]
+    public void MultiSelectSetThroughSetValueMakesTheGridExtendedSelection()
+    {
+        var grid = new AvaloniaTreeGridView();
+
+        grid.SetValue(AvaloniaTreeGridView.MultiSelectProperty, true);
+
+        Assert.Equal(DataGridSelectionMode.Extended, grid.DataGrid.SelectionMode);
+    }
 }
