@@ -26,4 +26,18 @@ public class ShapeTests
         Assert.Equal(SKColors.Red, bitmap.GetPixel(30, 30));
         Assert.Equal(SKColors.White, bitmap.GetPixel(70, 70));
     }
+
+    [Fact]
+    public void PointingShapeWithEmptyAdjustmentPointsFlipsItsDirection()
+    {
+        var shape = new ShapePointing1 { AdjustmentPoints = new SKPoint[0], Bounds = new SKRectI(0, 0, 100, 50) };
+        shape.Direction = ShapeDirection.Left;
+
+        shape.FlipHorizontal();
+        Assert.Equal(ShapeDirection.Right, shape.Direction);
+
+        shape.Direction = ShapeDirection.Up;
+        shape.FlipVertical();
+        Assert.Equal(ShapeDirection.Down, shape.Direction);
+    }
 }

@@ -235,8 +235,11 @@ namespace EVRALIX.Draw.Shapes
             }
             // The head position is mirrored inside the outer width, e.g. X 30 in width 100 becomes
             // 70.
-            SKPoint adj = this.AdjustmentPoints[0];
-            this.AdjustmentPoints[0] = new SKPoint(Math.Abs(adj.X - this.bounds.Width), adj.Y);
+            if (this.AdjustmentPoints.Length > 0)
+            {
+                SKPoint adj = this.AdjustmentPoints[0];
+                this.AdjustmentPoints[0] = new SKPoint(Math.Abs(adj.X - this.bounds.Width), adj.Y);
+            }
             // The shape box is moved to its mirror position within the outer bounds, and its size
             // is kept.
             float left = (float)(this.bounds.Width - (this.shapeBounds.Left + this.shapeBounds.Width));
@@ -259,10 +262,13 @@ namespace EVRALIX.Draw.Shapes
                     this.Direction = ShapeDirection.Up;
                     break;
             }
-            SKPoint adj = this.AdjustmentPoints[0];
             // Vertical counterpart of the horizontal flip, mirroring both the Y of the head and
             // the box within the outer height.
-            this.AdjustmentPoints[0] = new SKPoint(adj.X, Math.Abs(adj.Y - this.bounds.Height));
+            if (this.AdjustmentPoints.Length > 0)
+            {
+                SKPoint adj = this.AdjustmentPoints[0];
+                this.AdjustmentPoints[0] = new SKPoint(adj.X, Math.Abs(adj.Y - this.bounds.Height));
+            }
             this.ShapeBounds = new SKRectI(this.shapeBounds.Left, this.bounds.Height - (this.shapeBounds.Top + this.shapeBounds.Height), this.shapeBounds.Left + this.shapeBounds.Width, this.bounds.Height - this.shapeBounds.Top);
         }
 
