@@ -8,6 +8,7 @@ using EVRALIX.Project.Diagnostics;
 using EVRALIX.Project.Tests;
 using EVRALIX.Project.Tests.Implement;
 using EVRALIX.Project.Tests.Implement.Details;
+using EVRALIX.Project.Types;
 using EVRALIX.Serialization;
 using EVRALIX.Workbench;
 using EVRALIX.Xml;
@@ -215,6 +216,29 @@ public class DASHConverter2Tests
         Assert.Contains("ScriptDecisionShape", types);
         Assert.Contains("WaitForShape", types);
         Assert.Contains("SetAmbiguityShape", types);
+    }
+
+    [Fact]
+    public void MultiOutcomeStepFailsToTheSwitchWhoseBranchesLeadToEachOutcomesStep()
+    {
+        var test = new Test(true) { ID = 5, Name = "Pressure test" };
+        test.Procedure!.Outcomes.Add(new TestOutcome { ID = 1, Name = "Pass", IsPass = true });
+        test.Procedure.Outcomes.Add(new TestOutcome { ID = 2, Name = "Low" });
+        test.Procedure.Outcomes.Add(new TestOutcome { ID = 3, Name = "High" });
+        DiagnosticStep step = DiagnosticStep.CreateTestStep(1, "Check pressure", test);
+        step.NextFailSteps.Add(new DiagnosticStep { ID = 2, Name = "Check pump", PriorStepOutcomeID = "Low" });
+        step.NextFailSteps.Add(new DiagnosticStep { ID = 3, Name = "Check relief valve", PriorStepOutcomeID = "High" });
+        ProjectData design = DesignWithDetectionTest(test);
+        var converter = new DASHConverter2(new WorkbenchDiagnostic { Name = "Hydraulic Check", Design = design }, design);
+
+        DASH_Subfunction sub = DASH_Subfunction.GetIndependentStepSubfunction(step, converter);
+
+        var outcomeSwitch = Assert.Single(sub.Shapes.OfType<DecisionSwitchNode>());
+        SubfunctionNode testNode = sub.Shapes.OfType<SubfunctionNode>().First();
+        Assert.Equal(outcomeSwitch.Name, testNode.NextNodes.Single(p => p.PathType == PathType.Fail).NextNodeID);
+        var targets = outcomeSwitch.NextNodes.Cast<DecisionPath>()
+            .Select(p => (p.Value, sub.Shapes.OfType<SubfunctionNode>().SingleOrDefault(n => n.Name == p.NextNodeID)?.Function));
+        Assert.Equal([("Low", "Check_pump"), ("High", "Check_relief_valve")], targets);
     }
 
     [Fact]

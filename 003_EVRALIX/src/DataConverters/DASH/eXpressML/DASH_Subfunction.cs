@@ -251,9 +251,8 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
                     NodeID = retVal.Shapes.Count + 1,
                     Name = Guid.NewGuid(),
                 };
-                // For multi-outcome tests the fail path goes to the switch first. Inside the loop,
-                // fail.NextNodeID is then reassigned, so after the loop it refers to the last
-                // outcome subfunction that was created.
+                // For multi-outcome tests the fail path goes to the switch, and each outcome's
+                // decision path leads on to that outcome's subfunction.
                 fail.NextNodeID = outcome_switch.Name;
                 retVal.Shapes.Add(outcome_switch);
 
@@ -283,7 +282,7 @@ public class DASH_Subfunction : IXmlReader, IXmlReaderPostProcessing, IDSISerial
                             {
                                 SubfunctionNode sub_node = new SubfunctionNode(
                                        sub_for_fail.FunctionName, retVal.Shapes.Count + 1);
-                                fail.NextNodeID = sub_node.Name;
+                                decision_path.NextNodeID = sub_node.Name;
                                 PathNode nextOnSubPath = sub_node.AddPathNode(PathType.Next);
                                 nextOnSubPath.NextNodeID = endNodeName;
                                 retVal.Shapes.Add(sub_node);
